@@ -1,0 +1,46 @@
+using System.Data.Common;
+using System.Data.SqlClient;
+using Evtenia.Management.Common;
+using Evtenia.Management.DomainInfrastructure;
+using Evtenia.Management.Services.DataControl;
+using Evtenia.Management.Services.DataControl.FieldLibrary;
+using Evtenia.Management.Services.DataControl.Mapper.Data;
+using Evtenia.Management.Services.DomainInfrastructure;
+using Evtenia.Management.Services.FieldLibrary;
+
+namespace Evtenia.Management.Services
+{
+    internal class SettingsRegistryService : ISettingsRegistryService 
+    {
+        private DatabaseSessionHolder databaseSessionHolder;
+        internal DatabaseSessionHolder DatabaseSessionHolder
+        {
+            get { return this.databaseSessionHolder; }
+            set { this.databaseSessionHolder = value; }
+        }
+
+        public SettingsRegistryService()
+        {
+        }
+
+        #region Members of ISettingsRegistryService
+
+        public IUnitOfWork CreateUnitOfWork()
+        {
+            // The DatabaseSessionHolder must be set before this call, because it is dereferenced
+            // without a null check.
+            Contract.Assert(this.DatabaseSessionHolder.PersistSession != null);
+
+            return new UnitOfWork(this.DatabaseSessionHolder);
+        }
+
+        public ISettingsRegistryRepository CreateSettingsRegistryRepository(IUnitOfWork unitOfWorkArg)
+        {
+            Contract.Requires(unitOfWorkArg != null);
+
+            return new SettingsRegistryRepository(unitOfWorkArg);
+        }
+
+        #endregion
+    }
+}
