@@ -88,7 +88,7 @@ namespace Evtenia.PurgeDB.Core
             // rather than trusting that a read without an exception produced something usable.
             if (string.IsNullOrEmpty(this.ConnectionString))
             {
-                throw new PurgeDBException(ErrorCode.NoConnectionString, @"The connection string is missing.");
+                throw new PurgeDBException((int)ErrorCode.FailedToGetConnectionString, @"The connection string is missing.");
             }
 
             DatabaseAccessConfiguration dbConfig = new DatabaseAccessConfiguration(this.ConnectionString);
@@ -122,13 +122,13 @@ namespace Evtenia.PurgeDB.Core
             {
                 // The password is stripped before the connection string goes into the message, so
                 // credentials do not end up in logs or on screen.
-                throw new PurgeDBException(ErrorCode.NoConnectionToDatabase, @"Failed to connect to database: " + RemovePassword(persistSessionContext.SqlConnectionContext.DatabaseAccessConfiguration.ConnectionString) + ".", e);
+                throw new PurgeDBException((int)ErrorCode.FailedToConnectToTheDatabase, @"Failed to connect to database: " + RemovePassword(persistSessionContext.SqlConnectionContext.DatabaseAccessConfiguration.ConnectionString) + ".", e);
             }
             catch (Exception e)
             {
                 // Any other failure, including a PurgeDBException raised inside the try block, is
-                // wrapped as CommandFailed with the original kept as the inner exception.
-                throw new PurgeDBException(ErrorCode.CommandFailed, @"Error whilst executing the SQL stored procedure.", e);
+                // wrapped as StoredProcedureCallReturnedError with the original kept as the inner exception.
+                throw new PurgeDBException((int)ErrorCode.StoredProcedureCallReturnedError, @"Error whilst executing the SQL stored procedure.", e);
             }
 
             // Zero is returned when the command succeeds but exposes no matching @NumPurged
@@ -162,7 +162,7 @@ namespace Evtenia.PurgeDB.Core
             {
                 // Registry failures are rethrown with the same error code as a missing connection
                 // string, but only the message is kept, not the original exception.
-                throw new PurgeDBException(ErrorCode.NoConnectionString, @"Failed to get connection string from registry: " + e.Message);
+                throw new PurgeDBException((int)ErrorCode.FailedToGetConnectionString, @"Failed to get connection string from registry: " + e.Message);
             }
         }
 

@@ -1,0 +1,13 @@
+#!/usr/bin/env bash
+# Installs what is missing (Mono), builds every project and runs the tests against a private database
+# (scripts/database.sh: a PostgreSQL cluster and the SQL Server stand-in).
+set -euo pipefail
+cd "$(dirname "$0")/.."
+
+if ! command -v mono >/dev/null 2>&1; then
+    apt-get update -qq
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete >/dev/null
+fi
+
+dotnet build Evtenia.slnx -c Release
+scripts/database.sh run dotnet test tests/Evtenia.Tests.csproj -c Release --no-build

@@ -1,0 +1,9 @@
+// Stand-in for Spring.NET written for this project (Spring.NET is not served here).
+// The project only names this class (014 Patch/PatchService.cs: using ObjectHelper = Spring.Util.ObjectUtils;)
+// and calls none of its members, so it has none.
+namespace Spring.Util
+{
+    public static class ObjectUtils
+    {
+    }
+}
