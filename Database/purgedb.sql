@@ -86,3 +86,14 @@ LANGUAGE sql AS $$ SELECT dbo.RemoveErrors(threshold, "limit", type, code, false
 
 CREATE OR REPLACE FUNCTION dbo.PurgeComputers(threshold timestamp DEFAULT NULL, "limit" integer DEFAULT 10000, OUT numpurged integer)
 LANGUAGE sql AS $$ SELECT dbo.RemoveComputers(threshold, "limit") $$;
+
+CREATE OR REPLACE FUNCTION dbo.PurgeAuditEvents(threshold timestamp DEFAULT NULL, "limit" integer DEFAULT 10000, OUT numpurged integer)
+LANGUAGE sql AS $$
+    WITH gone AS (
+        DELETE FROM dbo.AuditEvents WHERE ID IN (
+            SELECT ID FROM dbo.AuditEvents
+            WHERE EventTime < dbo.DefaultThreshold(threshold)
+            ORDER BY EventTime LIMIT "limit")
+        RETURNING 1)
+    SELECT count(*)::integer FROM gone
+$$;

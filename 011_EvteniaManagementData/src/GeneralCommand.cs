@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Resources;
 using System.Xml;
 using Evtenia.Management;
+using Evtenia.Management.Dali;
 using log4net;
 
 namespace Evtenia.Management.Data

@@ -14,5 +14,11 @@ namespace Evtenia.Management.Data
         /// </summary>
         IConnectionCloser OpenConnection();
     }
+    /// <summary>
+    /// The scope of an open connection; disposing it closes what it opened.
+    /// </summary>
+    public interface IOpenConnectionScope : System.IDisposable
+    {
+    }
     #endregion IConnectionOpener
 }

@@ -78,7 +78,7 @@ namespace Evtenia.Management.Data
                 return true;
             }
 
-            if (e is Dali.TimeoutException)
+            if (e is Evtenia.Management.Dali.TimeoutException)
             {
                 return true;
             }
@@ -108,7 +108,7 @@ namespace Evtenia.Management.Data
                     m_log.Warn(errorMsg, sqlException);
                     // The timeout and deadlock exceptions do not carry the original SqlException
                     // as inner exception; only the log entry keeps it.
-                    throw new Dali.TimeoutException(errorMsg);
+                    throw new Evtenia.Management.Dali.TimeoutException(errorMsg);
                 }
                 else if (sqlException.Number == TRANSACTION_DEADLOCKED)
                 {

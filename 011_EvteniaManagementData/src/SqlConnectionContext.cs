@@ -11,7 +11,7 @@ namespace Evtenia.Management.Data
     /// <summary>
     /// Encapsulates a database connection context
     /// </summary>
-    public class SqlConnectionContext : ISqlConnectionContext
+    public class SqlConnectionContext : ISqlConnectionContext, IConnectionOpener, IConnectionCloser
     {
         private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 

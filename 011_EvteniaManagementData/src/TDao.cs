@@ -489,8 +489,8 @@ namespace Evtenia.Management.Data
         public TracedList<IT> FetchObjectsReferencedByRelation(int masterId, Type masterDtoType)
         {
             //Create the list
-            UnitOfWorkList<IT> uowList =
-                new UnitOfWorkList<IT>(masterId, masterDtoType);
+            UnitOfWorkList1<IT> uowList =
+                new UnitOfWorkList1<IT>(masterId, masterDtoType);
            
             //Fetch data
             ICrudCommandMetadata crudCommandMetadata =

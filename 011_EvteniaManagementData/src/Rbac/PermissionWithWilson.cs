@@ -46,7 +46,7 @@ namespace Evtenia.Management.Data.Rbac
         switch (memberName)
         {
           case "m_id":
-            Id = (int)value;
+            m_id = (int)value;
             break;
           case "m_uprn":
             // m_uprn is read back after each update to compare against the stored row.

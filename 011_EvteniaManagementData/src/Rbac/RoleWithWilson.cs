@@ -34,9 +34,9 @@ namespace Evtenia.Management.Data.Rbac
           case "m_permissions":
             // The collections are returned by reference, so the ORM sees and changes the same
             // lists the role holds.
-            return Permissions;
+            return m_permissions;
           case "m_users":
-            return Users;
+            return m_users;
           default:
             // Unlike the other wrappers, the message omits the member name.
             string message = "Invalid Member";
@@ -49,7 +49,7 @@ namespace Evtenia.Management.Data.Rbac
         switch (memberName)
         {
           case "m_id":
-            Id = (int)value;
+            m_id = (int)value;
             break;
           case "m_uprn":
             Uprn = (byte[])value;
@@ -60,10 +60,10 @@ namespace Evtenia.Management.Data.Rbac
           case "m_permissions":
             // The lists must be of the concrete Permission and User types; another list type
             // throws InvalidCastException.
-            Permissions = (IList<Permission>)value;
+            m_permissions = (IList<Permission>)value;
             break;
           case "m_users":
-            Users = (IList<User>)value;
+            m_users = (IList<User>)value;
             break;
           default:
             string message = "Invalid Member";

@@ -36,7 +36,7 @@ namespace Evtenia.Management.Data.Rbac
             return Name;
           case "m_roles":
             // The role list is returned by reference for the ORM to read and fill.
-            return Roles;
+            return m_roles;
           default:
             // Unknown member names are logged with the name and rejected.
             string message = "Invalid Member: " + memberName;
@@ -49,7 +49,7 @@ namespace Evtenia.Management.Data.Rbac
         switch (memberName)
         {
           case "m_id":
-            Id = (int)value;
+            m_id = (int)value;
             break;
           case "m_uprn":
             Uprn = (byte[])value;
@@ -60,7 +60,7 @@ namespace Evtenia.Management.Data.Rbac
           case "m_roles":
             // Requires a list of the concrete Role type; any other type throws
             // InvalidCastException.
-            Roles = (IList<Role>)value;
+            m_roles = (IList<Role>)value;
             break;
           default:
             string message = "Invalid Member: " + memberName;

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections.Generic;
 using System.Reflection;
-using Evtenia.Management.Data.Common.Sql;
-using Evtenia.Management.Data.Common.Type;
 using Evtenia.Management;
 using log4net;
 using Evtenia.Management.Common.Dali;

@@ -1,7 +1,6 @@
 using log4net;
 using Evtenia.Management.Common.Dali;
 using Evtenia.Management.Data.Common;
-using WilsonORMapper;
 
 namespace Evtenia.Management.Data.Common.Dali
 {

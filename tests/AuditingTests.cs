@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Security;
+using Evtenia.Management.Auditing.Interfaces;
+using Spring.Context.Support;
+using Xunit;
+
+namespace Evtenia.Tests
+{
+    /// <summary>
+    /// The audit event factory as the object graph hands it out under "IAuditEventFactory", writing to the
+    /// database of scripts/database.sh (run the tests through `scripts/database.sh run dotnet test ...`).
+    /// </summary>
+    public class AuditingTests
+    {
+        [Fact]
+        public void AuditEventFromTheContainersFactoryIsStoredWithItsSuccessFlag()
+        {
+            string connectionString = Environment.GetEnvironmentVariable("EVTENIA_CONNECTION_STRING");
+            Assert.False(string.IsNullOrEmpty(connectionString), "EVTENIA_CONNECTION_STRING is not set: run the tests through scripts/database.sh run");
+
+            // The definition ObjectsForAudting.xml gives the factory, with this database's connection string.
+            string objects = Path.Combine(Path.GetTempPath(), "AuditingTests-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(objects,
+                "<objects xmlns=\"http://www.springframework.net\">" +
+                "<object id=\"IAuditEventFactory\" type=\"Evtenia.Management.Auditing.AuditEventFactory, Evtenia.Management.Auditing\">" +
+                "<property name=\"ConnectionString\" value=\"" + SecurityElement.Escape(connectionString) + "\"/>" +
+                "</object></objects>");
+            string sessionId = Guid.NewGuid().ToString();
+            try
+            {
+                using (var context = new XmlApplicationContext(objects))
+                {
+                    var factory = (IAuditEventFactory)context.GetObject("IAuditEventFactory");
+
+                    using (IAuditEvent succeeded = factory.Create(sessionId, AuditAction.Create, AuditTargetType.SAU, "Role A",
+                                                                  AuditParameterType.None, string.Empty, 0, string.Empty))
+                    {
+                        succeeded.SetSucceeded(string.Empty);
+                    }
+
+                    var batch = new AuditEventBatch(sessionId);
+                    batch.Add(AuditAction.RenameType, AuditTargetType.RbacRole, "Role A", AuditParameterType.Name, "Role B");
+                    using (factory.Create(batch))
+                    {
+                        // The change fails: the event is not marked as succeeded.
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(objects);
+            }
+
+            var rows = new List<string>();
+            using (var connection = new SqlConnection(connectionString))
+            {
+                connection.Open();
+                var command = new SqlCommand(
+                    "SELECT Action, TargetName, ParameterValue, Succeeded FROM dbo.AuditEvents WHERE SessionID = @SessionId ORDER BY ID",
+                    connection);
+                command.Parameters.AddWithValue("@SessionId", sessionId);
+                using (SqlDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        rows.Add((AuditAction)reader.GetInt32(0) + " " + reader.GetString(1) + " " + reader.GetString(2) + " " + reader.GetBoolean(3));
+                    }
+                }
+            }
+
+            Assert.Equal(new[] { "Create Role A  True", "RenameType Role A Role B False" }, rows);
+        }
+    }
+}
