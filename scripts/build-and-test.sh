@@ -10,4 +10,11 @@ if ! command -v mono >/dev/null 2>&1; then
 fi
 
 dotnet build Evtenia.slnx -c Release
-scripts/database.sh run dotnet test tests/Evtenia.Tests.csproj -c Release --no-build
+
+log=$(mktemp)
+trap 'rm -f "$log"' EXIT
+status=0
+scripts/database.sh run dotnet test tests/Evtenia.Tests.csproj -c Release --no-build | tee "$log" || status=$?
+# The test runner's summary as a plain closing line.
+sed -nE 's/.*Failed: +([0-9]+), Passed: +([0-9]+), Skipped: +([0-9]+).*/\2 passed, \1 failed, \3 skipped/p' "$log"
+exit "$status"

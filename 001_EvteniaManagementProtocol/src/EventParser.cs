@@ -5,7 +5,7 @@ using System.Xml.Linq;
 using System.Xml.Schema;
 using System.Globalization;
 
-namespace Evtenia.Management.Protocol
+namespace Evtenia.Management.Protocol.Encryption
 {
     public class EventParser
     {

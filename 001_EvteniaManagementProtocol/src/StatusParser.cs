@@ -8,7 +8,6 @@ namespace Evtenia.Management.Protocol
     using Protocol.Parser;
     using Evtenia.Management.Utils;
     using Utils;
-    using XmlResources;
 
     /// <summary>
     /// Encapsulates endpoint status handling logic.

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 
-using Evtenia.Management.Protocol.Parser.Xml;
 using Evtenia.Management.Protocol.Parser.Reporting;
 
 

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 
 using Evtenia.Management.Utils;
 using Evtenia.Management.Protocol.Parser;
-using Evtenia.Management.Protocol.Parser.Xml;
 using Evtenia.Management.Protocol.Parser.Reporting;
 
 

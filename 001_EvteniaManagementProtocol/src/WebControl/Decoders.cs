@@ -43,7 +43,7 @@ namespace Evtenia.Management.Protocol.WebControl
 
         private void CreateSubTypeDecoder()
         {
-            Decoder decoder = new Decoder(Enumerations.EventSubType);
+            Decoder decoder = new Decoder(Enumerations.WebControlEventSubtype);
             
             Type saveType = typeof(EventSubType);
             // EventSubType codes are 1 and 2 and are not bit flags, unlike the action and reason
@@ -60,7 +60,7 @@ namespace Evtenia.Management.Protocol.WebControl
 
         private void CreateActionDecoder()
         {
-            Decoder decoder = new Decoder(Enumerations.EventAction);
+            Decoder decoder = new Decoder(Enumerations.WebControlEventAction);
             
             Type saveType = typeof(EventAction);
             decoder.AddDecodingItem(Enum.GetName(saveType, EventAction.blocked), 1);
@@ -76,7 +76,7 @@ namespace Evtenia.Management.Protocol.WebControl
 
         private void CreateReasonDecoder()
         {
-            Decoder decoder = new Decoder(Enumerations.EventReason);
+            Decoder decoder = new Decoder(Enumerations.WebControlEventReason);
             Type saveType = typeof(EventReason);
             decoder.AddDecodingItem(Enum.GetName(saveType, EventReason.risk), 1);
             decoder.AddDecodingItem(Enum.GetName(saveType, EventReason.category), 2);
