@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using System.IO;
-using System.Security;
+using Evtenia.Management.Auditing;
 using Evtenia.Management.Auditing.Interfaces;
 using Spring.Context.Support;
 using Xunit;
@@ -21,37 +20,23 @@ namespace Evtenia.Tests
             string connectionString = Environment.GetEnvironmentVariable("EVTENIA_CONNECTION_STRING");
             Assert.False(string.IsNullOrEmpty(connectionString), "EVTENIA_CONNECTION_STRING is not set: run the tests through scripts/database.sh run");
 
-            // The definition ObjectsForAudting.xml gives the factory, with this database's connection string.
-            string objects = Path.Combine(Path.GetTempPath(), "AuditingTests-" + Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(objects,
-                "<objects xmlns=\"http://www.springframework.net\">" +
-                "<object id=\"IAuditEventFactory\" type=\"Evtenia.Management.Auditing.AuditEventFactory, Evtenia.Management.Auditing\">" +
-                "<property name=\"ConnectionString\" value=\"" + SecurityElement.Escape(connectionString) + "\"/>" +
-                "</object></objects>");
+            // The factory the object graph (ObjectsForAudting.xml) hands out, as 007's Session.Save takes it; its
+            // connection is set at run time, as the host does.
+            var factory = (IAuditEventFactory)ContextRegistry.GetContext().GetObject("IAuditEventFactory");
+            ((AuditEventFactory)factory).ConnectionString = connectionString;
             string sessionId = Guid.NewGuid().ToString();
-            try
+
+            using (IAuditEvent succeeded = factory.Create(sessionId, AuditAction.Create, AuditTargetType.SAU, "Role A",
+                                                          AuditParameterType.None, string.Empty, 0, string.Empty))
             {
-                using (var context = new XmlApplicationContext(objects))
-                {
-                    var factory = (IAuditEventFactory)context.GetObject("IAuditEventFactory");
-
-                    using (IAuditEvent succeeded = factory.Create(sessionId, AuditAction.Create, AuditTargetType.SAU, "Role A",
-                                                                  AuditParameterType.None, string.Empty, 0, string.Empty))
-                    {
-                        succeeded.SetSucceeded(string.Empty);
-                    }
-
-                    var batch = new AuditEventBatch(sessionId);
-                    batch.Add(AuditAction.RenameType, AuditTargetType.RbacRole, "Role A", AuditParameterType.Name, "Role B");
-                    using (factory.Create(batch))
-                    {
-                        // The change fails: the event is not marked as succeeded.
-                    }
-                }
+                succeeded.SetSucceeded(string.Empty);
             }
-            finally
+
+            var batch = new AuditEventBatch(sessionId);
+            batch.Add(AuditAction.RenameType, AuditTargetType.RbacRole, "Role A", AuditParameterType.Name, "Role B");
+            using (factory.Create(batch))
             {
-                File.Delete(objects);
+                // The change fails: the event is not marked as succeeded.
             }
 
             var rows = new List<string>();

@@ -92,14 +92,18 @@ namespace Evtenia.Tests
         }
 
         [Fact]
-        public void ReturnStatusOfAProcedureBecomesTheDataLayersException()
+        public void ReturnStatusAndErrorsOfAProcedureBecomeTheDataLayersExceptions()
         {
             IPersistSessionContext session = (IPersistSessionContext)new PersistSessionFactory(new DatabaseAccessConfiguration(ConnectionString)).Create();
             var notFound = new GeneralCommandMetadata("dbo.AuditEventSetSucceeded");
             notFound.AddParameter("@EventId", -1L);
             notFound.AddParameter("@Details", string.Empty);
+            var add = new GeneralCommandMetadata("dbo.DataSourceEntryAdd");
+            add.AddParameter("@DataSourceName", "PurgeDBDatabaseTests " + Guid.NewGuid());
 
             Assert.Throws<ObjectNotFoundException>(() => new GeneralCommand(session.SqlConnectionContext, notFound).Execute());
+            new GeneralCommand(session.SqlConnectionContext, add).Execute();
+            Assert.Throws<DuplicateDataException>(() => new GeneralCommand(session.SqlConnectionContext, add).Execute());
         }
     }
 }

@@ -15,8 +15,8 @@ namespace Evtenia.Management.Data.Sddma
             : 
             base("SDDMLocation")
         {
-            AddCommandName(CrudOperation.Create, "dbo.SDDMLocationInsert");
-            AddCommandName(CrudOperation.Read, "dbo.SDDMLocationGetById");
+            AddCommandName(CrudOperation.Insert, "dbo.SDDMLocationInsert");
+            AddCommandName(CrudOperation.Select, "dbo.SDDMLocationGetById");
             AddCommandName(CrudOperation.Update, "dbo.SDDMLocationUpdate");
             AddCommandName(CrudOperation.Delete, "dbo.SDDMLocationDeleteById");
 

@@ -20,9 +20,9 @@ namespace Evtenia.Management.Data.Sddma
         {
             // Unlike the other definitions, Delete is registered before Read here; each
             // registration names its operation, so this order is not meaningful.
-            AddCommandName(CrudOperation.Create, "dbo.SDDMPackageAdd");
+            AddCommandName(CrudOperation.Insert, "dbo.SDDMPackageAdd");
             AddCommandName(CrudOperation.Delete, "dbo.SDDMPackageDelete");
-            AddCommandName(CrudOperation.Read, "dbo.SDDMPackageGet");
+            AddCommandName(CrudOperation.Select, "dbo.SDDMPackageGet");
             AddCommandName(CrudOperation.Update, "dbo.SDDMPackageUpdate");
 
             //add members -

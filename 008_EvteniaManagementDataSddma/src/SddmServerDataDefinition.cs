@@ -18,8 +18,8 @@ namespace Evtenia.Management.Data.Sddma
         {
             // Create and Update both name dbo.SDDMStatusSet, so one procedure has to handle both a
             // new server and an existing one.
-            AddCommandName(CrudOperation.Create, "dbo.SDDMStatusSet");
-            AddCommandName(CrudOperation.Read, "dbo.SDDMServerGetByID");
+            AddCommandName(CrudOperation.Insert, "dbo.SDDMStatusSet");
+            AddCommandName(CrudOperation.Select, "dbo.SDDMServerGetByID");
             AddCommandName(CrudOperation.Update, "dbo.SDDMStatusSet");
             AddCommandName(CrudOperation.Delete, "dbo.SDDMServerDeleteById");
 

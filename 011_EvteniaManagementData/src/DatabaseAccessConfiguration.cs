@@ -136,10 +136,10 @@ namespace Evtenia.Management.Data
         // This method imports the external connection string which is in ADO.NET format
         private void ImportExternalConnectionString(string argExternalConnectionString)
         {
-            // The connection string is rebuilt by appending, so only an empty field gives a clean
-            // result; the setter runs on an instance whose connectionString may already hold
-            // earlier chunks.
+            // The connection string is rebuilt from the chunks of the new external string, so a
+            // second import replaces the first rather than appending to it.
             externalConnectionString = argExternalConnectionString;
+            connectionString = null;
 
             char[] charSeparators = new char[] { ';' };
             // Splits on every ';' with no quote handling, so a value that contains ';' inside

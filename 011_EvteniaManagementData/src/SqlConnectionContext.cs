@@ -270,9 +270,8 @@ namespace Evtenia.Management.Data
         // /////////////////////
         public bool TransactionIsActive()
         {
-            // The id only grows and is reset only by Invalidate, so this stays true after a
-            // committed transaction until an error resets it.
-            return NestedSqlTransaction.NestedTransactionState.TransactionID > 0;
+            // The level is 0 when no database transaction is open (the id only grows).
+            return NestedSqlTransaction.NestedTransactionState.TransactionLevel > 0;
         }
 
         public bool BusinessTransactionIsActive()

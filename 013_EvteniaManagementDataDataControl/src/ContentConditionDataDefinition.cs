@@ -16,8 +16,8 @@ namespace Evtenia.Management.Data.DataControl
         {
             // The same procedures are used by ContentConditionDescriptionDataDefinition. Changing
             // a name here needs the same change there.
-            AddCommandName(CrudOperation.Create, "dbo.ContentControlListAdd");
-            AddCommandName(CrudOperation.Retrieve, "dbo.ContentControlListGet");
+            AddCommandName(CrudOperation.Insert, "dbo.ContentControlListAdd");
+            AddCommandName(CrudOperation.Select, "dbo.ContentControlListGet");
             AddCommandName(CrudOperation.Update, "dbo.ContentControlListUpdate");
             AddCommandName(CrudOperation.Delete, "dbo.ContentControlListDelete");
 

@@ -14,8 +14,8 @@ namespace Evtenia.Management.Data.DataControl
         /// </summary>
         public ContentConditionDescriptionDataDefinition() : base ("ContentConditionDescription")
         {
-            AddCommandName(CrudOperation.Create, "dbo.ContentControlListAdd");
-            AddCommandName(CrudOperation.Retrieve, "dbo.ContentControlListGet");
+            AddCommandName(CrudOperation.Insert, "dbo.ContentControlListAdd");
+            AddCommandName(CrudOperation.Select, "dbo.ContentControlListGet");
             AddCommandName(CrudOperation.Update, "dbo.ContentControlListUpdate");
             AddCommandName(CrudOperation.Delete, "dbo.ContentControlListDelete");
 

@@ -15,8 +15,8 @@ namespace Evtenia.Management.Data.DataControl
         /// </summary>
         public RuleCclDataDefinition() : base ("RuleContentCondition")
         {
-            AddCommandName(CrudOperation.Create, "dbo.RuleContentControlListAdd");
-            AddCommandName(CrudOperation.Retrieve, "dbo.RuleContentControlListGet");
+            AddCommandName(CrudOperation.Insert, "dbo.RuleContentControlListAdd");
+            AddCommandName(CrudOperation.Select, "dbo.RuleContentControlListGet");
             AddCommandName(CrudOperation.Update, "dbo.RuleContentControlListUpdate");
             AddCommandName(CrudOperation.Delete, "dbo.RuleContentControlListDelete");
 

@@ -14,8 +14,8 @@ namespace Evtenia.Management.Data.DataControl
         /// </summary>
         public RuleDataDefinition() : base ("Rule")
         {
-            AddCommandName(CrudOperation.Create, "dbo.RuleAdd");
-            AddCommandName(CrudOperation.Retrieve, "dbo.RuleGet");
+            AddCommandName(CrudOperation.Insert, "dbo.RuleAdd");
+            AddCommandName(CrudOperation.Select, "dbo.RuleGet");
             AddCommandName(CrudOperation.Update, "dbo.RuleUpdate");
             AddCommandName(CrudOperation.Delete, "dbo.RuleDelete");
 

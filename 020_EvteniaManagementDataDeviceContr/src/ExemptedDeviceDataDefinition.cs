@@ -15,8 +15,8 @@ namespace Evtenia.Management.Data.DeviceControl
 		/// </summary>
 		public ExemptedDeviceDataDefinition() : base("ExemptedDevice")
 		{
-			base.AddCommandName(CrudOperation.Create, @"dbo.ExemptedDeviceAdd");
-			base.AddCommandName(CrudOperation.Retrieve, @"dbo.ExemptedDeviceGet");
+			base.AddCommandName(CrudOperation.Insert, @"dbo.ExemptedDeviceAdd");
+			base.AddCommandName(CrudOperation.Select, @"dbo.ExemptedDeviceGet");
 			base.AddCommandName(CrudOperation.Update, @"dbo.ExemptedDeviceUpdate");
 			base.AddCommandName(CrudOperation.Delete, @"dbo.ExemptedDeviceDelete");
 

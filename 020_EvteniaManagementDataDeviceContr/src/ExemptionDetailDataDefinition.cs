@@ -12,8 +12,8 @@ namespace Evtenia.Management.Data.DeviceControl
 	{
 		public ExemptionDetailDataDefinition() : base("ExemptionDetail")
 		{
-			base.AddCommandName(CrudOperation.Create, @"dbo.ExemptionDetailAdd");
-			base.AddCommandName(CrudOperation.Retrieve, @"dbo.ExemptionDetailGet");
+			base.AddCommandName(CrudOperation.Insert, @"dbo.ExemptionDetailAdd");
+			base.AddCommandName(CrudOperation.Select, @"dbo.ExemptionDetailGet");
 			base.AddCommandName(CrudOperation.Update, @"dbo.ExemptionDetailUpdate");
 			base.AddCommandName(CrudOperation.Delete, @"dbo.ExemptionDetailDelete");
 

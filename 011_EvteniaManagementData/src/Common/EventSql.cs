@@ -26,9 +26,9 @@ namespace Evtenia.Management.Data.Common
 			commandMetadata.AddParameter("@SubestateID", subestateId);
 			commandMetadata.AddParameter("@StartTime", filter.FromDate);
 			commandMetadata.AddParameter("@EndTime", filter.ToDate);
-			commandMetadata.AddParameter("@UserName", filter.FilterValues[FilterType.User]);
-			commandMetadata.AddParameter("@ComputerName", filter.FilterValues[FilterType.Computer]);
-			commandMetadata.AddParameter("@RuleGUID", filter.FilterValues[FilterType.Rule]);
+			commandMetadata.AddParameter("@UserName", filter.FilterValues[FilterType.UserName]);
+			commandMetadata.AddParameter("@ComputerName", filter.FilterValues[FilterType.ComputerName]);
+			commandMetadata.AddParameter("@RuleGUID", filter.FilterValues[FilterType.RuleGUID]);
 			commandMetadata.AddParameter("@FileType", filter.FilterValues[FilterType.FileType]);
 			commandMetadata.AddParameter("@FileName", filter.FilterValues[FilterType.FileName]);
 			commandMetadata.AddParameter("@SortColumn", filter.SortColumn);
@@ -45,15 +45,15 @@ namespace Evtenia.Management.Data.Common
 			int subestateId = SqlConnectionContext.DatabaseAccessConfiguration.SubestateId;
 			// An empty DeviceType filter becomes 0. Any other text must be an invariant-culture
 			// integer, or int.Parse throws: "12" gives 12, while "x" throws a FormatException.
-			int deviceTypeId = filter.FilterValues[FilterType.DeviceType].Length == 0 ? 0 : int.Parse(filter.FilterValues[FilterType.DeviceType], CultureInfo.InvariantCulture);
+			int deviceTypeId = filter.FilterValues[FilterType.DeviceTypeID].Length == 0 ? 0 : int.Parse(filter.FilterValues[FilterType.DeviceTypeID], CultureInfo.InvariantCulture);
 
 			GeneralCommandMetadata commandMetadata = new GeneralCommandMetadata("dbo.EventViewer_DeviceControl_Filter");
 			commandMetadata.AddParameter("@SubestateID", subestateId);
 			commandMetadata.AddParameter("@StartTime", filter.FromDate);
 			commandMetadata.AddParameter("@EndTime", filter.ToDate);
 			commandMetadata.AddParameter("@DeviceTypeID", deviceTypeId);
-			commandMetadata.AddParameter("@UserName", filter.FilterValues[FilterType.User]);
-			commandMetadata.AddParameter("@ComputerName", filter.FilterValues[FilterType.Computer]);
+			commandMetadata.AddParameter("@UserName", filter.FilterValues[FilterType.UserName]);
+			commandMetadata.AddParameter("@ComputerName", filter.FilterValues[FilterType.ComputerName]);
 			commandMetadata.AddParameter("@SortColumn", filter.SortColumn);
 			commandMetadata.AddParameter("@IncludeDeleted", filter.IncludeDeleted);
 			return ExecuteAndReturnDataTable(commandMetadata);
@@ -72,8 +72,8 @@ namespace Evtenia.Management.Data.Common
 			commandMetadata.AddParameter("@EndTime", filter.ToDate);
 			commandMetadata.AddParameter("@Name", filter.FilterValues[FilterType.ApplicationName]);
 			commandMetadata.AddParameter("@AlertType", alertType);
-			commandMetadata.AddParameter("@UserName", filter.FilterValues[FilterType.User]);
-			commandMetadata.AddParameter("@ComputerName", filter.FilterValues[FilterType.Computer]);
+			commandMetadata.AddParameter("@UserName", filter.FilterValues[FilterType.UserName]);
+			commandMetadata.AddParameter("@ComputerName", filter.FilterValues[FilterType.ComputerName]);
 			commandMetadata.AddParameter("@SortColumn", filter.SortColumn);
 			commandMetadata.AddParameter("@IncludeDeleted", filter.IncludeDeleted);
 
@@ -91,8 +91,8 @@ namespace Evtenia.Management.Data.Common
 			commandMetadata.AddParameter("@StartTime", filter.FromDate);
 			commandMetadata.AddParameter("@EndTime", filter.ToDate);
 			commandMetadata.AddParameter("@AlertType", alertType);
-			commandMetadata.AddParameter("@UserName", filter.FilterValues[FilterType.User]);
-			commandMetadata.AddParameter("@ComputerName", filter.FilterValues[FilterType.Computer]);
+			commandMetadata.AddParameter("@UserName", filter.FilterValues[FilterType.UserName]);
+			commandMetadata.AddParameter("@ComputerName", filter.FilterValues[FilterType.ComputerName]);
 			commandMetadata.AddParameter("@SortColumn", filter.SortColumn);
 			commandMetadata.AddParameter("@IncludeDeleted", filter.IncludeDeleted);
 
@@ -109,9 +109,9 @@ namespace Evtenia.Management.Data.Common
 			int subestateId = SqlConnectionContext.DatabaseAccessConfiguration.SubestateId;
 			int computerId = 0;
 
-			// Here TryParse is used, so bad text is not an error. The EventOrder value is read as
+			// Here TryParse is used, so bad text is not an error. The ComputerID value is read as
 			// a computer id, and empty or invalid input leaves it at 0; for example "abc" gives 0.
-			int.TryParse(filter.FilterValues[FilterType.EventOrder], out computerId);
+			int.TryParse(filter.FilterValues[FilterType.ComputerID], out computerId);
 
 			GeneralCommandMetadata commandMetadata = new GeneralCommandMetadata("dbo.Events_Filter");
 			commandMetadata.AddParameter("@SubestateID", subestateId);

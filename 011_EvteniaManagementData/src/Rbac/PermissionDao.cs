@@ -32,9 +32,10 @@ namespace Evtenia.Management.Data.Rbac
 		/// <returns>Reference to newly created object</returns>
 		public IPermission AddPermission(string nameArg)
 		{
-			// The name argument is not applied to the new object, and the object is neither
-			// tracked nor persisted here.
-			IPermission newObject =	new Permission();
+			IPermission newObject = CreateNew();
+			newObject.Name = nameArg;
+			// Persisted at once, as users and roles are; a duplicate name raises DuplicateDataException.
+			Update(newObject);
 			return newObject;
 		}
 

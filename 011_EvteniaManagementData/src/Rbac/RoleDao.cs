@@ -153,8 +153,8 @@ namespace Evtenia.Management.Data.Rbac
       {
         // An empty name or the source role's own name is rejected before any audit event is
         // opened.
-        throw new ArgumentException(
-          "Name specified for duplicate role is invalid: '{0}'", nameArg);
+        throw new ArgumentException(string.Format(System.Globalization.CultureInfo.InvariantCulture,
+          "Name specified for duplicate role is invalid: '{0}'", nameArg), "nameArg");
       }
 
       using (var eventLog = auditEventFactory.Create(this.sessionId,

@@ -21,7 +21,7 @@ namespace Evtenia.Management.Data.DataControl.Dali
         public DataControlPolicyDto()
         {
             // Every instance is stamped as a data-control policy when built.
-            Type = ((int)PolicyType.DataControlPolicy);
+            Type = ((int)PolicyType.DataControl);
         }
 
         /// <summary>

@@ -53,8 +53,7 @@ namespace Evtenia.Management.Data.Common.Dali
         }
 
         /// <summary>
-        /// Because GetByName never returns null for a missing name, this returns true with an empty
-        /// dto unless ObjectNotFoundException is thrown.
+        /// False, with a null dto, when no entry has this name (GetByName gives a blank dto then).
         /// </summary>
         public bool TryGetByName(string dataSourceName, out IDataSourceEntryDto dto)
         {
@@ -67,6 +66,10 @@ namespace Evtenia.Management.Data.Common.Dali
             catch (ObjectNotFoundException)
             {
                 return false;
+            }
+            if (dto != null && dto.Id <= 0)
+            {
+                dto = null;
             }
             return (dto != null);
         }

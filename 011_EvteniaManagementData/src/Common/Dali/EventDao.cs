@@ -45,7 +45,7 @@ namespace Evtenia.Management.Data.Common.Dali
 
             // Web events are rejected before the switch, so they end in NotSupportedException and
             // are never logged as an invalid type.
-            if (eventType == EventType.WebBlocked)
+            if (eventType == EventType.WebControl)
             {
                 throw new NotSupportedException("Method not supported for Web events since SEC5.0");
             }
@@ -56,7 +56,7 @@ namespace Evtenia.Management.Data.Common.Dali
                 // Data control events
                 return FetchFilteredDataControlList(filter);
 
-            case EventType.Device:
+            case EventType.DeviceControl:
                 // Device events
                 return FetchFilteredDeviceControlList(filter);
 
@@ -95,21 +95,21 @@ namespace Evtenia.Management.Data.Common.Dali
 
             // The dates are not checked here, unlike the overload without a limit, because this
             // path never reads FromDate or ToDate.
-            if (eventType == EventType.WebBlocked)
+            if (eventType == EventType.WebControl)
             {
                 throw new NotSupportedException("Method not supported for Web events since SEC5.0");
             }
             EventSql sql = new EventSql();
             sql.SqlConnectionContext = SqlContext;    
 
-            //--------------Adding only the search text from IEventFilter
+            //--------------Adding only the computer id from IEventFilter
             EventFilter Evnetfilter = new EventFilter();
-            // This overload copies only the search text into the new filter, so the date range,
+            // This overload copies only the computer id into the new filter, so the date range,
             // sort column, deleted flag and other filter values on the caller's filter do not
-            // reach the query. A missing search text is sent as an empty string rather than left
+            // reach the query. A missing computer id is sent as an empty string rather than left
             // out.
-            string strEventDesc = filter.FilterValues.ContainsKey(FilterType.SearchText) ? filter.FilterValues[FilterType.SearchText] : "";
-            KeyValuePair<FilterType, string> pair1 = new KeyValuePair<FilterType, string>(FilterType.SearchText, strEventDesc);
+            string strEventDesc = filter.FilterValues.ContainsKey(FilterType.ComputerID) ? filter.FilterValues[FilterType.ComputerID] : "";
+            KeyValuePair<FilterType, string> pair1 = new KeyValuePair<FilterType, string>(FilterType.ComputerID, strEventDesc);
             Evnetfilter.FilterValues.Add(pair1);
 
             // The row limit is passed straight to the SQL layer, and this method does not check it
@@ -138,7 +138,7 @@ namespace Evtenia.Management.Data.Common.Dali
         {
             // This method never checks filter for null. FetchFilteredFirewallData reads filter
             // properties straight away, so a null filter fails there.
-            if (eventType == EventType.WebBlocked)
+            if (eventType == EventType.WebControl)
             {
                 throw new NotSupportedException("Method not supported for Web events since SEC5.0");
             }
@@ -171,7 +171,7 @@ namespace Evtenia.Management.Data.Common.Dali
             // The event type is not checked for null here. Only the id list is required.
             Utils.AssertNullParameter(eventIDs, "GetEventListDetails eventIDs");
 
-            if (eventType == EventType.WebBlocked)
+            if (eventType == EventType.WebControl)
             {
                 throw new NotSupportedException("Method not supported for Web events since SEC5.0");
             }
@@ -195,7 +195,7 @@ namespace Evtenia.Management.Data.Common.Dali
                 table = sql.FetchDataControlEventViewerData(strEventIDs);
                 break;
 
-            case EventType.Device:
+            case EventType.DeviceControl:
                 // Device events
                 table = sql.FetchDeviceControlEventViewerData(strEventIDs);
                 break;
@@ -294,24 +294,24 @@ namespace Evtenia.Management.Data.Common.Dali
             // Every supported key is always added, with an empty string when the caller left it
             // out. As a result, the filter passed on always holds exactly these five entries,
             // whatever extra keys the caller supplied.
-            string strFilter = filter.FilterValues.ContainsKey(FilterType.EventDesc) ? filter.FilterValues[FilterType.EventDesc] : "";
-            KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.EventDesc, strFilter);
+            string strFilter = filter.FilterValues.ContainsKey(FilterType.ComputerName) ? filter.FilterValues[FilterType.ComputerName] : "";
+            KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.ComputerName, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
-            strFilter = filter.FilterValues.ContainsKey(FilterType.SourceUser) ? filter.FilterValues[FilterType.SourceUser] : "";
-            pair = new KeyValuePair<FilterType, string>(FilterType.SourceUser, strFilter);
+            strFilter = filter.FilterValues.ContainsKey(FilterType.UserName) ? filter.FilterValues[FilterType.UserName] : "";
+            pair = new KeyValuePair<FilterType, string>(FilterType.UserName, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
-            strFilter = filter.FilterValues.ContainsKey(FilterType.EventTime) ? filter.FilterValues[FilterType.EventTime] : "";
-            pair = new KeyValuePair<FilterType, string>(FilterType.EventTime, strFilter);
+            strFilter = filter.FilterValues.ContainsKey(FilterType.RuleGUID) ? filter.FilterValues[FilterType.RuleGUID] : "";
+            pair = new KeyValuePair<FilterType, string>(FilterType.RuleGUID, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
-            strFilter = filter.FilterValues.ContainsKey(FilterType.ComputerDomain) ? filter.FilterValues[FilterType.ComputerDomain] : "";
-            pair = new KeyValuePair<FilterType, string>(FilterType.ComputerDomain, strFilter);
+            strFilter = filter.FilterValues.ContainsKey(FilterType.FileType) ? filter.FilterValues[FilterType.FileType] : "";
+            pair = new KeyValuePair<FilterType, string>(FilterType.FileType, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
-            strFilter = filter.FilterValues.ContainsKey(FilterType.SourceApplication) ? filter.FilterValues[FilterType.SourceApplication] : "";
-            pair = new KeyValuePair<FilterType, string>(FilterType.SourceApplication, strFilter);
+            strFilter = filter.FilterValues.ContainsKey(FilterType.FileName) ? filter.FilterValues[FilterType.FileName] : "";
+            pair = new KeyValuePair<FilterType, string>(FilterType.FileName, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
 
@@ -342,18 +342,18 @@ namespace Evtenia.Management.Data.Common.Dali
             Evnetfilter.SortColumn = filter.SortColumn;
             Evnetfilter.IncludeDeleted = filter.IncludeDeleted;
 
-            // A missing action filter defaults to "0" rather than an empty string. This is unlike
+            // A missing device type filter defaults to "0" rather than an empty string. This is unlike
             // the text filters that follow, so the SQL layer must accept "0" for this key.
-            string strFilter = filter.FilterValues.ContainsKey(FilterType.EventAction) ? filter.FilterValues[FilterType.EventAction] : "0";
-            KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.EventAction, strFilter);
+            string strFilter = filter.FilterValues.ContainsKey(FilterType.DeviceTypeID) ? filter.FilterValues[FilterType.DeviceTypeID] : "0";
+            KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.DeviceTypeID, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
-            strFilter = filter.FilterValues.ContainsKey(FilterType.EventDesc) ? filter.FilterValues[FilterType.EventDesc] : "";
-            pair = new KeyValuePair<FilterType, string>(FilterType.EventDesc, strFilter);
+            strFilter = filter.FilterValues.ContainsKey(FilterType.ComputerName) ? filter.FilterValues[FilterType.ComputerName] : "";
+            pair = new KeyValuePair<FilterType, string>(FilterType.ComputerName, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
-            strFilter = filter.FilterValues.ContainsKey(FilterType.SourceUser) ? filter.FilterValues[FilterType.SourceUser] : "";
-            pair = new KeyValuePair<FilterType, string>(FilterType.SourceUser, strFilter);
+            strFilter = filter.FilterValues.ContainsKey(FilterType.UserName) ? filter.FilterValues[FilterType.UserName] : "";
+            pair = new KeyValuePair<FilterType, string>(FilterType.UserName, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
             sql.SqlConnectionContext = SqlContext;
@@ -383,22 +383,22 @@ namespace Evtenia.Management.Data.Common.Dali
             Evnetfilter.SortColumn = filter.SortColumn;
             Evnetfilter.IncludeDeleted = filter.IncludeDeleted;
 
-            string strFilter = filter.FilterValues.ContainsKey(FilterType.EventType) ? filter.FilterValues[FilterType.EventType] : "";
-            KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.EventType, strFilter);
+            string strFilter = filter.FilterValues.ContainsKey(FilterType.ApplicationName) ? filter.FilterValues[FilterType.ApplicationName] : "";
+            KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.ApplicationName, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
-            // The computer filter also defaults to "0" when it is absent, while the event type and
-            // text filters default to an empty string.
-            strFilter = filter.FilterValues.ContainsKey(FilterType.EventComputer) ? filter.FilterValues[FilterType.EventComputer] : "0";
-            pair = new KeyValuePair<FilterType, string>(FilterType.EventComputer, strFilter);
+            // The alert type filter also defaults to "0" when it is absent, while the application
+            // name and text filters default to an empty string.
+            strFilter = filter.FilterValues.ContainsKey(FilterType.AlertType) ? filter.FilterValues[FilterType.AlertType] : "0";
+            pair = new KeyValuePair<FilterType, string>(FilterType.AlertType, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
-            strFilter = filter.FilterValues.ContainsKey(FilterType.EventDesc) ? filter.FilterValues[FilterType.EventDesc] : "";
-            pair = new KeyValuePair<FilterType, string>(FilterType.EventDesc, strFilter);
+            strFilter = filter.FilterValues.ContainsKey(FilterType.ComputerName) ? filter.FilterValues[FilterType.ComputerName] : "";
+            pair = new KeyValuePair<FilterType, string>(FilterType.ComputerName, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
-            strFilter = filter.FilterValues.ContainsKey(FilterType.SourceUser) ? filter.FilterValues[FilterType.SourceUser] : "";
-            pair = new KeyValuePair<FilterType, string>(FilterType.SourceUser, strFilter);
+            strFilter = filter.FilterValues.ContainsKey(FilterType.UserName) ? filter.FilterValues[FilterType.UserName] : "";
+            pair = new KeyValuePair<FilterType, string>(FilterType.UserName, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
             sql.SqlConnectionContext = SqlContext;
@@ -427,17 +427,17 @@ namespace Evtenia.Management.Data.Common.Dali
             Evnetfilter.SortColumn = filter.SortColumn;
             Evnetfilter.IncludeDeleted = filter.IncludeDeleted;
 
-            // As in the application control list, a missing computer filter is sent as "0".
-            string strFilter = filter.FilterValues.ContainsKey(FilterType.EventComputer) ? filter.FilterValues[FilterType.EventComputer] : "0";
-            KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.EventComputer, strFilter);
+            // As in the application control list, a missing alert type filter is sent as "0".
+            string strFilter = filter.FilterValues.ContainsKey(FilterType.AlertType) ? filter.FilterValues[FilterType.AlertType] : "0";
+            KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.AlertType, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
-            strFilter = filter.FilterValues.ContainsKey(FilterType.EventDesc) ? filter.FilterValues[FilterType.EventDesc] : "";
-            pair = new KeyValuePair<FilterType, string>(FilterType.EventDesc, strFilter);
+            strFilter = filter.FilterValues.ContainsKey(FilterType.ComputerName) ? filter.FilterValues[FilterType.ComputerName] : "";
+            pair = new KeyValuePair<FilterType, string>(FilterType.ComputerName, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
-            strFilter = filter.FilterValues.ContainsKey(FilterType.SourceUser) ? filter.FilterValues[FilterType.SourceUser] : "";
-            pair = new KeyValuePair<FilterType, string>(FilterType.SourceUser, strFilter);
+            strFilter = filter.FilterValues.ContainsKey(FilterType.UserName) ? filter.FilterValues[FilterType.UserName] : "";
+            pair = new KeyValuePair<FilterType, string>(FilterType.UserName, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
             sql.SqlConnectionContext = SqlContext;
@@ -467,14 +467,14 @@ namespace Evtenia.Management.Data.Common.Dali
             Evnetfilter.SortColumn = filter.SortColumn;
             Evnetfilter.IncludeDeleted = filter.IncludeDeleted;
 
-            // A missing computer filter is sent as "0". A missing source application filter is
+            // A missing alert type filter is sent as "0". A missing file name filter is
             // sent as an empty string.
-            string strFilter = filter.FilterValues.ContainsKey(FilterType.EventComputer) ? filter.FilterValues[FilterType.EventComputer] : "0";
-            KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.EventComputer, strFilter);
+            string strFilter = filter.FilterValues.ContainsKey(FilterType.AlertType) ? filter.FilterValues[FilterType.AlertType] : "0";
+            KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.AlertType, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
-            strFilter = filter.FilterValues.ContainsKey(FilterType.SourceApplication) ? filter.FilterValues[FilterType.SourceApplication] : "";
-            pair = new KeyValuePair<FilterType, string>(FilterType.SourceApplication, strFilter);
+            strFilter = filter.FilterValues.ContainsKey(FilterType.FileName) ? filter.FilterValues[FilterType.FileName] : "";
+            pair = new KeyValuePair<FilterType, string>(FilterType.FileName, strFilter);
             Evnetfilter.FilterValues.Add(pair);
 
             sql.SqlConnectionContext = SqlContext;

@@ -14,9 +14,9 @@ namespace Evtenia.Management.Data
 		/// </summary>
 		public TagDataDefinition() : base ("Tag")
 		{
-			AddCommandName(CrudOperation.Create, "dbo.TagAdd");
+			AddCommandName(CrudOperation.Insert, "dbo.TagAdd");
 			AddCommandName(CrudOperation.Delete, "dbo.TagDelete");
-			AddCommandName(CrudOperation.Retrieve, "dbo.TagGet");
+			AddCommandName(CrudOperation.Select, "dbo.TagGet");
 			AddCommandName(CrudOperation.Update, "dbo.TagUpdate");
 
 			// The order of entries differs from other definitions. Lookups go by member name, so
