@@ -4,8 +4,6 @@
 //   <configSections>
 //     <sectionGroup name="spring">
 //       <section name="context" type="Spring.Context.Support.ContextHandler, Spring.Core"/>
-//       <!-- only for config://spring/objects: -->
-//       <section name="objects" type="Spring.Context.Support.DefaultSectionHandler, Spring.Core"/>
 //     </sectionGroup>
 //   </configSections>
 //   <spring>
@@ -25,8 +23,7 @@ namespace Spring.Context.Support
     public static class ContextRegistry
     {
         private static readonly object Sync = new object();
-        private static volatile XmlApplicationContext current;
-        private static XmlApplicationContext inCreation;
+        private static XmlApplicationContext current;
 
         /// <summary>
         /// Returns the process-wide context, creating it on the first call from the resources listed in the
@@ -39,100 +36,41 @@ namespace Spring.Context.Support
         /// or it lists no resource.</exception>
         public static IApplicationContext GetContext()
         {
-            XmlApplicationContext context = current;
-            if (context != null)
-            {
-                return context;
-            }
-
             lock (Sync)
             {
-                if (current != null)
+                if (current == null || current.IsDisposed)
                 {
-                    return current;
+                    current = new XmlApplicationContext(ReadResourceUris());
+                    current.Refresh(); // on failure the context disposes itself, so the next call starts again
                 }
 
-                if (inCreation != null)
-                {
-                    return inCreation; // same thread (the lock is held by the creating thread)
-                }
-
-                context = new XmlApplicationContext(false, ReadResourceUris());
-                context.Disposed += OnContextDisposed;
-                inCreation = context;
-                try
-                {
-                    context.Refresh();
-                }
-                finally
-                {
-                    inCreation = null;
-                }
-
-                current = context;
-                return context;
-            }
-        }
-
-        private static void OnContextDisposed(object sender, EventArgs e)
-        {
-            lock (Sync)
-            {
-                if (ReferenceEquals(current, sender))
-                {
-                    current = null;
-                }
+                return current;
             }
         }
 
         private static string[] ReadResourceUris()
         {
-            object section;
-            try
-            {
-                section = ConfigurationManager.GetSection("spring/context");
-            }
-            catch (ConfigurationErrorsException ex)
-            {
-                throw new ConfigurationErrorsException("The spring/context section of the configuration file cannot be read: " + ex.Message, ex);
-            }
-
             string file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-            if (section == null)
+            var uris = ConfigurationManager.GetSection("spring/context") as string[];
+            if (uris == null)
             {
                 throw new ConfigurationErrorsException(
-                    "No Spring context is configured: configuration file '" + file + "' has no <spring><context> section. Declare it with "
+                    "No Spring context is configured: configuration file '" + file + "' has no <spring><context> section declared with "
                     + "<configSections><sectionGroup name=\"spring\"><section name=\"context\" type=\"Spring.Context.Support.ContextHandler, Spring.Core\"/>"
-                    + "</sectionGroup></configSections> and list the object definition files as <spring><context><resource uri=\"file://~/Objects.xml\"/></context></spring>.");
+                    + "</sectionGroup></configSections>.");
             }
 
-            if (!(section is ContextSection context))
-            {
-                throw new ConfigurationErrorsException("Section spring/context of configuration file '" + file + "' must be declared with type "
-                                                       + "\"Spring.Context.Support.ContextHandler, Spring.Core\" (it gave a " + section.GetType() + ").");
-            }
-
-            if (context.ResourceUris.Length == 0)
+            if (uris.Length == 0)
             {
                 throw new ConfigurationErrorsException("Section spring/context of configuration file '" + file + "' lists no <resource uri=\"...\"/>.");
             }
 
-            return context.ResourceUris;
+            return uris;
         }
     }
 
-    /// <summary>What the spring/context section says: the object definition resources, in order.</summary>
-    internal sealed class ContextSection
-    {
-        public ContextSection(string[] resourceUris)
-        {
-            ResourceUris = resourceUris;
-        }
-
-        public string[] ResourceUris { get; }
-    }
-
-    /// <summary>Reads the &lt;spring&gt;&lt;context&gt; configuration section: its &lt;resource uri="..."/&gt; children.</summary>
+    /// <summary>Reads the &lt;spring&gt;&lt;context&gt; configuration section: the uris of its
+    /// &lt;resource uri="..."/&gt; children, in order.</summary>
     public class ContextHandler : IConfigurationSectionHandler
     {
         public object Create(object parent, object configContext, XmlNode section)
@@ -145,31 +83,16 @@ namespace Spring.Context.Support
                     continue;
                 }
 
-                if (child.LocalName != "resource")
-                {
-                    throw new ConfigurationErrorsException("Element <" + child.LocalName + "> is not supported in the spring/context section (only <resource uri=\"...\"/>).", child);
-                }
-
                 string uri = child.Attributes?["uri"]?.Value;
-                if (string.IsNullOrWhiteSpace(uri))
+                if (child.LocalName != "resource" || string.IsNullOrWhiteSpace(uri))
                 {
-                    throw new ConfigurationErrorsException("A <resource> of the spring/context section has no uri attribute.", child);
+                    throw new ConfigurationErrorsException("The spring/context section may only hold <resource uri=\"...\"/> elements.", child);
                 }
 
                 uris.Add(uri.Trim());
             }
 
-            return new ContextSection(uris.ToArray());
-        }
-    }
-
-    /// <summary>Reads a section that holds object definitions itself (&lt;spring&gt;&lt;objects&gt;...), for the
-    /// resource uri "config://spring/objects".</summary>
-    public class DefaultSectionHandler : IConfigurationSectionHandler
-    {
-        public object Create(object parent, object configContext, XmlNode section)
-        {
-            return section;
+            return uris.ToArray();
         }
     }
 }

@@ -8,55 +8,27 @@ namespace Spring.Objects.Factory
     [Serializable]
     public class ObjectsException : Exception
     {
-        public ObjectsException(string message) : base(message) { }
-        public ObjectsException(string message, Exception inner) : base(message, inner) { }
+        public ObjectsException(string message, Exception inner = null) : base(message, inner) { }
     }
 
-    /// <summary>GetObject was asked for a name that no definition (or alias) has.</summary>
+    /// <summary>GetObject was asked for a name that no definition has.</summary>
     [Serializable]
     public class NoSuchObjectDefinitionException : ObjectsException
     {
-        public NoSuchObjectDefinitionException(string objectName, string message)
-            : base(message)
-        {
-            ObjectName = objectName;
-        }
-
-        public string ObjectName { get; private set; }
+        public NoSuchObjectDefinitionException(string message) : base(message) { }
     }
 
     /// <summary>Creating, wiring or initialising an object failed; InnerException holds the cause.</summary>
     [Serializable]
     public class ObjectCreationException : ObjectsException
     {
-        public ObjectCreationException(string objectName, string message, Exception inner)
-            : base(message, inner)
-        {
-            ObjectName = objectName;
-        }
-
-        public string ObjectName { get; private set; }
-    }
-
-    /// <summary>A singleton was asked for while its own constructor arguments were being made (a cycle
-    /// through constructors, which cannot be resolved), or a prototype referred back to itself.</summary>
-    [Serializable]
-    public class ObjectCurrentlyInCreationException : ObjectsException
-    {
-        public ObjectCurrentlyInCreationException(string objectName, string message)
-            : base(message)
-        {
-            ObjectName = objectName;
-        }
-
-        public string ObjectName { get; private set; }
+        public ObjectCreationException(string message, Exception inner) : base(message, inner) { }
     }
 
     /// <summary>An object definition file could not be found, read or understood.</summary>
     [Serializable]
     public class ObjectDefinitionStoreException : ObjectsException
     {
-        public ObjectDefinitionStoreException(string message) : base(message) { }
-        public ObjectDefinitionStoreException(string message, Exception inner) : base(message, inner) { }
+        public ObjectDefinitionStoreException(string message, Exception inner = null) : base(message, inner) { }
     }
 }

@@ -13,7 +13,7 @@ namespace Spring.Objects.Factory
         /// <exception cref="ObjectCreationException">The object could not be created.</exception>
         object GetObject(string name);
 
-        /// <summary>True when an object (or alias) of that name is defined.</summary>
+        /// <summary>True when an object of that name is defined.</summary>
         bool ContainsObject(string name);
     }
 

@@ -2,68 +2,48 @@
 // written in object definition files into types.
 //
 // Accepted forms:
-//   "Full.Type.Name, AssemblyName"                      (assembly loaded by name, or from the app base directory)
-//   "Full.Type.Name"                                    (searched in the loaded assemblies, then in assemblies named
-//                                                        after the namespace's prefixes, then in the app base directory)
+//   "Full.Type.Name, AssemblyName"                      (assembly loaded by name)
+//   "Full.Type.Name"                                    (searched in the loaded assemblies, then in the assemblies
+//                                                        of the application directory)
 //   "Outer+Nested, Assembly", "Name[]", C# aliases ("int", "string", ...)
-//   Spring's generic notation: "Ns.Name<int>, Assembly", "Ns.Name<A.B, C.D>", "Ns.Name<A.B<C>, [E.F, Asm]>",
-//                              open "Dictionary<,>" (a type argument in [ ] may carry its own assembly)
+//   Spring's generic notation: "Ns.Name<int>, Assembly", "Ns.Name<A.B, C.D>", "Ns.Name<A.B<C>, [E.F, Asm]>"
+//                              (a type argument in [ ] may carry its own assembly)
 //   CLR notation: "Ns.Name`2[[A.B, Asm],[C.D, Asm]], Assembly" and "Ns.Name`1[A.B]"
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 
 namespace Spring.Objects.Factory.Support
 {
     internal static class TypeResolver
     {
-        private static readonly ConcurrentDictionary<string, Type> Cache = new ConcurrentDictionary<string, Type>(StringComparer.Ordinal);
-
         private static readonly Dictionary<string, Type> Aliases = new Dictionary<string, Type>(StringComparer.Ordinal)
         {
             { "bool", typeof(bool) }, { "byte", typeof(byte) }, { "sbyte", typeof(sbyte) }, { "char", typeof(char) },
             { "short", typeof(short) }, { "ushort", typeof(ushort) }, { "int", typeof(int) }, { "uint", typeof(uint) },
             { "long", typeof(long) }, { "ulong", typeof(ulong) }, { "float", typeof(float) }, { "double", typeof(double) },
             { "decimal", typeof(decimal) }, { "string", typeof(string) }, { "object", typeof(object) },
-            { "DateTime", typeof(DateTime) }, { "TimeSpan", typeof(TimeSpan) }, { "Guid", typeof(Guid) },
-            { "Type", typeof(Type) }, { "Uri", typeof(Uri) },
         };
 
         /// <summary>Resolves a type name; throws TypeLoadException with a clear message when it cannot.</summary>
-        public static Type Resolve(string typeName)
+        public static Type Resolve(string text)
         {
-            if (string.IsNullOrWhiteSpace(typeName))
-            {
-                throw new TypeLoadException("A type name is empty.");
-            }
-
-            return Cache.GetOrAdd(typeName.Trim(), ResolveUncached);
-        }
-
-        private static Type ResolveUncached(string text)
-        {
+            text = text.Trim();
             if (Aliases.TryGetValue(text, out Type alias))
             {
                 return alias;
             }
 
-            int comma = TopLevelIndexOf(text, ',');
-            string typePart = (comma < 0 ? text : text.Substring(0, comma)).Trim();
-            string assemblyPart = comma < 0 ? null : text.Substring(comma + 1).Trim();
-            if (assemblyPart != null && assemblyPart.Length == 0)
-            {
-                assemblyPart = null;
-            }
+            List<string> parts = SplitTopLevel(text, ',', 2);
+            string typePart = parts[0].Trim();
+            string assemblyPart = parts.Count > 1 ? parts[1].Trim() : null;
 
-            // Array suffixes, in either notation: "Name[]", "Name<int>[]", "Name[], Asm".
+            // "Name<int>[]" (and "Name[]" alike).
             if (typePart.EndsWith("[]", StringComparison.Ordinal))
             {
                 string element = typePart.Substring(0, typePart.Length - 2);
-                Type elementType = Resolve(assemblyPart == null ? element : element + ", " + assemblyPart);
-                return elementType.MakeArrayType();
+                return Resolve(assemblyPart == null ? element : element + ", " + assemblyPart).MakeArrayType();
             }
 
             if (typePart.IndexOf('<') >= 0)
@@ -71,18 +51,14 @@ namespace Spring.Objects.Factory.Support
                 return ResolveSpringGeneric(text, typePart, assemblyPart);
             }
 
-            if (assemblyPart == null && Aliases.TryGetValue(typePart, out alias))
-            {
-                return alias;
-            }
-
-            // Plain names and CLR notation (which may name assemblies inside [[ ]]): let the runtime parse it,
-            // loading assemblies and finding assembly-less names our way.
+            // Plain names and CLR notation (which may name assemblies inside [[ ]]): the runtime parses it, with
+            // assemblies loaded and assembly-less names found our way.
             Type type = null;
             Exception failure = null;
             try
             {
-                type = Type.GetType(text, LoadAssemblyForParser, FindTypeForParser, false);
+                type = Type.GetType(text, name => LoadAssembly(name.FullName) ?? LoadAssembly(name.Name),
+                                    (assembly, name, ignoreCase) => assembly != null ? assembly.GetType(name, false, ignoreCase) : FindWithoutAssembly(name), false);
             }
             catch (Exception ex) when (!(ex is OutOfMemoryException))
             {
@@ -91,13 +67,10 @@ namespace Spring.Objects.Factory.Support
 
             if (type == null)
             {
-                string where = assemblyPart == null
-                    ? "in any loaded assembly or in the application directory '" + AppDomain.CurrentDomain.BaseDirectory + "'"
-                    : (LoadAssembly(assemblyPart) == null
-                        ? "because assembly '" + assemblyPart + "' cannot be loaded (looked in the loaded assemblies and in '" + AppDomain.CurrentDomain.BaseDirectory + "')"
-                        : "in assembly '" + assemblyPart + "'");
-                throw new TypeLoadException("Cannot find type '" + text + "' " + where + "."
-                                            + (failure == null ? string.Empty : " " + failure.Message), failure);
+                string where = assemblyPart == null ? "in any loaded assembly or in the application directory"
+                               : LoadAssembly(assemblyPart) == null ? "because assembly '" + assemblyPart + "' cannot be loaded"
+                               : "in assembly '" + assemblyPart + "'";
+                throw new TypeLoadException("Cannot find type '" + text + "' " + where + "." + (failure == null ? string.Empty : " " + failure.Message), failure);
             }
 
             return type;
@@ -107,175 +80,76 @@ namespace Spring.Objects.Factory.Support
         private static Type ResolveSpringGeneric(string text, string typePart, string assemblyPart)
         {
             int open = typePart.IndexOf('<');
-            int close = typePart.LastIndexOf('>');
-            if (close < open)
+            if (!typePart.EndsWith(">", StringComparison.Ordinal))
             {
-                throw new TypeLoadException("Type name '" + text + "' has a '<' without a matching '>'.");
+                throw new TypeLoadException("Type name '" + text + "' does not end its type arguments with '>'.");
             }
 
-            string baseName = typePart.Substring(0, open).Trim();
-            string suffix = typePart.Substring(close + 1).Trim();
-            if (suffix.Length != 0)
-            {
-                throw new TypeLoadException("Type name '" + text + "' has unexpected text '" + suffix + "' after its type arguments.");
-            }
-
-            List<string> arguments = SplitTopLevel(typePart.Substring(open + 1, close - open - 1), ',');
-            bool open_ = arguments.All(a => a.Trim().Length == 0);
+            List<string> arguments = SplitTopLevel(typePart.Substring(open + 1, typePart.Length - open - 2), ',', int.MaxValue);
             var argumentTypes = new Type[arguments.Count];
-            if (!open_)
+            for (int i = 0; i < arguments.Count; i++)
             {
-                for (int i = 0; i < arguments.Count; i++)
+                string argument = arguments[i].Trim();
+                if (argument.StartsWith("[", StringComparison.Ordinal) && argument.EndsWith("]", StringComparison.Ordinal))
                 {
-                    string argument = arguments[i].Trim();
-                    if (argument.StartsWith("[", StringComparison.Ordinal) && argument.EndsWith("]", StringComparison.Ordinal))
-                    {
-                        argument = argument.Substring(1, argument.Length - 2).Trim();
-                    }
-
-                    if (argument.Length == 0)
-                    {
-                        throw new TypeLoadException("Type name '" + text + "' mixes given and missing type arguments.");
-                    }
-
-                    argumentTypes[i] = Resolve(argument);
+                    argument = argument.Substring(1, argument.Length - 2);
                 }
+
+                argumentTypes[i] = Resolve(argument);
             }
 
-            string definitionName = baseName + "`" + arguments.Count.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string definitionName = typePart.Substring(0, open).Trim() + "`" + arguments.Count;
             Type definition = Resolve(assemblyPart == null ? definitionName : definitionName + ", " + assemblyPart);
-            if (open_)
-            {
-                return definition;
-            }
-
             try
             {
                 return definition.MakeGenericType(argumentTypes);
             }
             catch (ArgumentException ex)
             {
-                throw new TypeLoadException("Cannot close generic type '" + definition.FullName + "' over ("
-                                            + string.Join(", ", argumentTypes.Select(t => t.FullName)) + "): " + ex.Message, ex);
+                throw new TypeLoadException("Cannot close generic type '" + definition.FullName + "' over the type arguments of '" + text + "': " + ex.Message, ex);
             }
         }
 
-        private static Assembly LoadAssemblyForParser(AssemblyName name)
-        {
-            return LoadAssembly(name.FullName) ?? LoadAssembly(name.Name);
-        }
-
-        private static Type FindTypeForParser(Assembly assembly, string name, bool ignoreCase)
-        {
-            if (assembly != null)
-            {
-                return assembly.GetType(name, false, ignoreCase);
-            }
-
-            return FindWithoutAssembly(name);
-        }
-
-        /// <summary>A type named without its assembly: loaded assemblies, then assemblies named after the
-        /// namespace's prefixes (Evtenia.Management.Common.X -> Evtenia.Management.Common, ...), then every
-        /// assembly in the application directory.</summary>
+        /// <summary>A type named without its assembly: the loaded assemblies, then every assembly in the
+        /// application directory.</summary>
         private static Type FindWithoutAssembly(string name)
         {
-            Type type = SearchLoaded(name);
-            if (type != null)
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                return type;
-            }
-
-            string prefix = name;
-            int dot;
-            while ((dot = prefix.LastIndexOf('.')) > 0)
-            {
-                prefix = prefix.Substring(0, dot);
-                Assembly assembly = LoadAssembly(prefix);
-                type = assembly?.GetType(name, false);
+                Type type = assembly.IsDynamic ? null : assembly.GetType(name, false);
                 if (type != null)
                 {
                     return type;
                 }
             }
 
-            foreach (string file in AssemblyFilesInBaseDirectory())
+            string directory = AppDomain.CurrentDomain.BaseDirectory;
+            var files = new List<string>(Directory.GetFiles(directory, "*.dll"));
+            files.AddRange(Directory.GetFiles(directory, "*.exe"));
+            foreach (string file in files)
             {
                 try
                 {
-                    AssemblyName assemblyName = AssemblyName.GetAssemblyName(file);
-                    Assembly assembly = LoadAssembly(assemblyName.Name) ?? Assembly.LoadFrom(file);
-                    type = assembly.GetType(name, false);
+                    Type type = LoadAssembly(AssemblyName.GetAssemblyName(file).FullName)?.GetType(name, false);
                     if (type != null)
                     {
                         return type;
                     }
                 }
-                catch (Exception ex) when (ex is BadImageFormatException || ex is IOException || ex is System.Security.SecurityException)
+                catch (BadImageFormatException)
                 {
-                    // Not a managed assembly, or not loadable: not where the type is.
+                    // Not a managed assembly: not where the type is.
                 }
             }
 
             return null;
         }
 
-        private static Type SearchLoaded(string name)
+        /// <summary>An assembly by (simple or full) name: already loaded, or by the runtime's probing. Null when
+        /// neither works.</summary>
+        private static Assembly LoadAssembly(string name)
         {
-            Type type = typeof(object).Assembly.GetType(name, false) ?? typeof(Uri).Assembly.GetType(name, false);
-            if (type != null)
-            {
-                return type;
-            }
-
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                if (assembly.IsDynamic)
-                {
-                    continue;
-                }
-
-                type = assembly.GetType(name, false);
-                if (type != null)
-                {
-                    return type;
-                }
-            }
-
-            return null;
-        }
-
-        private static IEnumerable<string> AssemblyFilesInBaseDirectory()
-        {
-            string directory = AppDomain.CurrentDomain.BaseDirectory;
-            if (string.IsNullOrEmpty(directory) || !Directory.Exists(directory))
-            {
-                return Enumerable.Empty<string>();
-            }
-
-            return Directory.GetFiles(directory, "*.dll").Concat(Directory.GetFiles(directory, "*.exe")).OrderBy(f => f, StringComparer.Ordinal);
-        }
-
-        /// <summary>An assembly by (simple or full) name: already loaded, by the runtime's probing, or as
-        /// name.dll / name.exe in the application directory. Null when none of these works.</summary>
-        public static Assembly LoadAssembly(string name)
-        {
-            if (string.IsNullOrWhiteSpace(name))
-            {
-                return null;
-            }
-
-            name = name.Trim();
-            string simpleName;
-            try
-            {
-                simpleName = new AssemblyName(name).Name;
-            }
-            catch (Exception ex) when (ex is ArgumentException || ex is FileLoadException)
-            {
-                return null;
-            }
-
+            string simpleName = name.Split(',')[0].Trim();
             foreach (Assembly loaded in AppDomain.CurrentDomain.GetAssemblies())
             {
                 if (string.Equals(loaded.GetName().Name, simpleName, StringComparison.OrdinalIgnoreCase))
@@ -290,57 +164,18 @@ namespace Spring.Objects.Factory.Support
             }
             catch (Exception ex) when (ex is FileNotFoundException || ex is FileLoadException || ex is BadImageFormatException)
             {
+                return null;
             }
-
-            string directory = AppDomain.CurrentDomain.BaseDirectory ?? string.Empty;
-            foreach (string extension in new[] { ".dll", ".exe" })
-            {
-                string path = Path.Combine(directory, simpleName + extension);
-                if (File.Exists(path))
-                {
-                    try
-                    {
-                        return Assembly.LoadFrom(path);
-                    }
-                    catch (Exception ex) when (ex is FileLoadException || ex is BadImageFormatException)
-                    {
-                    }
-                }
-            }
-
-            return null;
         }
 
-        /// <summary>Index of the first <paramref name="separator"/> outside &lt; &gt; and [ ], or -1.</summary>
-        private static int TopLevelIndexOf(string text, char separator)
-        {
-            int depth = 0;
-            for (int i = 0; i < text.Length; i++)
-            {
-                char c = text[i];
-                if (c == '<' || c == '[')
-                {
-                    depth++;
-                }
-                else if (c == '>' || c == ']')
-                {
-                    depth--;
-                }
-                else if (c == separator && depth == 0)
-                {
-                    return i;
-                }
-            }
-
-            return -1;
-        }
-
-        private static List<string> SplitTopLevel(string text, char separator)
+        /// <summary>Splits <paramref name="text"/> at the <paramref name="separator"/>s outside &lt; &gt; and [ ],
+        /// into at most <paramref name="count"/> parts.</summary>
+        private static List<string> SplitTopLevel(string text, char separator, int count)
         {
             var parts = new List<string>();
             int start = 0;
             int depth = 0;
-            for (int i = 0; i < text.Length; i++)
+            for (int i = 0; i < text.Length && parts.Count < count - 1; i++)
             {
                 char c = text[i];
                 if (c == '<' || c == '[')

@@ -3,83 +3,57 @@
 // - singletons (the default) are created once; those not marked lazy-init="true" are created when the
 //   context is created, in the order they are defined; prototypes (singleton="false" / scope="prototype")
 //   are created anew on every GetObject and every reference;
-// - constructors of any visibility are chosen by argument count, names/indexes and how well the arguments'
-//   types fit; properties (and, when there is no property, fields) of any visibility are set;
+// - constructors of any visibility are chosen by argument count, names/indexes/types and how well the
+//   arguments' types fit; properties (and, when there is no property, fields) of any visibility are set;
 // - a singleton is made visible to references before its properties are set, so singletons may refer to
 //   each other in a cycle through properties (a cycle through constructors is an error);
 // - after the properties: IObjectFactoryAware.ObjectFactory, IApplicationContextAware.ApplicationContext,
-//   IInitializingObject.AfterPropertiesSet(), then the init-method;
-// - Dispose disposes (or calls the destroy-method of) the singletons and their inner objects, in reverse
-//   order of creation.
+//   then IInitializingObject.AfterPropertiesSet();
+// - Dispose disposes the IDisposable singletons and their inner objects, in reverse order of creation.
+// One lock serialises all creation.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Spring.Objects.Factory;
 using Spring.Objects.Factory.Support;
 
 namespace Spring.Context.Support
 {
-    public class XmlApplicationContext : IApplicationContext
+    internal sealed class XmlApplicationContext : IApplicationContext
     {
         private const BindingFlags InstanceMembers = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        private readonly ObjectDefinitionRegistry registry = new ObjectDefinitionRegistry();
-        private readonly ConcurrentDictionary<string, object> singletons = new ConcurrentDictionary<string, object>(StringComparer.Ordinal);
-        private readonly Dictionary<string, object> earlySingletons = new Dictionary<string, object>(StringComparer.Ordinal);
-        private readonly HashSet<string> singletonsInCreation = new HashSet<string>(StringComparer.Ordinal);
-        private readonly HashSet<ObjectDefinition> prototypesInCreation = new HashSet<ObjectDefinition>();
+        private readonly ObjectDefinitionReader reader = new ObjectDefinitionReader();
+        private readonly string[] resourcePaths;
+        private readonly Dictionary<string, object> singletons = new Dictionary<string, object>(StringComparer.Ordinal);
+        private readonly HashSet<ObjectDefinition> inCreation = new HashSet<ObjectDefinition>();
         private readonly List<string> creationPath = new List<string>();
-        private readonly List<KeyValuePair<object, ObjectDefinition>> disposables = new List<KeyValuePair<object, ObjectDefinition>>();
+        private readonly List<object> disposables = new List<object>();
         private readonly object sync = new object();
         private volatile bool disposed;
 
-        /// <summary>
-        /// Reads the object definition files (later files override objects of the same name defined by
-        /// earlier ones) and creates the singletons that are not lazy.
-        /// </summary>
-        /// <param name="resourcePaths">"file://~/Objects.xml", "file://Objects.xml", "Objects.xml", absolute
-        /// paths, "assembly://Asm/Ns/Objects.xml" or "config://spring/objects".</param>
-        public XmlApplicationContext(params string[] resourcePaths)
-            : this(true, resourcePaths)
+        /// <summary>Reads the object definition files (later files override objects of the same name defined by
+        /// earlier ones). Call <see cref="Refresh"/> next to create the singletons that are not lazy.</summary>
+        public XmlApplicationContext(string[] resourcePaths)
         {
-        }
-
-        internal XmlApplicationContext(bool refresh, string[] resourcePaths)
-        {
-            if (resourcePaths == null || resourcePaths.Length == 0)
-            {
-                throw new ArgumentException("At least one object definition resource is needed.", nameof(resourcePaths));
-            }
-
-            ResourcePaths = (string[])resourcePaths.Clone();
-            var reader = new ObjectDefinitionReader(registry);
+            this.resourcePaths = resourcePaths;
             foreach (string path in resourcePaths)
             {
                 reader.LoadResource(path);
             }
-
-            if (refresh)
-            {
-                Refresh();
-            }
         }
 
-        /// <summary>Raised once, when the context is disposed.</summary>
-        internal event EventHandler Disposed;
-
-        internal string[] ResourcePaths { get; }
+        public bool IsDisposed => disposed;
 
         /// <summary>Creates the singletons that are not lazy; on failure disposes what was created and rethrows.</summary>
-        internal void Refresh()
+        public void Refresh()
         {
             try
             {
-                foreach (string name in registry.Order.ToList())
+                foreach (string name in reader.Order)
                 {
-                    ObjectDefinition definition = registry.Definitions[name];
+                    ObjectDefinition definition = reader.Definitions[name];
                     if (definition.Singleton && !definition.LazyInit)
                     {
                         GetObject(name);
@@ -95,165 +69,116 @@ namespace Spring.Context.Support
 
         public bool ContainsObject(string name)
         {
-            return registry.Canonical(name) != null;
+            return name != null && reader.Definitions.ContainsKey(name);
         }
 
         public object GetObject(string name)
         {
-            if (disposed)
-            {
-                throw new ObjectDisposedException(GetType().Name, "The application context has been disposed; object '" + name + "' cannot be obtained from it.");
-            }
-
-            string canonical = registry.Canonical(name)
-                               ?? throw new NoSuchObjectDefinitionException(name, "No object named '" + name + "' is defined (resources: "
-                                                                                   + string.Join(", ", ResourcePaths) + ").");
-            if (singletons.TryGetValue(canonical, out object existing))
-            {
-                return existing;
-            }
-
             lock (sync)
             {
-                return GetObjectLocked(canonical);
+                if (disposed)
+                {
+                    throw new ObjectDisposedException(GetType().Name, "The application context has been disposed; object '" + name + "' cannot be obtained from it.");
+                }
+
+                return GetObjectLocked(name);
             }
         }
 
         private object GetObjectLocked(string name)
         {
-            string canonical = registry.Canonical(name)
-                               ?? throw new NoSuchObjectDefinitionException(name, "No object named '" + name + "' is defined (resources: "
-                                                                                   + string.Join(", ", ResourcePaths) + ").");
-            ObjectDefinition definition = registry.Definitions[canonical];
+            if (!ContainsObject(name))
+            {
+                throw new NoSuchObjectDefinitionException("No object named '" + name + "' is defined (resources: " + string.Join(", ", resourcePaths) + ").");
+            }
+
+            ObjectDefinition definition = reader.Definitions[name];
             if (!definition.Singleton)
             {
-                return Create(definition, canonical, false);
+                return Create(definition, false);
             }
 
-            if (singletons.TryGetValue(canonical, out object instance) || earlySingletons.TryGetValue(canonical, out instance))
+            if (!singletons.TryGetValue(name, out object instance))
             {
-                return instance;
+                instance = Create(definition, true);
             }
 
-            if (singletonsInCreation.Contains(canonical))
-            {
-                throw new ObjectCurrentlyInCreationException(canonical, "Object '" + canonical + "' is asked for while its constructor arguments are being made: "
-                                                                        + "a circular reference through constructor arguments (" + string.Join(" -> ", creationPath)
-                                                                        + " -> " + canonical + "). Break the cycle with a property.");
-            }
-
-            singletonsInCreation.Add(canonical);
-            try
-            {
-                instance = Create(definition, canonical, true);
-                singletons[canonical] = instance;
-                return instance;
-            }
-            finally
-            {
-                singletonsInCreation.Remove(canonical);
-                earlySingletons.Remove(canonical);
-            }
+            return instance;
         }
 
         /// <summary>Creates, wires and initialises one object. <paramref name="ownedBySingleton"/>: it is a
         /// singleton or an inner object of one, so Dispose must dispose it.</summary>
-        private object Create(ObjectDefinition definition, string name, bool ownedBySingleton)
+        private object Create(ObjectDefinition definition, bool ownedBySingleton)
         {
-            string label = name ?? "(inner " + definition.TypeName + ")";
-            if (!definition.Singleton && !prototypesInCreation.Add(definition))
+            string label = definition.Name ?? "(inner " + definition.TypeName + ")";
+            if (!inCreation.Add(definition))
             {
-                throw new ObjectCurrentlyInCreationException(name, "Prototype " + definition.Describe() + " refers back to itself ("
-                                                                   + string.Join(" -> ", creationPath) + " -> " + label + ").");
+                // A singleton is found in singletons once constructed, so this is a cycle through constructor
+                // arguments, or a prototype that refers to itself.
+                throw new InvalidOperationException("Object '" + label + "' is asked for while it is being created ("
+                                                    + string.Join(" -> ", creationPath) + " -> " + label + "). Break the cycle with a property between singletons.");
             }
 
             creationPath.Add(label);
             try
             {
-                foreach (string dependency in definition.DependsOn)
-                {
-                    GetObjectLocked(dependency);
-                }
-
                 Type type = definition.ResolvedType ?? (definition.ResolvedType = TypeResolver.Resolve(definition.TypeName));
-                if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
-                {
-                    throw new InvalidOperationException("Type " + type + " cannot be created (it is abstract, an interface or an open generic type).");
-                }
-
                 object instance = Construct(definition, type, ownedBySingleton);
-                if (definition.Singleton && name != null)
+                if (definition.Singleton && definition.Name != null)
                 {
-                    earlySingletons[name] = instance;
+                    singletons[definition.Name] = instance; // visible to references from here on
                 }
 
-                foreach (PropertySpec property in definition.Properties)
+                try
                 {
-                    SetMember(instance, type, property, ownedBySingleton);
+                    foreach (PropertySpec property in definition.Properties)
+                    {
+                        SetMember(instance, type, property, ownedBySingleton);
+                    }
+
+                    if (instance is IObjectFactoryAware factoryAware)
+                    {
+                        factoryAware.ObjectFactory = this;
+                    }
+
+                    if (instance is IApplicationContextAware contextAware)
+                    {
+                        contextAware.ApplicationContext = this;
+                    }
+
+                    if (instance is IInitializingObject initializing)
+                    {
+                        initializing.AfterPropertiesSet();
+                    }
+                }
+                catch when (definition.Singleton && definition.Name != null)
+                {
+                    singletons.Remove(definition.Name);
+                    throw;
                 }
 
-                if (instance is IObjectFactoryAware factoryAware)
+                if (ownedBySingleton && instance is IDisposable)
                 {
-                    factoryAware.ObjectFactory = this;
-                }
-
-                if (instance is IApplicationContextAware contextAware)
-                {
-                    contextAware.ApplicationContext = this;
-                }
-
-                if (instance is IInitializingObject initializing)
-                {
-                    initializing.AfterPropertiesSet();
-                }
-
-                if (definition.InitMethod != null)
-                {
-                    Invoke(instance, type, definition.InitMethod, "init-method");
-                }
-
-                if (ownedBySingleton && (instance is IDisposable || definition.DestroyMethod != null))
-                {
-                    disposables.Add(new KeyValuePair<object, ObjectDefinition>(instance, definition));
+                    disposables.Add(instance);
                 }
 
                 return instance;
             }
-            catch (Exception ex) when (!(ex is ObjectCurrentlyInCreationException))
+            catch (Exception ex)
             {
                 Exception cause = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-                throw new ObjectCreationException(name, "Error creating " + definition.Describe() + ": " + cause.Message, cause);
+                throw new ObjectCreationException("Error creating " + definition.Describe() + ": " + cause.Message, cause);
             }
             finally
             {
                 creationPath.RemoveAt(creationPath.Count - 1);
-                if (!definition.Singleton)
-                {
-                    prototypesInCreation.Remove(definition);
-                }
+                inCreation.Remove(definition);
             }
         }
 
         private object Construct(ObjectDefinition definition, Type type, bool ownedBySingleton)
         {
             List<ConstructorArgumentSpec> specs = definition.ConstructorArguments;
-            ConstructorInfo[] constructors = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (specs.Count == 0)
-            {
-                ConstructorInfo parameterless = constructors.FirstOrDefault(c => c.GetParameters().Length == 0);
-                if (parameterless != null)
-                {
-                    return parameterless.Invoke(null);
-                }
-
-                if (type.IsValueType)
-                {
-                    return Activator.CreateInstance(type);
-                }
-
-                throw new InvalidOperationException("Type " + type + " has no parameterless constructor and the definition gives no constructor-arg.");
-            }
-
             var values = new object[specs.Count];
             for (int i = 0; i < specs.Count; i++)
             {
@@ -263,9 +188,9 @@ namespace Spring.Context.Support
             ConstructorInfo best = null;
             object[] bestArguments = null;
             int bestCost = int.MaxValue;
-            var tied = new List<ConstructorInfo>();
+            bool tied = false;
             var rejections = new List<string>();
-            foreach (ConstructorInfo constructor in constructors)
+            foreach (ConstructorInfo constructor in type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 ParameterInfo[] parameters = constructor.GetParameters();
                 if (parameters.Length != specs.Count)
@@ -277,33 +202,34 @@ namespace Spring.Context.Support
                 if (why != null)
                 {
                     rejections.Add(Signature(constructor) + ": " + why);
-                    continue;
                 }
-
-                if (cost < bestCost)
+                else if (cost < bestCost)
                 {
                     best = constructor;
                     bestArguments = arguments;
                     bestCost = cost;
-                    tied.Clear();
-                    tied.Add(constructor);
+                    tied = false;
                 }
                 else if (cost == bestCost)
                 {
-                    tied.Add(constructor);
+                    tied = true;
                 }
             }
 
             if (best == null)
             {
+                if (specs.Count == 0 && type.IsValueType)
+                {
+                    return Activator.CreateInstance(type);
+                }
+
                 throw new InvalidOperationException("No constructor of " + type + " takes the " + specs.Count + " constructor-arg(s) given"
                                                     + (rejections.Count == 0 ? " (none has " + specs.Count + " parameters)." : ": " + string.Join("; ", rejections)));
             }
 
-            if (tied.Count > 1)
+            if (tied)
             {
-                throw new InvalidOperationException("The constructor-args fit several constructors of " + type + " equally well: "
-                                                    + string.Join(", ", tied.Select(Signature)) + ". Give index/name/type to choose one.");
+                throw new InvalidOperationException("The constructor-args fit several constructors of " + type + " equally well. Give index/name/type to choose one.");
             }
 
             return best.Invoke(bestArguments);
@@ -319,85 +245,52 @@ namespace Spring.Context.Support
             var taken = new bool[parameters.Length];
             for (int i = 0; i < specs.Count; i++)
             {
-                slotOf[i] = -1;
-                if (specs[i].Index.HasValue)
+                string name = specs[i].Name;
+                slotOf[i] = specs[i].Index ?? (name != null ? Array.FindIndex(parameters, p => p.Name == name) : -2);
+                if (slotOf[i] == -1 || slotOf[i] >= parameters.Length)
                 {
-                    int index = specs[i].Index.Value;
-                    if (index >= parameters.Length)
-                    {
-                        return "constructor-arg index " + index + " is out of range";
-                    }
-
-                    if (taken[index])
-                    {
-                        return "two constructor-args have index " + index;
-                    }
-
-                    slotOf[i] = index;
-                    taken[index] = true;
+                    return specs[i].Index.HasValue ? "constructor-arg index " + specs[i].Index + " is out of range" : "no parameter is named '" + name + "'";
                 }
-                else if (specs[i].Name != null)
+
+                if (slotOf[i] >= 0)
                 {
-                    int index = Array.FindIndex(parameters, p => p.Name == specs[i].Name);
-                    if (index < 0)
+                    if (taken[slotOf[i]])
                     {
-                        return "no parameter is named '" + specs[i].Name + "'";
+                        return "parameter " + slotOf[i] + " is given twice";
                     }
 
-                    if (taken[index])
-                    {
-                        return "parameter '" + specs[i].Name + "' is given twice";
-                    }
-
-                    slotOf[i] = index;
-                    taken[index] = true;
+                    taken[slotOf[i]] = true;
                 }
             }
 
             int next = 0;
             for (int i = 0; i < specs.Count; i++)
             {
-                if (slotOf[i] >= 0)
+                if (slotOf[i] == -2)
                 {
-                    continue;
-                }
+                    while (taken[next])
+                    {
+                        next++;
+                    }
 
-                while (taken[next])
-                {
-                    next++;
+                    slotOf[i] = next;
+                    taken[next] = true;
                 }
-
-                slotOf[i] = next;
-                taken[next] = true;
             }
 
             for (int i = 0; i < specs.Count; i++)
             {
                 ParameterInfo parameter = parameters[slotOf[i]];
-                if (specs[i].TypeName != null)
+                if (specs[i].TypeName != null && parameter.ParameterType != TypeResolver.Resolve(specs[i].TypeName))
                 {
-                    Type wanted;
-                    try
-                    {
-                        wanted = TypeResolver.Resolve(specs[i].TypeName);
-                    }
-                    catch (TypeLoadException ex)
-                    {
-                        return ex.Message;
-                    }
-
-                    if (parameter.ParameterType != wanted)
-                    {
-                        return "parameter '" + parameter.Name + "' is a " + parameter.ParameterType + ", not the " + wanted + " that type=\"" + specs[i].TypeName + "\" asks for";
-                    }
+                    return "parameter '" + parameter.Name + "' is a " + parameter.ParameterType + ", not a " + specs[i].TypeName;
                 }
 
-                if (!ValueConverter.TryConvert(values[i], parameter.ParameterType, out object converted, out int oneCost, out string error))
+                if (!ValueConverter.TryConvert(values[i], parameter.ParameterType, out arguments[slotOf[i]], out int oneCost, out string error))
                 {
                     return "parameter '" + parameter.Name + "': " + error;
                 }
 
-                arguments[slotOf[i]] = converted;
                 cost += oneCost;
             }
 
@@ -409,35 +302,40 @@ namespace Spring.Context.Support
             return method.DeclaringType.Name + "(" + string.Join(", ", method.GetParameters().Select(p => p.ParameterType.Name + " " + p.Name)) + ")";
         }
 
-        /// <summary>Sets a property (any visibility, declared here or in a base class), or, when there is no
-        /// settable property of that name, a field of that name (also "_name", "m_name", any case, and the
-        /// backing field of a get-only auto-property).</summary>
+        /// <summary>Sets a property (any visibility, declared here or in a base class; the name's case need not
+        /// match), or, when there is no settable property of that name, a field of that name.</summary>
         private void SetMember(object instance, Type type, PropertySpec property, bool ownedBySingleton)
         {
             string name = property.Name;
-            PropertyInfo info = FindProperty(type, name, StringComparison.Ordinal) ?? FindProperty(type, name, StringComparison.OrdinalIgnoreCase);
-            MethodInfo setter = info?.GetSetMethod(true);
+            MethodInfo setter = null;
             FieldInfo field = null;
-            if (setter == null)
+            for (Type t = type; t != null && setter == null && field == null; t = t.BaseType)
             {
-                field = (info != null ? FindField(info.DeclaringType, "<" + info.Name + ">k__BackingField", StringComparison.Ordinal) : null)
-                        ?? FindField(type, name, StringComparison.Ordinal)
-                        ?? FindField(type, name, StringComparison.OrdinalIgnoreCase)
-                        ?? FindField(type, "_" + name, StringComparison.OrdinalIgnoreCase)
-                        ?? FindField(type, "m_" + name, StringComparison.OrdinalIgnoreCase);
-                if (field == null)
-                {
-                    throw new InvalidOperationException("Type " + type + " has no " + (info != null ? "setter for property" : "property or field") + " '" + name
-                                                        + "' (<property> at " + property.Location + ").");
-                }
+                setter = t.GetProperties(InstanceMembers)
+                          .Where(p => p.GetIndexParameters().Length == 0 && string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase))
+                          .OrderBy(p => p.Name == name ? 0 : 1)
+                          .Select(p => p.GetSetMethod(true))
+                          .FirstOrDefault(m => m != null);
             }
 
-            Type memberType = setter != null ? info.PropertyType : field.FieldType;
+            for (Type t = type; t != null && setter == null && field == null; t = t.BaseType)
+            {
+                field = t.GetFields(InstanceMembers)
+                         .Where(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase))
+                         .OrderBy(f => f.Name == name ? 0 : 1)
+                         .FirstOrDefault();
+            }
+
+            if (setter == null && field == null)
+            {
+                throw new InvalidOperationException("Type " + type + " has no settable property or field '" + name + "' (<property> at " + property.Location + ").");
+            }
+
+            Type memberType = setter != null ? setter.GetParameters()[0].ParameterType : field.FieldType;
             object value = Resolve(property.Value, ownedBySingleton);
             if (!ValueConverter.TryConvert(value, memberType, out object converted, out _, out string error))
             {
-                throw new InvalidOperationException("Cannot set " + (setter != null ? "property" : "field") + " '" + name + "' of type " + memberType
-                                                    + " (<property> at " + property.Location + "): " + error);
+                throw new InvalidOperationException("Cannot set '" + name + "' of type " + memberType + " (<property> at " + property.Location + "): " + error);
             }
 
             if (setter != null)
@@ -450,103 +348,42 @@ namespace Spring.Context.Support
             }
         }
 
-        private static PropertyInfo FindProperty(Type type, string name, StringComparison comparison)
-        {
-            for (Type t = type; t != null; t = t.BaseType)
-            {
-                PropertyInfo[] matches = t.GetProperties(InstanceMembers)
-                                          .Where(p => p.GetIndexParameters().Length == 0 && string.Equals(p.Name, name, comparison))
-                                          .ToArray();
-                if (matches.Length > 0)
-                {
-                    return matches.FirstOrDefault(p => p.GetSetMethod(true) != null) ?? matches[0];
-                }
-            }
-
-            return null;
-        }
-
-        private static FieldInfo FindField(Type type, string name, StringComparison comparison)
-        {
-            for (Type t = type; t != null; t = t.BaseType)
-            {
-                FieldInfo match = t.GetFields(InstanceMembers).FirstOrDefault(f => string.Equals(f.Name, name, comparison));
-                if (match != null)
-                {
-                    return match;
-                }
-            }
-
-            return null;
-        }
-
-        private static void Invoke(object instance, Type type, string methodName, string what)
-        {
-            MethodInfo method = null;
-            for (Type t = type; t != null && method == null; t = t.BaseType)
-            {
-                method = t.GetMethods(InstanceMembers).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == 0);
-            }
-
-            if (method == null)
-            {
-                throw new InvalidOperationException("Type " + type + " has no parameterless method '" + methodName + "' (the " + what + ").");
-            }
-
-            method.Invoke(instance, null);
-        }
-
         /// <summary>Turns a value written in the file into an object, a LiteralValue (text to convert later)
         /// or a managed list/dictionary (to be made into the target's collection type later).</summary>
         private object Resolve(ValueSpec spec, bool ownedBySingleton)
         {
             switch (spec)
             {
-                case NullSpec _:
-                    return null;
                 case LiteralSpec literal:
-                    if (literal.TypeName == null)
-                    {
-                        return new LiteralValue(literal.Text);
-                    }
-
-                    return ValueConverter.ConvertOrThrow(new LiteralValue(literal.Text), TypeResolver.Resolve(literal.TypeName));
+                    return new LiteralValue { Text = literal.Text };
                 case RefSpec reference:
-                    try
-                    {
-                        return GetObjectLocked(reference.ObjectName);
-                    }
-                    catch (NoSuchObjectDefinitionException ex)
-                    {
-                        throw new ObjectsException("It refers to object '" + reference.ObjectName + "', which is not defined.", ex);
-                    }
-
+                    return GetObjectLocked(reference.ObjectName);
                 case InnerObjectSpec inner:
-                    return Create(inner.Definition, null, ownedBySingleton);
+                    return Create(inner.Definition, ownedBySingleton);
                 case ListSpec list:
-                    Type elementType = list.ElementTypeName == null ? null : TypeResolver.Resolve(list.ElementTypeName);
-                    return new ManagedList(list.Elements.Select(e => Resolve(e, ownedBySingleton)).ToList(), elementType, list.IsSet);
-                case DictionarySpec dictionary:
-                    Type keyType = dictionary.KeyTypeName == null ? null : TypeResolver.Resolve(dictionary.KeyTypeName);
-                    Type valueType = dictionary.ValueTypeName == null ? null : TypeResolver.Resolve(dictionary.ValueTypeName);
-                    var entries = new List<KeyValuePair<object, object>>();
-                    foreach (KeyValuePair<ValueSpec, ValueSpec> entry in dictionary.Entries)
+                    return new ManagedList
                     {
-                        entries.Add(new KeyValuePair<object, object>(Resolve(entry.Key, ownedBySingleton), Resolve(entry.Value, ownedBySingleton)));
-                    }
-
-                    return new ManagedDictionary(entries, keyType, valueType);
+                        Elements = list.Elements.Select(e => Resolve(e, ownedBySingleton)).ToList(),
+                        ElementType = list.ElementTypeName == null ? null : TypeResolver.Resolve(list.ElementTypeName),
+                    };
+                case DictionarySpec dictionary:
+                    return new ManagedDictionary
+                    {
+                        Entries = dictionary.Entries.Select(e => new KeyValuePair<object, object>(Resolve(e.Key, ownedBySingleton), Resolve(e.Value, ownedBySingleton))).ToList(),
+                        KeyType = dictionary.KeyTypeName == null ? null : TypeResolver.Resolve(dictionary.KeyTypeName),
+                        ValueType = dictionary.ValueTypeName == null ? null : TypeResolver.Resolve(dictionary.ValueTypeName),
+                    };
                 default:
-                    throw new InvalidOperationException("Unknown value kind " + spec.GetType().Name + ".");
+                    return null; // NullSpec
             }
         }
 
-        /// <summary>Disposes (or calls the destroy-method of) every singleton and inner object of a singleton
-        /// that was created, last created first. Errors are reported on the trace and do not stop the others.
-        /// Afterwards GetObject throws ObjectDisposedException.</summary>
+        /// <summary>Disposes every IDisposable singleton and inner object of a singleton that was created, last
+        /// created first. Errors are reported on the trace and do not stop the others. Afterwards GetObject
+        /// throws ObjectDisposedException.</summary>
         public void Dispose()
         {
-            List<KeyValuePair<object, ObjectDefinition>> toDispose;
+            List<object> toDispose;
             lock (sync)
             {
                 if (disposed)
@@ -555,32 +392,23 @@ namespace Spring.Context.Support
                 }
 
                 disposed = true;
-                toDispose = new List<KeyValuePair<object, ObjectDefinition>>(disposables);
-                disposables.Clear();
+                toDispose = new List<object>(disposables);
                 toDispose.Reverse();
+                disposables.Clear();
                 singletons.Clear();
             }
 
-            foreach (KeyValuePair<object, ObjectDefinition> item in toDispose)
+            foreach (IDisposable item in toDispose)
             {
                 try
                 {
-                    if (item.Value.DestroyMethod != null)
-                    {
-                        Invoke(item.Key, item.Key.GetType(), item.Value.DestroyMethod, "destroy-method");
-                    }
-                    else
-                    {
-                        ((IDisposable)item.Key).Dispose();
-                    }
+                    item.Dispose();
                 }
-                catch (Exception ex) when (!(ex is OutOfMemoryException || ex is ThreadAbortException))
+                catch (Exception ex)
                 {
-                    System.Diagnostics.Trace.TraceWarning("Disposing " + item.Value.Describe() + " failed: " + ex);
+                    System.Diagnostics.Trace.TraceWarning("Disposing " + item.GetType() + " failed: " + ex);
                 }
             }
-
-            Disposed?.Invoke(this, EventArgs.Empty);
         }
     }
 }
