@@ -49,6 +49,7 @@ namespace Evtenia.Tests
         [InlineData(14, "-category=computers", "-action=delete", "-historylengthindays=5")]
         [InlineData(19, "-category=alerts")]
         [InlineData(20, "-category=events", "-action=delete", "-historylengthindays=5")]
+        [InlineData(20, "-category=alerts", "-action=Delete", "-historylengthindays=30")]
         [InlineData(18, "-category=events", "-type=Printer", "-historylengthindays=5")]
         [InlineData(17, "-category=events", "-code=7", "-historylengthindays=5")]
         [InlineData(32, "-category=auditing", "-historylengthindays=5")]

@@ -39,7 +39,7 @@ namespace Evtenia.Tests
 
         private static IRole RoleNamed(IDaoFactory factory, string name)
         {
-            return factory.RoleDao.AllRoles.SingleOrDefault(r => r.Name == name);
+            return factory.RoleDao.AllRoles.ItemByName(name);
         }
 
         [Fact]

@@ -322,9 +322,15 @@ namespace Evtenia.Management.RBAC.Core
 
         public IRole ItemByName(String nameArg)
         {
-            // The result is a new Role with only this name. It has no users and no permissions and
-            // is not looked up in this collection.
-            return new Role(nameArg);
+            // Returns the first role with this exact name, or null when there is none.
+            foreach (IRole role in m_roles)
+            {
+                if (role.Name.Equals(nameArg))
+                {
+                    return role;
+                }
+            }
+            return null;
         }
 
         public IEnumerator<IRole> GetEnumerator()

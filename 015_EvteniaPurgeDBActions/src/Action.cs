@@ -260,9 +260,8 @@ namespace Evtenia.PurgeDB.Actions
 
         private void ValidateTypeIsSpecifiedForAction(string argAction)
         {
-            // Action names are compared case-sensitively here, unlike the factory's lookup, so the
-            // mapping value must match the user's casing.
-            if (this.action == argAction && this.type == null)
+            // Action names are compared without regard to case, as the factory looks them up.
+            if (string.Equals(this.action, argAction, StringComparison.OrdinalIgnoreCase) && this.type == null)
             {
                 throw new PurgeDBException(20, "The Type qualifier must be specified for action " + argAction + " in category " + this.categoryName + ".");
             }
