@@ -57,16 +57,16 @@ namespace Evtenia.Management.DynamicData
                     // allowed levels.
                     switch (accessLevel)
                     {
-                        case Evtenia.Management.Protocol.Parser.Accessibility.Allow:
+                        case Evtenia.Management.Protocol.Parser.Accessibility.allowed:
                             contentCategory.AddAllowedAccessLevel(DynamicData.Accessibility.Allow);
                             break;
-                        case Evtenia.Management.Protocol.Parser.Accessibility.Block:
+                        case Evtenia.Management.Protocol.Parser.Accessibility.blocked:
                             contentCategory.AddAllowedAccessLevel(DynamicData.Accessibility.Block);
                             break;
-                        case Evtenia.Management.Protocol.Parser.Accessibility.ReadOnly:
+                        case Evtenia.Management.Protocol.Parser.Accessibility.readOnly:
                             contentCategory.AddAllowedAccessLevel(DynamicData.Accessibility.ReadOnly);
                             break;
-                        case Evtenia.Management.Protocol.Parser.Accessibility.BlockBridged:
+                        case Evtenia.Management.Protocol.Parser.Accessibility.blockBridged:
                             contentCategory.AddAllowedAccessLevel(DynamicData.Accessibility.BlockBridged);
                             break;
                     }
