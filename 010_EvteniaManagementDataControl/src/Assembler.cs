@@ -377,7 +377,7 @@ namespace Evtenia.Management.DataControl
             fileRule.Comment = GetRuleComment(dynamicData, fileRuleDto.comment, fileRuleDto.localisedDescriptions);
             switch (fileRuleDto.action)
             {
-                case ruleAction.alert:
+                case ruleAction.alertOnly:
                     fileRule.Action = ActionType.AlertOnly;
                     break;
 
@@ -385,7 +385,7 @@ namespace Evtenia.Management.DataControl
                     fileRule.Action = ActionType.Block;
                     break;
 
-                case ruleAction.block_with_override:
+                case ruleAction.overridableBlock:
                     fileRule.Action = ActionType.OverridableBlock;
                     break;
                 default:
@@ -408,7 +408,7 @@ namespace Evtenia.Management.DataControl
             switch (fileRule.Action)
             {
                 case ActionType.AlertOnly:
-                    fileRuleDto.action = ruleAction.alert;
+                    fileRuleDto.action = ruleAction.alertOnly;
                     break;
 
                 case ActionType.Block:
@@ -416,7 +416,7 @@ namespace Evtenia.Management.DataControl
                     break;
 
                 case ActionType.OverridableBlock:
-                    fileRuleDto.action = ruleAction.block_with_override;
+                    fileRuleDto.action = ruleAction.overridableBlock;
                     break;
 
                 default:
@@ -598,7 +598,7 @@ namespace Evtenia.Management.DataControl
 
             switch (contentRuleDto.action)
             {
-                case ruleAction.alert:
+                case ruleAction.alertOnly:
                     contentRule.Action = ActionType.AlertOnly;
                     break;
 
@@ -606,7 +606,7 @@ namespace Evtenia.Management.DataControl
                     contentRule.Action = ActionType.Block;
                     break;
 
-                case ruleAction.block_with_override:
+                case ruleAction.overridableBlock:
                     contentRule.Action = ActionType.OverridableBlock;
                     break;
                 default:
@@ -647,7 +647,7 @@ namespace Evtenia.Management.DataControl
             switch (contentRule.Action)
             {
                 case ActionType.AlertOnly:
-                    contentRuleDto.action = ruleAction.alert;
+                    contentRuleDto.action = ruleAction.alertOnly;
                     break;
 
                 case ActionType.Block:
@@ -655,7 +655,7 @@ namespace Evtenia.Management.DataControl
                     break;
 
                 case ActionType.OverridableBlock:
-                    contentRuleDto.action = ruleAction.block_with_override;
+                    contentRuleDto.action = ruleAction.overridableBlock;
                     break;
 
                 default:
@@ -685,7 +685,7 @@ namespace Evtenia.Management.DataControl
             List<PredefinedContentReferenceSetContent> predefinedContentRefs = new List<PredefinedContentReferenceSetContent>();
             List<contentReferenceSetContent> contentRefs = new List<contentReferenceSetContent>();
 
-            foreach (Evtenia.Management.DynamicData.IContentCondition cc in contentRule.ContentConditions.ContentConditions)
+            foreach (IContentCondition cc in contentRule.ContentConditions.ContentConditions)
             {
                 IPredefinedContentCondition pcc = cc as IPredefinedContentCondition;
                 if (pcc != null)
@@ -849,13 +849,13 @@ namespace Evtenia.Management.DataControl
 
             //ShowPopUpWhenBlock
             desktopMessage warningDto = new desktopMessage();
-            warningDto.name = desktopMessageName.OperationBlocked;
+            warningDto.name = desktopMessageName.block;
             warningDto.Value = policy.DesktopAlertMessageForBlocked;
             warningDto.displayMatchedRules = policy.DisplayMatchedRulesInDesktopMessageBlocked;
 
             //ShowPopupWhenOverridable
             desktopMessage cautionDto = new desktopMessage();
-            cautionDto.name = desktopMessageName.OperationPermittedByUser;
+            cautionDto.name = desktopMessageName.overridableBlock;
             cautionDto.Value = policy.DesktopAlertMessageForOverridable;
             cautionDto.displayMatchedRules = policy.DisplayMatchedRulesInDesktopMessageOverridable;
 
@@ -906,12 +906,12 @@ namespace Evtenia.Management.DataControl
             // once, the last one wins.
             foreach (desktopMessage message in configurationDto.messaging.desktop.message)
             {
-                if (message.name == desktopMessageName.OperationBlocked)
+                if (message.name == desktopMessageName.block)
                 {
                     policy.DesktopAlertMessageForBlocked = message.Value;
                     policy.DisplayMatchedRulesInDesktopMessageBlocked = message.displayMatchedRules;
                 }
-                else if (message.name == desktopMessageName.OperationPermittedByUser)
+                else if (message.name == desktopMessageName.overridableBlock)
                 {
                     policy.DesktopAlertMessageForOverridable = message.Value;
                     policy.DisplayMatchedRulesInDesktopMessageOverridable = message.displayMatchedRules;

@@ -1,10 +1,8 @@
 using log4net;
-using Evtenia.Management.DataControl.CoreImpl;
 using Evtenia.Management.DynamicData;
 using ExpressionCheckerLib;
 using Evtenia.Management.Common;
 using Evtenia.Management.DataControl.Dali;
-using Evtenia.Management.Protocol.Common;
 using Evtenia.Management.Session;
 
 namespace Evtenia.Management.DataControl

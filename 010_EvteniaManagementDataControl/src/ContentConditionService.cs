@@ -4,7 +4,6 @@ using System.Reflection;
 using log4net;
 using Evtenia.Management.Collections;
 using Evtenia.Management.Common;
-using Evtenia.Management.DataControl.CoreImpl;
 using ExpressionCheckerLib;
 using Evtenia.Management.DataControl.Dali;
 using Evtenia.Management.DynamicData;

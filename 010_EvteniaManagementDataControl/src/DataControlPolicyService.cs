@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using log4net;
 using Evtenia.Management.Dali;
-using Evtenia.Management.DataControl.CoreImpl;
 using ExpressionCheckerLib;
 using Evtenia.Management.DataControl.Dali;
 using Evtenia.Management.DynamicData;

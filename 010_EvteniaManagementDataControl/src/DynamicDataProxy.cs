@@ -128,7 +128,7 @@ namespace Evtenia.Management.DataControl
                 {
                     Contract.Assert(m_service != null);
                     m_appCategories = new ApplicationCategoryCollection();
-                    ICollection<IApplicationCategory> dynAppList = m_service.ApplicationCategories;
+                    ICollection<Evtenia.Management.DynamicData.IApplicationCategory> dynAppList = m_service.ApplicationCategories;
                     if (dynAppList == null)
                     {
                         m_log.Debug("no applications available for data control session");
@@ -183,13 +183,13 @@ namespace Evtenia.Management.DataControl
                 if (m_tagCategories == null)
                 {
                     m_tagCategories = new TagCategoryCollection();
-                    ICollection<ITagCategory> dynTagList = m_service.AvailableTags;
+                    ICollection<Evtenia.Management.DynamicData.ITagCategory> dynTagList = m_service.AvailableTags;
                     if (dynTagList == null)
                     {
                         m_log.Debug("no tag categories available for data control session");
                         return m_tagCategories;
                     }
-                    foreach (ITagCategory categ in dynTagList)
+                    foreach (Evtenia.Management.DynamicData.ITagCategory categ in dynTagList)
                     {
                         // Categories are keyed by their identifier value; the identifier is
                         // assumed to be present on every category.

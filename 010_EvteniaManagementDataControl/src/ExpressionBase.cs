@@ -75,20 +75,19 @@ namespace Evtenia.Management.DataControl
         {
             // value must be the same between ExpressionCheckResultType and ESyntaxError
             System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.Ok == (int)ExpressionCheckerLib.ESyntaxError.Ok);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.GeneralError == (int)ExpressionCheckerLib.ESyntaxError.GeneralError);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.SeveralValidLiteralsFound == (int)ExpressionCheckerLib.ESyntaxError.SeveralValidLiteralsFound);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnexpectedAlnumCharacterFound == (int)ExpressionCheckerLib.ESyntaxError.UnexpectedAlnumCharacterFound);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnexpectedAndCharacterFound == (int)ExpressionCheckerLib.ESyntaxError.UnexpectedAndCharacterFound);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnexpectedAndNotCharacterFound == (int)ExpressionCheckerLib.ESyntaxError.UnexpectedAndNotCharacterFound);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnexpectedCharacterFound == (int)ExpressionCheckerLib.ESyntaxError.UnexpectedCharacterFound);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnexpectedEolFound == (int)ExpressionCheckerLib.ESyntaxError.UnexpectedEolFound);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnexpectedClosingBracketFound == (int)ExpressionCheckerLib.ESyntaxError.UnexpectedClosingBracketFound);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnexpectedNotCharacterFound == (int)ExpressionCheckerLib.ESyntaxError.UnexpectedNotCharacterFound);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnexpectedOpeningBracketFound == (int)ExpressionCheckerLib.ESyntaxError.UnexpectedOpeningBracketFound);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnexpectedOrCharacterFound == (int)ExpressionCheckerLib.ESyntaxError.UnexpectedOrCharacterFound);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnexpectedOrNotCharacterFound == (int)ExpressionCheckerLib.ESyntaxError.UnexpectedOrNotCharacterFound);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.InvalidInput == (int)ExpressionCheckerLib.ESyntaxError.InvalidInput);
-            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnsupportedExpressionType == (int)ExpressionCheckerLib.ESyntaxError.UnsupportedExpressionType);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.InvalidRegex == (int)ExpressionCheckerLib.ESyntaxError.InvalidRegex);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.InvalidCharacter == (int)ExpressionCheckerLib.ESyntaxError.InvalidCharacter);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnrecognisedEscapeSequence == (int)ExpressionCheckerLib.ESyntaxError.UnrecognisedEscapeSequence);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnmatchedQuote == (int)ExpressionCheckerLib.ESyntaxError.UnmatchedQuote);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.IncompleteSubexpression == (int)ExpressionCheckerLib.ESyntaxError.IncompleteSubexpression);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.IncompleteExpression == (int)ExpressionCheckerLib.ESyntaxError.IncompleteExpression);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.MisplacedOperator == (int)ExpressionCheckerLib.ESyntaxError.MisplacedOperator);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.BinaryOperatorExpected == (int)ExpressionCheckerLib.ESyntaxError.BinaryOperatorExpected);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.EmptyExpression == (int)ExpressionCheckerLib.ESyntaxError.EmptyExpression);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnmatchedLeftBracket == (int)ExpressionCheckerLib.ESyntaxError.UnmatchedLeftBracket);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.UnmatchedRightBracket == (int)ExpressionCheckerLib.ESyntaxError.UnmatchedRightBracket);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.EmptyBrackets == (int)ExpressionCheckerLib.ESyntaxError.EmptyBrackets);
+            System.Diagnostics.Trace.Assert((int)ExpressionCheckResult.EmptyDoubleQuotes == (int)ExpressionCheckerLib.ESyntaxError.EmptyDoubleQuotes);
 
             // A checker value with no counterpart in ExpressionCheckResult still casts, giving an
             // unnamed enum value.

@@ -39,7 +39,7 @@ namespace Evtenia.Management.DataControl
                 // The name change goes through the session helper rather than the base setter, so
                 // the session can keep its name lookup in step; the helper receives SetBaseName to
                 // apply the value.
-                PersistentObjectHelper.ChangeName(m_session, this, 
+                PersistentObjectHelper.ChangeName<PersistentContentRule, Rule>(m_session, this, 
                     ref m_state, SetBaseName, base.Name, value);
             }
         }
@@ -85,7 +85,7 @@ namespace Evtenia.Management.DataControl
         {
             // The rename is applied first through the session, and the state is then marked
             // changed regardless of whether any other field differs.
-            PersistentObjectHelper.ChangeName(m_session, this, 
+            PersistentObjectHelper.ChangeName<PersistentContentRule, Rule>(m_session, this, 
                 ref m_state, SetBaseName, base.Name, rule.Name);
             PersistentObjectHelper.UpdateStateForDataChange(ref m_state);
             base.Set(rule);
@@ -169,9 +169,9 @@ namespace Evtenia.Management.DataControl
         {
             // Only a clean object is pushed to Dirty; New, Committed, Rollback and Deleted states
             // are left unchanged.
-            if (m_state == PersistentObjectState.Clean)
+            if (m_state == PersistentObjectState.InUse)
             {
-                m_state = PersistentObjectState.Dirty;
+                m_state = PersistentObjectState.InUseDirty;
             }
         }
 
@@ -305,7 +305,7 @@ namespace Evtenia.Management.DataControl
 
         public void DatabaseObjectRollback()
         {
-            m_state = PersistentObjectState.Rollback;
+            m_state = PersistentObjectState.RolledBack;
         }
 
 
@@ -342,7 +342,7 @@ namespace Evtenia.Management.DataControl
 
             // Cannot set name on ContentRule directly from above code,
             // so set it via session based on this local method
-            PersistentObjectHelper.ChangeName(m_session, this, 
+            PersistentObjectHelper.ChangeName<PersistentContentRule, Rule>(m_session, this, 
                 ref m_state, SetBaseName, base.Name, m_dbRule.Name);
 
             Guid = m_dbRule.GUID;
@@ -392,7 +392,7 @@ namespace Evtenia.Management.DataControl
             {
                 // The rule counts as dirty if its own state is Dirty or if any of its condition
                 // lists reports a change.
-                return (m_state != PersistentObjectState.Dirty
+                return (m_state != PersistentObjectState.InUseDirty
                     && !DirtyFileNameExclusions
                     && !DirtyDestinationDeviceConditions
                     && !DirtyDestinationApplicationCategoryConditions
@@ -405,7 +405,7 @@ namespace Evtenia.Management.DataControl
         //------------------------------------------------------------------
         private void Clean()
         {
-            m_state = PersistentObjectState.Clean;
+            m_state = PersistentObjectState.InUse;
             DirtyFileNameExclusions = false;
             DirtyDestinationDeviceConditions = false;
             DirtyDestinationApplicationCategoryConditions = false;
@@ -420,7 +420,7 @@ namespace Evtenia.Management.DataControl
 
         // internal
 
-        private PersistentObjectState m_state = PersistentObjectState.New;
+        private PersistentObjectState m_state = PersistentObjectState.Initialising;
         private IDBRule m_oldDbRule, m_dbRule;
         private ISessionRegistrar m_session;
 
@@ -452,13 +452,13 @@ namespace Evtenia.Management.DataControl
 
             // Any state of the original other than Dirty, including New, becomes Clean in the
             // copy. The copy is not registered here.
-            if (other.m_state == PersistentObjectState.Dirty)
+            if (other.m_state == PersistentObjectState.InUseDirty)
             {
-                m_state = PersistentObjectState.Dirty;
+                m_state = PersistentObjectState.InUseDirty;
             }
             else
             {
-                m_state = PersistentObjectState.Clean;
+                m_state = PersistentObjectState.InUse;
             }
         }
 
@@ -482,7 +482,7 @@ namespace Evtenia.Management.DataControl
             // A new rule gets a new empty record and starts Dirty, so the first save writes it
             // out.
             m_dbRule = m_ruleDao.CreateRule();
-            m_state = PersistentObjectState.Dirty;
+            m_state = PersistentObjectState.InUseDirty;
             m_session.Register<PersistentContentRule>(this);
         }
 

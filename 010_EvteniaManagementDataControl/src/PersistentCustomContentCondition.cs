@@ -35,7 +35,7 @@ namespace Evtenia.Management.DataControl
             {
 		        // Renames go through the session helper so that the session keeps its name lookup
 		        // correct.
-		        PersistentObjectHelper.ChangeName(m_session, this, 
+		        PersistentObjectHelper.ChangeName<PersistentCustomContentCondition, ContentCondition>(m_session, this, 
                     ref m_state, SetBaseName, base.Name, value);
             }
         }
@@ -102,7 +102,7 @@ namespace Evtenia.Management.DataControl
 
         public override void Set(IContentCondition contentCondition)
         {
-            PersistentObjectHelper.ChangeName(m_session, this,
+            PersistentObjectHelper.ChangeName<PersistentCustomContentCondition, ContentCondition>(m_session, this,
 		        ref m_state, SetBaseName, base.Name, contentCondition.Name);
             PersistentObjectHelper.UpdateStateForDataChange(ref m_state);
             base.Set(contentCondition);
@@ -166,9 +166,9 @@ namespace Evtenia.Management.DataControl
 
         public void ForceModified()
         {
-            if (m_state == PersistentObjectState.Clean)
+            if (m_state == PersistentObjectState.InUse)
             {
-                m_state = PersistentObjectState.Dirty;
+                m_state = PersistentObjectState.InUseDirty;
             }
         }
 
@@ -220,7 +220,7 @@ namespace Evtenia.Management.DataControl
 
         public void DatabaseObjectRollback()
         {
-            m_state = PersistentObjectState.Rollback;
+            m_state = PersistentObjectState.RolledBack;
         }
 
 
@@ -253,7 +253,7 @@ namespace Evtenia.Management.DataControl
 
             // Cannot set name on CustomContentCondition directly from above code,
             // so set it via session based on this local method
-            PersistentObjectHelper.ChangeName(m_session, this, 
+            PersistentObjectHelper.ChangeName<PersistentCustomContentCondition, ContentCondition>(m_session, this, 
                 ref m_state, SetBaseName, base.Name, m_dbContentCondition.Name);
         }
 
@@ -264,7 +264,7 @@ namespace Evtenia.Management.DataControl
             {
                 // The condition is dirty when its state is Dirty or when its expressions have
                 // changed.
-                return (m_state == PersistentObjectState.Dirty
+                return (m_state == PersistentObjectState.InUseDirty
                         || DirtyExpressions == true)
                         ? true : false;
             }
@@ -273,7 +273,7 @@ namespace Evtenia.Management.DataControl
         //------------------------------------------------------------------
         private void Clean()
         {
-            m_state = PersistentObjectState.Clean;
+            m_state = PersistentObjectState.InUse;
             DirtyExpressions = false;
         }
 
@@ -309,7 +309,7 @@ namespace Evtenia.Management.DataControl
 
         // internal
 
-        private PersistentObjectState m_state = PersistentObjectState.New;
+        private PersistentObjectState m_state = PersistentObjectState.Initialising;
         private IDBContentCondition m_dbContentCondition;
         private ISessionRegistrar m_session;
 
@@ -332,13 +332,13 @@ namespace Evtenia.Management.DataControl
 
             // A copy gets a new record and starts Clean unless the original was Dirty. It is not
             // registered here.
-            if (other.m_state == PersistentObjectState.Dirty)
+            if (other.m_state == PersistentObjectState.InUseDirty)
             {
-                m_state = PersistentObjectState.Dirty;
+                m_state = PersistentObjectState.InUseDirty;
             }
             else
             {
-                m_state = PersistentObjectState.Clean;
+                m_state = PersistentObjectState.InUse;
             }
         }
 
@@ -352,7 +352,7 @@ namespace Evtenia.Management.DataControl
             m_contentConditionDao = contentConditionDao;
 
             m_dbContentCondition = contentConditionDao.CreateContentCondition();
-            m_state = PersistentObjectState.Dirty;
+            m_state = PersistentObjectState.InUseDirty;
             m_session.Register<PersistentCustomContentCondition>(this);
         }
 
@@ -393,7 +393,7 @@ namespace Evtenia.Management.DataControl
             // The XML is applied to a new record, and the condition starts Dirty so that the first
             // save writes it out.
             SetFromXml(xml);
-            m_state = PersistentObjectState.Dirty;
+            m_state = PersistentObjectState.InUseDirty;
             m_session.Register<PersistentCustomContentCondition>(this);
         }
 
@@ -406,7 +406,7 @@ namespace Evtenia.Management.DataControl
 
             m_dbContentCondition = contentConditionDao.CreateContentCondition();
             SetFromXml(xml);
-            m_state = PersistentObjectState.Dirty;
+            m_state = PersistentObjectState.InUseDirty;
             m_session.Register<PersistentCustomContentCondition>(this);
         }
     }

@@ -76,7 +76,7 @@ namespace Evtenia.Management.DataControl
 
             foreach(IDBRule db_rule in m_dbPolicy.Rules)
             {
-                if (db_rule.RuleType == (int)SysRuleType.File)
+                if (db_rule.RuleType == (int)RuleType.FileRule)
                 {
                     IFileRule obj = m_session.Get<PersistentFileRule>(db_rule.Id);
                     if (obj == null)
@@ -85,7 +85,7 @@ namespace Evtenia.Management.DataControl
                     }
                     m_rules.Add(obj);
                 }
-                else if (db_rule.RuleType == (int)SysRuleType.Content)
+                else if (db_rule.RuleType == (int)RuleType.ContentRule)
                 {
                     IContentRule obj = m_session.Get<PersistentContentRule>(db_rule.Id);
                     if (obj == null)

@@ -35,7 +35,7 @@ namespace Evtenia.Management.DataControl
             {
                 // Renames are routed through the session helper so that the session's name lookup
                 // stays correct.
-                PersistentObjectHelper.ChangeName(m_session, this, 
+                PersistentObjectHelper.ChangeName<PersistentFileRule, Rule>(m_session, this, 
                     ref m_state, SetBaseName, base.Name, value);
             }
         }
@@ -77,7 +77,7 @@ namespace Evtenia.Management.DataControl
 
         public override void Set(IRule rule)
         {
-            PersistentObjectHelper.ChangeName(m_session, this, 
+            PersistentObjectHelper.ChangeName<PersistentFileRule, Rule>(m_session, this, 
                 ref m_state, SetBaseName, base.Name, rule.Name);
             PersistentObjectHelper.UpdateStateForDataChange(ref m_state);
             base.Set(rule);
@@ -150,9 +150,9 @@ namespace Evtenia.Management.DataControl
 
         public void ForceModified()
         {
-            if (m_state == PersistentObjectState.Clean)
+            if (m_state == PersistentObjectState.InUse)
             {
-                m_state = PersistentObjectState.Dirty;
+                m_state = PersistentObjectState.InUseDirty;
             }
         }
 
@@ -216,7 +216,7 @@ namespace Evtenia.Management.DataControl
 
         public void DatabaseObjectRollback()
         {
-            m_state = PersistentObjectState.Rollback;
+            m_state = PersistentObjectState.RolledBack;
         }
 
 
@@ -249,7 +249,7 @@ namespace Evtenia.Management.DataControl
 
             // Cannot set name on FileRule directly from above code,
             // so set it via session based on this local method
-            PersistentObjectHelper.ChangeName(m_session, this, 
+            PersistentObjectHelper.ChangeName<PersistentFileRule, Rule>(m_session, this, 
                 ref m_state, SetBaseName, base.Name, m_dbRule.Name);
 
 			Guid = m_dbRule.GUID;
@@ -262,7 +262,7 @@ namespace Evtenia.Management.DataControl
             {
                 // check if something in the filerule has changed
                 // either the meta data or one of its bits
-                return (m_state != PersistentObjectState.Dirty
+                return (m_state != PersistentObjectState.InUseDirty
                 && !DirtyFileNameExclusions
                 && !DirtyDestinationDeviceConditions
                 && !DirtyDestinationApplicationCategoryConditions
@@ -276,7 +276,7 @@ namespace Evtenia.Management.DataControl
         //------------------------------------------------------------------
         private void Clean()
         {
-            m_state = PersistentObjectState.Clean;
+            m_state = PersistentObjectState.InUse;
             DirtyFileNameExclusions = false;
             DirtyDestinationDeviceConditions = false;
             DirtyDestinationApplicationCategoryConditions = false;
@@ -292,7 +292,7 @@ namespace Evtenia.Management.DataControl
 
         // internal
 
-		private PersistentObjectState m_state = PersistentObjectState.New;
+		private PersistentObjectState m_state = PersistentObjectState.Initialising;
 		private IDBRule m_oldDbRule, m_dbRule;
 		private ISessionRegistrar m_session;
 
@@ -314,13 +314,13 @@ namespace Evtenia.Management.DataControl
 			m_dbRule = m_ruleDao.CopyRule(other.m_dbRule);
 
 			// The copy starts Clean unless the original was Dirty, even when the original was New.
-			if (other.m_state == PersistentObjectState.Dirty)
+			if (other.m_state == PersistentObjectState.InUseDirty)
 			{
-				m_state = PersistentObjectState.Dirty;
+				m_state = PersistentObjectState.InUseDirty;
 			}
 			else
 			{
-				m_state = PersistentObjectState.Clean;
+				m_state = PersistentObjectState.InUse;
 			}
 		}
 
@@ -334,7 +334,7 @@ namespace Evtenia.Management.DataControl
 
 			// A new rule starts Dirty with a new empty record, so the first save writes it out.
 			m_dbRule = m_ruleDao.CreateRule();
-			m_state = PersistentObjectState.Dirty;
+			m_state = PersistentObjectState.InUseDirty;
 			m_session.Register<PersistentFileRule>(this);
 		}
 

@@ -22,7 +22,7 @@ namespace Evtenia.Management.DataControl
         /// </summary>
         IDBContentCondition m_dbContentCondition; // DAO : content condition
         ISessionRegistrar m_session;
-        private PersistentObjectState m_state = PersistentObjectState.JUST_CREATED;
+        private PersistentObjectState m_state = PersistentObjectState.Initialising;
 
         /// <summary>
         /// Sets the values of this persistable object from the
@@ -65,7 +65,7 @@ namespace Evtenia.Management.DataControl
             // the session commits.
             m_session = session;
             m_dbContentCondition = contentConditionDao.CreateContentCondition();
-            m_state = PersistentObjectState.DIRTY;
+            m_state = PersistentObjectState.InUseDirty;
 
             m_session.Register(this);
         }
@@ -98,12 +98,12 @@ namespace Evtenia.Management.DataControl
         /// </summary>
         public bool Dirty
         {
-            get { return m_state == PersistentObjectState.DIRTY; }
+            get { return m_state == PersistentObjectState.InUseDirty; }
         }
 
         private void Clean()
         {
-            m_state = PersistentObjectState.CLEAN;
+            m_state = PersistentObjectState.InUse;
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace Evtenia.Management.DataControl
             {
                 // Also true when the database object carries its own deleted or modified flag,
                 // even if this proxy is CLEAN.
-                return Dirty || m_state == PersistentObjectState.JUST_DELETED || m_dbContentCondition.DeletedFlag
+                return Dirty || m_state == PersistentObjectState.Deleted || m_dbContentCondition.DeletedFlag
                     || m_dbContentCondition.ModifiedFlag;
             }
         }
@@ -206,9 +206,9 @@ namespace Evtenia.Management.DataControl
         public void ForceModified()
         {
             // Moves only from CLEAN to DIRTY; the JUST_* states are left unchanged.
-            if (m_state == PersistentObjectState.CLEAN)
+            if (m_state == PersistentObjectState.InUse)
             {
-                m_state = PersistentObjectState.DIRTY;
+                m_state = PersistentObjectState.InUseDirty;
             }
         }
 
@@ -259,7 +259,7 @@ namespace Evtenia.Management.DataControl
         /// </summary>
         public void DatabaseObjectCommitted()
         {
-            m_state = PersistentObjectState.JUST_EXISTED;
+            m_state = PersistentObjectState.Committed;
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace Evtenia.Management.DataControl
         /// </summary>
         public void DatabaseObjectRollback()
         {
-            m_state = PersistentObjectState.JUST_FAILED;
+            m_state = PersistentObjectState.RolledBack;
         }
     }
 }

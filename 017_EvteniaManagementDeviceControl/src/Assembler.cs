@@ -73,7 +73,7 @@ namespace Evtenia.Management.DeviceControl
                         continue;
                     }
 
-                    deviceType.AccessLevel = dt.access;
+                    deviceType.AccessLevel = (Accessibility)dt.access;
                 }
             }
         }
@@ -125,7 +125,7 @@ namespace Evtenia.Management.DeviceControl
                     Protocol.Parser.Type device = new Protocol.Parser.Type();
                     device.category = deviceCategory.Id;
                     device.value = deviceType.Id;
-                    device.access = deviceType.AccessLevel;
+                    device.access = (Protocol.Parser.TypeAccess)deviceType.AccessLevel;
                     device.exemption = new Protocol.Parser.Exemption[deviceType.Exemptions.Count];
                     // Reset for each device type because each type gets its own exemption array.
                     i = 0;
@@ -134,7 +134,7 @@ namespace Evtenia.Management.DeviceControl
                         Protocol.Parser.Exemption exemptionDto = new Protocol.Parser.Exemption();
                         exemptionDto.deviceId = exemption.Device.DeviceId;
                         exemptionDto.instanceId = exemption.Device.InstanceId;
-                        exemptionDto.access = exemption.AccessLevel;
+                        exemptionDto.access = (Protocol.Parser.TypeAccess)exemption.AccessLevel;
                         device.exemption[i] = exemptionDto;
                         i++;
                     }

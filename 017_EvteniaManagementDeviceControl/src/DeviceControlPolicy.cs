@@ -39,7 +39,7 @@ namespace Evtenia.Management.DeviceControl
 
             // A new instance starts as changed, so its first UpdateDatabaseObject always writes
             // back.
-            m_state = PersistentObjectState.DataChanged;
+            m_state = PersistentObjectState.InUseDirty;
 
             m_session.Register(this);
             m_isDefaultPolicy = isDefaultPolicy;
@@ -131,12 +131,12 @@ namespace Evtenia.Management.DeviceControl
             // The address collection has its own dirty flag, because adding or removing addresses
             // does not pass through m_state.
             get
-            { return m_state == PersistentObjectState.DataChanged || m_messagingEmailAddresses.Dirty; }
+            { return m_state == PersistentObjectState.InUseDirty || m_messagingEmailAddresses.Dirty; }
         }
 
         private void Clean()
         {
-            m_state = PersistentObjectState.ObjectLoaded;
+            m_state = PersistentObjectState.InUse;
             m_messagingEmailAddresses.Dirty = false;
         }
 
@@ -149,7 +149,7 @@ namespace Evtenia.Management.DeviceControl
             get { return m_name; }
             set
             {
-                PersistentObjectHelper.ChangeName(
+                PersistentObjectHelper.ChangeName<DeviceControlPolicy, DeviceControlPolicy>(
                     m_session,
                     this,
                     ref m_state,
@@ -343,8 +343,8 @@ namespace Evtenia.Management.DeviceControl
 
         public void ForceModified()
         {
-            if (m_state == PersistentObjectState.ObjectLoaded)
-                m_state = PersistentObjectState.DataChanged;
+            if (m_state == PersistentObjectState.InUse)
+                m_state = PersistentObjectState.InUseDirty;
         }
 
         #endregion
@@ -405,7 +405,7 @@ namespace Evtenia.Management.DeviceControl
 
         public void DatabaseObjectRollback()
         {
-            m_state = PersistentObjectState.Rollback;
+            m_state = PersistentObjectState.RolledBack;
         }
 
 
@@ -427,7 +427,7 @@ namespace Evtenia.Management.DeviceControl
         private IDeviceCategoryCollection m_deviceCategories;
         private MarkedStringCollection m_messagingEmailAddresses = new MarkedStringCollection();
         private DeviceControlScribe m_scribe = new DeviceControlScribe();
-        private PersistentObjectState m_state = PersistentObjectState.Transient;
+        private PersistentObjectState m_state = PersistentObjectState.Initialising;
         private bool m_isDefaultPolicy;
 
         #endregion

@@ -17,6 +17,10 @@ namespace Evtenia.Management.Session
     /// <summary>
     /// Counterpart to Committed, matching DatabaseObjectRollback.
     /// </summary>
-    RolledBack = 5    
+    RolledBack = 5,
+    /// <summary>
+    /// Counts as modified without data of its own changing (device control policies test for it).
+    /// </summary>
+    Subordinate = 6
   }
 }

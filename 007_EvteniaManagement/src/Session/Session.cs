@@ -15,7 +15,7 @@ namespace Evtenia.Management.Session
     /// <summary>
     /// Tracks the persistent objects edited within a business transaction.
     /// </summary>
-    public class Session: ISession, IUserSessionAware
+    public class Session: ISession, ISessionRegistrar, IUserSessionAware
     {
         /// <summary>
         /// Constructor <c>Session</c> ...
