@@ -32,6 +32,10 @@ namespace Evtenia.Management
         UpdateManagerDownstreamPolicyChange,
         UpdateManagerServerSubscriptionPolicyChange,
         Translations,
-        ProductReleaseData
+        ProductReleaseData,
+        Exclusions,
+        DataControl,
+        Patch,
+        Alert
     };
 }

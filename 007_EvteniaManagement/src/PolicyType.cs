@@ -133,5 +133,9 @@ namespace Evtenia.Management {
         /// Encryption policy
         /// </summary>
         FullDiskEncryption = 23,
+        /// <summary>
+        /// Exclusions policy
+        /// </summary>
+        Exclusions = 24,
 	}
 }

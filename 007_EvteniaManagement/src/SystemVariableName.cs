@@ -107,6 +107,8 @@ namespace Evtenia.Management
         /// Retry limit after a failed key backup; compare with
         /// KeyBackupErrorCode.TooManyConsecutiveSessionsHaveFailed.
         /// </summary>
-        EncryptionKeyBackupMaxRetriesAfterFailure = 23
+        EncryptionKeyBackupMaxRetriesAfterFailure = 23,
+        LegacySBESettingsFA = 24,
+        MigrationInProgress = 25
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -16,31 +17,15 @@ namespace Evtenia.Management.Services
         private readonly Dictionary<ClockName, Clock> clocks;
 
         /// <summary>
-        /// Only the clocks added here exist; GetTicks or Tick on any other name fails the
-        /// assertion.
+        /// Creates one clock for each clock name.
         /// </summary>
         public ClockTicker()
         {
             clocks = new Dictionary<ClockName, Clock>();
-            clocks.Add(ClockName.EndpointExplorerClock, new Clock(ClockName.EndpointExplorerClock));
-            clocks.Add(ClockName.ReportDataClock, new Clock(ClockName.ReportDataClock));
-            clocks.Add(ClockName.ReportLogClock, new Clock(ClockName.ReportLogClock));
-            clocks.Add(ClockName.EndpointControlPolicyClock, new Clock(ClockName.EndpointControlPolicyClock));
-            clocks.Add(ClockName.EndpointControlStatusClock, new Clock(ClockName.EndpointControlStatusClock));
-            clocks.Add(ClockName.EndpointControlServerProfile, new Clock(ClockName.EndpointControlServerProfile));
-            clocks.Add(ClockName.ServerControlPolicyClock, new Clock(ClockName.ServerControlPolicyClock));
-            clocks.Add(ClockName.ServerControlAuthenticationClock, new Clock(ClockName.ServerControlAuthenticationClock));
-            clocks.Add(ClockName.ServerControlServerProfileClock, new Clock(ClockName.ServerControlServerProfileClock));
-            clocks.Add(ClockName.ServerControlSynchronizationClock, new Clock(ClockName.ServerControlSynchronizationClock));
-            clocks.Add(ClockName.AutoUpdateStatus, new Clock(ClockName.AutoUpdateStatus));
-            clocks.Add(ClockName.ServerControlBaseAgentStatusItemClock, new Clock(ClockName.ServerControlBaseAgentStatusItemClock));
-            clocks.Add(ClockName.ServerControlSalSoftwareSetupStatusItemClock, new Clock(ClockName.ServerControlSalSoftwareSetupStatusItemClock));
-            clocks.Add(ClockName.ServerControlCsuSoftwareSetupStatusItemClock, new Clock(ClockName.ServerControlCsuSoftwareSetupStatusItemClock));
-            clocks.Add(ClockName.ServerAutoUpdateStatusItemClock, new Clock(ClockName.ServerAutoUpdateStatusItemClock));
-            clocks.Add(ClockName.ServerLatestCoreAgentVersionClock, new Clock(ClockName.ServerLatestCoreAgentVersionClock));
-            clocks.Add(ClockName.ServerDomainInfrastructureClock, new Clock(ClockName.ServerDomainInfrastructureClock));
-            clocks.Add(ClockName.AlertManagerPolicyClock, new Clock(ClockName.AlertManagerPolicyClock));
-            clocks.Add(ClockName.PatchStatusClock, new Clock(ClockName.PatchStatusClock));
+            foreach (ClockName name in Enum.GetValues(typeof(ClockName)))
+            {
+                clocks.Add(name, new Clock(name));
+            }
         }
 
         public IClock[] Clocks

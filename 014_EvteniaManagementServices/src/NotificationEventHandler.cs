@@ -17,6 +17,8 @@ namespace Evtenia.Management.Services
     using Evtenia.Management.Protocol.Parser;
     using global::Evtenia.Management.Utils;
     using log4net;
+    using EventAction = Evtenia.Management.Services.EventViewer.EventAction;
+    using EventType = Evtenia.Management.EventType;
     
     /// <summary>
     /// Turns an event report from a managed computer into one stored event row; web control events
@@ -109,7 +111,7 @@ namespace Evtenia.Management.Services
                     dto.EventType = (int)EventType.DeviceControl;
                     break;
                 case "controlledApplication":
-                    dto.EventType = (int)EventType.ControlledApplication;
+                    dto.EventType = (int)EventType.ApplicationControl;
                     break;
                 case "firewall":
                     dto.EventType = (int)EventType.Firewall;
@@ -171,7 +173,7 @@ namespace Evtenia.Management.Services
                         dto.Action = (int)EventAction.Proceeded;
                         break;
                     default:
-                        dto.Action = (int)EventAction.Unknown;
+                        dto.Action = (int)EventAction.UnknownAction;
                         break;
                 }
                 
@@ -231,7 +233,7 @@ namespace Evtenia.Management.Services
                     {
                         // With several items, a later item overwrites an earlier one, so the last
                         // parent sets Name and the last non-parent sets the file fields.
-                        if (item.role == ProcessRoleType.PARENT || item.role == ProcessRoleType.PARENT_CHILD)
+                        if (item.role == ProcessRoleType.launcher || item.role == ProcessRoleType.modifier)
                         {
                             // This replaces the event name taken from the report.
                             dto.Name = item.file;
@@ -286,15 +288,15 @@ namespace Evtenia.Management.Services
             metadata.AddParameter("@EventTime", TranslateStringToDateTime(nt.timestamp));
             metadata.AddParameter("@UserName", nt.user != null ? NotificationEventHandler.MakeUserName(nt.user.domain, nt.user.userId) : string.Empty);
             metadata.AddParameter("@Name", nt.@event[0].name ?? string.Empty);
-            metadata.AddParameter("@Action", Evtenia.Management.Protocol.WebControl.EventAction.Blocked);
-            metadata.AddParameter("@SubType", Evtenia.Management.Protocol.WebControl.EventSubType.Web);
+            metadata.AddParameter("@Action", Evtenia.Management.Protocol.WebControl.EventAction.blocked);
+            metadata.AddParameter("@SubType", Evtenia.Management.Protocol.WebControl.EventSubType.webFiltering);
             metadata.AddParameter("@RuleID", nt.@event[0].ruleId ?? string.Empty);
             metadata.AddParameter("@ReferringURL", nt.@event[0].referringUrl ?? string.Empty);
-            metadata.AddParameter("@Reason", Evtenia.Management.Protocol.WebControl.EventReason.ManagementPolicy);
+            metadata.AddParameter("@Reason", Evtenia.Management.Protocol.WebControl.EventReason.blocklist);
             metadata.AddParameter("@Category", 0);
             metadata.AddParameter("@BlockedSite", nt.@event[0].blockedSite ?? string.Empty);
 
-            ISqlConnectionContext sqlConnectionContext = DatabaseSessionHolder.PersistSession.SqlConnectionContext;
+            ISqlConnectionContext sqlConnectionContext = ((IPersistSessionContext)DatabaseSessionHolder.PersistSession).SqlConnectionContext;
             GeneralCommand eventAddCommand = new GeneralCommand(sqlConnectionContext, metadata);
             // Runs in its own transaction, separate from events submitted through the event DAO.
             eventAddCommand.ExecuteWithTransaction();

@@ -48,7 +48,7 @@ namespace Evtenia.Management.Services
 					break;
 				case PolicyType.DataControl: clock = ClockName.DataControl;
 					break;
-				case PolicyType.Patch: clock = ClockName.Patch;
+				case PolicyType.PatchManagement: clock = ClockName.Patch;
 					break;
 				default: clock = ClockName.Alert;
 					break;

@@ -321,7 +321,7 @@ namespace Evtenia.Management.Services
                 var secrets = new Secrets();
                 // This runs while the outer lock is still held. Re-entering the same Monitor on
                 // one thread is allowed, so the nested lock does not deadlock.
-                LoadSecrets(secrets, SecretStore.OutputSecretMethod.Export);
+                LoadSecrets(secrets, OutputSecretMethod.Export);
                 for (int i = 0; i < secrets.Count;i++)
                 {
                     var setting = new NamedValue();

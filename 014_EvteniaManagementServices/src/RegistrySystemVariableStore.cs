@@ -14,7 +14,7 @@ namespace Evtenia.Management.Services
 
         public SystemVariableStoreName Name
         {
-            get { return SystemVariableStoreName.Machine; }
+            get { return SystemVariableStoreName.Registry; }
         }
 
         public bool Exists(ISystemVariableSpecification variable)
@@ -70,13 +70,13 @@ namespace Evtenia.Management.Services
             RegistryValueKind valueKind = RegistryValueKind.Unknown;
             switch (variable.DataType)
             {
-                case SystemVariableDataType.Text:
+                case SystemVariableDataType.String:
                     valueKind = RegistryValueKind.String;
                     break;
-                case SystemVariableDataType.Integer:
+                case SystemVariableDataType.Number:
                 // Booleans are stored as a DWORD, so the value passed in must be convertible to a
                 // 32-bit integer.
-                case SystemVariableDataType.Boolean:
+                case SystemVariableDataType.Flag:
                     valueKind = RegistryValueKind.DWord;
                     break;
                 default:

@@ -3,9 +3,7 @@ using log4net;
 using Evtenia.Management.Data.Common.Dali;
 using Evtenia.Management.Common;
 using Evtenia.Management.Common.Dali;
-using Evtenia.Management.Data.Dali2Dao.Common.Dali;
 using Evtenia.Management.DomainInfrastructure;
-using Evtenia.Management.IdentityAccess;
 using Evtenia.Management.Utils;
 
 namespace Evtenia.Management.Services

@@ -2,11 +2,7 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using Evtenia.Management.Common;
 using Evtenia.Management.DomainInfrastructure;
-using Evtenia.Management.Services.DataControl;
-using Evtenia.Management.Services.DataControl.FieldLibrary;
-using Evtenia.Management.Services.DataControl.Mapper.Data;
 using Evtenia.Management.Services.DomainInfrastructure;
-using Evtenia.Management.Services.FieldLibrary;
 
 namespace Evtenia.Management.Services
 {

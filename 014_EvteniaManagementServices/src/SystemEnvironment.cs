@@ -4,8 +4,6 @@ using System.Data;
 using System.Globalization;
 using log4net;
 using Evtenia.Management.DataControl;
-using Evtenia.Management.Interaction;
-using Evtenia.Management.IdentityAccess;
 using Evtenia.Management.Utils;
 
 namespace Evtenia.Management.Services
@@ -42,7 +40,7 @@ namespace Evtenia.Management.Services
             systemVariables.Add(
                 new SystemVariable(
                     SystemVariableName.FeedbackUrl, 
-                    SystemVariableDataType.Bool, 
+                    SystemVariableDataType.Flag, 
                     true,                           // non read only = configurable
                     SystemVariableName.FeedbackUrl.ToString(),
                     false));
@@ -75,41 +73,41 @@ namespace Evtenia.Management.Services
             
             systemVariables.Add(
                 new SystemVariable(
-                    SystemVariableName.DatabaseConnectionMS,
+                    SystemVariableName.DatabaseConnectionString,
                     SystemVariableDataType.String, 
                     true,                                      // non read only = configurable
-                    SystemVariableName.DatabaseConnectionMS.ToString(),
+                    SystemVariableName.DatabaseConnectionString.ToString(),
                     string.Empty));
 
             // Number defaults are ints. GetNumericValue casts Value directly to int.
             systemVariables.Add(
                 new SystemVariable(
-                    SystemVariableName.ADOCommandExecutionTimeoutInSeconds,
+                    SystemVariableName.ADOCommandExecutionTimeout,
                     SystemVariableDataType.Number,
                     true, // non read only = configurable
-                    SystemVariableName.ADOCommandExecutionTimeoutInSeconds.ToString(),
+                    SystemVariableName.ADOCommandExecutionTimeout.ToString(),
                     60));
 
             systemVariables.Add(
                 new SystemVariable(
-                    SystemVariableName.TransientErrNumberOfRetry,
+                    SystemVariableName.NumberOfRetriesOnTransientError,
                     SystemVariableDataType.Number,
                     true, // non read only = configurable
-                    SystemVariableName.TransientErrNumberOfRetry.ToString(),
+                    SystemVariableName.NumberOfRetriesOnTransientError.ToString(),
                     5));
 
             systemVariables.Add(
                 new SystemVariable(
-                    SystemVariableName.TransientErrMillisecondsToWaitBeforeRetry,
+                    SystemVariableName.NumberOfMillisecondsToWaitBeforeRetryingOnTransientError,
                     SystemVariableDataType.Number,
                     true, // non read only = configurable
-                    SystemVariableName.TransientErrMillisecondsToWaitBeforeRetry.ToString(),
+                    SystemVariableName.NumberOfMillisecondsToWaitBeforeRetryingOnTransientError.ToString(),
                     500));
 
             systemVariables.Add(
                 new SystemVariable(
                     SystemVariableName.EnableMigration,
-                    SystemVariableDataType.Bool,
+                    SystemVariableDataType.Flag,
                     true, // non read only = configurable
                     SystemVariableName.EnableMigration.ToString(),
                     false));
@@ -131,7 +129,7 @@ namespace Evtenia.Management.Services
             systemVariables.Add(
                 new SystemVariable(
                     SystemVariableName.AcceptCurrencyDataOnlyFromAuthoritativeServer,
-                    SystemVariableDataType.Bool,
+                    SystemVariableDataType.Flag,
                     true, // non read only = configurable
                     SystemVariableName.AcceptCurrencyDataOnlyFromAuthoritativeServer.ToString(),
                     false));
@@ -139,7 +137,7 @@ namespace Evtenia.Management.Services
             systemVariables.Add(
             new SystemVariable(
                     SystemVariableName.UseExternalEnumerationDecodingValues,
-                    SystemVariableDataType.Bool,
+                    SystemVariableDataType.Flag,
                     true, // non read only = configurable
                     SystemVariableName.UseExternalEnumerationDecodingValues.ToString(),
                     0));
@@ -200,7 +198,7 @@ namespace Evtenia.Management.Services
             systemVariables.Add(
         new DerivedSystemVariable(
             SystemVariableName.FeedbackUrl, 
-            SystemVariableDataType.Bool,
+            SystemVariableDataType.Flag,
             "IsSmallBusinessInstallation", // value
             0, // defaultValue
             GetVariable(SystemVariableName.FeedbackUrl.ToString()), // baseVariable

@@ -1,9 +1,6 @@
 using log4net;
 using Evtenia.Management.Data.Common.Dali;
 using Evtenia.Management.Security;
-using Evtenia.Management.DomainInfrastructure.Dali;
-using Evtenia.Management.Interaction;
-using Evtenia.Management.IdentityAccess;
 
 namespace Evtenia.Management.Services
 {

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
 using Evtenia.Management;
-using Evtenia.Management.Runtime;
 using Evtenia.Management.Security;
 using Evtenia.Management.Utils;
 using Spring;

@@ -58,7 +58,7 @@ namespace Evtenia.Management.Services
         /// </summary>
         public static bool IsSameDataType(object value, SystemVariableDataType dataType)
         {
-            if ((value is String) && (dataType == SystemVariableDataType.RawString))
+            if ((value is String) && (dataType == SystemVariableDataType.String))
             {
                 return true;
             }

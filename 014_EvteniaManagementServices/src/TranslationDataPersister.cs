@@ -82,7 +82,7 @@ namespace Evtenia.Management.Services
             dao.Submit(translationDataDto);
 
             // Set up a marker for other management servers so they know to reload
-            translationService.ClockTicker.Tick(ClockName.TranslationDataModified);
+            translationService.ClockTicker.Tick(ClockName.Translations);
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace Evtenia.Management.Services
             dao.Submit(translationDataDto);
 
             // Set up a marker for other management servers so they know to reload
-            translationService.ClockTicker.Tick(ClockName.TranslationDataModified);
+            translationService.ClockTicker.Tick(ClockName.Translations);
         }
 
         #endregion

@@ -128,7 +128,7 @@ namespace Evtenia.Management.Services
 					continue;
 				}
 
-				foreach (var translationTable in data.TranslationTables)
+				foreach (ITranslationTable translationTable in data.TranslationTables)
 				{
 					Contract.Assert(translationTable != null);
 

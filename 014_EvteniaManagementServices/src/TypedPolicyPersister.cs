@@ -55,7 +55,7 @@ namespace Evtenia.Management.Services
 			// Deletion only flags the DTO; no row is removed here, and the audit batch is not
 			// used.
 			dto.DeletedFlag = true;
-			this.ticker.Tick(ClockName.PolicyChange);
+			this.ticker.Tick(ClockName.Policy);
 		}
 
 		/// <see cref"Evtenia.Management.DomainInfrastructure.IDomainObjectPersister.Insert"/>
@@ -70,7 +70,7 @@ namespace Evtenia.Management.Services
 			P policy = domainObject as P;
 			Contract.Assert(policy != null);
 			assembler.UpdateDataTransferObject(policy, dto);
-			this.ticker.Tick(ClockName.PolicyChange);
+			this.ticker.Tick(ClockName.Policy);
 		}
 
 		/// <see cref"Evtenia.Management.DomainInfrastructure.IDomainObjectPersister.Update"/>
@@ -104,7 +104,7 @@ namespace Evtenia.Management.Services
 			dto.ModifiedFlag = true;
 			// Every persist operation ticks the policy-change clock, after the DTO has been
 			// changed.
-			this.ticker.Tick(ClockName.PolicyChange);
+			this.ticker.Tick(ClockName.Policy);
 		}
 	}
 }

@@ -29,9 +29,14 @@ namespace Evtenia.Management.Encryption
        	FailedToReceiveAcknowledge = unchecked((int)0x80040323),
         FailedToSendComplete = unchecked((int)0x80040324),
         FailedToSendGet=unchecked((int)0x80040325),
+        TooManyConsecutiveSessionsHaveFailed = unchecked((int)0x80040326),
         /// <summary>
-        /// Highest code in the range.
+        /// The endpoint's backup held no key data.
         /// </summary>
-        TooManyConsecutiveSessionsHaveFailed = unchecked((int)0x80040326)
+        NoBackupData = unchecked((int)0x80040327),
+        /// <summary>
+        /// The endpoint sent a backup that no session asked for.
+        /// </summary>
+        UnsolicitedBackup = unchecked((int)0x80040328)
     }
 }

@@ -19,6 +19,10 @@ namespace Evtenia.Management.Nac
         AssessmentFailure = 2,
         Compliant = 3,
         PartiallyCompliant = 4,
-        NonCompliant = 5
+        NonCompliant = 5,
+        /// <summary>
+        /// The endpoint reports no NAC status: assessment is turned off.
+        /// </summary>
+        Disabled = 6
     }
 }

@@ -71,7 +71,7 @@ namespace Evtenia.Management.Services.AutoUpdate
                 commandMetaData.AddParameter("@RmsAddress", endpoint.Address);
                 commandMetaData.AddParameter("@SauVersion", version);
                 commandMetaData.AddParameter("@EndpointIdentityTag", parserAUStatus.endpoint.id);
-                var sqlConnectionContext = DatabaseSessionHolder.PersistSession.SqlConnectionContext;
+                var sqlConnectionContext = ((IPersistSessionContext)DatabaseSessionHolder.PersistSession).SqlConnectionContext;
                 var cmd = new GeneralCommand(sqlConnectionContext, commandMetaData);
                 cmd.ExecuteWithTransaction();
             }

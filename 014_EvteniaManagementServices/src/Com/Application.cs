@@ -213,6 +213,14 @@ namespace Evtenia.Management.Services.Com
             }
         }
 
+        /// <summary>
+        /// The user session of the client <see cref="IServicesCore"/> taken from the object graph.
+        /// </summary>
+        public IUserSession UserSession
+        {
+            get { return ((ClientServicesCore)ClientServices).UserSession; }
+        }
+
         public IDatabaseAccessConfiguration DatabaseAccessConfiguration
         {
             // Unlike Services and Messaging, there is no disposed check, so this still returns the

@@ -2,6 +2,7 @@ namespace Evtenia.Management.Services.Com
 {
 	using System;
     using Evtenia.Management.Utils;
+    using EventAction = Evtenia.Management.Services.EventViewer.EventAction;
 
 	/// <summary>
 	/// COM wrapper class that provides methods that
@@ -46,7 +47,7 @@ namespace Evtenia.Management.Services.Com
 		{
             // No computer lookup happens here; the caller supplies the computer id.
             Evtenia.Management.Common.Dali.IEventDto newEvent = this.notificationEventHandler.EventDao.CreateNew();
-            newEvent.EventType = (int)EventType.ControlledApplication;
+            newEvent.EventType = (int)EventType.ApplicationControl;
             newEvent.ComputerID = computerId;
 			newEvent.EventTime = eventTime;
 			newEvent.UserName = userName;

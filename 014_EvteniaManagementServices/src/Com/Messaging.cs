@@ -5,7 +5,7 @@ using Evtenia.Management.Common;
 using Spring.Objects.Factory;
 using Evtenia.Management.Services.Messaging;
 using IO = System.IO;
-using PacketType = Evtenia.Management.Common.PacketType;
+using PacketType = Evtenia.Management.Services.Com.PacketType;
 
 namespace Evtenia.Management.Services.Com
 {
@@ -48,7 +48,7 @@ namespace Evtenia.Management.Services.Com
 
             log.Debug(String.Format("Processing {0} message packets", data.Length));
 
-            MessagePacket[] packets = new MessagePacket[data.Length];
+            List<MessagePacket> packets = new List<MessagePacket>(data.Length);
 
             for (int i = 0; i < data.Length; i++)
             {
@@ -56,23 +56,21 @@ namespace Evtenia.Management.Services.Com
                 // must keep matching values.
                 Evtenia.Management.Services.Messaging.PacketType type = (Evtenia.Management.Services.Messaging.PacketType)types[i];
 
-                if (type != Evtenia.Management.Services.Messaging.PacketType.DoAction && type != Evtenia.Management.Services.Messaging.PacketType.Status)
+                if (type != Evtenia.Management.Services.Messaging.PacketType.Event && type != Evtenia.Management.Services.Messaging.PacketType.Status)
                 {
                     log.InfoFormat(String.Format("Ignoring unknown message type from {0} {1}",
                             applications[i], rmsAddresses[i]));
 
-                    // Skipped slots remain null in packets, and Dispatch still gets the whole
-                    // array, nulls included.
                     continue;
 
                 }
 
-                packets[i] = new MessagePacket(
+                packets.Add(new MessagePacket(
                     applications[i],
-                    new Evtenia.Management.Services.Messaging.Endpoint(rmsAddresses[i]),
+                    new Evtenia.Management.Endpoint(rmsAddresses[i]),
                     data[i] == null ? null : new IO.MemoryStream(data[i] as byte[]),
-                    type);
-                log.Debug(String.Format("Added Packet {0}", packets[i].ToString()));
+                    type));
+                log.Debug(String.Format("Added Packet {0}", packets[packets.Count - 1].ToString()));
             }
 
             try
@@ -157,10 +155,10 @@ namespace Evtenia.Management.Services.Com
                 switch (packet.Type)
                 {
                     case Evtenia.Management.Services.Messaging.PacketType.DoAction:
-                        types.Add(Evtenia.Management.Common.PacketType.DoAction);
+                        types.Add(PacketType.DoAction);
                         break;
                     case Evtenia.Management.Services.Messaging.PacketType.ApplyPolicy:
-                        types.Add(Evtenia.Management.Common.PacketType.ApplyPolicy);
+                        types.Add(PacketType.ApplyPolicy);
                         break;
                     // Status and any other types are not forwarded to clients; only DoAction and
                     // ApplyPolicy are sent.

@@ -13,6 +13,9 @@ using Evtenia.Management.Protocol.DynamicData;
 using Evtenia.Management.Protocol.Parser;
 using Evtenia.Management.Utils;
 
+using IApplicationCategory = Evtenia.Management.DynamicData.IApplicationCategory;
+using ITagCategory = Evtenia.Management.DynamicData.ITagCategory;
+
 namespace Evtenia.Management.Services.DynamicData
 {
     /// <summary>
@@ -168,13 +171,13 @@ namespace Evtenia.Management.Services.DynamicData
                             {
                                 affectedPolicies.Remove(nameForDefaultPolicy);
                                 m_policies.SendOutPolicies(PolicyType.DataControl,
-                                                           new StringCollection(affectedPolicies), SendMode.SendToComputers);
+                                                           new StringCollection(affectedPolicies), SendMode.IncludeDefaultPolicy);
                                 m_log.Info("Affected data control policies including default policy sent.");
                             }
                             else
                             {
                                 m_policies.SendOutPolicies(PolicyType.DataControl,
-                                                           new StringCollection(affectedPolicies), SendMode.DontSendToComputers);
+                                                           new StringCollection(affectedPolicies), SendMode.DoNotIncludeDefaultPolicy);
                                 m_log.Info("Affected data control policies excluding default policy sent.");
                             }
                         }
@@ -238,12 +241,12 @@ namespace Evtenia.Management.Services.DynamicData
                 foreach (ICustomContentCondition customContentCondition in importRuleResult.ContentConditionCollection)
                 {
                     dataControlService.ImportContentConditionToSession(customContentCondition,
-                                                                       ImportOption.OverwriteName);
+                                                                       ImportOption.Overwrite);
                 }
 
                 foreach (IRule rule in importRuleResult.RuleCollection)
                 {
-                    dataControlService.ImportRuleToSession(rule, ImportOption.OverwriteName);
+                    dataControlService.ImportRuleToSession(rule, ImportOption.Overwrite);
                 }
 
                 dataControlService.Session.Save();

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Evtenia.Management.Framework;
 using Quartz;
 using log4net;
 

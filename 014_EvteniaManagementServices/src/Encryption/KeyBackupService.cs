@@ -8,7 +8,6 @@ using System.Linq;
 
 using Quartz;
 using Quartz.Impl;
-using Quartz.Util;
 
 using log4net;
 
@@ -18,7 +17,6 @@ using Evtenia.Management.Data;
 using Evtenia.Management.Data.Encryption;
 using Evtenia.Management.Dali;
 using Evtenia.Management.Encryption;
-using Evtenia.Management.Sec;
 using Evtenia.Management.Utils;
 
 namespace Evtenia.Management.Services.Encryption
@@ -103,7 +101,7 @@ namespace Evtenia.Management.Services.Encryption
         {
             // The limit may be 0, which means every session with a nonzero total counts as over
             // the limit. Values read from the settings are clamped to the range 0 to 100.
-            var failureRetryLimit = this.ReadNumericSettingWithLimits(SystemVariableName.Encryption_KeyBackup_MaxRetriesAfterFailure, 0, EncryptionKeyBackupMaxRetriesAfterFailureMax);
+            var failureRetryLimit = this.ReadNumericSettingWithLimits(SystemVariableName.EncryptionKeyBackupMaxRetriesAfterFailure, 0, EncryptionKeyBackupMaxRetriesAfterFailureMax);
             // This is filled inside the database delegate but read after it. Errors are logged
             // only once the query has finished, and each error is logged through its own guarded
             // database operation.
@@ -114,7 +112,7 @@ namespace Evtenia.Management.Services.Encryption
                     var sql = new EncryptionKeyBackupSql(this.SqlConnectionContext);
                     // Rows with an empty address or session GUID are dropped. Neither a retry
                     // request nor an error record can be addressed without both values.
-                    var initialFailedSessions = (from row in sql.GetSessionsByState((int)KeyBackupSessionState._KeyBackupRestartOrResendRequired).AsEnumerable()
+                    var initialFailedSessions = (from row in sql.GetSessionsByState((int)KeyBackupSessionState.Failed).AsEnumerable()
                         let session = new {
                                               EndpointAddress = row.Field<string>("MessageSystemAddress"), 
                                               SessionGuid = row.Field<string>("SessionGUID"), 
@@ -156,7 +154,7 @@ namespace Evtenia.Management.Services.Encryption
             }
             // The same timestamp is not shared: each error is stamped with the UTC time at the
             // moment it is logged.
-            endpointsWithTooManyFailures.ForEach(pair => LogErrorAgainstEndpoint(pair.Key, pair.Value, DateTime.UtcNow, KeyBackupErrorCode.CC_FILE_ENCRYPTION_FAILURE_RETRY_LIMIT_EXCEEDED));
+            endpointsWithTooManyFailures.ForEach(pair => LogErrorAgainstEndpoint(pair.Key, pair.Value, DateTime.UtcNow, KeyBackupErrorCode.TooManyConsecutiveSessionsHaveFailed));
         }
 
         /// <summary>
@@ -167,7 +165,7 @@ namespace Evtenia.Management.Services.Encryption
             // The cutoff is the current UTC time minus the configured number of minutes, clamped
             // to the range 1 to 20160 (14 days). With a setting of 60 at 12:00 UTC, the cutoff is
             // 11:00 UTC.
-            var expiryTime = (DateTime.UtcNow.Subtract(new TimeSpan(0, this.ReadNumericSettingWithLimits(SystemVariableName.Encryption_KeyBackup_SessionExpiryPeriodInMinutes, EncryptionKeyBackupSessionExpiryPeriodInMinutesMin, EncryptionKeyBackupSessionExpiryPeriodInMinutesMax), 0)));
+            var expiryTime = (DateTime.UtcNow.Subtract(new TimeSpan(0, this.ReadNumericSettingWithLimits(SystemVariableName.EncryptionKeyBackupSessionExpiryPeriodInMinutes, EncryptionKeyBackupSessionExpiryPeriodInMinutesMin, EncryptionKeyBackupSessionExpiryPeriodInMinutesMax), 0)));
 
             PerformDatabaseOperation("Auto-fail incomplete key backup sessions.", delegate
                 {
@@ -382,7 +380,7 @@ namespace Evtenia.Management.Services.Encryption
             // The scheduled job gets this instance through its data map and calls back into it.
             myJobDetail.JobDataMap.Add("KeyBackupService", this);
 
-            var periodValue = ReadNumericSettingWithLimits(SystemVariableName.Encryption_KeyBackup_ScheduledJobPeriodInSeconds, EncryptionKeyBackupScheduledJobPeriodInSecondsMin, EncryptionKeyBackupScheduledJobPeriodInSecondsMax);
+            var periodValue = ReadNumericSettingWithLimits(SystemVariableName.EncryptionKeyBackupScheduledJobPeriodInSeconds, EncryptionKeyBackupScheduledJobPeriodInSecondsMin, EncryptionKeyBackupScheduledJobPeriodInSecondsMax);
 
             // The lower limit of 5 already rules out 0 after clamping.
             Contract.Assert(periodValue != 0, "period is unexpectedly 0.");
@@ -390,7 +388,7 @@ namespace Evtenia.Management.Services.Encryption
             // Create the trigger
             var secondlyTrigger = TriggerUtils.MakeSecondlyTrigger(periodValue);
 
-            var delayValue = ReadNumericSettingWithLimits(SystemVariableName.Encryption_KeyBackup_ScheduledJobStartupDelayInSeconds, EncryptionKeyBackupScheduledJobStartupDelayInSecondsMin, EncryptionKeyBackupScheduledJobStartupDelayInSecondsMax);
+            var delayValue = ReadNumericSettingWithLimits(SystemVariableName.EncryptionKeyBackupScheduledJobStartupDelayInSeconds, EncryptionKeyBackupScheduledJobStartupDelayInSecondsMin, EncryptionKeyBackupScheduledJobStartupDelayInSecondsMax);
 
             // The lower limit of 10 already rules out 0 after clamping.
             Contract.Assert(delayValue != 0, "delay is unexpectedly 0.");
@@ -481,7 +479,7 @@ namespace Evtenia.Management.Services.Encryption
                 Log.WarnFormat(CultureInfo.InvariantCulture, "The string '{0}' is not a known KeyBackupErrorCode enumeration value.", errorCode);
                 // Unknown strings map to a fixed fallback code, so an error record is still
                 // written.
-                errorCodeParsed = KeyBackupErrorCode.CC_FILE_ENCRYPTION_UNKNOWN_FAILURE;
+                errorCodeParsed = KeyBackupErrorCode.Unknown;
             }
 
             return (int)errorCodeParsed.Value;

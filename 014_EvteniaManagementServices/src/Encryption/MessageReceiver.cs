@@ -283,9 +283,9 @@ namespace Evtenia.Management.Services.Encryption
                     // The state is saved only after DoAction returns, so a failed send never
                     // leaves the session marked as ProcessingBackup.
                     m_KeyBackupService.SaveSessionState(sessionGuid, endpointAddress,
-                        KeyBackupSessionState.ProcessingBackup,
+                        KeyBackupSessionState.RequestSent,
                         messageType: KeyBackupMessageType.Get,
-                        timestamp: timestamp);
+                        messageTimestamp: timestamp);
                 }
                 catch
                 {
@@ -294,11 +294,11 @@ namespace Evtenia.Management.Services.Encryption
                         sessionGuid, endpointAddress);
 
                     m_KeyBackupService.SaveSessionState(sessionGuid, endpointAddress,
-                        KeyBackupSessionState.SessionFailed);
+                        KeyBackupSessionState.Failed);
 
                     m_KeyBackupService.LogErrorAgainstEndpoint(
                         sessionGuid, endpointAddress, DateTime.UtcNow,
-                        KeyBackupErrorCode.ServerRequestGetFailure);
+                        KeyBackupErrorCode.FailedToSendGet);
 
                     return false;
                 }
@@ -347,9 +347,9 @@ namespace Evtenia.Management.Services.Encryption
                     SendDoActionMessage(endpointData);
 
                     m_KeyBackupService.SaveSessionState(sessionGuid, endpointAddress,
-                        KeyBackupSessionState.ProcessingKeyUpload,
+                        KeyBackupSessionState.AcknowledgeSent,
                         messageType: KeyBackupMessageType.Acknowledge,
-                        timestamp: timestamp);
+                        messageTimestamp: timestamp);
                 }
                 catch
                 {
@@ -358,11 +358,11 @@ namespace Evtenia.Management.Services.Encryption
                         sessionGuid, endpointAddress);
 
                     m_KeyBackupService.SaveSessionState(sessionGuid, endpointAddress,
-                        KeyBackupSessionState.SessionFailed);
+                        KeyBackupSessionState.Failed);
 
                     m_KeyBackupService.LogErrorAgainstEndpoint(
                         sessionGuid, endpointAddress, DateTime.UtcNow,
-                        KeyBackupErrorCode.ServerSendAcknowledgeFailure);
+                        KeyBackupErrorCode.FailedToSendAcknowledge);
 
                     return false;
                 }
@@ -665,7 +665,7 @@ namespace Evtenia.Management.Services.Encryption
 
                 m_KeyBackupService.SaveSessionState(
                     sessionGuid, endpointAddress,
-                    KeyBackupSessionState.SessionFailed,
+                    KeyBackupSessionState.Failed,
                     KeyBackupMessageType.Backup,
                     timestamp);
 
@@ -688,7 +688,7 @@ namespace Evtenia.Management.Services.Encryption
                 // was unsolicited.
                 m_KeyBackupService.SaveSessionState(
                     sessionGuid, endpointAddress,
-                    KeyBackupSessionState.SessionFailed);
+                    KeyBackupSessionState.Failed);
 
                 m_KeyBackupService.LogErrorAgainstEndpoint(
                     sessionGuid, endpointAddress, DateTime.UtcNow,
@@ -711,7 +711,7 @@ namespace Evtenia.Management.Services.Encryption
             // Close this session.
             int result = m_KeyBackupService.SaveSessionState(
                 sessionGuid, endpointAddress,
-                KeyBackupSessionState.KeyUploadedToServer,
+                KeyBackupSessionState.Completed,
                 KeyBackupMessageType.Complete,
                 timestamp);
 
@@ -769,7 +769,7 @@ namespace Evtenia.Management.Services.Encryption
             // Close the session (setting the state to error)
             m_KeyBackupService.SaveSessionState(
                 sessionGuid, endpointAddress,
-                KeyBackupSessionState.SessionFailed,
+                KeyBackupSessionState.Failed,
                 KeyBackupMessageType.Fail,
                 timestamp);
 

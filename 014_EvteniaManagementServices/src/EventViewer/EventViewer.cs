@@ -49,21 +49,21 @@ namespace Evtenia.Management.Services.EventViewer
         {
             switch (EventType)
             {
-                case EventType.ApplicationControlEvent:
+                case EventType.ApplicationControl:
                     return EventFieldsApplicationControl();
-                case EventType.DataControlEvent:
+                case EventType.DataControl:
                     return EventFieldsDataControl();
-                case EventType.DeviceControlEvent:
+                case EventType.DeviceControl:
                     return EventFieldsDeviceControl();
-                case EventType.FirewallEvent:
+                case EventType.Firewall:
                     return EventFieldsFirewall();
-                case EventType.WebFilteringEvent:
+                case EventType.WebFiltering:
                     //caller shouldn't call this. GetFieldsForComputerDetails to get
                     //the corresponding fields
                     return new EventField[0];
-                case EventType.TamperProtectionEvent:
+                case EventType.TamperProtection:
                     return EventFieldsTamperProtection();
-                case EventType.EventTypeUnknown:
+                case EventType.Unknown:
                     return new EventField[0];
                 default:
                     return new EventField[0];
@@ -74,19 +74,19 @@ namespace Evtenia.Management.Services.EventViewer
         {
             switch (EventType)
             {
-                case EventType.ApplicationControlEvent:
+                case EventType.ApplicationControl:
                     return EventFieldsApplicationControl();
-                case EventType.DataControlEvent:
+                case EventType.DataControl:
                     return EventFieldsDataControl();
-                case EventType.DeviceControlEvent:
+                case EventType.DeviceControl:
                     return EventFieldsDeviceControl();
-                case EventType.TamperProtectionEvent:
+                case EventType.TamperProtection:
                     return EventFieldsTamperProtection();
-                case EventType.FirewallEvent:
+                case EventType.Firewall:
                     return EventFieldsFirewallForComputerDetails();
-                case EventType.WebFilteringEvent:
+                case EventType.WebFiltering:
                     return EventFieldsWebFilteringForComtputerDetails();
-                case EventType.EventTypeUnknown:
+                case EventType.Unknown:
                     return new EventField[0];
                 default:
                     return new EventField[0];
@@ -240,7 +240,7 @@ namespace Evtenia.Management.Services.EventViewer
 
                 if (modeArg == Mode.ReturnAll)
                 {
-                    if (EventType == EventType.FirewallEvent)
+                    if (EventType == EventType.Firewall)
                     {
                         getEventListDetailsStringArray = eventDao.FetchFilteredEventData(EventType, eventFilter);
                         return (uint)getEventListDetailsStringArray.GetLength(0);
@@ -283,7 +283,7 @@ namespace Evtenia.Management.Services.EventViewer
             {
                 int total;
 
-                if (mode == Mode.ReturnAll && EventType == EventType.FirewallEvent)
+                if (mode == Mode.ReturnAll && EventType == EventType.Firewall)
                 {
                     total = getEventListDetailsStringArray.GetLength(0);
                 }
@@ -310,7 +310,7 @@ namespace Evtenia.Management.Services.EventViewer
                     return new String[0, 0];
                 }
 
-                if (mode == Mode.ReturnAll && EventType == EventType.FirewallEvent)
+                if (mode == Mode.ReturnAll && EventType == EventType.Firewall)
                 {
                     int columnLength = getEventListDetailsStringArray.GetLength(1);
                     String[,] details = new String[numberToReturn, columnLength];

@@ -5,7 +5,6 @@ using System.IO;
 
 using log4net;
 
-using Evtenia.Management.ServerAdmin;
 using Evtenia.Management.Data;
 using Evtenia.Management.Data.DataControl;
 using Evtenia.Management.DataControl;

@@ -78,7 +78,7 @@ namespace Evtenia.Management.Services.Nac
         {
             Contract.Requires(assessmentString != null);
 
-            AssessmentResult result = AssessmentResult.Error;
+            AssessmentResult result = AssessmentResult.AssessmentFailure;
 
             try
             {
@@ -89,7 +89,7 @@ namespace Evtenia.Management.Services.Nac
                 // stored as Error instead.
                 if (result == AssessmentResult.Disabled)
                 {
-                    result = AssessmentResult.Error;
+                    result = AssessmentResult.AssessmentFailure;
                 }
             }
             catch (ArgumentException)
@@ -113,7 +113,7 @@ namespace Evtenia.Management.Services.Nac
             metadata.AddParameter("@NacVersion", version);
             metadata.AddParameter("@NacAssessmentResult", (int)result);
 
-            ISqlConnectionContext sqlConnectionContext = DatabaseSessionHolder.PersistSession.SqlConnectionContext;
+            ISqlConnectionContext sqlConnectionContext = ((IPersistSessionContext)DatabaseSessionHolder.PersistSession).SqlConnectionContext;
             GeneralCommand statusAddCommand = new GeneralCommand(sqlConnectionContext, metadata);
             // Runs in its own transaction, once per status.
             statusAddCommand.ExecuteWithTransaction();

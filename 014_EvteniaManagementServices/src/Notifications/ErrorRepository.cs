@@ -27,7 +27,7 @@ namespace Evtenia.Management.Services.Notifications
 			this.uow = uow;
 			
 			// Create DAO with session from unit of work and register new type persister.
-			var daoObjectCreator = new Evtenia.Management.Data.Common.Dali.DaoObjectCreator((Evtenia.Management.Data.IDatabaseSession) this.uow.DatabaseSessionHolder.PersistSession);
+			var daoObjectCreator = new Evtenia.Management.Data.Common.Dali.DaoObjectCreator(this.uow.DatabaseSessionHolder.PersistSession);
 			// The DAO shares the unit of work's database session, so reads here see the same
 			// connection and transaction as the flush.
 			this.dao = daoObjectCreator.Create(typeof(IErrorDao)) as IErrorDao;

@@ -73,7 +73,7 @@ namespace Evtenia.Management.Services.Notifications
 			Contract.Assert(databaseSessionHolder != null);
 			// The DAO is built from the session holder's persist session, so this service shares
 			// the surrounding application's database session.
-			var daoObjectCreator = new Evtenia.Management.Data.Common.Dali.DaoObjectCreator((Evtenia.Management.Data.IDatabaseSession) databaseSessionHolder.PersistSession);
+			var daoObjectCreator = new Evtenia.Management.Data.Common.Dali.DaoObjectCreator(databaseSessionHolder.PersistSession);
 			dao = daoObjectCreator.Create(typeof(IErrorDao)) as IErrorDao;
 			Contract.Assert(dao != null);
 		}

@@ -7,7 +7,6 @@ using System.Text;
 using log4net;
 
 using Evtenia.Management.Data;
-using Evtenia.Management.Messaging;
 using Evtenia.Management.Patch;
 using Evtenia.Management.Protocol;
 using Evtenia.Management.Protocol.Patch;
@@ -61,7 +60,7 @@ namespace Evtenia.Management.Services.Patch
 				if (PersistPatchStatus(endpoint.Address, endpointStatus, patchStatus))
 				{
 					// Tick clocks
-					this.ClockTicker.Tick(ClockName.PatchErrors);
+					this.ClockTicker.Tick(ClockName.Errors);
 					log.Debug("Ticked the Patch errors clock for " + endpoint.Address);
 				}
 			}

@@ -31,7 +31,7 @@ namespace Evtenia.Management.Services.Patch
             // read and write. Schema includes are resolved from embedded resources, not from
             // files.
             System.Xml.Schema.XmlSchemaSet schemaSet = new System.Xml.Schema.XmlSchemaSet();
-            schemaSet.XmlResolver = new XmlResourceResolver(XmlResourceType.EmbeddedResource);
+            schemaSet.XmlResolver = new XmlResourceResolver(XmlResourceType.Schema);
             schemaSet.Add(XmlResources.Schemas.PatchManagement);
             schemaSet.Compile();
 

@@ -4,9 +4,9 @@ using System.Data.SqlClient;
 using log4net;
 using Evtenia.Management.Data;
 using Evtenia.Management.Protocol;
-using Evtenia.Management.Protocol.Uploads;
 using Evtenia.Management.Protocol.WebControl;
 using Evtenia.Management.Services.Messaging;
+using StatusParser = Evtenia.Management.Protocol.WebControl.StatusParser;
 
 namespace Evtenia.Management.Services.WebControl
 {
@@ -27,9 +27,9 @@ namespace Evtenia.Management.Services.WebControl
 
 			// The decoders turn numeric codes from the endpoint into the values the stored
 			// procedure stores.
-			decodeAction =     decoders[Enumerations.Action];
-			decodeReason =     decoders[Enumerations.Reason];
-			decodeSubtype =    decoders[Enumerations.SubtypeWebControl];
+			decodeAction =     decoders[Enumerations.WebControlEventAction];
+			decodeReason =     decoders[Enumerations.WebControlEventReason];
+			decodeSubtype =    decoders[Enumerations.WebControlEventSubtype];
 		}
 
 		/// <see cref="MessageReceiverBase.EventReceived"/>
