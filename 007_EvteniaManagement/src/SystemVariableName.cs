@@ -3,14 +3,12 @@ using System;
 namespace Evtenia.Management
 {
     /// <summary>
-    /// Several names share a value: FeedbackUrl and IsSmallBusinessInstallation are both 0, so a
-    /// cast from int yields whichever name the runtime picks and the two cannot be told apart by
-    /// value.
+    /// The names of the system variables.
     /// </summary>
     public enum SystemVariableName : int
     {
         // Miscellaneous Group
-        FeedbackUrl                                            = 0,
+        FeedbackUrl                                            = 26,
 
         // System Variables Group
 

@@ -6,7 +6,7 @@ namespace Evtenia.Management.Services
     /// <summary>
     /// Singleton for access to the default <see cref="IEmailAlertSender"/> implementation.
     /// </summary>
-    internal sealed class EmailAlertSender : IEmailAlertSenderProxy
+    internal sealed class EmailAlertSender : IEmailAlertSenderProxy, IEmailAlertSender
     {
         #region IEmailAlertSenderProxy Members
 

@@ -267,11 +267,11 @@ namespace Evtenia.Management.Services
 
                     try
                     {
-                        // A missing SyncSettings value makes GetValueKind throw IOException, which
-                        // the catch below treats as "no sync settings". Other exceptions pass
-                        // through.
+                        // A missing SyncSettings value makes GetValueKind throw IOException (or, under
+                        // Mono, answer Unknown), which counts as "no sync settings". Other
+                        // exceptions pass through.
                         RegistryValueKind valueKind = eemKey.GetValueKind(SyncSettingsValueName);
-                        if (valueKind != RegistryValueKind.Binary)
+                        if (valueKind != RegistryValueKind.Binary && valueKind != RegistryValueKind.Unknown)
                         {
                             Console.WriteLine("The secret store registry value {0}\\{1} must be of type REG_BINARY.", eemKey.ToString(), SyncSettingsValueName);
                             throw new InvalidOperationException("The secret store is corrupt.");

@@ -63,7 +63,7 @@ namespace Evtenia.Management.Services
 
             if (variable.IsReadOnly)
             {
-                throw new System.Data.ReadOnlyException(System.String.Format(CultureInfo.InvariantCulture, 
+                throw new ReadOnlyException(System.String.Format(CultureInfo.InvariantCulture, 
                     "The system variable '{0}' is read only.", variable.Name.ToString()));
             }
 

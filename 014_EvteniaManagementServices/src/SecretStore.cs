@@ -237,11 +237,10 @@ namespace Evtenia.Management.Services
 
             using ( var memoryStream = new MemoryStream() )
             {
-                // The writers are never flushed or disposed before the stream is read, so the
-                // buffer may not hold everything the serializer wrote.
                 var streamWriter = new StreamWriter( memoryStream, Encoding.UTF8 );
                 var writer = XmlWriter.Create( streamWriter, settings );
                 serializer.Serialize( writer, node );
+                writer.Flush();
 
                 memoryStream.Seek( 0, SeekOrigin.Begin );
                 var buffer = new byte[memoryStream.Length];
@@ -291,7 +290,7 @@ namespace Evtenia.Management.Services
         /// </summary>
         private static readonly string backupFolder = Path.Combine(
             Environment.GetFolderPath( Environment.SpecialFolder.CommonApplicationData ),
-            @"Evtenia\ManagementServer\Backup" );
+            Path.Combine( "Evtenia", "ManagementServer", "Backup" ) );
 
         /// <summary>
         /// One lock is shared by every instance and subclass, so transforms and edits never

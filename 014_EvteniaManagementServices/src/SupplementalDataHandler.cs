@@ -56,7 +56,7 @@ namespace Evtenia.Management.Services
             if(fileManifests.TryGetValue(relativePath.ToLower(CultureInfo.InvariantCulture), out timeStr))
             {
                 DateTime timeStamp;
-                if(DateTime.TryParse(timeStr, out timeStamp))
+                if(DateTime.TryParse(timeStr, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out timeStamp))
                 {
                     // make sure to return back timestamp in UTC
                     return timeStamp.ToUniversalTime();
@@ -73,11 +73,11 @@ namespace Evtenia.Management.Services
         /// <param name="fileInfo">Passed in FileInfo provides the absolute and relative paths</param>
         public void UpdateStoredWriteTime(FileInfo fileInfo)
         {
-            // The value is stored as text in UTC, using the current culture's default DateTime
-            // format. StoredWriteTime parses it back with TryParse.
+            // The value is stored as text in UTC, in the round-trip format, so StoredWriteTime
+            // parses back exactly the time written.
             fileManifests.SetAt(
                 fileInfo.Name.ToLower(CultureInfo.InvariantCulture), 
-                fileInfo.LastWriteTime.ToUniversalTime().ToString()); // make sure to store timestamp in UTC
+                fileInfo.LastWriteTime.ToUniversalTime().ToString("o", CultureInfo.InvariantCulture)); // make sure to store timestamp in UTC
         }
 
         /// <summary>

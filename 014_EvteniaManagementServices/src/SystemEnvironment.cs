@@ -40,10 +40,10 @@ namespace Evtenia.Management.Services
             systemVariables.Add(
                 new SystemVariable(
                     SystemVariableName.FeedbackUrl, 
-                    SystemVariableDataType.Flag, 
+                    SystemVariableDataType.String, 
                     true,                           // non read only = configurable
                     SystemVariableName.FeedbackUrl.ToString(),
-                    false));
+                    string.Empty));
 
             systemVariables.Add(
                 new SystemVariable(
@@ -110,7 +110,7 @@ namespace Evtenia.Management.Services
                     SystemVariableDataType.Flag,
                     true, // non read only = configurable
                     SystemVariableName.EnableMigration.ToString(),
-                    false));
+                    0));
             systemVariables.Add(
                 new SystemVariable(
                     SystemVariableName.SubscriptionShortTagPrefix,
@@ -132,7 +132,7 @@ namespace Evtenia.Management.Services
                     SystemVariableDataType.Flag,
                     true, // non read only = configurable
                     SystemVariableName.AcceptCurrencyDataOnlyFromAuthoritativeServer.ToString(),
-                    false));
+                    0));
 
             systemVariables.Add(
             new SystemVariable(
@@ -194,12 +194,12 @@ namespace Evtenia.Management.Services
                 };
 
             // The base variable is looked up now, so this entry must be added after the one it
-            // depends on.
+            // depends on. It reads the base variable's stored string, so it shares its key and type.
             systemVariables.Add(
         new DerivedSystemVariable(
-            SystemVariableName.FeedbackUrl, 
-            SystemVariableDataType.Flag,
-            "IsSmallBusinessInstallation", // value
+            SystemVariableName.IsSmallBusinessInstallation, 
+            SystemVariableDataType.String,
+            SystemVariableName.FeedbackUrl.ToString(), // value
             0, // defaultValue
             GetVariable(SystemVariableName.FeedbackUrl.ToString()), // baseVariable
                     isSmallBusinessInstallationConverter)); // converter to use with baseVariable
@@ -625,7 +625,11 @@ namespace Evtenia.Management.Services
             }            
 
             // If the value returned from store is null, set the value to be the default value.
-            variable.Value = variable.Value ?? variable.DefaultValue;
+            // Only then: a derived variable's Value is its converted value, not the stored one.
+            if (variable.Value == null)
+            {
+                variable.Value = variable.DefaultValue;
+            }
             variable.LastRefreshedTime = DateTime.UtcNow;
         }
                 

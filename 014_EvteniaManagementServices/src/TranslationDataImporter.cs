@@ -209,7 +209,7 @@ namespace Evtenia.Management.Services
                 Contract.Assert(!string.IsNullOrEmpty(fileName));
                 // Registers the same names under the MSDC folder; changes there overwrite the
                 // database entry.
-                SupplementalDataHandler.RegisterInterestInFile(@"MSDC\" + fileName, HandleTranslationDataFileChange);
+                SupplementalDataHandler.RegisterInterestInFile("MSDC/" + fileName, HandleTranslationDataFileChange);
             }
         }
 

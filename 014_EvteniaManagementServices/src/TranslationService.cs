@@ -328,11 +328,9 @@ namespace Evtenia.Management.Services
 				log.InfoFormat("Switching culture from {0} to {1}.", this.CultureName, cultureName);
 			}
 
-			// Cleared outside the lock, so a reader that takes no lock could see null until
-			// InitializeForCulture finishes; if that throws, the field stays null.
-			translationTable = null;
 			lock (locker)
 			{
+				translationTable = null;
 				InitializeForCulture(cultureName);
 			}
 			Contract.Ensures(translationTable != null);

@@ -64,7 +64,7 @@ namespace Evtenia.Management.Services.ThreatData
 		{
 			Contract.Assert(SupplementalDataHandler != null);
 
-			SupplementalDataHandler.RegisterInterestInFile(@"MSDC\vvf.xml", FileChangedHandler);
+			SupplementalDataHandler.RegisterInterestInFile("MSDC/vvf.xml", FileChangedHandler);
 		}
 
 		void FileChangedHandler(FileInfo fileInfo, Stream fileStream)
