@@ -12,7 +12,9 @@ fi
 dotnet build Evtenia.slnx -c Release
 
 log=$(mktemp)
-trap 'rm -f "$log"' EXIT
+# Mono keeps the registry in files: the tests' HKLM lives in a scratch folder.
+export MONO_REGISTRY_PATH=$(mktemp -d)
+trap 'rm -rf "$log" "$MONO_REGISTRY_PATH"' EXIT
 status=0
 scripts/database.sh run dotnet test tests/Evtenia.Tests.csproj -c Release --no-build | tee "$log" || status=$?
 # The test runner's summary as a plain closing line.

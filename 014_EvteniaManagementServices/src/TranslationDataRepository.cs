@@ -175,8 +175,8 @@ namespace Evtenia.Management.Services
 
             try
             {
-                translationDataDto = dao.GetByName(@"TranslationData/" + name);
-                Contract.Assert(translationDataDto != null);
+                // GetByName would give a blank entry for a missing name; TryGetByName gives null.
+                dao.TryGetByName(@"TranslationData/" + name, out translationDataDto);
             }
             catch (Evtenia.Management.Dali.ObjectNotFoundException)
             {

@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Evtenia.Management;
+using Evtenia.Management.Common;
+using Evtenia.Management.Security;
+using Evtenia.Management.Services;
+using Evtenia.Management.Services.Com;
+using Evtenia.Management.ThreatData;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Evtenia.Tests
+{
+    /// <summary>
+    /// The management layer's Application as the host creates it, on a scratch registry (MONO_REGISTRY_PATH, unless
+    /// the caller set one, holding the Management Tools key that the installer creates) and the database of
+    /// scripts/database.sh.
+    /// </summary>
+    public sealed class EnvironmentFixture : IDisposable
+    {
+        /// <summary>
+        /// The key that RegistryUtils opens: a 64-bit process names the Wow6432Node path itself.
+        /// </summary>
+        internal static readonly string ManagementToolsKey =
+            @"SOFTWARE\" + (IntPtr.Size == 4 ? string.Empty : @"Wow6432Node\") + @"Evtenia\EE\Management Tools";
+
+        public EnvironmentFixture()
+        {
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH")))
+            {
+                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH",
+                    Path.Combine(Path.GetTempPath(), "evtenia-registry-" + Guid.NewGuid().ToString("N")));
+            }
+            Registry.LocalMachine.CreateSubKey(ManagementToolsKey).Close();
+
+            Application = new Application();
+            Application.DatabaseAccessConfiguration.Connection = Environment.GetEnvironmentVariable("EVTENIA_CONNECTION_STRING");
+        }
+
+        public Application Application { get; private set; }
+
+        public T Service<T>(string name)
+        {
+            return (T)Application.Services.GetService(name);
+        }
+
+        public void Dispose()
+        {
+            Application.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The tests that share the Application run alone, so no other test class sees its context disposed.
+    /// </summary>
+    [CollectionDefinition("Environment", DisableParallelization = true)]
+    public sealed class EnvironmentCollection : ICollectionFixture<EnvironmentFixture>
+    {
+    }
+
+    /// <summary>
+    /// Translations, the settings registry, system variables, the secret store and supplemental data, each taken
+    /// from the Application's services by its name in Objects.xml.
+    /// </summary>
+    [Collection("Environment")]
+    public class EnvironmentTests
+    {
+        private readonly EnvironmentFixture fixture;
+
+        public EnvironmentTests(EnvironmentFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void TranslationIsLookedUpInTwoCulturesAndAfterSwitchCulture()
+        {
+            var translations = fixture.Service<ITranslationService>("TranslationService");
+
+            // The seed data (SddmExceptions.xml, SupplementalTranslationData.xml) is imported on first use.
+            translations.Initialize("de");
+            Assert.Equal("Standardabonnement", translations.Translate("DefaultSubscriptionPolicyName", "Other", null));
+            Assert.True(translations.SupportedCultures.Contains("en"));
+
+            translations.SwitchCulture("en");
+            Assert.Equal("en", translations.CultureName);
+            Assert.Equal("Default subscription", translations.Translate("DefaultSubscriptionPolicyName", "Other", null));
+
+            // A "short" text that is missing falls back to the "none" one, and its insert is filled in.
+            var reboot = new TranslatableEntity("RebootRequired", "SUMStatus");
+            reboot.Inserts.Add("ServerName", "server-1");
+            Assert.Equal("The server server-1 must be restarted to finish installing updates.", translations.Render(reboot, "short"));
+        }
+
+        [Fact]
+        public void SettingsEntryIsCreatedChangedAndReadBack()
+        {
+            var settings = fixture.Service<ISettingsRegistryService>("SettingsRegistryService");
+            string name = "Test" + Guid.NewGuid().ToString("N");
+
+            // GetByName creates the missing entry.
+            InUnitOfWork(settings, uow => settings.CreateSettingsRegistryRepository(uow).GetByName(name).Dictionary.Add("Colour", "red"));
+            InUnitOfWork(settings, uow =>
+            {
+                var entry = settings.CreateSettingsRegistryRepository(uow).GetByName(name);
+                Assert.Equal("red", entry.Dictionary.ItemAt("Colour"));
+                entry.Dictionary.SetAt("Colour", "blue");
+            });
+            InUnitOfWork(settings, uow => Assert.Equal("blue", settings.CreateSettingsRegistryRepository(uow).GetByName(name).Dictionary.ItemAt("Colour")));
+        }
+
+        private static void InUnitOfWork(ISettingsRegistryService settings, Action<Evtenia.Management.DomainInfrastructure.IUnitOfWork> work)
+        {
+            var uow = settings.CreateUnitOfWork();
+            work(uow);
+            uow.Commit();
+        }
+
+        [Fact]
+        public void SystemVariablesOfEachKindAreSetAndReadBackAndAReadOnlyOneIsRefused()
+        {
+            var environment = fixture.Service<ISystemEnvironment>("SystemEnvironment");
+
+            environment.SetStringValue("AuthoritativeServer", "server-1");
+            Assert.Equal("server-1", environment.GetStringValue("AuthoritativeServer"));
+
+            int number;
+            Assert.True(environment.TrySetNumericValue("MigrationInProgress", 2));
+            Assert.True(environment.TryGetNumericValue("MigrationInProgress", out number));
+            Assert.Equal(2, number);
+
+            // An absent flag reads as its default.
+            Assert.False(environment.GetBoolValue("AcceptCurrencyDataOnlyFromAuthoritativeServer"));
+
+            // Configurable variables are set in the registry by the administrator; the server refuses to write them.
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(EnvironmentFixture.ManagementToolsKey, true))
+            {
+                key.SetValue("EnableMigration", 1, RegistryValueKind.DWord);
+                key.SetValue("FeedbackUrl", "https://feedback.example/scc/", RegistryValueKind.String);
+            }
+            Assert.True(environment.GetBoolValue("EnableMigration"));
+            Assert.True(environment.IsReadOnly("EnableMigration"));
+            Assert.False(environment.TrySetBoolValue("EnableMigration", false));
+            Assert.True(environment.GetBoolValue("EnableMigration"));
+
+            // IsSmallBusinessInstallation is derived from the feedback URL.
+            Assert.True(environment.GetBoolValue("IsSmallBusinessInstallation"));
+        }
+
+        [Fact]
+        public void SecretIsAddedRetrievedExportedRemovedImportedAndRendered()
+        {
+            var store = fixture.Service<ISecretStore>("SecretStore");
+            var exporter = fixture.Service<ISecretStoreExporter>("SecretStoreExporter");
+            var renderer = fixture.Service<ISecretRenderer>("SecretRenderer");
+
+            string ticket = store.AddSecret(Convert.ToBase64String(Encoding.UTF8.GetBytes("p@ss<word>")), false);
+            Assert.Equal("p@ss<word>", store.RetrieveSecret(ticket));
+
+            // The backup folder is the installer's to create.
+            string backupFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+                                               "Evtenia", "ManagementServer", "Backup");
+            Directory.CreateDirectory(backupFolder);
+            string fileName = "secrets-" + Guid.NewGuid().ToString("N") + ".xml";
+            try
+            {
+                exporter.Export(fileName);
+                store.RemoveSecret(ticket);
+                Assert.Equal(string.Empty, store.RetrieveSecret(ticket));
+
+                exporter.Import(fileName);
+                Assert.Equal("p@ss<word>", store.RetrieveSecret(ticket));
+            }
+            finally
+            {
+                File.Delete(Path.Combine(backupFolder, fileName));
+            }
+
+            Assert.Equal("<password>p@ss&lt;word&gt;</password>", renderer.TransformXml("<password>" + ticket + "</password>"));
+            string temporary = fixture.Service<ISecretCollector>("SecretCollector")
+                .AddTemporarySecret(Convert.ToBase64String(Encoding.UTF8.GetBytes("for now")), false);
+            Assert.Equal("p@ss<word> for now", renderer.Transform(ticket + " " + temporary));
+        }
+
+        private sealed class RecordingImporter : IThreatDataImporter
+        {
+            public readonly List<byte[]> Imported = new List<byte[]>();
+
+            public void Import(byte[] threatDataArg)
+            {
+                Imported.Add(threatDataArg);
+            }
+        }
+
+        [Fact]
+        public void SupplementalFileChangeFiresItsCallbackOnceAndThreatDataReachesItsImporter()
+        {
+            var handler = fixture.Service<ISupplementalDataHandler>("SupplementalDataHandler");
+            var importer = new RecordingImporter();
+            fixture.Service<IThreatDataService>("ThreatDataService").ThreatDataImporter = importer;
+
+            string root = Path.Combine(Path.GetTempPath(), "evtenia-update-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "MSDC"));
+            string fileName = "test-" + Guid.NewGuid().ToString("N") + ".xml";
+            string file = Path.Combine(root, "MSDC", fileName);
+            int calls = 0;
+            handler.RegisterInterestInFile("MSDC/" + fileName, (info, data) => calls++);
+            try
+            {
+                File.WriteAllText(file, "one");
+                File.WriteAllBytes(Path.Combine(root, "MSDC", "vvf.xml"), new byte[] { 1, 2, 3 });
+                DateTime update = DateTime.UtcNow;
+                handler.HandleSupplementalDataUpdate(root, update);
+                // A later update that leaves the files as they were fires nothing.
+                handler.HandleSupplementalDataUpdate(root, update.AddMinutes(1));
+                Assert.Equal(1, calls);
+                Assert.Equal(new[] { new byte[] { 1, 2, 3 } }, importer.Imported);
+
+                File.WriteAllText(file, "two");
+                File.SetLastWriteTimeUtc(file, update.AddMinutes(2));
+                handler.HandleSupplementalDataUpdate(root, update.AddMinutes(3));
+                Assert.Equal(2, calls);
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+    }
+}
