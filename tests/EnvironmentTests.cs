@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Evtenia.Management;
 using Evtenia.Management.Common;
 using Evtenia.Management.Security;
@@ -92,6 +94,52 @@ namespace Evtenia.Tests
             var reboot = new TranslatableEntity("RebootRequired", "SUMStatus");
             reboot.Inserts.Add("ServerName", "server-1");
             Assert.Equal("The server server-1 must be restarted to finish installing updates.", translations.Render(reboot, "short"));
+
+            // The default culture is the current one, without its region when only its language is there, and the
+            // fallback culture when the current one is the invariant culture (Mono's under the C locale).
+            CultureInfo current = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                translations.InitializeDefault();
+                Assert.Equal("de", translations.CultureName);
+                Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+                translations.InitializeDefault();
+                Assert.Equal("en", translations.CultureName);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = current;
+            }
+        }
+
+        [Fact]
+        public void ChangedTranslationFileReplacesTheStoredTranslations()
+        {
+            var translations = fixture.Service<ITranslationService>("TranslationService");
+            string seed;
+            using (var reader = new StreamReader(typeof(TranslationData).Assembly.GetManifestResourceStream(
+                       "Evtenia.Management.Common.SupplementalTranslationData.xml")))
+            {
+                seed = reader.ReadToEnd();
+            }
+
+            string root = Path.Combine(Path.GetTempPath(), "evtenia-update-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "MSDC"));
+            try
+            {
+                File.WriteAllText(Path.Combine(root, "MSDC", "SupplementalTranslationData.xml"), seed.Replace("</Translations>",
+                    "<trans name=\"Added\" group=\"Other\" type=\"none\" lang=\"en\">Added later</trans></Translations>"));
+                fixture.Service<ISupplementalDataHandler>("SupplementalDataHandler").HandleSupplementalDataUpdate(root, DateTime.UtcNow.AddDays(-1));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+
+            translations.SwitchCulture("en");
+            Assert.Equal("Added later", translations.Translate("Added", "Other", null));
+            Assert.Equal("Default subscription", translations.Translate("DefaultSubscriptionPolicyName", "Other", null));
         }
 
         [Fact]

@@ -409,6 +409,12 @@ namespace Evtenia.Management.Services
 					// result is not checked again against SupportedCultures.
 					returnValue = returnValue.Split(new char[] { '-' })[0];
 				}
+				// The invariant culture (Mono's under the C locale) has no tag: the fallback culture
+				// of InitializeForCulture stands in.
+				if (returnValue.Length == 0)
+				{
+					returnValue = "en";
+				}
 				Contract.Ensures(!string.IsNullOrEmpty(returnValue));
 				return returnValue;
 			}
