@@ -61,7 +61,7 @@ namespace Evtenia.Management.DataControl
             IContentConditionDao contentConditionDao)
             : base(dynamicData)
         {
-            // Creates a new database row, so the state starts as DIRTY and the row is saved when
+            // Creates a new database row, so the state starts as InUseDirty and the row is saved when
             // the session commits.
             m_session = session;
             m_dbContentCondition = contentConditionDao.CreateContentCondition();
@@ -85,7 +85,7 @@ namespace Evtenia.Management.DataControl
         {
             m_session = session;
             SetFromDatabaseObject(dbContentCondition);
-            // Loading from storage is not a user change, so the state is forced back to CLEAN
+            // Loading from storage is not a user change, so the state is forced back to InUse
             // after SetFromXml has dirtied it.
             Clean();
 
@@ -197,7 +197,7 @@ namespace Evtenia.Management.DataControl
             get 
             {
                 // Also true when the database object carries its own deleted or modified flag,
-                // even if this proxy is CLEAN.
+                // even if this proxy is InUse.
                 return Dirty || m_state == PersistentObjectState.Deleted || m_dbContentCondition.DeletedFlag
                     || m_dbContentCondition.ModifiedFlag;
             }
@@ -205,7 +205,7 @@ namespace Evtenia.Management.DataControl
 
         public void ForceModified()
         {
-            // Moves only from CLEAN to DIRTY; the JUST_* states are left unchanged.
+            // Moves only from InUse to InUseDirty; the other states are left unchanged.
             if (m_state == PersistentObjectState.InUse)
             {
                 m_state = PersistentObjectState.InUseDirty;
@@ -239,7 +239,7 @@ namespace Evtenia.Management.DataControl
         /// </summary>
         public void UpdateDatabaseObject(AuditEventBatch auditEventBatch = null)
         {
-            // Saves only when DIRTY. After the write the state is set back to CLEAN, and the
+            // Saves only when InUseDirty. After the write the state is set back to InUse, and the
             // ModifiedFlag then makes Modified true until commit.
             if (Dirty)
             {

@@ -203,7 +203,7 @@ namespace ExpressionCheckerLib
                 }
             }
 
-            if (operandExpected)
+            if (operandExpected && (brackets.Count == 0 || operatorAt > brackets.Peek() || negated))
                 return new Result(ESyntaxError.IncompleteExpression, s.Length);
             if (brackets.Count > 0)
                 return new Result(ESyntaxError.UnmatchedLeftBracket, brackets.Peek());

@@ -1,0 +1,32 @@
+using Evtenia.Management.DataControl;
+using ExpressionCheckerLib;
+using Xunit;
+
+namespace Evtenia.Tests
+{
+    /// <summary>
+    /// Data control (010): expressions of a custom content condition checked as they are set.
+    /// </summary>
+    public class DataControlTests
+    {
+        [Theory]
+        [InlineData(false, "confidential & (\"top secret\" | secr*) & !public", ExpressionCheckResult.Ok, -1)]
+        [InlineData(true, @"\d{3}-\d{4}", ExpressionCheckResult.Ok, -1)]
+        [InlineData(false, "(secret & confidential", ExpressionCheckResult.UnmatchedLeftBracket, 0)]
+        [InlineData(false, "secret) | public", ExpressionCheckResult.UnmatchedRightBracket, 6)]
+        [InlineData(false, "", ExpressionCheckResult.EmptyExpression, 0)]
+        [InlineData(true, "ab[c", ExpressionCheckResult.InvalidRegex, 2)]
+        public void SetExpressionGivesTheCheckersResultAndKeepsTheText(bool regex, string text, ExpressionCheckResult expected, int expectedOffset)
+        {
+            // What ContentConditionService.CreateRegexExpression / CreateSimpleExpression hand out, with the checker
+            // that DataControlService creates when it is given none.
+            ISyntaxChecker checker = new SyntaxCheckerClass();
+            IExpression expression = regex ? (IExpression)new RegexExpression(checker) : new SimpleExpression(checker);
+
+            int offset;
+            Assert.Equal(expected, expression.SetExpression(text, out offset));
+            Assert.Equal(expectedOffset, offset);
+            Assert.Equal(text, expression.Expression);
+        }
+    }
+}
