@@ -22,7 +22,7 @@ namespace Evtenia.Management.DataControl
         /// </summary>
         IDBContentCondition m_dbContentCondition; // DAO : content condition
         ISessionRegistrar m_session;
-        private PersistentObjectState m_state = PersistentObjectState.JUST_CREATED;
+        private PersistentObjectState m_state = PersistentObjectState.Initialising;
 
         /// <summary>
         /// Sets the values of this persistable object from the
@@ -61,11 +61,11 @@ namespace Evtenia.Management.DataControl
             IContentConditionDao contentConditionDao)
             : base(dynamicData)
         {
-            // Creates a new database row, so the state starts as DIRTY and the row is saved when
+            // Creates a new database row, so the state starts as InUseDirty and the row is saved when
             // the session commits.
             m_session = session;
             m_dbContentCondition = contentConditionDao.CreateContentCondition();
-            m_state = PersistentObjectState.DIRTY;
+            m_state = PersistentObjectState.InUseDirty;
 
             m_session.Register(this);
         }
@@ -85,7 +85,7 @@ namespace Evtenia.Management.DataControl
         {
             m_session = session;
             SetFromDatabaseObject(dbContentCondition);
-            // Loading from storage is not a user change, so the state is forced back to CLEAN
+            // Loading from storage is not a user change, so the state is forced back to InUse
             // after SetFromXml has dirtied it.
             Clean();
 
@@ -98,12 +98,12 @@ namespace Evtenia.Management.DataControl
         /// </summary>
         public bool Dirty
         {
-            get { return m_state == PersistentObjectState.DIRTY; }
+            get { return m_state == PersistentObjectState.InUseDirty; }
         }
 
         private void Clean()
         {
-            m_state = PersistentObjectState.CLEAN;
+            m_state = PersistentObjectState.InUse;
         }
 
         /// <summary>
@@ -197,18 +197,18 @@ namespace Evtenia.Management.DataControl
             get 
             {
                 // Also true when the database object carries its own deleted or modified flag,
-                // even if this proxy is CLEAN.
-                return Dirty || m_state == PersistentObjectState.JUST_DELETED || m_dbContentCondition.DeletedFlag
+                // even if this proxy is InUse.
+                return Dirty || m_state == PersistentObjectState.Deleted || m_dbContentCondition.DeletedFlag
                     || m_dbContentCondition.ModifiedFlag;
             }
         }
 
         public void ForceModified()
         {
-            // Moves only from CLEAN to DIRTY; the JUST_* states are left unchanged.
-            if (m_state == PersistentObjectState.CLEAN)
+            // Moves only from InUse to InUseDirty; the other states are left unchanged.
+            if (m_state == PersistentObjectState.InUse)
             {
-                m_state = PersistentObjectState.DIRTY;
+                m_state = PersistentObjectState.InUseDirty;
             }
         }
 
@@ -239,7 +239,7 @@ namespace Evtenia.Management.DataControl
         /// </summary>
         public void UpdateDatabaseObject(AuditEventBatch auditEventBatch = null)
         {
-            // Saves only when DIRTY. After the write the state is set back to CLEAN, and the
+            // Saves only when InUseDirty. After the write the state is set back to InUse, and the
             // ModifiedFlag then makes Modified true until commit.
             if (Dirty)
             {
@@ -259,7 +259,7 @@ namespace Evtenia.Management.DataControl
         /// </summary>
         public void DatabaseObjectCommitted()
         {
-            m_state = PersistentObjectState.JUST_EXISTED;
+            m_state = PersistentObjectState.Committed;
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace Evtenia.Management.DataControl
         /// </summary>
         public void DatabaseObjectRollback()
         {
-            m_state = PersistentObjectState.JUST_FAILED;
+            m_state = PersistentObjectState.RolledBack;
         }
     }
 }
