@@ -16,11 +16,10 @@ using Xunit;
 namespace Evtenia.Tests
 {
     /// <summary>
-    /// The management layer's Application as the host creates it, on a scratch registry (MONO_REGISTRY_PATH, unless
-    /// the caller set one, holding the Management Tools key that the installer creates) and the database of
-    /// scripts/database.sh.
+    /// The Management Tools key that the installer creates, in a scratch registry folder (MONO_REGISTRY_PATH) unless
+    /// the caller set one, as scripts/build-and-test.sh does.
     /// </summary>
-    public sealed class EnvironmentFixture : IDisposable
+    public sealed class ManagementToolsKeyFixture
     {
         /// <summary>
         /// The key that RegistryUtils opens: a 64-bit process names the Wow6432Node path itself.
@@ -28,7 +27,7 @@ namespace Evtenia.Tests
         internal static readonly string ManagementToolsKey =
             @"SOFTWARE\" + (IntPtr.Size == 4 ? string.Empty : @"Wow6432Node\") + @"Evtenia\EE\Management Tools";
 
-        public EnvironmentFixture()
+        public ManagementToolsKeyFixture()
         {
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH")))
             {
@@ -36,50 +35,31 @@ namespace Evtenia.Tests
                     Path.Combine(Path.GetTempPath(), "evtenia-registry-" + Guid.NewGuid().ToString("N")));
             }
             Registry.LocalMachine.CreateSubKey(ManagementToolsKey).Close();
-
-            Application = new Application();
-            Application.DatabaseAccessConfiguration.Connection = Environment.GetEnvironmentVariable("EVTENIA_CONNECTION_STRING");
         }
-
-        public Application Application { get; private set; }
-
-        public T Service<T>(string name)
-        {
-            return (T)Application.Services.GetService(name);
-        }
-
-        public void Dispose()
-        {
-            Application.Dispose();
-        }
-    }
-
-    /// <summary>
-    /// The tests that share the Application run alone, so no other test class sees its context disposed.
-    /// </summary>
-    [CollectionDefinition("Environment", DisableParallelization = true)]
-    public sealed class EnvironmentCollection : ICollectionFixture<EnvironmentFixture>
-    {
     }
 
     /// <summary>
     /// Translations, the settings registry, system variables, the secret store and supplemental data, each taken
     /// from the Application's services by its name in Objects.xml.
     /// </summary>
-    [Collection("Environment")]
-    public class EnvironmentTests
+    public class EnvironmentTests : IClassFixture<ManagementToolsKeyFixture>, IClassFixture<ApplicationFixture>
     {
-        private readonly EnvironmentFixture fixture;
+        private readonly Application application;
 
-        public EnvironmentTests(EnvironmentFixture fixture)
+        public EnvironmentTests(ManagementToolsKeyFixture registry, ApplicationFixture fixture)
         {
-            this.fixture = fixture;
+            application = fixture.Application;
+        }
+
+        private T Service<T>(string name)
+        {
+            return (T)application.Services.GetService(name);
         }
 
         [Fact]
         public void TranslationIsLookedUpInTwoCulturesAndAfterSwitchCulture()
         {
-            var translations = fixture.Service<ITranslationService>("TranslationService");
+            var translations = Service<ITranslationService>("TranslationService");
 
             // The seed data (SddmExceptions.xml, SupplementalTranslationData.xml) is imported on first use.
             translations.Initialize("de");
@@ -116,7 +96,7 @@ namespace Evtenia.Tests
         [Fact]
         public void ChangedTranslationFileReplacesTheStoredTranslations()
         {
-            var translations = fixture.Service<ITranslationService>("TranslationService");
+            var translations = Service<ITranslationService>("TranslationService");
             string seed;
             using (var reader = new StreamReader(typeof(TranslationData).Assembly.GetManifestResourceStream(
                        "Evtenia.Management.Common.SupplementalTranslationData.xml")))
@@ -130,7 +110,7 @@ namespace Evtenia.Tests
             {
                 File.WriteAllText(Path.Combine(root, "MSDC", "SupplementalTranslationData.xml"), seed.Replace("</Translations>",
                     "<trans name=\"Added\" group=\"Other\" type=\"none\" lang=\"en\">Added later</trans></Translations>"));
-                fixture.Service<ISupplementalDataHandler>("SupplementalDataHandler").HandleSupplementalDataUpdate(root, DateTime.UtcNow.AddDays(-1));
+                Service<ISupplementalDataHandler>("SupplementalDataHandler").HandleSupplementalDataUpdate(root, DateTime.UtcNow.AddDays(-1));
             }
             finally
             {
@@ -145,7 +125,7 @@ namespace Evtenia.Tests
         [Fact]
         public void SettingsEntryIsCreatedChangedAndReadBack()
         {
-            var settings = fixture.Service<ISettingsRegistryService>("SettingsRegistryService");
+            var settings = Service<ISettingsRegistryService>("SettingsRegistryService");
             string name = "Test" + Guid.NewGuid().ToString("N");
 
             // GetByName creates the missing entry.
@@ -169,7 +149,7 @@ namespace Evtenia.Tests
         [Fact]
         public void SystemVariablesOfEachKindAreSetAndReadBackAndAReadOnlyOneIsRefused()
         {
-            var environment = fixture.Service<ISystemEnvironment>("SystemEnvironment");
+            var environment = Service<ISystemEnvironment>("SystemEnvironment");
 
             environment.SetStringValue("AuthoritativeServer", "server-1");
             Assert.Equal("server-1", environment.GetStringValue("AuthoritativeServer"));
@@ -183,7 +163,7 @@ namespace Evtenia.Tests
             Assert.False(environment.GetBoolValue("AcceptCurrencyDataOnlyFromAuthoritativeServer"));
 
             // Configurable variables are set in the registry by the administrator; the server refuses to write them.
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(EnvironmentFixture.ManagementToolsKey, true))
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ManagementToolsKeyFixture.ManagementToolsKey, true))
             {
                 key.SetValue("EnableMigration", 1, RegistryValueKind.DWord);
                 key.SetValue("FeedbackUrl", "https://feedback.example/scc/", RegistryValueKind.String);
@@ -200,9 +180,9 @@ namespace Evtenia.Tests
         [Fact]
         public void SecretIsAddedRetrievedExportedRemovedImportedAndRendered()
         {
-            var store = fixture.Service<ISecretStore>("SecretStore");
-            var exporter = fixture.Service<ISecretStoreExporter>("SecretStoreExporter");
-            var renderer = fixture.Service<ISecretRenderer>("SecretRenderer");
+            var store = Service<ISecretStore>("SecretStore");
+            var exporter = Service<ISecretStoreExporter>("SecretStoreExporter");
+            var renderer = Service<ISecretRenderer>("SecretRenderer");
 
             string ticket = store.AddSecret(Convert.ToBase64String(Encoding.UTF8.GetBytes("p@ss<word>")), false);
             Assert.Equal("p@ss<word>", store.RetrieveSecret(ticket));
@@ -227,7 +207,7 @@ namespace Evtenia.Tests
             }
 
             Assert.Equal("<password>p@ss&lt;word&gt;</password>", renderer.TransformXml("<password>" + ticket + "</password>"));
-            string temporary = fixture.Service<ISecretCollector>("SecretCollector")
+            string temporary = Service<ISecretCollector>("SecretCollector")
                 .AddTemporarySecret(Convert.ToBase64String(Encoding.UTF8.GetBytes("for now")), false);
             Assert.Equal("p@ss<word> for now", renderer.Transform(ticket + " " + temporary));
         }
@@ -245,9 +225,9 @@ namespace Evtenia.Tests
         [Fact]
         public void SupplementalFileChangeFiresItsCallbackOnceAndThreatDataReachesItsImporter()
         {
-            var handler = fixture.Service<ISupplementalDataHandler>("SupplementalDataHandler");
+            var handler = Service<ISupplementalDataHandler>("SupplementalDataHandler");
             var importer = new RecordingImporter();
-            fixture.Service<IThreatDataService>("ThreatDataService").ThreatDataImporter = importer;
+            Service<IThreatDataService>("ThreatDataService").ThreatDataImporter = importer;
 
             string root = Path.Combine(Path.GetTempPath(), "evtenia-update-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(root, "MSDC"));
