@@ -93,7 +93,9 @@ namespace Evtenia.Tests
         public void ClientServicesGiveTheirUserSessionToEachNewPerUserService()
         {
             var clientServices = (ClientServicesCore)fixture.Application.ClientServices;
-            var session = new UserSession { ActiveSubEstate = 1, SessionId = Guid.NewGuid().ToString() };
+            IUserSession session = fixture.Application.UserSession;
+            session.ActiveSubEstate = 1;
+            session.SessionId = Guid.NewGuid().ToString();
             clientServices.UserSession = session;
 
             var first = (IUserSessionAware)clientServices.GetService("PatchService");

@@ -214,11 +214,11 @@ namespace Evtenia.Management.Services.Com
         }
 
         /// <summary>
-        /// The user session of the client <see cref="IServicesCore"/> taken from the object graph.
+        /// A new user session, for the host to fill in and set on the client <see cref="IServicesCore"/>.
         /// </summary>
         public IUserSession UserSession
         {
-            get { return ((ClientServicesCore)ClientServices).UserSession; }
+            get { return new UserSession(); }
         }
 
         public IDatabaseAccessConfiguration DatabaseAccessConfiguration
