@@ -1,0 +1,29 @@
+using Evtenia.Management.Dali;
+using Evtenia.Management.SubEstates.Dali;
+
+namespace Evtenia.Management.Data.SubEstates.Dali
+{
+    /// <summary>
+    /// A Data Access Object type corresponding to the <see cref="IUserDto"/> type.
+    /// </summary>
+    internal class UserDao : TDaoEx<IUserDto, UserDto, UserSql, UserDataDefinition>, IUserDao
+    {
+        #region Constructors
+        internal UserDao(ISqlConnectionContext scc) : base(scc) { }
+        #endregion
+
+        #region IUserDao Members
+
+        /// <summary>
+        /// Throws ObjectNotFoundException when no user has this name.
+        /// </summary>
+        public IUserDto FetchByName(string name)
+        {
+            UserSql sql = new UserSql();
+            sql.SqlConnectionContext = this.SqlContext;
+            return ObjectFromDataRow(sql.FetchByName(name));
+        }
+
+        #endregion
+    }
+}
