@@ -55,7 +55,7 @@ namespace Evtenia.Management.Services.SubEstates
         {
             // A group already loaded in this unit of work is returned as is, so callers share one
             // instance per Id.
-            foreach (var group in unitOfWork.IdentityMap.FindAll<IGroup>())
+            foreach (var group in unitOfWork.IdentityMap.FindAll<Group>())
             {
                 if (group.Id == idArg)
                 {
@@ -78,7 +78,7 @@ namespace Evtenia.Management.Services.SubEstates
         public IGroup GetByIdentityTag(string identityTagArg)
         {
             // The tag comparison is ordinal and case-sensitive.
-            foreach (var obj in unitOfWork.IdentityMap.FindAll<IGroup>())
+            foreach (var obj in unitOfWork.IdentityMap.FindAll<Group>())
             {
                 if (obj.IdentityTag == identityTagArg)
                 {

@@ -103,6 +103,13 @@ namespace Evtenia.Management.Services.SubEstates
         /// </summary>
         public ISubEstate GetById(int idArg)
         {
+            // A sub-estate already loaded in this unit of work is returned as is, so callers share
+            // one instance per Id.
+            if (unitOfWork.IdentityMap.Contains<SubEstate>(idArg))
+            {
+                return unitOfWork.IdentityMap.Find<SubEstate>(idArg);
+            }
+
             try
             {
                 ISubEstateDto subEstateDto = dao.GetById(idArg);
@@ -131,20 +138,11 @@ namespace Evtenia.Management.Services.SubEstates
             ICollection<ISubEstateDto> subEstateDtos = dao.FetchAll();
             Contract.Assert(subEstateDtos != null);
 
-            List<ISubEstate> result = new List<ISubEstate>(subEstateDtos.Count);
-            foreach (ISubEstateDto subEstateDto in subEstateDtos)
-            {
-                ISubEstate subEstate = assembler.CreateDomainObject(subEstateDto);
-                Contract.Assert(subEstate != null);
-
-                unitOfWork.RegisterClean(subEstate);
-
-                result.Add(subEstate);
-            }
+            ReadOnlyCollection<ISubEstate> result = ConvertDtoCollectionOfSubEstatesToCollectionOfDomainObjects(subEstateDtos);
 
             log.DebugFormat("GetAll sub-estates: number retrieved = {0}", result.Count);
 
-            return result.AsReadOnly();
+            return result;
         }
 
         /// <summary>
@@ -186,10 +184,20 @@ namespace Evtenia.Management.Services.SubEstates
             List<ISubEstate> result = new List<ISubEstate>(subEstateDtos.Count);
             foreach (ISubEstateDto subEstateDto in subEstateDtos)
             {
-                ISubEstate subEstate = assembler.CreateDomainObject(subEstateDto);
-                Contract.Assert(subEstate != null);
+                // Tracked instances are reused so callers see uncommitted edits and no duplicate
+                // objects per id.
+                ISubEstate subEstate;
+                if (unitOfWork.IdentityMap.Contains<SubEstate>(subEstateDto.Id))
+                {
+                    subEstate = unitOfWork.IdentityMap.Find<SubEstate>(subEstateDto.Id);
+                }
+                else
+                {
+                    subEstate = assembler.CreateDomainObject(subEstateDto);
+                    Contract.Assert(subEstate != null);
 
-                unitOfWork.RegisterClean(subEstate);
+                    unitOfWork.RegisterClean(subEstate);
+                }
 
                 result.Add(subEstate);
             }
