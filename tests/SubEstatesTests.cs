@@ -80,6 +80,7 @@ namespace Evtenia.Tests
             IUnitOfWork unitOfWork = service.CreateUnitOfWork();
             IGroup group = service.CreateGroupRepository(unitOfWork).GetByIdentityTag(tag);
             group.Name = "Accounts " + suffix;
+            Assert.Same(group, service.CreateGroupRepository(unitOfWork).GetById(group.Id));
             unitOfWork.Commit();
 
             unitOfWork = service.CreateUnitOfWork();
