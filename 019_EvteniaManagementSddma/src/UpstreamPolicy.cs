@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Evtenia.Management.Sddma.Configuration;
 
 namespace Evtenia.Management.Sddma
 {

@@ -65,6 +65,9 @@ namespace Evtenia.Management.Protocol.Parser
 
         /// <remarks/>
         VirusDataVersion,
+
+        /// <remarks/>
+        IdentityTag,
     }
 
     /// <remarks/>

@@ -64,6 +64,7 @@ namespace Evtenia.Management.Protocol.Parser
         /// <remarks/>
         [System.Xml.Serialization.XmlElementAttribute("AutoUpdateStatus", typeof(AutoUpdateStatus), Namespace = "http://www.evtenia.com/xml/msys/autoupdatestatus.xsd")]
         [System.Xml.Serialization.XmlElementAttribute("Nac", typeof(Nac), Namespace = "http://www.evtenia.com/xml/msys/nacstatus.xsd")]
+        [System.Xml.Serialization.XmlElementAttribute("UpdateManagerStatus", typeof(UpdateManagerStatus), Namespace = "http://www.evtenia.com/msys/sddm/sddm.xsd")]
         public object Item
         {
             get { return this.itemField; }

@@ -33,6 +33,13 @@ namespace Evtenia.Management.Protocol.Parser
         [System.Xml.Serialization.XmlElementAttribute("configuration", typeof(configuration), Namespace = "http://www.evtenia.com/xml/msys/datacontrol.xsd")]
         [System.Xml.Serialization.XmlElementAttribute("DeviceControlConfiguration", typeof(DeviceControlConfiguration), Namespace = "http://www.evtenia.com/xml/msys/devicecontrol.xsd")]
         [System.Xml.Serialization.XmlElementAttribute("PatchConfiguration", typeof(PatchConfiguration), Namespace = "http://www.evtenia.com/xml/msys/patchmanagement.xsd")]
+        [System.Xml.Serialization.XmlElementAttribute("UpstreamConfiguration", typeof(UpstreamConfiguration), Namespace = "http://www.evtenia.com/msys/sddm/sddm.xsd")]
+        [System.Xml.Serialization.XmlElementAttribute("DownstreamConfiguration", typeof(DownstreamConfiguration), Namespace = "http://www.evtenia.com/msys/sddm/sddm.xsd")]
+        [System.Xml.Serialization.XmlElementAttribute("SubscriptionConfiguration", typeof(SubscriptionConfiguration), Namespace = "http://www.evtenia.com/msys/sddm/sddm.xsd")]
+        [System.Xml.Serialization.XmlElementAttribute("GeneralConfiguration", typeof(GeneralConfiguration), Namespace = "http://www.evtenia.com/msys/sddm/sddm.xsd")]
+        [System.Xml.Serialization.XmlElementAttribute("ScheduleConfiguration", typeof(ScheduleConfiguration), Namespace = "http://www.evtenia.com/msys/sddm/sddm.xsd")]
+        [System.Xml.Serialization.XmlElementAttribute("SubscriptionPolicy", typeof(SubscriptionPolicy), Namespace = "http://www.evtenia.com/xml/msys/subscriptionpolicy.xsd")]
+        [System.Xml.Serialization.XmlElementAttribute("UpdatingPolicy", typeof(UpdatingPolicy), Namespace = "http://www.evtenia.com/xml/msys/updatingpolicy.xsd")]
         public object[] Items
         {
             get { return this.itemsField; }
