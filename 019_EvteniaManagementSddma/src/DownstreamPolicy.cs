@@ -12,7 +12,7 @@ namespace Evtenia.Management.Sddma
     /// </summary>
     public class DownstreamPolicy : ServerPolicy, IDownstreamPolicy
     {
-        public DownstreamPolicy(IServer server) : base(server, PolicyType.Downstream)
+        public DownstreamPolicy(IServer server) : base(server, PolicyType.UpdateManagerDownstream)
         {
             Contract.Requires(server != null);
             

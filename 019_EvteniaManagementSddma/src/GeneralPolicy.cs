@@ -8,7 +8,7 @@ namespace Evtenia.Management.Sddma
     /// </summary>
     public class GeneralPolicy : ServerPolicy, IGeneralPolicy
     {
-        public GeneralPolicy(IServer server) : base(server, PolicyType.General)
+        public GeneralPolicy(IServer server) : base(server, PolicyType.UpdateManagerGeneral)
         {
             Contract.Requires(server != null);
 

@@ -108,7 +108,7 @@ namespace Evtenia.Management.Sddma
                     parsedSubscription.productLine,
                     parsedSubscription.baseVersion,
                     parsedSubscription.version,
-                    parsedSubscription.type
+                    (ProductReleaseType)parsedSubscription.type
                 );
             
             // The four-argument constructor has already assigned a Guid. This overwrites it with
@@ -139,7 +139,7 @@ namespace Evtenia.Management.Sddma
             parsedSubscription.productLine = subscription.Line;
             parsedSubscription.baseVersion = subscription.BaseVersion;
             parsedSubscription.version = subscription.Version;
-            parsedSubscription.type = subscription.Type;
+            parsedSubscription.type = (Evtenia.Management.Protocol.Parser.ProductReleaseType)subscription.Type;
 
             Contract.Ensures(parsedSubscription != null);
             return parsedSubscription;

@@ -488,7 +488,7 @@ namespace Evtenia.Management.Sddma
             string alg = NormaliseProductLine(productLineArg);
             return ancillaryProductData.ContainsKey(alg) ?
                 ancillaryProductData[alg].VisualGroup :
-                VisualGroup.Unknown;
+                VisualGroup.Other;
         }
 
         public SubscriptionGroup LookupSubscriptionGroup(string productLineArg)
@@ -496,7 +496,7 @@ namespace Evtenia.Management.Sddma
             string alg = NormaliseProductLine(productLineArg);
             return ancillaryProductData.ContainsKey(alg) ?
                 ancillaryProductData[alg].SubscriptionGroup :
-                SubscriptionGroup.Unknown;
+                SubscriptionGroup.Other;
         }
 
         public int LookupOperatingSystem(string platformToken)

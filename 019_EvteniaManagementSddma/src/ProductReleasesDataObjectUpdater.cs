@@ -165,7 +165,7 @@ namespace Evtenia.Management.Sddma
         private static ProductInstance ProductInstanceFromData(Parser.ProductRelease release)
         {
             // Callers pass only Unspecified releases, through ForEachAbsoluteReleaseDo.
-            Contract.Assert(release.type == Parser.ProductReleaseType.Unspecified);
+            Contract.Assert(release.type == Parser.ProductReleaseType.absolute);
             // Line and version identify the instance and are used later to match components, so
             // neither may be empty.
             if (string.IsNullOrEmpty(release.productLine) || string.IsNullOrEmpty(release.version))
@@ -176,7 +176,7 @@ namespace Evtenia.Management.Sddma
                                   release.productLine, release.version));
             }
 
-            string[] features     = ExtractAttribute<TokenAttribute>  (AttributeName.ProductFeatures,
+            string[] features     = ExtractAttribute<TokenAttribute>  (AttributeName.Features,
                                                                       release);
             string[] platforms    = ExtractAttribute<TokenAttribute>  (AttributeName.Platforms,
                                                                       release);
@@ -189,7 +189,7 @@ namespace Evtenia.Management.Sddma
             string   identityTag  = null == identityTags || 0 >= identityTags.Length
                                     ? null
                                     : identityTags[0];
-            string[] lifeStages   = ExtractAttribute<TokenAttribute>  (AttributeName.ProductReleaseLifeStage,
+            string[] lifeStages   = ExtractAttribute<TokenAttribute>  (AttributeName.Lifestage,
                                                                       release);
             string   lifeStage    = null == lifeStages || 0 >= lifeStages.Length
                                     ? null
@@ -199,7 +199,7 @@ namespace Evtenia.Management.Sddma
             string   defaultHome  = null == defaultHomes || 0 >= defaultHomes.Length
                                     ? null
                                     : defaultHomes[0];
-            string[] emlVersions  = ExtractAttribute<StringAttribute> (AttributeName.EmlVersion,
+            string[] emlVersions  = ExtractAttribute<StringAttribute> (AttributeName.EMLVersion,
                                                                       release);
             string   emlVersion   = null == emlVersions || 0 >= emlVersions.Length
                                     ? null
@@ -240,7 +240,7 @@ namespace Evtenia.Management.Sddma
             foreach (ProductReleaseSelector release in components.productReleaseID ?? new ProductReleaseSelector[0])
             {
                 Contract.Assert(release != null);
-                Contract.Assert(release.type == Parser.ProductReleaseType.Unspecified);
+                Contract.Assert(release.type == Parser.ProductReleaseType.absolute);
                 // Only line and version are used to match. The selector is asserted to be
                 // Unspecified, so no other kind of release is searched for.
                 IProductRelease releaseFactory = new ProductRelease(release.productLine, release.version);
@@ -273,7 +273,7 @@ namespace Evtenia.Management.Sddma
                 Contract.Assert(release != null);
                 // Only releases of type Unspecified are visited. Releases of any other type are
                 // skipped in both reading passes.
-                if (release.type != Parser.ProductReleaseType.Unspecified) continue;
+                if (release.type != Parser.ProductReleaseType.absolute) continue;
                 action(release);
             }
         }
@@ -385,19 +385,19 @@ namespace Evtenia.Management.Sddma
             {
                 Contract.Assert(instance != null);
                 Parser.ProductRelease release = new Parser.ProductRelease();
-                release.type = Parser.ProductReleaseType.Unspecified;
+                release.type = Parser.ProductReleaseType.absolute;
                 release.productLine = instance.Line;
                 release.version = instance.Version;
                 List<Attribute> attributes = new List<Attribute>();
                 // Optional scalar attributes are written only when non-empty. These properties are
                 // assumed non-null, since Length is read directly.
                 if (instance.EmlVersion.Length > 0)
-                    attributes.Add(ConstructSimpleAttribute<StringAttribute>(AttributeName.EmlVersion,
+                    attributes.Add(ConstructSimpleAttribute<StringAttribute>(AttributeName.EMLVersion,
                                                                             instance.EmlVersion));
                 if (instance.IdentityTag.Length > 0)
                     attributes.Add(ConstructSimpleAttribute<TokenAttribute>(AttributeName.IdentityTag,
                                                                            instance.IdentityTag));
-                attributes.Add(ConstructSimpleAttribute<TokenAttribute>(AttributeName.ProductFeatures, instance.Features));
+                attributes.Add(ConstructSimpleAttribute<TokenAttribute>(AttributeName.Features, instance.Features));
                 attributes.Add(ConstructSimpleAttribute<TokenAttribute>(AttributeName.Platforms, instance.Platforms));
                 attributes.Add(ConstructSimpleAttribute<TokenAttribute>(AttributeName.Roles, instance.Roles));
                 // The home folder is always written, even when empty, unlike the optional values
@@ -406,7 +406,7 @@ namespace Evtenia.Management.Sddma
                                                                         instance.DefaultHomeFolder));
                 if (instance.LifeStage.Length > 0)
                     attributes.Add(ConstructSimpleAttribute<TokenAttribute>(
-                                                                 AttributeName.ProductReleaseLifeStage,
+                                                                 AttributeName.Lifestage,
                                                                  instance.LifeStage));
                 Attribute releaseTagAttribute = new Attribute();
                 releaseTagAttribute.name = AttributeName.ReleaseTags;
@@ -469,7 +469,7 @@ namespace Evtenia.Management.Sddma
                     Contract.Assert(component != null);
                     ProductReleaseSelector selector = new ProductReleaseSelector();
                     selector.productLine = component.Line;
-                    selector.type = Parser.ProductReleaseType.Unspecified;
+                    selector.type = Parser.ProductReleaseType.absolute;
                     selector.version = component.Version;
                     components.Add(selector);
                 }

@@ -116,11 +116,11 @@ namespace Evtenia.Management.Sddma
 
                 PolicyType[] monitoredPolicyTypes = 
                 {
-                    PolicyType.Ide,
-                    PolicyType.Vdl,
-                    PolicyType.Cid,
-                    PolicyType.Sched,
-                    PolicyType.Upstream
+                    PolicyType.UpdateManagerUpstream,
+                    PolicyType.UpdateManagerDownstream,
+                    PolicyType.UpdateManagerGeneral,
+                    PolicyType.UpdateManagerSubscription,
+                    PolicyType.UpdateManagerSchedule
                 };
                 int matchClaimCount = 0;
                 int matchCount = 0;
@@ -139,13 +139,13 @@ namespace Evtenia.Management.Sddma
                     {
                         switch (status.GetPolicyComparisonResult(policyType))
                         {
-                            case PolicyComparisonResult.NotSame:
+                            case PolicyComparisonResult.Diff:
                                 matchClaimCount++;
                                 break;
-                            case PolicyComparisonResult.Match:
+                            case PolicyComparisonResult.Failure:
                                 firstMatchCount++;
                                 break;
-                            case PolicyComparisonResult.NotAvailable:
+                            case PolicyComparisonResult.NoRef:
                                 mismatchCount++;
                                 break;
                             case PolicyComparisonResult.Same:

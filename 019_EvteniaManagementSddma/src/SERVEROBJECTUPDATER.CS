@@ -285,12 +285,12 @@ namespace Evtenia.Management.Sddma
             foreach (CompRes compRes in statusData.CompRes ?? new CompRes[0])
             {
                 var policyType = (PolicyType)compRes.policyType;
-                var res = ComparisonResult.notAvailable;
+                var res = ComparisonResult.NoRef;
                 if (compRes.ResSpecified)
                 {
                     res = compRes.Res;
                 }
-                policyComplianceData.Add(policyType, res);
+                policyComplianceData.Add(policyType, (PolicyComparisonResult)res);
             }
 
             Contract.Ensures(policyComplianceData != null);

@@ -8,7 +8,7 @@ namespace Evtenia.Management.Sddma
     /// </summary>
     public class SchedulePolicy : ServerPolicy, ISchedulePolicy
     {
-        public SchedulePolicy(IServer server) : base(server, PolicyType.Schedule)
+        public SchedulePolicy(IServer server) : base(server, PolicyType.UpdateManagerSchedule)
         {
             Contract.Requires(server != null);
 

@@ -272,9 +272,9 @@ namespace Evtenia.Management.Sddma
 
             // Remember which type of schedule that was used before.
             domainObject.UseSimpleSchedule(
-                ScheduleCategory.Programs, data.programs.select.type == ParsedScheduleComplexity.SIMPLE);
+                ScheduleCategory.Programs, data.programs.select.type == ParsedScheduleComplexity.simple);
             domainObject.UseSimpleSchedule(
-                ScheduleCategory.Supplements, data.supplements.select.type == ParsedScheduleComplexity.SIMPLE);
+                ScheduleCategory.Supplements, data.supplements.select.type == ParsedScheduleComplexity.simple);
         }
 
         /// <summary>
@@ -292,8 +292,8 @@ namespace Evtenia.Management.Sddma
             data.supplements.select = new ParsedScheduleComplexitySelector();
             // The schedule not in use is written as well, so reading it back restores both.
             data.supplements.select.type = domainObject.IsSimpleScheduleInUse(ScheduleCategory.Supplements)
-                ? ParsedScheduleComplexity.SIMPLE
-                : ParsedScheduleComplexity.COMPLEX;
+                ? ParsedScheduleComplexity.simple
+                : ParsedScheduleComplexity.complex;
 
             ISimpleSchedule simpleSupplementsSchedule = 
                 domainObject.GetSimpleSchedule(ScheduleCategory.Supplements);
@@ -310,8 +310,8 @@ namespace Evtenia.Management.Sddma
             data.programs = new ParsedCategorySchedule();
             data.programs.select = new ParsedScheduleComplexitySelector();
             data.programs.select.type = domainObject.IsSimpleScheduleInUse(ScheduleCategory.Programs)
-                ? ParsedScheduleComplexity.SIMPLE
-                : ParsedScheduleComplexity.COMPLEX;
+                ? ParsedScheduleComplexity.simple
+                : ParsedScheduleComplexity.complex;
 
             ISimpleSchedule simpleProgramsSchedule = 
                 domainObject.GetSimpleSchedule(ScheduleCategory.Programs);

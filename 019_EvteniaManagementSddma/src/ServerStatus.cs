@@ -189,7 +189,7 @@ namespace Evtenia.Management.Sddma
         /// <see cref="IServerStatus.IsPolicyCompliant"/>
         public bool IsPolicyCompliant(PolicyType typeArg)
         {
-            return GetPolicyComparisonResult(typeArg) == PolicyComparisonResult.Identical;
+            return GetPolicyComparisonResult(typeArg) == PolicyComparisonResult.Same;
         }
 
         /// <param name="typeArg">The type argument.</param>
@@ -207,7 +207,7 @@ namespace Evtenia.Management.Sddma
             // IsPolicyCompliant returns false for any type the server never reported.
             if (!IsPolicyComparisonResultAvailable(typeArg))
             {
-                return PolicyComparisonResult.Different;
+                return PolicyComparisonResult.Diff;
             }
 
             return PolicyComplianceData[typeArg];
@@ -410,7 +410,7 @@ namespace Evtenia.Management.Sddma
             // Any subscription without a result makes the whole distribution unavailable. A policy
             // with no subscriptions counts as available, and GetDistributionDeliveryResult then
             // reports NullSuccess.
-            foreach (var subscription in distributionArg.SubscriptionPolicy.Subscriptions)
+            foreach (IProductRelease subscription in distributionArg.SubscriptionPolicy.Subscriptions)
             {
                 Contract.Assert(subscription != null);
                 if (!IsSubscriptionDeliveryResultAvailable(distributionArg, subscription))
@@ -441,7 +441,7 @@ namespace Evtenia.Management.Sddma
             // skipped, and the first non-null result is adopted. A later error replaces a
             // NonNullSuccess, and the first error after that ends the loop. The precondition above
             // guarantees every subscription has a result here.
-            foreach (var subscription in distributionArg.SubscriptionPolicy.Subscriptions)
+            foreach (IProductRelease subscription in distributionArg.SubscriptionPolicy.Subscriptions)
             {
                 Contract.Assert(subscription != null);
                 Contract.Assert(IsSubscriptionDeliveryResultAvailable(distributionArg, subscription));
@@ -666,7 +666,7 @@ namespace Evtenia.Management.Sddma
             DateTime earliest = DateTime.MinValue;
             Contract.Assert(distribution.SubscriptionPolicy != null);
             Contract.Assert(distribution.SubscriptionPolicy.Subscriptions != null);
-            foreach (var subscription in distribution.SubscriptionPolicy.Subscriptions)
+            foreach (IProductRelease subscription in distribution.SubscriptionPolicy.Subscriptions)
             {
                 Contract.Assert(subscription != null);
 
@@ -701,7 +701,7 @@ namespace Evtenia.Management.Sddma
             DateTime earliest = DateTime.MinValue;
             Contract.Assert(distribution.SubscriptionPolicy != null);
             Contract.Assert(distribution.SubscriptionPolicy.Subscriptions != null);
-            foreach (var subscription in distribution.SubscriptionPolicy.Subscriptions)
+            foreach (IProductRelease subscription in distribution.SubscriptionPolicy.Subscriptions)
             {
                 Contract.Assert(subscription != null);
 

@@ -24,7 +24,7 @@ namespace Evtenia.Management.Sddma
     }
 
     public ServerSubscriptionPolicy(IServer server)
-      : base(server, PolicyType.ServerSubscriptionPolicy)
+      : base(server, PolicyType.UpdateManagerSubscription)
     {
       Contract.Requires(server != null);
 

@@ -55,7 +55,7 @@ namespace Evtenia.Management.Sddma
         /// one release of its product line is equivalent, and each match carries the selector id as
         /// its ProductReleaseId.
         /// </summary>
-        private static List<IProductRelease> FindSubscriptions(SubscriptionGroup parsedSubscriptionGroup, Dictionary<string, Parser.Subscription> parsedSubscriptions, IProductReleasesData productReleasesData)
+        private static List<IProductRelease> FindSubscriptions(Parser.SubscriptionGroup parsedSubscriptionGroup, Dictionary<string, Parser.Subscription> parsedSubscriptions, IProductReleasesData productReleasesData)
         {
             List<IProductRelease> subscriptions = new List<IProductRelease>();
             Contract.Requires(parsedSubscriptions != null);
@@ -133,7 +133,7 @@ namespace Evtenia.Management.Sddma
             // Group ids are sorted three ways: the two reserved update-manager ids, user groups
             // resolved through identity tag, and predefined groups, which are skipped here and
             // rebuilt from the provider further down.
-            foreach (SubscriptionGroup parsedGroup in (data.subscriptionGroup ?? new SubscriptionGroup[0]))
+            foreach (Parser.SubscriptionGroup parsedGroup in (data.subscriptionGroup ?? new Parser.SubscriptionGroup[0]))
             {
                 if (parsedGroup.id == "EvteniaSUM")
                 {
@@ -179,7 +179,7 @@ namespace Evtenia.Management.Sddma
             Dictionary<string, ILocationSpecification> downstreamTargets = new Dictionary<string, ILocationSpecification>();
 
             Contract.Assert(downstreamPolicy.Targets != null);
-            foreach (var target in downstreamPolicy.Targets)
+            foreach (ILocationSpecification target in downstreamPolicy.Targets)
             {
                 Contract.Assert(target != null);
                 downstreamTargets.Add(target.SiteId, target);
@@ -290,7 +290,7 @@ namespace Evtenia.Management.Sddma
 
 
             Dictionary<string, Parser.Subscription> allSubscriptions = new Dictionary<string, Parser.Subscription>();
-            Dictionary<string, SubscriptionGroup> allSubscriptionGroups = new Dictionary<string, SubscriptionGroup>();
+            Dictionary<string, Parser.SubscriptionGroup> allSubscriptionGroups = new Dictionary<string, Parser.SubscriptionGroup>();
             List<DistributionGroup> allDistributionGroups = new List<DistributionGroup>();
 
             //
@@ -341,7 +341,7 @@ namespace Evtenia.Management.Sddma
                 foreach (string subscriptionGroupId in distribution.EnumerateTags())
                 {
                     Contract.Assert(!string.IsNullOrEmpty(subscriptionGroupId));
-                    SubscriptionGroup group = null;
+                    Parser.SubscriptionGroup group = null;
                     if (allSubscriptionGroups.ContainsKey(subscriptionGroupId))
                     {
                         group = allSubscriptionGroups[subscriptionGroupId];
@@ -349,7 +349,7 @@ namespace Evtenia.Management.Sddma
                     }
                     else
                     {
-                        group = new SubscriptionGroup();
+                        group = new Parser.SubscriptionGroup();
                         group.id = subscriptionGroupId;
                         group.identityTag = distribution.SubscriptionPolicy.IdentityTag;
                         group.subscription = selectors.ToArray();
@@ -365,7 +365,7 @@ namespace Evtenia.Management.Sddma
                     distribGroup.id = distribution.DistributionId;
                     distribGroup.subscriptionGroupId = group.id;
                     distribGroup.siteId = distribution.TargetSite.SiteId;
-                    distribGroup.format = DistributionFormat.Normal;
+                    distribGroup.format = DistributionFormat.CID;
                     allDistributionGroups.Add(distribGroup);
                 }
             }
@@ -394,7 +394,7 @@ namespace Evtenia.Management.Sddma
                 allSubscriptions.Add(parsedSubscription.id, parsedSubscription);
 
                 // add sub group
-                var subscriptionGroup = new SubscriptionGroup();
+                var subscriptionGroup = new Parser.SubscriptionGroup();
                 subscriptionGroup.id = id;
                 subscriptionGroup.subscription = new[] {new SubscriptionSelector()};
                 subscriptionGroup.subscription[0].id = parsedSubscription.id;
@@ -411,7 +411,7 @@ namespace Evtenia.Management.Sddma
                     var distibution = new DistributionGroup
                                           {
                                               id = Guid.NewGuid().ToString(),
-                                              format = DistributionFormat.Cache,
+                                              format = DistributionFormat.SDF,
                                               siteId = downstreamPolicy.SelfUpdateTarget.SiteId,
                                               subscriptionGroupId = id
                                           };
@@ -428,7 +428,7 @@ namespace Evtenia.Management.Sddma
                 allSubscriptions.Add(parsedSubscription.id, parsedSubscription);
 
                 // add sub group
-                var subscriptionGroup = new SubscriptionGroup();
+                var subscriptionGroup = new Parser.SubscriptionGroup();
                 subscriptionGroup.id = "EvteniaSUM";
                 subscriptionGroup.subscription = new[] {new SubscriptionSelector()};
                 subscriptionGroup.subscription[0].id = parsedSubscription.id;
@@ -439,7 +439,7 @@ namespace Evtenia.Management.Sddma
             // a check.
             if (domainObject.DownstreamUpdateManagerSubscriptions.Count > 0)
             {
-                var subscriptionGroup = new SubscriptionGroup();
+                var subscriptionGroup = new Parser.SubscriptionGroup();
                 subscriptionGroup.id = "EvteniaDownstreamSUM";
 
                 var selectors = new List<SubscriptionSelector>();
@@ -463,7 +463,7 @@ namespace Evtenia.Management.Sddma
             // Update data
             //
             data.subscription = new List<Parser.Subscription>(allSubscriptions.Values).ToArray();
-            data.subscriptionGroup = new List<SubscriptionGroup>(allSubscriptionGroups.Values).ToArray();
+            data.subscriptionGroup = new List<Parser.SubscriptionGroup>(allSubscriptionGroups.Values).ToArray();
             data.distributionGroup = allDistributionGroups.ToArray();
         }
     }

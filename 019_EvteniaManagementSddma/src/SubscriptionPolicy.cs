@@ -12,7 +12,7 @@ namespace Evtenia.Management.Sddma
     public class SubscriptionPolicy : Policy, ISubscriptionPolicy
     {
         /// <summary>
-        /// Policy type name kept as a string constant alongside PolicyType.SubscriptionPolicy,
+        /// Policy type name kept as a string constant alongside PolicyType.ComputerSubscription,
         /// which the base constructor receives.
         /// </summary>
         public const string PolicyTypeString = "SubscriptionPolicy";
@@ -66,7 +66,7 @@ namespace Evtenia.Management.Sddma
         /// not null) contain different products. -->
         /// <ensures>this.{Releases, ShortTag} != null</ensures>
         public SubscriptionPolicy(string name, string shortTag, IList<IProductRelease> releases)
-            : base(name, PolicyType.SubscriptionPolicy)
+            : base(name, PolicyType.ComputerSubscription)
         {
             Contract.Requires(!string.IsNullOrEmpty(name));
             Contract.Requires(!string.IsNullOrEmpty(shortTag));

@@ -40,7 +40,7 @@ namespace Evtenia.Management.Sddma
                 Contract.Assert(!string.IsNullOrEmpty(subscription.version));
 				// The ProductReleaseId is set from the parsed id so that later writes and lookups
 				// keep the same id.
-				ProductReleaseType type = subscription.type;
+				ProductReleaseType type = (ProductReleaseType)subscription.type;
                 var productRelease = new ProductRelease(subscription.productLine, subscription.baseVersion, subscription.version, type);
                 productRelease.ProductReleaseId = subscription.id;
 				updatedReleases.Add(productRelease);

@@ -35,7 +35,7 @@ namespace Evtenia.Management.Sddma
         public TargetSite([SuppressMessage("Microsoft.Design", "CA1062:ValidateArgumentsOfPublicMethods")] 
             ILocation location, 
             ICredentials credentials)
-            : base(location, credentials, ProxySpecification.CreateDefault(), false)
+            : base(location, credentials, Sddma.ProxySpecification.CreateDefault(), false)
         {
             // Both the location and its address must be present, since the protocol check below
             // reads the address directly.
@@ -43,7 +43,7 @@ namespace Evtenia.Management.Sddma
             
             // Only share (UNC) or local file addresses can be targets; any other protocol breaks
             // the precondition.
-            LocationProtocol protocol = Location.DeduceProtocolFromAddress(location.Address);
+            LocationProtocol protocol = Sddma.Location.DeduceProtocolFromAddress(location.Address);
             Contract.Requires(protocol == LocationProtocol.Unc ||
                               protocol == LocationProtocol.File);
 
@@ -68,13 +68,13 @@ namespace Evtenia.Management.Sddma
         /// <param name="location"> The target's location; requires use of <see cref="LocationProtocol.Unc"/>
         /// or <see cref="LocationProtocol.File"/>. </param>
         public TargetSite(ILocation location)
-            : this(location, Credentials.CreateDefault())
+            : this(location, Sddma.Credentials.CreateDefault())
         {
             // These checks repeat the ones in the chained constructor and run after it, so they
             // add no guarantee of their own.
             Contract.Requires(location != null);
 
-            LocationProtocol protocol = Location.DeduceProtocolFromAddress(location.Address);
+            LocationProtocol protocol = Sddma.Location.DeduceProtocolFromAddress(location.Address);
             Contract.Requires(protocol == LocationProtocol.Unc ||
                               protocol == LocationProtocol.File);
         }
@@ -91,7 +91,7 @@ namespace Evtenia.Management.Sddma
             
             // The server must carry a non-empty identity tag for the default target location to be
             // built.
-            Location location = Location.CreateDefaultTargetLocation(server);
+            Location location = Sddma.Location.CreateDefaultTargetLocation(server);
             Contract.Assert(location != null);
 
             TargetSite targetSite = new TargetSite(location);
@@ -117,7 +117,7 @@ namespace Evtenia.Management.Sddma
 
             // The self update ID is assigned only when this location is named "SelfUpdate", which
             // the assertion below relies on.
-            Location location = Location.CreateSelfUpdateTargetLocation(server);
+            Location location = Sddma.Location.CreateSelfUpdateTargetLocation(server);
             Contract.Assert(location != null);
 
             TargetSite targetSite = new TargetSite(location);

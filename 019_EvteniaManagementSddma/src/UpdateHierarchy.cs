@@ -217,7 +217,7 @@ namespace Evtenia.Management.Sddma
 
             ITreeNode foundNode = null;
             // An unknown tag returns an empty string, not null.
-            if (!Tree.FindNode(searchCriteria, ref foundNode))
+            if (!Tree.FindNode(searchCriteria, out foundNode))
             {
                 return string.Empty;
             }
@@ -305,7 +305,7 @@ namespace Evtenia.Management.Sddma
                 ITreeNode serverNode = null;
                 // The search uses the first node matching the tag. For a server node, ChildCount
                 // is the number of locations it publishes to. An unknown tag counts as 0.
-                Tree.FindNode(UpdateHierarchySearchCriteria.NodeMatchesServer(serverIdentityTagArg), ref serverNode);
+                Tree.FindNode(UpdateHierarchySearchCriteria.NodeMatchesServer(serverIdentityTagArg), out serverNode);
                 searchResult.Add(serverNode == null ? 0 : serverNode.ChildCount);
             }
             return searchResult.ToArray();
@@ -325,7 +325,7 @@ namespace Evtenia.Management.Sddma
                 var serverIdentityTagArg = serverIdentityTagsArg[index];
                 Contract.Requires(!String.IsNullOrEmpty(serverIdentityTagArg), "Value in serverIdentityTagArgs cannot be null or empty.");
                 ITreeNode serverNode = null;
-                Tree.FindNode(UpdateHierarchySearchCriteria.NodeMatchesServer(serverIdentityTagArg), ref serverNode);
+                Tree.FindNode(UpdateHierarchySearchCriteria.NodeMatchesServer(serverIdentityTagArg), out serverNode);
                 // A server counts as configured when it is found and is not an orphan. An unknown
                 // tag gives false.
                 searchResult.Add(serverNode == null ? false : !UpdateHierarchySearchCriteria.NodeIsOrphanServer.Invoke(serverNode));
@@ -461,7 +461,7 @@ namespace Evtenia.Management.Sddma
                     UpdateHierarchySearchCriteria.NodeMatchesServer(serverIdentityTag));
 
             ITreeNode foundNode = null;
-            if (!Tree.FindNode(searchCriteria, ref foundNode))
+            if (!Tree.FindNode(searchCriteria, out foundNode))
             {
                 return new string[0];
             }
@@ -494,7 +494,7 @@ namespace Evtenia.Management.Sddma
             ITreeNode locationNode = null;
             // Only the first location node with this address is used. Servers attached to other
             // nodes with the same address are not included.
-            Tree.FindNode(UpdateHierarchySearchCriteria.NodeMatchesLocation(locationAddress), ref locationNode);
+            Tree.FindNode(UpdateHierarchySearchCriteria.NodeMatchesLocation(locationAddress), out locationNode);
             if (locationNode == null)
             {
                 // No match

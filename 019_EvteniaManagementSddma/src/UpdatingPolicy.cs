@@ -24,7 +24,7 @@ namespace Evtenia.Management.Sddma
         /// <summary>
         /// Initializes the revision id
         /// </summary>
-        public UpdatingPolicy( string name ) : base( name, PolicyType.UpdatingPolicy )
+        public UpdatingPolicy( string name ) : base( name, PolicyType.ComputerUpdating )
         {
             Contract.Requires( !string.IsNullOrEmpty( name ) );
 

@@ -63,7 +63,7 @@ namespace Evtenia.Management.Sddma
                         sourceSite,
                     location.bandwidth,
                     location.sourceSite.searchOrder,
-                    location.macProtocol));
+                    (MacProtocol)location.macProtocol));
             }
 
             // Existing locations are cleared only after every incoming location has been parsed.
@@ -78,7 +78,7 @@ namespace Evtenia.Management.Sddma
             // The setters check ranges, so out-of-range document values throw, possibly after
             // earlier fields were already set.
             domainObject.LogMaxSize = data.logging.maxSize;
-            domainObject.PolicyLogLevel = data.logging.logLevel;
+            domainObject.PolicyLogLevel = (LogLevel)data.logging.logLevel;
             domainObject.NumberOfDaysToKeepLog = data.logging.numDaysToKeep;
     
             domainObject.UpdateAutomatically = data.schedule.autoUpdate;
@@ -127,12 +127,12 @@ namespace Evtenia.Management.Sddma
             Contract.Requires(domainObject != null);
 
             var locations = new List<Parser.UpdateLocation>();
-            foreach (var location in domainObject.UpdateLocations.Locations)
+            foreach (IUpdateLocation location in domainObject.UpdateLocations.Locations)
             {
                 Contract.Assert(location != null);
                 var updateLocation = new Parser.UpdateLocation();
                 updateLocation.bandwidth = location.Bandwidth;
-                updateLocation.macProtocol= location.MacProtocol;
+                updateLocation.macProtocol= (Parser.MacProtocol)location.MacProtocol;
 
                 var sourceSite = new Parser.SourceSite();
                 objectUpdater.UpdateDataFromObject(sourceSite, location.LocationSpecification);
@@ -147,7 +147,7 @@ namespace Evtenia.Management.Sddma
             data.logging = new Parser.UpdateLogging();
             data.logging.enabled = domainObject.LoggingEnabled;
             data.logging.maxSize = domainObject.LogMaxSize;
-            data.logging.logLevel = domainObject.PolicyLogLevel;
+            data.logging.logLevel = (Parser.UpdateLoggingLogLevel)domainObject.PolicyLogLevel;
             data.logging.numDaysToKeep = domainObject.NumberOfDaysToKeepLog;
 
             data.schedule = new Parser.UpdateSchedule();

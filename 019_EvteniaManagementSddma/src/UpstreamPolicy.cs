@@ -24,7 +24,7 @@ namespace Evtenia.Management.Sddma
         /// The sources list is ordered; a source's index is its priority, with 0 first.
         /// </summary>
         public UpstreamPolicy(IServer server) :
-            base(server, PolicyType.Upstream)
+            base(server, PolicyType.UpdateManagerUpstream)
         {            
             Contract.Requires(server != null);
             sources = new List<ILocationSpecification>();

@@ -167,7 +167,7 @@ namespace Evtenia.Management.Protocol.Parser
 
         private string tokenField;
 
-        private string osCodeField;
+        private int osCodeField;
 
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
@@ -179,7 +179,7 @@ namespace Evtenia.Management.Protocol.Parser
 
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string osCode
+        public int osCode
         {
             get { return this.osCodeField; }
             set { this.osCodeField = value; }
