@@ -40,6 +40,10 @@ namespace Evtenia.Management.Protocol
             schemas.Add( XmlResources.Schemas.UpdateHierarchyData );
             schemas.Add( XmlResources.Schemas.ServerSummaryData );
             schemas.Add( XmlResources.Schemas.AncillaryProductData );
+            // The status envelope (whose update manager block is in Sddm) and the comparison
+            // references and results that policies and statuses carry.
+            schemas.Add( XmlResources.Schemas.Status );
+            schemas.Add( XmlResources.Schemas.ClientSideComparison );
 
             schemas.Compile();
 

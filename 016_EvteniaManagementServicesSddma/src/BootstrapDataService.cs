@@ -30,19 +30,11 @@ namespace Evtenia.Management.Services.Sddma
         {
             Contract.Requires(bootstrapData != null);
             Contract.Requires(server != null);
-            // Only the first UpdateManagerStatus item is used; a status without one makes the
-            // whole refresh throw before anything is committed.
+            // The update manager status is the status's product block (Item); a status without
+            // one makes the whole refresh throw before anything is committed.
             status tmp = statusScribe.FromXml(server.Status.Xml);
             Contract.Assert(tmp != null);
-            UpdateManagerStatus umStatus = null;
-            // Find an update manager status, if there is one
-            foreach (object o in tmp.Items)
-            {
-                var cur = o as UpdateManagerStatus;
-                if (cur == null) continue;
-                umStatus = cur;
-                break;
-            }
+            UpdateManagerStatus umStatus = tmp.Item as UpdateManagerStatus;
             if (umStatus == null)
             {
                 throw new InvalidOperationException(string.Format("The persisted status XML for the server with the identity tag {0} is invalid", server.IdentityTag));

@@ -92,7 +92,7 @@ namespace Evtenia.Management.Protocol.Parser
         private MacProtocol macProtocolField;
 
         /// <remarks/>
-        [System.Xml.Serialization.XmlElementAttribute("sourceSite", Namespace = "http://www.evtenia.com/msys/sddm/sddm.xsd")]
+        [System.Xml.Serialization.XmlElementAttribute()]
         public SourceSite sourceSite
         {
             get { return this.sourceSiteField; }
