@@ -186,6 +186,10 @@ namespace Evtenia.Management.Protocol.Parser
         [System.Xml.Serialization.XmlElementAttribute("CreatedUpstreamPolicy", typeof(CreatedUpstreamPolicy))]
         [System.Xml.Serialization.XmlElementAttribute("MigratedManagedCid", typeof(MigratedManagedCid))]
         [System.Xml.Serialization.XmlElementAttribute("MigratedUnmanagedCid", typeof(MigratedUnmanagedCid))]
+        [System.Xml.Serialization.XmlElementAttribute("SentMigrationCheckRequest", typeof(SentMigrationCheckRequest))]
+        [System.Xml.Serialization.XmlElementAttribute("ReceivedMigrationCheckReply", typeof(ReceivedMigrationCheckReply))]
+        [System.Xml.Serialization.XmlElementAttribute("SentMigrationDataDeleteRequest", typeof(SentMigrationDataDeleteRequest))]
+        [System.Xml.Serialization.XmlElementAttribute("ReceivedMigrationDataDeletedReply", typeof(ReceivedMigrationDataDeletedReply))]
         public Action[] Items
         {
             get { return this.itemsField; }
@@ -208,6 +212,20 @@ namespace Evtenia.Management.Protocol.Parser
         [System.Xml.Serialization.XmlElementAttribute("DidNotApplyUpdatingPolicyToGroup", typeof(DidNotApplyUpdatingPolicyToGroup))]
         [System.Xml.Serialization.XmlElementAttribute("CouldNotConvertEMLibrarySchedules", typeof(CouldNotConvertEMLibrarySchedules))]
         [System.Xml.Serialization.XmlElementAttribute("EmLibraryPublishesPackageButHasNoCidForIt", typeof(EmLibraryPublishesPackageButHasNoCidForIt))]
+        [System.Xml.Serialization.XmlElementAttribute("EMLibraryHasNoCids", typeof(EMLibraryHasNoCids))]
+        [System.Xml.Serialization.XmlElementAttribute("EMLibraryHasNoMigratableCids", typeof(EMLibraryHasNoMigratableCids))]
+        [System.Xml.Serialization.XmlElementAttribute("CidIsReferencingUnknownEMLibraryPackage", typeof(CidIsReferencingUnknownEMLibraryPackage))]
+        [System.Xml.Serialization.XmlElementAttribute("CidHasAMalformedAddress", typeof(CidHasAMalformedAddress))]
+        [System.Xml.Serialization.XmlElementAttribute("CidIsStale", typeof(CidIsStale))]
+        [System.Xml.Serialization.XmlElementAttribute("CouldNotFindMatchingProductInstanceForEMLibraryPackage", typeof(CouldNotFindMatchingProductInstanceForEMLibraryPackage))]
+        [System.Xml.Serialization.XmlElementAttribute("LegacyUpdatingPolicyAppearsToBeCorrupt", typeof(LegacyUpdatingPolicyAppearsToBeCorrupt))]
+        [System.Xml.Serialization.XmlElementAttribute("LegacyUpdatingPolicyHasNoCidsConfigured", typeof(LegacyUpdatingPolicyHasNoCidsConfigured))]
+        [System.Xml.Serialization.XmlElementAttribute("LegacyUpdatingPolicyUsesCidsOnMultipleHosts", typeof(LegacyUpdatingPolicyUsesCidsOnMultipleHosts))]
+        [System.Xml.Serialization.XmlElementAttribute("LegacyUpdatingPolicyHasAnUnknownCidAddress", typeof(LegacyUpdatingPolicyHasAnUnknownCidAddress))]
+        [System.Xml.Serialization.XmlElementAttribute("LegacyUpdatingPolicyReferencesStaleCid", typeof(LegacyUpdatingPolicyReferencesStaleCid))]
+        [System.Xml.Serialization.XmlElementAttribute("LegacyUpdatingPolicyReferencesCidWithUnsupportedSoftware", typeof(LegacyUpdatingPolicyReferencesCidWithUnsupportedSoftware))]
+        [System.Xml.Serialization.XmlElementAttribute("LegacyUpdatingPolicyMigratedPolicyNameAlreadyExists", typeof(LegacyUpdatingPolicyMigratedPolicyNameAlreadyExists))]
+        [System.Xml.Serialization.XmlElementAttribute("SubscriptionPolicyMigratedPolicyNameAlreadyExists", typeof(SubscriptionPolicyMigratedPolicyNameAlreadyExists))]
         public Warning[] Items
         {
             get { return this.itemsField; }
@@ -228,6 +246,13 @@ namespace Evtenia.Management.Protocol.Parser
 
         /// <remarks/>
         [System.Xml.Serialization.XmlElementAttribute("ProcessingError", typeof(ProcessingError))]
+        [System.Xml.Serialization.XmlElementAttribute("MigrationDataNeedsToBeRegenerated", typeof(MigrationDataNeedsToBeRegenerated))]
+        [System.Xml.Serialization.XmlElementAttribute("EMLibraryHasNoPrimaryUpstreamSource", typeof(EMLibraryHasNoPrimaryUpstreamSource))]
+        [System.Xml.Serialization.XmlElementAttribute("EMLibraryPublishesCustomPackages", typeof(EMLibraryPublishesCustomPackages))]
+        [System.Xml.Serialization.XmlElementAttribute("CouldNotAccessPrimarySource", typeof(CouldNotAccessPrimarySource))]
+        [System.Xml.Serialization.XmlElementAttribute("CouldNotCreateServerPolicy", typeof(CouldNotCreateServerPolicy))]
+        [System.Xml.Serialization.XmlElementAttribute("CouldNotFetchProductReleaseData", typeof(CouldNotFetchProductReleaseData))]
+        [System.Xml.Serialization.XmlElementAttribute("DefaultPolicyOnSmallBusinessInstallationCouldNotBeMigrated", typeof(DefaultPolicyOnSmallBusinessInstallationCouldNotBeMigrated))]
         public Error[] Items
         {
             get { return this.itemsField; }
@@ -394,9 +419,19 @@ namespace Evtenia.Management.Protocol.Parser
     public partial class CreatedUpstreamPolicy : Action
     {
 
+        private UpstreamSource primarySourceField;
+
         private string uriField;
 
         private bool useEMLibraryProxySettingsField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public UpstreamSource primarySource
+        {
+            get { return this.primarySourceField; }
+            set { this.primarySourceField = value; }
+        }
 
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
@@ -424,9 +459,29 @@ namespace Evtenia.Management.Protocol.Parser
     public partial class MigratedManagedCid : Action
     {
 
+        private CidSpecification cidField;
+
+        private Share shareField;
+
         private string legacyUpdatingPolicyField;
 
         private string subscriptionPolicyField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public CidSpecification cid
+        {
+            get { return this.cidField; }
+            set { this.cidField = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public Share share
+        {
+            get { return this.shareField; }
+            set { this.shareField = value; }
+        }
 
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
@@ -454,7 +509,27 @@ namespace Evtenia.Management.Protocol.Parser
     public partial class MigratedUnmanagedCid : Action
     {
 
+        private CidSpecification cidField;
+
+        private Share shareField;
+
         private string subscriptionPolicyField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public CidSpecification cid
+        {
+            get { return this.cidField; }
+            set { this.cidField = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public Share share
+        {
+            get { return this.shareField; }
+            set { this.shareField = value; }
+        }
 
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
@@ -463,6 +538,46 @@ namespace Evtenia.Management.Protocol.Parser
             get { return this.subscriptionPolicyField; }
             set { this.subscriptionPolicyField = value; }
         }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class SentMigrationCheckRequest : Action
+    {
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class ReceivedMigrationCheckReply : Action
+    {
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class SentMigrationDataDeleteRequest : Action
+    {
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class ReceivedMigrationDataDeletedReply : Action
+    {
     }
 
     /// <remarks/>
@@ -523,6 +638,16 @@ namespace Evtenia.Management.Protocol.Parser
     [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
     public partial class CouldNotConvertEMLibrarySchedules : Warning
     {
+
+        private Schedules schedulesField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public Schedules schedules
+        {
+            get { return this.schedulesField; }
+            set { this.schedulesField = value; }
+        }
     }
 
     /// <remarks/>
@@ -533,6 +658,296 @@ namespace Evtenia.Management.Protocol.Parser
     [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
     public partial class EmLibraryPublishesPackageButHasNoCidForIt : Warning
     {
+
+        private Package packageField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public Package package
+        {
+            get { return this.packageField; }
+            set { this.packageField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class EMLibraryHasNoCids : Warning
+    {
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class EMLibraryHasNoMigratableCids : Warning
+    {
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class CidIsReferencingUnknownEMLibraryPackage : Warning
+    {
+
+        private Cid cidField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public Cid cid
+        {
+            get { return this.cidField; }
+            set { this.cidField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class CidHasAMalformedAddress : Warning
+    {
+
+        private Cid cidField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public Cid cid
+        {
+            get { return this.cidField; }
+            set { this.cidField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class CidIsStale : Warning
+    {
+
+        private CidSpecification cidField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public CidSpecification cid
+        {
+            get { return this.cidField; }
+            set { this.cidField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class CouldNotFindMatchingProductInstanceForEMLibraryPackage : Warning
+    {
+
+        private Package packageField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public Package package
+        {
+            get { return this.packageField; }
+            set { this.packageField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class LegacyUpdatingPolicyAppearsToBeCorrupt : Warning
+    {
+
+        private string nameField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string name
+        {
+            get { return this.nameField; }
+            set { this.nameField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class LegacyUpdatingPolicyHasNoCidsConfigured : Warning
+    {
+
+        private string nameField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string name
+        {
+            get { return this.nameField; }
+            set { this.nameField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class LegacyUpdatingPolicyUsesCidsOnMultipleHosts : Warning
+    {
+
+        private string nameField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string name
+        {
+            get { return this.nameField; }
+            set { this.nameField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class LegacyUpdatingPolicyHasAnUnknownCidAddress : Warning
+    {
+
+        private string nameField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string name
+        {
+            get { return this.nameField; }
+            set { this.nameField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class LegacyUpdatingPolicyReferencesStaleCid : Warning
+    {
+
+        private CidSpecification cidField;
+
+        private string nameField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public CidSpecification cid
+        {
+            get { return this.cidField; }
+            set { this.cidField = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string name
+        {
+            get { return this.nameField; }
+            set { this.nameField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class LegacyUpdatingPolicyReferencesCidWithUnsupportedSoftware : Warning
+    {
+
+        private CidSpecification cidField;
+
+        private string nameField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public CidSpecification cid
+        {
+            get { return this.cidField; }
+            set { this.cidField = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string name
+        {
+            get { return this.nameField; }
+            set { this.nameField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class LegacyUpdatingPolicyMigratedPolicyNameAlreadyExists : Warning
+    {
+
+        private string nameField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string name
+        {
+            get { return this.nameField; }
+            set { this.nameField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class SubscriptionPolicyMigratedPolicyNameAlreadyExists : Warning
+    {
+
+        private string nameField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string name
+        {
+            get { return this.nameField; }
+            set { this.nameField = value; }
+        }
     }
 
     /// <remarks/>
@@ -572,6 +987,126 @@ namespace Evtenia.Management.Protocol.Parser
         {
             get { return this.typeField; }
             set { this.typeField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class MigrationDataNeedsToBeRegenerated : Error
+    {
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class EMLibraryHasNoPrimaryUpstreamSource : Error
+    {
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class EMLibraryPublishesCustomPackages : Error
+    {
+
+        private CustomPackage[] customPackageField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("customPackage")]
+        public CustomPackage[] customPackage
+        {
+            get { return this.customPackageField; }
+            set { this.customPackageField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class CouldNotAccessPrimarySource : Error
+    {
+
+        private UpstreamSource primarySourceField;
+
+        private UpstreamSource attemptedPrimarySourceField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public UpstreamSource primarySource
+        {
+            get { return this.primarySourceField; }
+            set { this.primarySourceField = value; }
+        }
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute()]
+        public UpstreamSource attemptedPrimarySource
+        {
+            get { return this.attemptedPrimarySourceField; }
+            set { this.attemptedPrimarySourceField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class CouldNotCreateServerPolicy : Error
+    {
+
+        private int policyTypeField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public int policyType
+        {
+            get { return this.policyTypeField; }
+            set { this.policyTypeField = value; }
+        }
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class CouldNotFetchProductReleaseData : Error
+    {
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://www.evtenia.com/xml/msys/emlibrarymigrationreport.xsd")]
+    public partial class DefaultPolicyOnSmallBusinessInstallationCouldNotBeMigrated : Error
+    {
+
+        private string nameField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string name
+        {
+            get { return this.nameField; }
+            set { this.nameField = value; }
         }
     }
 }
