@@ -114,6 +114,7 @@ namespace Evtenia.Management.Sddma
             {
                 ConfigurationMatchType matchesConfiguration = ConfigurationMatchType.Unknown;
 
+                // The five server policies whose comparison results an update manager reports.
                 PolicyType[] monitoredPolicyTypes = 
                 {
                     PolicyType.UpdateManagerUpstream,

@@ -203,7 +203,7 @@ namespace Evtenia.Management.Sddma
         /// <see cref="IServerStatus.GetPolicyComparisonResult"/>
         public PolicyComparisonResult GetPolicyComparisonResult(PolicyType typeArg)
         {
-            // A missing policy type is reported as Different rather than failing, so
+            // A missing policy type is reported as Diff rather than failing, so
             // IsPolicyCompliant returns false for any type the server never reported.
             if (!IsPolicyComparisonResultAvailable(typeArg))
             {
