@@ -25,8 +25,6 @@ namespace Evtenia.Management.Protocol.Parser
 
         private object itemField;
 
-        private object[] itemsField;
-
         private string typeField;
 
         /// <remarks/>
@@ -69,17 +67,6 @@ namespace Evtenia.Management.Protocol.Parser
         {
             get { return this.itemField; }
             set { this.itemField = value; }
-        }
-
-        /// <remarks>
-        /// Not serialised: the product status blocks are read into <see cref="Item"/>, and one XML element can
-        /// map to only one member. Kept for the callers of the earlier form of the envelope.
-        /// </remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        public object[] Items
-        {
-            get { return this.itemsField; }
-            set { this.itemsField = value; }
         }
 
         /// <remarks/>
