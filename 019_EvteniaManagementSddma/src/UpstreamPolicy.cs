@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Evtenia.Management.Sddma.Configuration;
 
 namespace Evtenia.Management.Sddma
 {
@@ -25,7 +24,7 @@ namespace Evtenia.Management.Sddma
         /// The sources list is ordered; a source's index is its priority, with 0 first.
         /// </summary>
         public UpstreamPolicy(IServer server) :
-            base(server, PolicyType.Upstream)
+            base(server, PolicyType.UpdateManagerUpstream)
         {            
             Contract.Requires(server != null);
             sources = new List<ILocationSpecification>();
