@@ -13,6 +13,7 @@ using Evtenia.Management.Protocol.DynamicData;
 using Evtenia.Management.Protocol.Parser;
 using Evtenia.Management.Session;
 using log4net;
+using Exception = System.Exception;
 
 namespace Evtenia.Management.DataControl
 {

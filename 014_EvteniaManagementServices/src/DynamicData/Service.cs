@@ -15,6 +15,7 @@ using Evtenia.Management.Utils;
 
 using IApplicationCategory = Evtenia.Management.DynamicData.IApplicationCategory;
 using ITagCategory = Evtenia.Management.DynamicData.ITagCategory;
+using Exception = System.Exception;
 
 namespace Evtenia.Management.Services.DynamicData
 {
