@@ -71,13 +71,14 @@ namespace Evtenia.Management.Auditing
 
         /// <summary>
         /// Records every entry of the batch and returns one event that covers them all. A batch
-        /// without entries gives an event that records nothing.
+        /// without entries gives an event that records nothing; no batch (a change made without a
+        /// user session, as 014's UnitOfWork commits it) gives no event.
         /// </summary>
         public IAuditEvent Create(AuditEventBatch eventBatch)
         {
             if (eventBatch == null)
             {
-                throw new ArgumentNullException("eventBatch");
+                return null;
             }
 
             List<long> eventIds = new List<long>();
