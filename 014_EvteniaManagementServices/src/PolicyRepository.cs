@@ -93,7 +93,18 @@ namespace Evtenia.Management.Services
 			Contract.Requires(objArg != null);
 
 			// Prevent deletion of any default policy - the identifiers are a bit of a hack - see PolicyDao.
-			if (objArg.Id == this.dao.GetDefaultPolicyId((int)objArg.PolicyType))
+			// A policy type without a default has no policy to protect.
+			int defaultPolicyId;
+			try
+			{
+				defaultPolicyId = this.dao.GetDefaultPolicyId((int)objArg.PolicyType);
+			}
+			catch (Evtenia.Management.Dali.ObjectNotFoundException)
+			{
+				defaultPolicyId = 0;
+			}
+
+			if (objArg.Id == defaultPolicyId)
 			{
 				throw new InvalidOperationException(string.Format("Cannot delete the default policy (id {0}).", objArg.Id));
 			}

@@ -13,7 +13,7 @@ namespace Evtenia.Management.Services.Dashboard
     /// Serves dashboard thresholds and per-event counts. DAOs are created lazily and recreated when
     /// the user session changes.
     /// </summary>
-    internal class DashboardService : IDashboardService
+    internal class DashboardService : IDashboardService, IUserSessionAware
     {
         private static readonly log4net.ILog m_log=log4net.LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
 

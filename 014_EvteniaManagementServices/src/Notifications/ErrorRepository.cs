@@ -99,26 +99,33 @@ namespace Evtenia.Management.Services.Notifications
 				// Errors are ordered by importance and then date so we can stop at the first error matching
 				// application and group for each endpoint.
 				var idList = new List<int>(endpointIds);
-				// The fetched list is assumed to be ordered by importance and then date, so the
-				// first error per endpoint is its worst.
 				var errors = dao.FetchLatestErrors(idList, application);
 
-				foreach (var errorDto in errors)
+				foreach (var endpointId in endpointIds)
 				{
-					Contract.Assert(errorDto != null);
-	
-					// If a group is specified, make sure it matches.
-					if (!string.IsNullOrEmpty(group) && group != errorDto.EntityInfo)
+					IErrorDto worst = null;
+					foreach (var errorDto in errors)
 					{
-						// A group mismatch yields an empty error for that computer instead of
-						// skipping it, so callers still get an entry for the endpoint.
-						yield return Error.CreateEmpty(errorDto.ComputerId);
+						Contract.Assert(errorDto != null);
+
+						// If a group is specified, make sure it matches.
+						if (errorDto.ComputerId == endpointId &&
+							(string.IsNullOrEmpty(group) || string.Equals(group, errorDto.EntityInfo, StringComparison.OrdinalIgnoreCase)))
+						{
+							worst = errorDto;
+							break;
+						}
+					}
+
+					if (worst == null)
+					{
+						yield return Error.CreateEmpty(endpointId);
 						continue;
 					}
 
 					// Reuses an object already tracked by the unit of work; otherwise a new one is
 					// built and registered clean.
-					var errorObj = GetCachedDomainObject(errorDto.Id) ?? GetDomainObjectFromDto(errorDto);
+					var errorObj = GetCachedDomainObject(worst.Id) ?? GetDomainObjectFromDto(worst);
 					yield return errorObj;
 				}
 			}
@@ -167,6 +174,7 @@ namespace Evtenia.Management.Services.Notifications
 				
 			var errorObj = new Error(dto.ComputerId, dto.Source, dto.EntityInfo, dto.AlertTime, dto.UserName, dto.Number, 
 				additionalInfo, dto.Outstanding);
+			Evtenia.Management.Utils.DomainObjectHelper.SetObjectId(errorObj, dto.Id);
 
 			return errorObj;
 		}
