@@ -488,3 +488,18 @@ RETURNS TABLE (ID integer) LANGUAGE sql STABLE AS $$
     ORDER BY e.EventTime DESC, e.ID DESC
     LIMIT CASE WHEN coalesce($4, 0) > 0 THEN $4 END
 $$;
+
+-- dbo.SDDMPolicyFeaturesAvailableGet: the policy types of the feature packs whose agents have sent a status that is
+-- stored (the status tables of messages.sql): network access control (8), patch management (20), encryption (21 and
+-- 23) and web control (22). plpgsql, so that it loads before those tables exist.
+CREATE OR REPLACE FUNCTION dbo.SDDMPolicyFeaturesAvailableGet()
+RETURNS TABLE (policyType integer) LANGUAGE plpgsql STABLE AS $$
+BEGIN
+    RETURN QUERY
+        SELECT 8 WHERE EXISTS (SELECT 1 FROM dbo.StatusNac s WHERE s.Installed)
+        UNION ALL SELECT 20 WHERE EXISTS (SELECT 1 FROM dbo.StatusPma)
+        UNION ALL SELECT t FROM unnest(ARRAY[21, 23]) t WHERE EXISTS (SELECT 1 FROM dbo.StatusEncryption)
+        UNION ALL SELECT 22 WHERE EXISTS (SELECT 1 FROM dbo.StatusWebControl)
+        ORDER BY 1;
+END
+$$;
