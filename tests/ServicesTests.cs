@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Evtenia.Management;
-using Evtenia.Management.Auditing;
 using Evtenia.Management.Common;
 using Evtenia.Management.Dali;
 using Evtenia.Management.DomainInfrastructure;
@@ -14,8 +13,11 @@ using Evtenia.Management.Services;
 using Evtenia.Management.Services.Com;
 using Evtenia.Management.Services.Dashboard;
 using Evtenia.Management.Services.EventViewer;
-using Spring.Context.Support;
 using Xunit;
+
+// The test classes share one database: PurgeDBDatabaseTests empties and counts dbo.EventEntry, which these tests and
+// the endpoint messages write, so the classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Evtenia.Tests
 {
@@ -25,22 +27,15 @@ namespace Evtenia.Tests
     /// through `scripts/database.sh run dotnet test ...`). Rows the services only read are written through the
     /// procedures.
     /// </summary>
-    public class ServicesTests : IDisposable
+    public class ServicesTests : IClassFixture<ApplicationFixture>
     {
-        private readonly string connectionString = Environment.GetEnvironmentVariable("EVTENIA_CONNECTION_STRING");
+        private readonly string connectionString;
         private readonly Application application;
 
-        public ServicesTests()
+        public ServicesTests(ApplicationFixture fixture)
         {
-            Assert.False(string.IsNullOrEmpty(connectionString), "EVTENIA_CONNECTION_STRING is not set: run the tests through scripts/database.sh run");
-            application = new Application();
-            application.DatabaseAccessConfiguration.Connection = connectionString;
-            ((AuditEventFactory)ContextRegistry.GetContext().GetObject("IAuditEventFactory")).ConnectionString = connectionString;
-        }
-
-        public void Dispose()
-        {
-            application.Dispose();
+            connectionString = fixture.ConnectionString;
+            application = fixture.Application;
         }
 
         /// <summary>A service from client services set to a new user session in the given sub-estate.</summary>
