@@ -1,7 +1,8 @@
 -- Policies (011 PolicyDataDefinition, table "Policy"), shared by the policy, patch, data-control (type 15) and
 -- device-control (type 16) services, with one function (schema dbo) per stored procedure that 011's PolicySql and
 -- its subclasses in 013 and 020 call. CRUD follows data.sql's conventions (the new key in output ID; status 22 for
--- a key that names no row). Values are parameters only.
+-- a key that names no row). A deleted policy stays, flagged (014's PolicyPersister deletes softly); the procedures
+-- treat it as gone. Values are parameters only.
 CREATE SCHEMA IF NOT EXISTS dbo;
 
 CREATE TABLE IF NOT EXISTS dbo.Policy (
@@ -10,7 +11,8 @@ CREATE TABLE IF NOT EXISTS dbo.Policy (
     Name          varchar(128),
     CorrelationID varchar(128),
     PolicyXML     text,
-    IdentityTag   varchar(128)
+    IdentityTag   varchar(128),
+    Deleted       boolean NOT NULL DEFAULT false
 );
 
 -- The default policy of each type.
@@ -35,7 +37,7 @@ $$;
 CREATE OR REPLACE FUNCTION dbo.PolicyDetailsGet(id integer)
 RETURNS SETOF dbo.Policy LANGUAGE plpgsql AS $$
 BEGIN
-    RETURN QUERY SELECT * FROM dbo.Policy p WHERE p.ID = $1;
+    RETURN QUERY SELECT * FROM dbo.Policy p WHERE p.ID = $1 AND NOT p.Deleted;
     IF NOT FOUND THEN
         RAISE EXCEPTION 'policy % not found', $1 USING ERRCODE = 'R0022';
     END IF;
@@ -52,18 +54,19 @@ CREATE OR REPLACE FUNCTION dbo.PolicyUpdate(
     identitytag   varchar DEFAULT NULL)
 RETURNS void LANGUAGE plpgsql AS $$
 BEGIN
-    UPDATE dbo.Policy p SET Type = $2, Name = $3, CorrelationID = $4, PolicyXML = $5, IdentityTag = $6 WHERE p.ID = $1;
+    UPDATE dbo.Policy p SET Type = $2, Name = $3, CorrelationID = $4, PolicyXML = $5, IdentityTag = $6
+    WHERE p.ID = $1 AND NOT p.Deleted;
     IF NOT FOUND THEN
         RAISE EXCEPTION 'policy % not found', $1 USING ERRCODE = 'R0022';
     END IF;
 END
 $$;
 
--- dbo.PolicyDelete @ID; status 22 when there is no such policy.
+-- dbo.PolicyDelete @ID: flags the policy as deleted; status 22 when there is no such policy.
 CREATE OR REPLACE FUNCTION dbo.PolicyDelete(id integer)
 RETURNS void LANGUAGE plpgsql AS $$
 BEGIN
-    DELETE FROM dbo.Policy p WHERE p.ID = $1;
+    UPDATE dbo.Policy p SET Deleted = true WHERE p.ID = $1 AND NOT p.Deleted;
     IF NOT FOUND THEN
         RAISE EXCEPTION 'policy % not found', $1 USING ERRCODE = 'R0022';
     END IF;
@@ -73,19 +76,19 @@ $$;
 -- dbo.PolicyByTypeAndNameGet @Type, @Name: the policy of that type and name, or no row.
 CREATE OR REPLACE FUNCTION dbo.PolicyByTypeAndNameGet(type integer, name varchar)
 RETURNS SETOF dbo.Policy LANGUAGE sql STABLE AS $$
-    SELECT * FROM dbo.Policy p WHERE p.Type = $1 AND p.Name = $2
+    SELECT * FROM dbo.Policy p WHERE p.Type = $1 AND p.Name = $2 AND NOT p.Deleted
 $$;
 
 -- dbo.PolicyByIdentityTagGet @IdentityTag: the policy with that identity tag, or no row.
 CREATE OR REPLACE FUNCTION dbo.PolicyByIdentityTagGet(identitytag varchar)
 RETURNS SETOF dbo.Policy LANGUAGE sql STABLE AS $$
-    SELECT * FROM dbo.Policy p WHERE p.IdentityTag = $1 ORDER BY p.ID
+    SELECT * FROM dbo.Policy p WHERE p.IdentityTag = $1 AND NOT p.Deleted ORDER BY p.ID
 $$;
 
 -- dbo.PolicyListGet @Type: every policy of that type, in key order.
 CREATE OR REPLACE FUNCTION dbo.PolicyListGet(type integer)
 RETURNS SETOF dbo.Policy LANGUAGE sql STABLE AS $$
-    SELECT * FROM dbo.Policy p WHERE p.Type = $1 ORDER BY p.ID
+    SELECT * FROM dbo.Policy p WHERE p.Type = $1 AND NOT p.Deleted ORDER BY p.ID
 $$;
 
 -- dbo.DefaultPolicyIdGet @PolicyType, @PolicyID OUTPUT; status 22 when the type has no default.

@@ -97,6 +97,13 @@ namespace Evtenia.Tests
 
             repository = service.CreatePolicyRepository(service.CreateUnitOfWork());
             Assert.Throws<ObjectNotFoundException>(() => repository.GetById(id));
+            using (var connection = new SqlConnection(connectionString))
+            {
+                connection.Open();
+                var deleted = new SqlCommand("SELECT Deleted FROM dbo.Policy WHERE ID = @ID", connection);
+                deleted.Parameters.AddWithValue("@ID", id);
+                Assert.Equal(true, deleted.ExecuteScalar());
+            }
         }
 
         [Fact]
