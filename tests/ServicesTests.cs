@@ -165,6 +165,13 @@ namespace Evtenia.Tests
 
             service.ClearOutstandingErrors(first, "SAV", "Update");
             Assert.Equal(new[] { 1, 3 }, worstCodes(null));
+
+            unitOfWork = service.CreateUnitOfWork();
+            repository = service.CreateErrorRepository(unitOfWork);
+            IError worst = repository.GetWorstErrorForEachEndpoint(new[] { second }, "SAV", null).Cast<IError>().Single();
+            repository.Delete(repository.GetById(worst.Id));
+            unitOfWork.Commit();
+            Assert.Equal(new[] { 1, 0 }, worstCodes(null));
         }
 
         [Fact]
