@@ -306,9 +306,8 @@ RETURNS void LANGUAGE sql AS $$
 $$;
 
 -- Key-backup sessions between the server and an endpoint, one per session GUID, in a state of 007
--- KeyBackupSessionState: 1 BackupReceived, 2 AcknowledgeSent (014 ProcessingKeyUpload), 3 Failed (SessionFailed),
--- 4 Completed (KeyUploadedToServer), 5 RequestSent (ProcessingBackup), 6 RestartOrResendRequired (only asked for,
--- never stored: see EncryptionKeyBackupSessionsGetByState). KeyBackupData is the endpoint's key backup.
+-- KeyBackupSessionState: 5 RequestSent (the server asked for the backup), 1 BackupReceived, 2 AcknowledgeSent,
+-- 4 Completed, 3 Failed. KeyBackupData is the endpoint's key backup.
 CREATE TABLE IF NOT EXISTS dbo.EncryptionKeyBackupSession (
     ID                   serial PRIMARY KEY,
     SessionGUID          varchar(38) NOT NULL CONSTRAINT encryptionkeybackupsession_guid_unique UNIQUE,
@@ -361,26 +360,20 @@ RETURNS void LANGUAGE sql AS $$
     INSERT INTO dbo.EncryptionKeyBackupMessage (SessionID, MessageType, "Timestamp") VALUES ($1, $2, $3)
 $$;
 
--- dbo.EncryptionKeyBackupSessionsGetByState @State: MessageSystemAddress, SessionGUID and Total (int) of the sessions
--- in that state, Total counting the endpoint's sessions in it. For 6 (restart or resend required): each endpoint whose
--- latest session failed, with that session and in Total the number of its sessions that failed one after another
--- since its last completed one.
+-- dbo.EncryptionKeyBackupSessionsGetByState @State: for each endpoint whose latest session is in that state, that
+-- session's MessageSystemAddress and SessionGUID, and in Total (int) the number of the endpoint's sessions in that
+-- state since its last completed one (for Failed: the sessions that failed one after another).
 CREATE OR REPLACE FUNCTION dbo.EncryptionKeyBackupSessionsGetByState(state integer)
 RETURNS TABLE (MessageSystemAddress varchar, SessionGUID varchar, Total integer) LANGUAGE sql STABLE AS $$
-    SELECT s.MessageSystemAddress, s.SessionGUID,
-           (count(*) OVER (PARTITION BY s.MessageSystemAddress))::integer
-      FROM dbo.EncryptionKeyBackupSession s
-     WHERE $1 <> 6 AND s.State = $1
-    UNION ALL
     SELECT latest.MessageSystemAddress, latest.SessionGUID,
            (SELECT count(*) FROM dbo.EncryptionKeyBackupSession f
-             WHERE f.MessageSystemAddress = latest.MessageSystemAddress AND f.State = 3
+             WHERE f.MessageSystemAddress = latest.MessageSystemAddress AND f.State = $1
                AND f.ID > coalesce((SELECT max(c.ID) FROM dbo.EncryptionKeyBackupSession c
                                      WHERE c.MessageSystemAddress = latest.MessageSystemAddress AND c.State = 4), 0))::integer
       FROM (SELECT DISTINCT ON (s.MessageSystemAddress) s.*
               FROM dbo.EncryptionKeyBackupSession s
              ORDER BY s.MessageSystemAddress, s.ID DESC) latest
-     WHERE $1 = 6 AND latest.State = 3
+     WHERE latest.State = $1
 $$;
 
 -- dbo.EncryptionKeyBackupSessionsAutoComplete: completes (4) the sessions whose backup is saved and acknowledged (2),

@@ -179,9 +179,7 @@ namespace Evtenia.Management.Services.Encryption
 
                     if (affectedSessions.Count > 0)
                     {
-                        // This message says "Auto-completed" even though the sessions were failed.
-                        // The per-session warnings below carry the accurate wording.
-                        Log.InfoFormat(CultureInfo.InvariantCulture, "Auto-completed key backup sessions for {0} computer(s).", affectedSessions.Count());
+                        Log.InfoFormat(CultureInfo.InvariantCulture, "Auto-failed key backup sessions for {0} computer(s).", affectedSessions.Count());
 
                         affectedSessions.ForEach( pair => 
                                                   Log.WarnFormat(CultureInfo.InvariantCulture, "Auto-failed key backup session {0} for endpoint with address {1}.", pair.SessionGuid, pair.EndpointAddress));
@@ -283,7 +281,7 @@ namespace Evtenia.Management.Services.Encryption
             // Empty strings pad the list to exactly five entries, matching the five insert
             // parameters of AddOrUpdateError. For example, two inserts give ["a=1", "b=2", "", "",
             // ""].
-            renderedInsertsList.AddRange(Enumerable.Repeat(String.Empty, 5 - renderedInsertsList.Count));
+            renderedInsertsList.AddRange(Enumerable.Repeat(String.Empty, Math.Max(0, 5 - renderedInsertsList.Count)));
 
             var description = String.Format(CultureInfo.InvariantCulture, "Adding key backup error {2}, timestamp {3} against endpoint with the address {1} within the context of session {0}.", sessionGuid, endpointAddress, errorCode, timestamp);
 

@@ -665,9 +665,7 @@ namespace Evtenia.Management.Services.Encryption
 
                 m_KeyBackupService.SaveSessionState(
                     sessionGuid, endpointAddress,
-                    KeyBackupSessionState.Failed,
-                    KeyBackupMessageType.Backup,
-                    timestamp);
+                    KeyBackupSessionState.Failed);
 
                 m_KeyBackupService.LogErrorAgainstEndpoint(
                     sessionGuid, endpointAddress, DateTime.UtcNow,
