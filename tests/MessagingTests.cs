@@ -22,8 +22,11 @@ namespace Evtenia.Tests
         private const string DataExchangeNs = "http://www.evtenia.com/xml/msys/dataexchange.xsd";
         private const string EncryptionNs = "http://www.evtenia.com/xml/msys/encryption.xsd";
 
-        /// <summary>The Application with the test database's connection and a sink that keeps what is sent.</summary>
-        public sealed class Host : IMessagingEvents, IDisposable
+        /// <summary>
+        /// The Application with the test database's connection and a sink that keeps what is sent. It is not disposed:
+        /// its object graph is the process's (ContextRegistry), which other test classes use at the same time.
+        /// </summary>
+        public sealed class Host : IMessagingEvents
         {
             public readonly string ConnectionString = Environment.GetEnvironmentVariable("EVTENIA_CONNECTION_STRING");
             public readonly Application Application;
@@ -95,11 +98,6 @@ namespace Evtenia.Tests
                 Application.Messaging.SyncronouslyProcessDataPackets(packets.Select(p => address).ToArray(),
                     packets.Select(p => p.Item1).ToArray(), packets.Select(p => p.Item2).ToArray(),
                     packets.Select(p => (object)Encoding.UTF8.GetBytes(p.Item3)).ToArray());
-            }
-
-            public void Dispose()
-            {
-                Application.Dispose();
             }
         }
 
