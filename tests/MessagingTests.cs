@@ -199,7 +199,7 @@ namespace Evtenia.Tests
         }
 
         [Fact]
-        public void FailedAndEmptyBackupsFailTheSessionAndRaiseAnErrorAgainstTheComputer()
+        public void FailedAndEmptyBackupsRaiseErrorsAgainstTheComputerThatACompletedSessionClears()
         {
             int computerId;
             string address = host.NewComputer(out computerId);
@@ -220,6 +220,12 @@ namespace Evtenia.Tests
             host.Process(address, Response(sessionId, "<backup xmlns='" + EncryptionNs + "'> </backup>"));
             Assert.Equal((int)KeyBackupSessionState.Failed, Session(address)[1]);
             Assert.Equal(1, host.Query("SELECT 1 FROM dbo.Error WHERE ComputerID = @p0 AND Number = @p1", computerId, (int)KeyBackupErrorCode.NoBackupData).Count);
+
+            // A completed session clears the computer's key-backup errors.
+            receiver.SendBackupRequest(address);
+            sessionId = (string)Session(address)[0];
+            host.Process(address, Response(sessionId, "<backup xmlns='" + EncryptionNs + "'>S2V5</backup>"), Response(sessionId, "<complete xmlns='" + EncryptionNs + "'/>"));
+            Assert.Empty(host.Query("SELECT 1 FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding", computerId));
         }
 
         [Fact]
