@@ -11,6 +11,10 @@ using Evtenia.Management.Services.Encryption;
 using Quartz;
 using Xunit;
 
+// The test classes share one database (PurgeDBDatabaseTests empties and purges dbo.EventEntry, which these fill) and
+// the process's object graph, so they run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Evtenia.Tests
 {
     /// <summary>
@@ -219,7 +223,7 @@ namespace Evtenia.Tests
             sessionId = (string)Session(address)[0];
             host.Process(address, Response(sessionId, "<backup xmlns='" + EncryptionNs + "'> </backup>"));
             Assert.Equal((int)KeyBackupSessionState.Failed, Session(address)[1]);
-            Assert.Equal(1, host.Query("SELECT 1 FROM dbo.Error WHERE ComputerID = @p0 AND Number = @p1", computerId, (int)KeyBackupErrorCode.NoBackupData).Count);
+            Assert.Single(host.Query("SELECT 1 FROM dbo.Error WHERE ComputerID = @p0 AND Number = @p1", computerId, (int)KeyBackupErrorCode.NoBackupData));
 
             // A completed session clears the computer's key-backup errors.
             receiver.SendBackupRequest(address);
