@@ -234,34 +234,6 @@ RETURNS SETOF dbo.Error LANGUAGE sql STABLE AS $$
     ORDER BY e.ComputerID, e.AlertTime DESC, e.ID DESC
 $$;
 
--- dbo.EventAdd: one parameter per column of 011's EventDataDefinition, the new key in @ID OUTPUT.
-CREATE OR REPLACE FUNCTION dbo.EventAdd(
-    eventtime timestamp, eventtype integer,
-    action integer DEFAULT NULL, commandline varchar DEFAULT NULL, computerid integer DEFAULT NULL,
-    desktop varchar DEFAULT NULL, destinationpath varchar DEFAULT NULL, destinationtype integer DEFAULT NULL,
-    destinationvalue varchar DEFAULT NULL, devicedescription varchar DEFAULT NULL,
-    deviceinstance varchar DEFAULT NULL, devicemodel varchar DEFAULT NULL, devicetypeid integer DEFAULT NULL,
-    direction integer DEFAULT NULL, filechecksum varchar DEFAULT NULL, filename varchar DEFAULT NULL,
-    filepath varchar DEFAULT NULL, fileversion varchar DEFAULT NULL, guid varchar DEFAULT NULL,
-    localaddress varchar DEFAULT NULL, localport integer DEFAULT NULL, location varchar DEFAULT NULL,
-    messageid varchar DEFAULT NULL, messageidsource varchar DEFAULT NULL, name varchar DEFAULT NULL,
-    protocol integer DEFAULT NULL, remoteaddress varchar DEFAULT NULL, remoteport integer DEFAULT NULL,
-    role varchar DEFAULT NULL, ruleguids text DEFAULT NULL, rulenames text DEFAULT NULL,
-    scantype integer DEFAULT NULL, session varchar DEFAULT NULL, sourcepath varchar DEFAULT NULL,
-    subtype integer DEFAULT NULL, target varchar DEFAULT NULL, targettype integer DEFAULT NULL,
-    truefiletype varchar DEFAULT NULL, filesize bigint DEFAULT NULL, username varchar DEFAULT NULL,
-    OUT id integer)
-LANGUAGE sql AS $$
-    INSERT INTO dbo.EventEntry (EventTime, EventType, Action, CommandLine, ComputerID, Desktop, DestinationPath,
-        DestinationType, DestinationValue, DeviceDescription, DeviceInstance, DeviceModel, DeviceTypeID, Direction,
-        FileChecksum, FileName, FilePath, FileVersion, GUID, LocalAddress, LocalPort, Location, MessageId,
-        MessageIdSource, Name, Protocol, RemoteAddress, RemotePort, Role, RuleGUIDs, RuleNames, ScanType, Session,
-        SourcePath, SubType, Target, TargetType, TrueFileType, FileSize, UserName)
-    VALUES ($1, $2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13, $14, $15, $16, $17, $18, $19, $20, $21, $22,
-        $23, $24, $25, $26, $27, $28, $29, $30, $31, $32, $33, $34, $35, $36, $37, $38, $39, $40)
-    RETURNING ID
-$$;
-
 -- dbo.EventGet @ID; status 22 when there is none.
 CREATE OR REPLACE FUNCTION dbo.EventGet(id integer)
 RETURNS SETOF dbo.EventEntry LANGUAGE plpgsql AS $$

@@ -15,10 +15,6 @@ using Evtenia.Management.Services.Dashboard;
 using Evtenia.Management.Services.EventViewer;
 using Xunit;
 
-// The test classes share one database: PurgeDBDatabaseTests empties and counts dbo.EventEntry, which these tests and
-// the endpoint messages write, so the classes run one after another.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Evtenia.Tests
 {
     /// <summary>
