@@ -36,6 +36,21 @@ namespace Evtenia.Management
         Exclusions,
         DataControl,
         Patch,
-        Alert
+        Alert,
+        AuthoritativeServiceSelection,
+        SauReport,
+        SauReportDay,
+        EvteniaDeviceDataManagementServicePolicies,
+        PersistenceStore,
+        EvteniaDeviceDataManagementServiceMessaging,
+        SddmaServerAndSubscriptionPolicyStaleness,
+        SddmaServerStaleness,
+        SddmaSubscriptionPolicyStaleness,
+        ServerDataChanged,
+        ServerTreeChanged,
+        ServerStatusTable,
+        SddmaPolicyRevision,
+        SddmErrorsInserter,
+        FailedMigration
     };
 }

@@ -136,7 +136,7 @@ namespace Evtenia.Management.Services.Sddma
         {
             lock (this.locker)
             {
-                var key = SystemVariableName.AuthoritativeServerEndpointAddress.ToString();
+                var key = SystemVariableName.AuthoritativeServer.ToString();
 
                 string value = null;
                 // When the variable cannot be read, value stays null and nothing is logged. An
@@ -169,7 +169,7 @@ namespace Evtenia.Management.Services.Sddma
         {
             lock (this.locker)
             {
-                var key = SystemVariableName.AuthoritativeServerEndpointAddress.ToString();
+                var key = SystemVariableName.AuthoritativeServer.ToString();
                 // Null and empty are both stored as null, so an empty override can never be
                 // persisted through this method.
                 if (!String.IsNullOrEmpty(authoritativeServerEndpointAddress))

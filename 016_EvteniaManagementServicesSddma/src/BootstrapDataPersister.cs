@@ -1,3 +1,4 @@
+using Evtenia.Management.Auditing.Interfaces;
 using Evtenia.Management.Common.Dali;
 using Evtenia.Management.DomainInfrastructure;
 using Evtenia.Management.Sddma;
@@ -32,13 +33,13 @@ namespace Evtenia.Management.Services.Sddma
             get { return typeof(BootstrapData); }
         }
 
-        public void Delete(IDomainObject domainObject)
+        public void Delete(IDomainObject domainObject, AuditEventBatch auditEventBatch)
         {
             Contract.Assert(false, "This operation is not supported.");
             throw new System.NotImplementedException("This operation is not supported.");
         }
 
-        public void Insert(IDomainObject domainObject)
+        public void Insert(IDomainObject domainObject, AuditEventBatch auditEventBatch)
         {
             Contract.Requires(domainObject != null);
             Contract.Requires(domainObject.GetType().Equals(PersistableType));
@@ -56,7 +57,7 @@ namespace Evtenia.Management.Services.Sddma
             dao.Submit(entry);
         }
 
-        public void Update(IDomainObject domainObject)
+        public void Update(IDomainObject domainObject, AuditEventBatch auditEventBatch)
         {
             Contract.Requires(domainObject != null);
             Contract.Requires(domainObject.GetType().Equals(PersistableType));

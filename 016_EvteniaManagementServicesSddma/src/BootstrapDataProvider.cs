@@ -12,6 +12,8 @@ namespace Evtenia.Management.Services.Sddma
     using Evtenia.Management.Sddma;
     using Evtenia.Management.Sddma.Dali;
     using Evtenia.Management.Utils;
+    using BootstrapCommand = Evtenia.Management.Protocol.Parser.BootstrapCommand;
+    using BootstrapData = Evtenia.Management.Protocol.Parser.BootstrapData;
 
     ///<summary>
     /// The <c>IBootstrapDataProvider</c> implementation for this package.

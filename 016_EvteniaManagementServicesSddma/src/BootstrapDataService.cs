@@ -5,6 +5,8 @@ using Evtenia.Management.Protocol;
 using Evtenia.Management.Protocol.Parser;
 using Evtenia.Management.Sddma;
 using log4net;
+using BootstrapCommand = Evtenia.Management.Protocol.Parser.BootstrapCommand;
+using TargetSite = Evtenia.Management.Protocol.Parser.TargetSite;
 
 namespace Evtenia.Management.Services.Sddma
 {
@@ -57,7 +59,7 @@ namespace Evtenia.Management.Services.Sddma
             Contract.Assert(productReleasesData != null);
             // Product instances are looked up in bootstrap query mode, and this mode stays set on
             // the shared release data for the rest of this unit of work.
-            productReleasesData.QueryMode = QueryMode.Bootstrap;
+            productReleasesData.QueryMode = QueryMode.ShowAll;
             IServerSubscriptionPolicyRepository serverSubscriptionPolicyRepository = Service.CreateServerSubscriptionPolicyRepository(localWork);
             Contract.Assert(serverSubscriptionPolicyRepository != null);
             IServerSubscriptionPolicy serverSubscriptionPolicy = serverSubscriptionPolicyRepository.GetByServer(server);
@@ -67,10 +69,10 @@ namespace Evtenia.Management.Services.Sddma
             // distributions may belong to an older policy.
             foreach (CompRes compRes in (tmp.CompRes ?? new CompRes[0]))
             {
-                if ((compRes.ResSpecified && compRes.Res != ComparisonResult.OK) ||
+                if ((compRes.ResSpecified && compRes.Res != ComparisonResult.Same) ||
                     string.IsNullOrEmpty(compRes.RevID) ||
-                    (compRes.policyType == PolicyType.SSPLC && compRes.RevID != serverSubscriptionPolicy.RevisionId) ||
-                    (compRes.policyType == PolicyType.DownstreamPLC && compRes.RevID != downstreamPolicy.RevisionId))
+                    (compRes.policyType == (int)PolicyType.UpdateManagerSubscription && compRes.RevID != serverSubscriptionPolicy.RevisionId) ||
+                    (compRes.policyType == (int)PolicyType.UpdateManagerDownstream && compRes.RevID != downstreamPolicy.RevisionId))
                 {
                     log.Warn("Not processing bootstrap data as either the server subscription policy or the downstream policy is not compliant.");
                     localWork.Discard();
@@ -139,7 +141,7 @@ namespace Evtenia.Management.Services.Sddma
                             path.uri = target.Location.Address;
                             targetSite.Item = path;
                         }
-                        else if (target.Location.Protocol == LocationProtocol.Custom)
+                        else if (target.Location.Protocol == LocationProtocol.File)
                         {
                             var path = new Custom();
                             path.uri = target.Location.Address;
@@ -212,7 +214,7 @@ namespace Evtenia.Management.Services.Sddma
                                         path.uri = target.Location.Address;
                                         targetSite.Item = path;
                                     }
-                                    else if (target.Location.Protocol == LocationProtocol.Custom)
+                                    else if (target.Location.Protocol == LocationProtocol.File)
                                     {
                                         var path = new Custom();
                                         path.uri = target.Location.Address;

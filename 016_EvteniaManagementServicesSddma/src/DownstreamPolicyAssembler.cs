@@ -45,7 +45,7 @@ namespace Evtenia.Management.Services.Sddma
             Contract.Requires(dataTransferObject != null);
             // Only Sddm10 records are valid here; other policy types in the same table are not
             // handled.
-            Contract.Requires(dataTransferObject.Type == (int) PolicyType.Sddm10);
+            Contract.Requires(dataTransferObject.Type == (int) PolicyType.UpdateManagerDownstream);
 
             // The Name of the policy is the Name of the computer, specified in XML as
             // <Policy.Name> <-- the policy name <-- the computer name here, in dtod.Name
@@ -99,7 +99,7 @@ namespace Evtenia.Management.Services.Sddma
             pd.Items = new object[] { dsConfig };
             dataTransferObject.Name = domainObject.Name;
             dataTransferObject.IdentityTag = domainObject.IdentityTag;
-            dataTransferObject.Type = (int) PolicyType.Sddm10;
+            dataTransferObject.Type = (int) PolicyType.UpdateManagerDownstream;
 
             // send the results
             dataTransferObject.ContentXml = this.policyScribe.ToXml(pd);
@@ -112,7 +112,7 @@ namespace Evtenia.Management.Services.Sddma
         public void UpdateDomainObject(IComputerBasedPolicyDto dataTransferObject, DownstreamPolicy domainObject)
         {
             Contract.Requires(dataTransferObject != null);
-            Contract.Requires(dataTransferObject.Type == (int) PolicyType.Sddm10);
+            Contract.Requires(dataTransferObject.Type == (int) PolicyType.UpdateManagerDownstream);
             Contract.Requires(domainObject != null);
             Contract.Requires(domainObject.Id == dataTransferObject.Id);
             Contract.Requires(!string.IsNullOrEmpty(dataTransferObject.Name));

@@ -67,7 +67,7 @@ namespace Evtenia.Management.Services.Sddma
             // link the policy to the server's computer record
             dto.ComputerId = policy.Server.EndpointId;
 
-            this.service.ClockTicker.Tick(ClockName.PolicyDownstream);
+            this.service.ClockTicker.Tick(ClockName.UpdateManagerDownstreamPolicyChange);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace Evtenia.Management.Services.Sddma
             // actually delete
             dto.DeletedFlag = true;
 
-            this.service.ClockTicker.Tick(ClockName.PolicyDownstream);
+            this.service.ClockTicker.Tick(ClockName.UpdateManagerDownstreamPolicyChange);
 
             // Audit the Delete.
             SddmaAuditingHelper.CreateDeletePolicyEvent(domainObject, auditEventBatch);
@@ -119,7 +119,7 @@ namespace Evtenia.Management.Services.Sddma
 
             dto.ModifiedFlag = true;
 
-            this.service.ClockTicker.Tick(ClockName.PolicyDownstream);
+            this.service.ClockTicker.Tick(ClockName.UpdateManagerDownstreamPolicyChange);
 
             // Push the Audit string into the event batch. There is one event per server being updated.
             SddmaAuditingHelper.CreateUpdatePolicyEvent(dto, policy.Server.Name, auditEventBatch);

@@ -101,7 +101,7 @@ namespace Evtenia.Management.Services.Sddma
             }
 
             // get the DTO from the database
-            IComputerBasedPolicyDto dto = this.dao.FetchByTypeAndName((int) PolicyType.Sddm10, policyName);
+            IComputerBasedPolicyDto dto = this.dao.FetchByTypeAndName((int) PolicyType.UpdateManagerDownstream, policyName);
             Contract.Assert(dto != null);
 
             // create the policy object from the data

@@ -181,12 +181,12 @@ namespace Evtenia.Management.Services.Sddma
 					if(false == string.IsNullOrEmpty(address))
 					{
 						if(address.StartsWith("afp://"))
-							return Management.Sddma.MacProtocol.AppleFilingProtocol;
+							return Management.Sddma.MacProtocol.Afp;
 						if(address.StartsWith("smb://"))
-							return Management.Sddma.MacProtocol.ServerMessageBlock;
+							return Management.Sddma.MacProtocol.Smb;
 					}
 				}
-				return Management.Sddma.MacProtocol.Unknown;					
+				return Management.Sddma.MacProtocol.UseDefault;					
 			}
 		}
 

@@ -9,6 +9,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using MacProtocol = Evtenia.Management.Sddma.MacProtocol;
+using SubscriptionGroup = Evtenia.Management.Sddma.SubscriptionGroup;
 
 namespace Evtenia.Management.Services.Sddma
 {
@@ -101,7 +103,7 @@ namespace Evtenia.Management.Services.Sddma
                 result += segmentDelimiter + homeFolder.Trim(trimChars);
 
             // special case for MacOSX
-            if (legacyPlatform == SubscriptionGroup.MacOSX && macProtocol != MacProtocol.Unspecified &&
+            if (legacyPlatform == SubscriptionGroup.MacOSX && macProtocol != MacProtocol.UseDefault &&
                 locationProtocol == LocationProtocol.Unc)
             {
                 result = result.Replace(@"\", @"/");
@@ -275,7 +277,7 @@ namespace Evtenia.Management.Services.Sddma
                 {
                     UsePrimaryServerAddress = policy.UsePrimaryInstallSource,
                     UsePrimaryServerAddressSpecified = true,
-                    Location = policy.UsePrimaryInstallSource ? primaryLocationAddress : composeLegacyConnectionAddress(policy.AlternativeInstallPath, MacProtocol.Unspecified)
+                    Location = policy.UsePrimaryInstallSource ? primaryLocationAddress : composeLegacyConnectionAddress(policy.AlternativeInstallPath, MacProtocol.UseDefault)
                 };
         }
 
@@ -319,7 +321,7 @@ namespace Evtenia.Management.Services.Sddma
 
             foreach (
                 SubscriptionGroup legacyAUPlatform in
-                Enum.GetValues(typeof(SubscriptionGroup)).Cast<SubscriptionGroup>().Where(value => !(value == SubscriptionGroup.Undefined)))
+                Enum.GetValues(typeof(SubscriptionGroup)).Cast<SubscriptionGroup>().Where(value => !(value == SubscriptionGroup.Other)))
             {
                 // The loop variable is copied so the composer lambda captures this iteration's
                 // platform.

@@ -59,7 +59,7 @@ namespace Evtenia.Management.Services.Sddma
             {
                 return delegate(Management.Sddma.ILocation match)
                 {
-                    return match.Protocol == Management.Sddma.LocationProtocol.ShareProtocol;
+                    return match.Protocol == Management.Sddma.LocationProtocol.Unc;
                 };
             }
         }
@@ -69,7 +69,7 @@ namespace Evtenia.Management.Services.Sddma
             {
                 return delegate(Management.Sddma.ILocation match)
                 {
-                    return match.Protocol == Management.Sddma.LocationProtocol.LocalDirectory;
+                    return match.Protocol == Management.Sddma.LocationProtocol.File;
                 };
             }
         }

@@ -404,8 +404,8 @@ namespace Evtenia.Management.Services.Sddma {
                 return false;
             // The indicator only moves between in progress and no activity.
             SetActivityIndicator(endpoint.Address, updateStatus.isUpdating
-                                                       ? ActivityIndicator.UpdateInProgress
-                                                       : ActivityIndicator.NoActivityInProgress);
+                                                       ? ActivityIndicator.Updating
+                                                       : ActivityIndicator.Idle);
             return true;
         }
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Evtenia.Management.Protocol.Parser;
 using Evtenia.Management.Sddma;
+using Credentials = Evtenia.Management.Protocol.Parser.Credentials;
 
 namespace Evtenia.Management.Services.Sddma
 {

@@ -7,7 +7,6 @@ using log4net;
 using Evtenia.Management.Auditing.Interfaces;
 using Evtenia.Management.Common;
 using Evtenia.Management.Common.Dali;
-using Evtenia.Management.Common.Translators;
 using Evtenia.Management.Dali;
 using Evtenia.Management.Data.Common.Dali;
 using Evtenia.Management.DomainInfrastructure;
@@ -19,9 +18,19 @@ using Evtenia.Management.Security;
 using Endpoint = Evtenia.Management.Endpoint;
 using IUnitOfWork = Evtenia.Management.DomainInfrastructure.IUnitOfWork;
 using Package = Evtenia.Management.Protocol.Parser.Package;
-using Source = Evtenia.Management.Protocol.Parser.Source;
 using SystemVariableName = Evtenia.Management.SystemVariableName;
 using UpdateLocation = Evtenia.Management.Sddma.UpdateLocation;
+using DaySchedule = Evtenia.Management.Sddma.DaySchedule;
+using SourceSite = Evtenia.Management.Sddma.SourceSite;
+using TargetSite = Evtenia.Management.Sddma.TargetSite;
+using Credentials = Evtenia.Management.Sddma.Credentials;
+using Exception = System.Exception;
+using MigrationResult = Evtenia.Management.Sddma.MigrationResult;
+using ProductRelease = Evtenia.Management.Sddma.ProductRelease;
+using ProductReleaseType = Evtenia.Management.Sddma.ProductReleaseType;
+using SubscriptionPolicy = Evtenia.Management.Sddma.SubscriptionPolicy;
+using UpdateInterval = Evtenia.Management.Sddma.UpdateInterval;
+using UpdatingPolicy = Evtenia.Management.Sddma.UpdatingPolicy;
 
 namespace Evtenia.Management.Services.Sddma
 {
@@ -56,7 +65,7 @@ namespace Evtenia.Management.Services.Sddma
 
         private MigrationState state;
 
-        private MigrationServiceStatus currentStatus = MigrationServiceStatus.NotInitialised;
+        private MigrationServiceStatus currentStatus = MigrationServiceStatus.Idle;
 
         private SddmaScribe<LegacyAUConfigurations> auPolicyScribe;
 
@@ -115,7 +124,7 @@ namespace Evtenia.Management.Services.Sddma
             bool fIsSBS = false; // local, defaults to false
 
             // An attempt to read that value from registry
-            if (!(SystemEnvironment.TryGetBoolValue(strValue, ref fIsSBS)))
+            if (!(SystemEnvironment.TryGetBoolValue(strValue, out fIsSBS)))
             {
                 return false; // the registry-value is absent or broken
             }
@@ -140,7 +149,7 @@ namespace Evtenia.Management.Services.Sddma
             string fIsSBS = null; // a default value is 'null'
 
             // An attempt to read that value from registry
-            if (!(SystemEnvironment.TryGetStringValue(strValue, ref fIsSBS)))
+            if (!(SystemEnvironment.TryGetStringValue(strValue, out fIsSBS)))
             {
                 return false; // the registry-value is absent or broken
             }
@@ -352,8 +361,8 @@ namespace Evtenia.Management.Services.Sddma
                     "",
                     address,
                     Location.IsDefaultSourceAddress(address)
-                        ? LocationType.BandwidthOptimized
-                        : LocationType.Standard, "");
+                        ? LocationType.Predefined
+                        : LocationType.UserDefined, "");
                 // A temporary location is returned without being saved, so that availability
                 // checks do not store locations.
                 if (temporary)
@@ -856,13 +865,13 @@ namespace Evtenia.Management.Services.Sddma
             }
             // A simple schedule additionally requires all seven weekdays.
             if (canBeSimplified
-                && weekdays.Contains(Weekday.Sunday)
-                && weekdays.Contains(Weekday.Monday)
-                && weekdays.Contains(Weekday.Tuesday)
-                && weekdays.Contains(Weekday.Wednesday)
-                && weekdays.Contains(Weekday.Thursday)
-                && weekdays.Contains(Weekday.Friday)
-                && weekdays.Contains(Weekday.Saturday))
+                && weekdays.Contains(Weekday.sun)
+                && weekdays.Contains(Weekday.mon)
+                && weekdays.Contains(Weekday.tue)
+                && weekdays.Contains(Weekday.wed)
+                && weekdays.Contains(Weekday.thu)
+                && weekdays.Contains(Weekday.fri)
+                && weekdays.Contains(Weekday.sat))
             {
                 canBeSimplified = true;
             }
@@ -906,45 +915,45 @@ namespace Evtenia.Management.Services.Sddma
             // parsing.
             Contract.Assert(triggerPeriodMins >= 5 && triggerPeriodMins <= 1440);
 
-            schedulePolicy.GetSimpleSchedule(ScheduleCategory.PreparingForUpdate).ChangeUpdateIntervalTriggerPeriod(
+            schedulePolicy.GetSimpleSchedule(ScheduleCategory.Supplements).ChangeUpdateIntervalTriggerPeriod(
                 triggerPeriodMins);
-            schedulePolicy.GetSimpleSchedule(ScheduleCategory.Updating).ChangeUpdateIntervalTriggerPeriod(
+            schedulePolicy.GetSimpleSchedule(ScheduleCategory.Programs).ChangeUpdateIntervalTriggerPeriod(
                 triggerPeriodMins);
 
-            schedulePolicy.UseSimpleSchedule(ScheduleCategory.PreparingForUpdate, true);
-            schedulePolicy.UseSimpleSchedule(ScheduleCategory.Updating, true);
+            schedulePolicy.UseSimpleSchedule(ScheduleCategory.Supplements, true);
+            schedulePolicy.UseSimpleSchedule(ScheduleCategory.Programs, true);
         }
 
         private static void SetComplexProgramsSchedule(ISchedulePolicy schedulePolicy, DaySchedule daySchedule,
             List<Weekday> weekdays)
         {
             IComplexSchedule complexSchedule =
-                schedulePolicy.GetComplexSchedule(ScheduleCategory.PreparingForUpdate);
+                schedulePolicy.GetComplexSchedule(ScheduleCategory.Supplements);
             complexSchedule.RemoveAllDaySchedules();
             complexSchedule.AddDaySchedule(daySchedule);
             // Days not listed get the no-updates schedule instead of keeping an earlier one.
-            complexSchedule.SundaySchedule = weekdays.Contains(Weekday.Sunday)
+            complexSchedule.SundaySchedule = weekdays.Contains(Weekday.sun)
                 ? daySchedule
                 : DaySchedule.NoUpdatesDaySchedule;
-            complexSchedule.MondaySchedule = weekdays.Contains(Weekday.Monday)
+            complexSchedule.MondaySchedule = weekdays.Contains(Weekday.mon)
                 ? daySchedule
                 : DaySchedule.NoUpdatesDaySchedule;
-            complexSchedule.TuesdaySchedule = weekdays.Contains(Weekday.Tuesday)
+            complexSchedule.TuesdaySchedule = weekdays.Contains(Weekday.tue)
                 ? daySchedule
                 : DaySchedule.NoUpdatesDaySchedule;
-            complexSchedule.WednesdaySchedule = weekdays.Contains(Weekday.Wednesday)
+            complexSchedule.WednesdaySchedule = weekdays.Contains(Weekday.wed)
                 ? daySchedule
                 : DaySchedule.NoUpdatesDaySchedule;
-            complexSchedule.ThursdaySchedule = weekdays.Contains(Weekday.Thursday)
+            complexSchedule.ThursdaySchedule = weekdays.Contains(Weekday.thu)
                 ? daySchedule
                 : DaySchedule.NoUpdatesDaySchedule;
-            complexSchedule.FridaySchedule = weekdays.Contains(Weekday.Friday)
+            complexSchedule.FridaySchedule = weekdays.Contains(Weekday.fri)
                 ? daySchedule
                 : DaySchedule.NoUpdatesDaySchedule;
-            complexSchedule.SaturdaySchedule = weekdays.Contains(Weekday.Saturday)
+            complexSchedule.SaturdaySchedule = weekdays.Contains(Weekday.sat)
                 ? daySchedule
                 : DaySchedule.NoUpdatesDaySchedule;
-            schedulePolicy.UseSimpleSchedule(ScheduleCategory.PreparingForUpdate, false);
+            schedulePolicy.UseSimpleSchedule(ScheduleCategory.Supplements, false);
         }
 
         /// <summary>
@@ -1033,7 +1042,7 @@ namespace Evtenia.Management.Services.Sddma
 
             // The default is switched before the old default is deleted. The old one is deleted
             // only if it is a different policy, so updating the default in place keeps it.
-            policyDao.SetDefaultPolicyId((int)PolicyType.SubscriptionPolicyForUpdating, subscriptionPolicy.Id);
+            policyDao.SetDefaultPolicyId((int)PolicyType.ComputerSubscription, subscriptionPolicy.Id);
 
             // remove the current default if it is not being updated in place
             if (currentDefaultSubscriptionPolicy != null &&
@@ -1143,7 +1152,7 @@ namespace Evtenia.Management.Services.Sddma
 
             // Any fixed-version subscription turns off fixed-version rollover for the whole
             // policy.
-            if (subscriptions.Exists(match => match.Type == ProductReleaseType.Fixed))
+            if (subscriptions.Exists(match => match.Type == ProductReleaseType.Absolute))
                 subscriptionPolicy.PerformFixedVersionRollover = false;
 
             repo.Add(subscriptionPolicy);
@@ -1194,7 +1203,7 @@ namespace Evtenia.Management.Services.Sddma
             {
             }
 
-            policyDao.SetDefaultPolicyId((int)PolicyType.UpdatingPolicy, updatingPolicy.Id);
+            policyDao.SetDefaultPolicyId((int)PolicyType.ComputerUpdating, updatingPolicy.Id);
 
             // remove the current default if it is not being updated in place
             if (currentDefaultUpdatingPolicy != null &&
@@ -1290,7 +1299,7 @@ namespace Evtenia.Management.Services.Sddma
                 {
                     // 25 is the EMLibrary debug level, 50 the informational level
                     if (auConfigForUpdatingPolicy.logging.LogLevel == 25)
-                        updatingPolicy.PolicyLogLevel = LogLevel.Diagnostic;
+                        updatingPolicy.PolicyLogLevel = LogLevel.Debug;
                     else if (auConfigForUpdatingPolicy.logging.LogLevel == 50)
                         updatingPolicy.PolicyLogLevel = LogLevel.Normal;
                 }
@@ -1348,9 +1357,9 @@ namespace Evtenia.Management.Services.Sddma
             // A reply is accepted in NotInitialised as well as in the two sending states.
             // SendMigrationCheckRequest resets the status to NotInitialised just before sending,
             // so a fast reply can arrive before the status has moved on.
-            if (!IsCurrentStatus(MigrationServiceStatus.SendMigrationCheckRequest)
-                && !IsCurrentStatus(MigrationServiceStatus.WaitingForMigrationCheckReply)
-                && !IsCurrentStatus(MigrationServiceStatus.NotInitialised))
+            if (!IsCurrentStatus(MigrationServiceStatus.CheckRequestSent)
+                && !IsCurrentStatus(MigrationServiceStatus.AwaitingCheckReply)
+                && !IsCurrentStatus(MigrationServiceStatus.Idle))
             {
                 log.WarnFormat(
                     "Not handling migration check reply from {0} as the migration service state ({1}) is not appropriate.",
@@ -1384,11 +1393,11 @@ namespace Evtenia.Management.Services.Sddma
                     // type as a timeout. The waiting thread is not signalled and keeps waiting
                     // until TimeoutForReply, then records the timeout failure and resets all
                     // policies.
-                    SetCurrentStatus(MigrationServiceStatus.NotRecievedMigrationCheckReplyInTime);
+                    SetCurrentStatus(MigrationServiceStatus.FailedToReceiveCheckReply);
 
                     ProcessingError pe = new ProcessingError();
-                    pe.type = ProcessingErrorType.MigrationCheckReplyWasNotReceivedAfterDoActionRequestWasSent;
-                    state.SetCompletedWithError(MigrationResult.ServerCouldNotProvideMigrationData, pe);
+                    pe.type = ProcessingErrorType.FailedToReceiveMigrationCheckReply;
+                    state.SetCompletedWithError(MigrationResult.RecoverableFailure, pe);
 
                     processReply = false;
                 }
@@ -1407,9 +1416,9 @@ namespace Evtenia.Management.Services.Sddma
 
             // As with the check reply, NotInitialised is accepted because the status is reset just
             // before the request is sent.
-            if (!IsCurrentStatus(MigrationServiceStatus.SendingMigrationDataDeletedRequest)
-                && !IsCurrentStatus(MigrationServiceStatus.WaitingForMigrationDataDeletedReply)
-                && !IsCurrentStatus(MigrationServiceStatus.NotInitialised))
+            if (!IsCurrentStatus(MigrationServiceStatus.DeleteDataRequestSent)
+                && !IsCurrentStatus(MigrationServiceStatus.AwaitingDeleteDataReply)
+                && !IsCurrentStatus(MigrationServiceStatus.Idle))
             {
                 log.WarnFormat(
                     "Not handling migration data deleted reply from {0} as the migration service state ({1}) is not appropriate.",
@@ -1434,11 +1443,11 @@ namespace Evtenia.Management.Services.Sddma
                     log.ErrorFormat("Delete migration data reply from {0} does not contain the confirmation node.",
                         state.Server.EndpointAddress);
 
-                    SetCurrentStatus(MigrationServiceStatus.NotReceivedMigrationDataDeletedReplyInTime);
+                    SetCurrentStatus(MigrationServiceStatus.FailedToReceiveDeleteDataReply);
 
                     ProcessingError pe = new ProcessingError();
-                    pe.type = ProcessingErrorType.SdmTimedOutWhileWaitingForMigrationDataDeletedReplyFromServer;
-                    state.SetCompletedWithError(MigrationResult.ServerCouldNotProvideMigrationData, pe);
+                    pe.type = ProcessingErrorType.FailedToReceiveDeleteMigrationDataReply;
+                    state.SetCompletedWithError(MigrationResult.RecoverableFailure, pe);
 
                     processReply = false;
                 }
@@ -1561,9 +1570,9 @@ namespace Evtenia.Management.Services.Sddma
                 new TDaoFactory<IPolicyDao>(unitOfWorkForLegacyUpdatingPolicies.DatabaseSessionHolder.PersistSession);
             IPolicyDao policyDao = policyDaoFactory.Create();
             Contract.Assert(policyDao != null);
-            int idOfDefaultLegacyUpdatingPolicy = policyDao.GetDefaultPolicyId((int)PolicyType.UpdatingPolicyForFullAU);
+            int idOfDefaultLegacyUpdatingPolicy = policyDao.GetDefaultPolicyId((int)PolicyType.ComputerUpdating);
             List<LegacyUpdatingPolicy> legacyUpdatingPolicies = new List<LegacyUpdatingPolicy>();
-            foreach (IPolicyDto policyDto in policyDao.FetchAllByType((int)PolicyType.UpdatingPolicyForFullAU))
+            foreach (IPolicyDto policyDto in policyDao.FetchAllByType((int)PolicyType.ComputerUpdating))
             {
                 Contract.Assert(policyDto != null);
                 // Skip the global policy and legacy policies that are marked as deleted
@@ -1924,7 +1933,7 @@ namespace Evtenia.Management.Services.Sddma
 
             // Evtenia and HTTP sources are both reported as HTTP sources. Passwords are always
             // blanked in the reported source, so that only user names reach the report.
-            if (primarySourceSite.Location.Protocol == LocationProtocol.Evtenia ||
+            if (primarySourceSite.Location.Protocol == LocationProtocol.Http ||
                 primarySourceSite.Location.Protocol == LocationProtocol.Http)
             {
                 // Report the attempted source as a 'web' source, without passwords.
@@ -1947,7 +1956,7 @@ namespace Evtenia.Management.Services.Sddma
 
                 attemptedUpstreamSource.Item = httpSource;
             }
-            else if (primarySourceSite.Location.Protocol == LocationProtocol.UncPath)
+            else if (primarySourceSite.Location.Protocol == LocationProtocol.Unc)
             {
                 UncSource uncSource = new UncSource();
                 uncSource.uri = primarySourceSite.Location.Address;
@@ -1964,14 +1973,14 @@ namespace Evtenia.Management.Services.Sddma
             NetworkConnectionVerificationResult result =
                 NetworkConnectionVerifier.VerifyNetworkConnection(state.Server.EndpointAddress, primarySourceSite,
                     120 /* a general max wait time for a DoD-Check */);
-            if (result != NetworkConnectionVerificationResult.Success)
+            if (result != NetworkConnectionVerificationResult.VerificationSuccess)
             {
                 string message = "Unknown error checking availability of the ";
-                if (result == NetworkConnectionVerificationResult.Timeout)
+                if (result == NetworkConnectionVerificationResult.TimeoutError)
                 {
                     message = "Timed-out attempting to connect to the ";
                 }
-                else if (result == NetworkConnectionVerificationResult.Error)
+                else if (result == NetworkConnectionVerificationResult.VerificationFailure)
                 {
                     message = "Warehouse availability check failed for ";
                 }
@@ -1982,7 +1991,7 @@ namespace Evtenia.Management.Services.Sddma
                 return false;
             }
 
-            Contract.Assert(result == NetworkConnectionVerificationResult.Success,
+            Contract.Assert(result == NetworkConnectionVerificationResult.VerificationSuccess,
                 "Unknown value of NetworkConnectionVerificationResult not handled.");
 
             log.InfoFormat("Verified that primary upstream source site {0} is available, while migrating server {1}.",
@@ -1993,31 +2002,31 @@ namespace Evtenia.Management.Services.Sddma
 
         private void ProcessNullMigrationData()
         {
-            SetCurrentStatus(MigrationServiceStatus.ProcessingMigrationCheckReplyMigrationData);
+            SetCurrentStatus(MigrationServiceStatus.ProcessingData);
             log.InfoFormat("Migration check reply from {0} indicates there is no migration data to process.",
                 state.Server.EndpointAddress);
 
             // if the server migration result was previously some some sort of failure ...
-            if (state.Server.MigrationResult != MigrationResult.NotYetMigrated)
+            if (state.Server.MigrationResult != MigrationResult.NotAvailable)
             {
                 log.ErrorFormat(
                     "Migration is being retried for server {0} but there is no migration data to process. The migration data needs to be regenerated.",
                     state.Server.EndpointAddress);
                 // set the state back to an failed state with a new message
-                state.SetCompletedWithError(MigrationResult.ServerCouldNotProvideMigrationData, new MigrationDataNeedsToBeRegenerated());
+                state.SetCompletedWithError(MigrationResult.RecoverableFailure, new MigrationDataNeedsToBeRegenerated());
             }
             else
             {
-                state.SetCompleted(MigrationResult.Completed);
+                state.SetCompleted(MigrationResult.Success);
             }
 
-            SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+            SetCurrentStatus(MigrationServiceStatus.Idle);
         }
 
         private void ProcessMigrationData()
         {
             Contract.Assert(Service != null);
-            SetCurrentStatus(MigrationServiceStatus.ProcessingMigrationCheckReplyMigrationData);
+            SetCurrentStatus(MigrationServiceStatus.ProcessingData);
             log.InfoFormat("Processing migration check reply received from {0}", state.Server.EndpointAddress);
 
 
@@ -2047,7 +2056,7 @@ namespace Evtenia.Management.Services.Sddma
                     // ProcessNullMigrationData already sets the final status, and setting it again
                     // here is harmless.
                     ProcessNullMigrationData();
-                    SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                    SetCurrentStatus(MigrationServiceStatus.Idle);
                     return;
                 }
                 if (share == null)
@@ -2091,9 +2100,9 @@ namespace Evtenia.Management.Services.Sddma
             {
                 log.ErrorFormat("Found migration data missing upstream sources while migrating server {0}.",
                     state.Server.IdentityTag);
-                state.SetCompletedWithError(MigrationResult.EMLibraryHasUncommonConfiguration,
+                state.SetCompletedWithError(MigrationResult.RecoverableFailure,
                     new EMLibraryHasNoPrimaryUpstreamSource());
-                SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                SetCurrentStatus(MigrationServiceStatus.Idle);
                 return;
             }
 
@@ -2112,8 +2121,8 @@ namespace Evtenia.Management.Services.Sddma
 
                 EMLibraryPublishesCustomPackages error = new EMLibraryPublishesCustomPackages();
                 error.customPackage = customPackages.customPackage;
-                state.SetCompletedWithError(MigrationResult.EMLibraryHasUncommonConfiguration, error);
-                SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                state.SetCompletedWithError(MigrationResult.RecoverableFailure, error);
+                SetCurrentStatus(MigrationServiceStatus.Idle);
                 return;
             }
 
@@ -2204,12 +2213,12 @@ namespace Evtenia.Management.Services.Sddma
                     CouldNotAccessPrimarySource warehouseErrorReply = new CouldNotAccessPrimarySource();
                     warehouseErrorReply.primarySource = upstreamSources.primarySource;
                     warehouseErrorReply.attemptedPrimarySource = attemptedUpstreamSource;
-                    state.SetCompletedWithError(MigrationResult.ServerCouldNotProvideMigrationData, warehouseErrorReply);
+                    state.SetCompletedWithError(MigrationResult.RecoverableFailure, warehouseErrorReply);
                     // All policies of the server are reset on every failure from this point on,
                     // because the upstream policy and other policies may already have been
                     // committed or applied.
                     Service.ResetAllPolicies(state.Server);
-                    SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                    SetCurrentStatus(MigrationServiceStatus.Idle);
                     return;
                 }
                 attemptedWareHouseCheckWithIgnoreProxy = true;
@@ -2222,11 +2231,11 @@ namespace Evtenia.Management.Services.Sddma
                 log.ErrorFormat("Failed to create or update the upstream policy for server {0}.",
                     state.Server.IdentityTag);
                 CouldNotCreateServerPolicy policyCreationErrorReply = new CouldNotCreateServerPolicy();
-                policyCreationErrorReply.policyType = (int)PolicyType.UpstreamSources;
-                state.SetCompletedWithError(MigrationResult.ServerCouldNotCreateAllServerPolicies,
+                policyCreationErrorReply.policyType = (int)PolicyType.UpdateManagerUpstream;
+                state.SetCompletedWithError(MigrationResult.RecoverableFailure,
                     policyCreationErrorReply);
                 Service.ResetAllPolicies(state.Server);
-                SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                SetCurrentStatus(MigrationServiceStatus.Idle);
                 return;
             }
             Contract.Assert(upstreamPolicy != null);
@@ -2238,7 +2247,7 @@ namespace Evtenia.Management.Services.Sddma
             // metadata that arrives quickly and make WaitForProductReleasesData wait for a second
             // delivery.
             DateTime lastReceivedTime = WarehouseMetadataManager.LastReceivedTime;
-            Service.ApplyPolicy(state.Server, PolicyType.UpstreamSources);
+            Service.ApplyPolicy(state.Server, PolicyType.UpdateManagerUpstream);
             log.InfoFormat("Sent upstream policy to server {0}.", state.Server.IdentityTag);
 
             // Wait for the product release data to become available.
@@ -2251,10 +2260,10 @@ namespace Evtenia.Management.Services.Sddma
                 log.ErrorFormat(
                     "Exceeded max wait period {0} sec waiting for product release data to arrive in the database, while migrating server {1}.",
                     MaxWaitForProductReleasesData / 1000, state.Server.IdentityTag);
-                state.SetCompletedWithError(MigrationResult.ServerCouldNotCreateAllServerPolicies,
+                state.SetCompletedWithError(MigrationResult.RecoverableFailure,
                     new CouldNotFetchProductReleaseData());
                 Service.ResetAllPolicies(state.Server);
-                SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                SetCurrentStatus(MigrationServiceStatus.Idle);
                 return;
             }
             log.InfoFormat("Found {0} product instances in the product release while migrating server {1}.",
@@ -2576,7 +2585,7 @@ namespace Evtenia.Management.Services.Sddma
                 }
             }
 
-            SetCurrentStatus(MigrationServiceStatus.ProcessingMigrationCheckReplyMigrationDataCids);
+            SetCurrentStatus(MigrationServiceStatus.MigratingPolicies);
             /*
              * Create or load the relevant policies from the received data for each migratable
              * legacy updating policy.
@@ -2667,15 +2676,15 @@ namespace Evtenia.Management.Services.Sddma
                     log.ErrorFormat("Failed to create or update the downstream policy for server {0}.",
                         state.Server.IdentityTag);
                     CouldNotCreateServerPolicy policyCreationErrorReply = new CouldNotCreateServerPolicy();
-                    policyCreationErrorReply.policyType = (int)PolicyType.ManageWarehouseDownstream;
-                    state.SetCompletedWithError(MigrationResult.ServerCouldNotCreateAllServerPolicies,
+                    policyCreationErrorReply.policyType = (int)PolicyType.UpdateManagerDownstream;
+                    state.SetCompletedWithError(MigrationResult.RecoverableFailure,
                         policyCreationErrorReply);
                     Service.ResetAllPolicies(state.Server);
                     // Metadata is cleared only when it was absent before this migration, so a
                     // failed run restores the earlier empty state.
                     if (clearMetadataOnCleanup)
                         WarehouseMetadataManager.ClearMetadata();
-                    SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                    SetCurrentStatus(MigrationServiceStatus.Idle);
                     return;
                 }
                 Contract.Assert(downstreamPolicy != null);
@@ -2770,13 +2779,13 @@ namespace Evtenia.Management.Services.Sddma
                         "Failed to create or update the server subscription policy for server {0}.",
                         state.Server.IdentityTag);
                     CouldNotCreateServerPolicy policyCreationErrorReply = new CouldNotCreateServerPolicy();
-                    policyCreationErrorReply.policyType = (int)PolicyType.SubscriptionPolicy;
-                    state.SetCompletedWithError(MigrationResult.ServerCouldNotCreateAllServerPolicies,
+                    policyCreationErrorReply.policyType = (int)PolicyType.ComputerSubscription;
+                    state.SetCompletedWithError(MigrationResult.RecoverableFailure,
                         policyCreationErrorReply);
                     Service.ResetAllPolicies(state.Server);
                     if (clearMetadataOnCleanup)
                         WarehouseMetadataManager.ClearMetadata();
-                    SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                    SetCurrentStatus(MigrationServiceStatus.Idle);
                     return;
                 }
                 Contract.Assert(serverSubscriptionPolicy != null);
@@ -2811,12 +2820,12 @@ namespace Evtenia.Management.Services.Sddma
                     new DefaultPolicyOnSmallBusinessInstallationCouldNotBeMigrated();
                 errorReply.name = defaultPolicyName;
 
-                state.SetCompletedWithError(MigrationResult.ServerCouldNotCreateAllServerPolicies,
+                state.SetCompletedWithError(MigrationResult.RecoverableFailure,
                     errorReply);
                 Service.ResetAllPolicies(state.Server);
                 if (clearMetadataOnCleanup)
                     WarehouseMetadataManager.ClearMetadata();
-                SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                SetCurrentStatus(MigrationServiceStatus.Idle);
                 return;
             }
 
@@ -2850,13 +2859,13 @@ namespace Evtenia.Management.Services.Sddma
                     log.ErrorFormat("Failed to create or update the downstream policy for server {0}.",
                         state.Server.IdentityTag);
                     CouldNotCreateServerPolicy policyCreationErrorReply = new CouldNotCreateServerPolicy();
-                    policyCreationErrorReply.policyType = (int)PolicyType.ManageWarehouseDownstream;
-                    state.SetCompletedWithError(MigrationResult.ServerCouldNotCreateAllServerPolicies,
+                    policyCreationErrorReply.policyType = (int)PolicyType.UpdateManagerDownstream;
+                    state.SetCompletedWithError(MigrationResult.RecoverableFailure,
                         policyCreationErrorReply);
                     Service.ResetAllPolicies(state.Server);
                     if (clearMetadataOnCleanup)
                         WarehouseMetadataManager.ClearMetadata();
-                    SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                    SetCurrentStatus(MigrationServiceStatus.Idle);
                     return;
                 }
                 Contract.Assert(downstreamPolicy != null);
@@ -2895,13 +2904,13 @@ namespace Evtenia.Management.Services.Sddma
                         "Failed to create a server subscription policy for server {0}.",
                         state.Server.IdentityTag);
                     CouldNotCreateServerPolicy policyCreationErrorReply = new CouldNotCreateServerPolicy();
-                    policyCreationErrorReply.policyType = (int)PolicyType.SubscriptionPolicy;
-                    state.SetCompletedWithError(MigrationResult.ServerCouldNotCreateAllServerPolicies,
+                    policyCreationErrorReply.policyType = (int)PolicyType.ComputerSubscription;
+                    state.SetCompletedWithError(MigrationResult.RecoverableFailure,
                         policyCreationErrorReply);
                     Service.ResetAllPolicies(state.Server);
                     if (clearMetadataOnCleanup)
                         WarehouseMetadataManager.ClearMetadata();
-                    SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                    SetCurrentStatus(MigrationServiceStatus.Idle);
                     return;
                 }
                 Contract.Assert(serverSubscriptionPolicy != null);
@@ -2933,7 +2942,7 @@ namespace Evtenia.Management.Services.Sddma
             // The migration is marked as completed before the update. The result of the update is
             // recorded afterwards through UpdateServerMigrationResult.
             state.SetCompleted();
-            SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+            SetCurrentStatus(MigrationServiceStatus.Idle);
 
             if (CancelIfRequired())
                 return;
@@ -2942,7 +2951,7 @@ namespace Evtenia.Management.Services.Sddma
              * Propagate newly migrated subscriptions to all endpoints claiming to be managed by this server.  Note that the automatic subscriptions
              * mechanism will prune the list to only include those which are managed.
              */
-            SetCurrentStatus(MigrationServiceStatus.PropagateSubscriptions);
+            SetCurrentStatus(MigrationServiceStatus.PropagatingSubscriptions);
             Contract.Assert(AutomaticSubscriptionsAgent != null);
             AutomaticSubscriptionsAgent.PropagateSubscriptionsForServer(state.Server.IdentityTag, true);
             log.InfoFormat("Propagated subscriptions after migrating server {0}.", state.Server.IdentityTag);
@@ -2953,7 +2962,7 @@ namespace Evtenia.Management.Services.Sddma
             // Update the SUM now!
             log.InfoFormat("Asking server {0} to update itself after migration.", state.Server.IdentityTag);
             IUpdateMonitor testUpdate = Service.UpdateNow(state.Server);
-            SetCurrentStatus(MigrationServiceStatus.StartedUpdate);
+            SetCurrentStatus(MigrationServiceStatus.UpdateNowRequestSent);
             log.InfoFormat("Asked server {0} to update itself after migration.", state.Server.IdentityTag);
 
             // Monitor the progress of the migration update to alert about
@@ -2972,14 +2981,14 @@ namespace Evtenia.Management.Services.Sddma
                 log.InfoFormat("Server {0} is still updating.", state.Server.IdentityTag);
                 Thread.Sleep(IntervalWhileWaitingForUpdateToFinish);
                 numIntervalsWait++;
-                SetCurrentStatus(MigrationServiceStatus.WaitingForUpdateToFinish);
+                SetCurrentStatus(MigrationServiceStatus.AwaitingUpdateCompletion);
             }
 
             // Stop is called whether the update finished or the wait ran out, so the monitor is
             // released on both paths. UpdateResult is read only after this call.
             testUpdate.Stop();
 
-            SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+            SetCurrentStatus(MigrationServiceStatus.Idle);
 
             /*
              * Possible results:
@@ -2988,25 +2997,25 @@ namespace Evtenia.Management.Services.Sddma
              *  anything else     => migration successful, SUM-update failed
              */
 
-            if (testUpdate.UpdateResult == UpdateResult.UpdatingTimeout)
+            if (testUpdate.UpdateResult == UpdateResult.NotAvailable)
             {
                 // this may or may not be an error
                 log.ErrorFormat(
                     "Server was taking too long to update after migration so it is not known whether the update was successful.",
                     state.Server.IdentityTag);
-                state.UpdateServerMigrationResult(MigrationResult.Failed);
+                state.UpdateServerMigrationResult(MigrationResult.Failure);
             }
-            else if (testUpdate.UpdateResult == UpdateResult.UpdatingSucceeded)
+            else if (testUpdate.UpdateResult == UpdateResult.Succeeded)
             {
                 log.InfoFormat("Server {0} has successfully finished updating after migration.",
                     state.Server.IdentityTag);
-                state.UpdateServerMigrationResult(MigrationResult.CompletedAndUpdated);
+                state.UpdateServerMigrationResult(MigrationResult.SuccessWithSuccessfulFirstUpdate);
             }
             else
             {
                 log.ErrorFormat("Server {0} failed to update after migration. The update result was: {1}.",
                     state.Server.IdentityTag, testUpdate.UpdateResult.ToString());
-                state.UpdateServerMigrationResult(MigrationResult.Failed);
+                state.UpdateServerMigrationResult(MigrationResult.Failure);
             }
         }
 
@@ -3025,22 +3034,22 @@ namespace Evtenia.Management.Services.Sddma
                 // The status is set to NotInitialised before SendRequest, and each status is
                 // advanced only after the send returns. The reply handler accepts all three of
                 // these statuses, so a reply that races the status change is still handled.
-                SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                SetCurrentStatus(MigrationServiceStatus.Idle);
                 Sender.SendRequest(new Endpoint(state.Server.EndpointAddress), new MigrationCheckRequest(),
                     new DoActionReplyHandler(HandleMigrationCheckReply));
-                SetCurrentStatus(MigrationServiceStatus.SendMigrationCheckRequest);
+                SetCurrentStatus(MigrationServiceStatus.CheckRequestSent);
                 state.AddActionToMigrationReport(new SentMigrationCheckRequest());
-                SetCurrentStatus(MigrationServiceStatus.WaitingForMigrationCheckReply);
+                SetCurrentStatus(MigrationServiceStatus.AwaitingCheckReply);
                 log.InfoFormat("Sent migration check request to {0}", state.Server.EndpointAddress);
             }
             catch (GeneralException e)
             {
                 log.ErrorFormat("Failed to send migration check request to {0}. Caught exception:\n{1}",
                     state.Server.EndpointAddress, e);
-                SetCurrentStatus(MigrationServiceStatus.FailedToSendMigrationCheckRequest);
+                SetCurrentStatus(MigrationServiceStatus.FailedToSendCheckRequest);
                 ProcessingError pe = new ProcessingError();
-                pe.type = ProcessingErrorType.SdmSendingMigrationCheckReplyFailed;
-                state.SetCompletedWithError(MigrationResult.ServerCouldNotProvideMigrationData, pe);
+                pe.type = ProcessingErrorType.FailedToSendMigrationCheckRequest;
+                state.SetCompletedWithError(MigrationResult.RecoverableFailure, pe);
                 return false;
             }
             return true;
@@ -3056,16 +3065,16 @@ namespace Evtenia.Management.Services.Sddma
             {
                 state.RecievedDeleteMigrationDataReplyEvent.Reset();
 
-                SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                SetCurrentStatus(MigrationServiceStatus.Idle);
 
                 Sender.SendRequest(new Endpoint(state.Server.EndpointAddress), new DeleteMigrationDataRequest(),
                     new DoActionReplyHandler(HandleMigrationDataDeletedReply));
 
-                SetCurrentStatus(MigrationServiceStatus.SendingMigrationDataDeletedRequest);
+                SetCurrentStatus(MigrationServiceStatus.DeleteDataRequestSent);
 
                 state.AddActionToMigrationReport(new SentMigrationDataDeleteRequest());
 
-                SetCurrentStatus(MigrationServiceStatus.WaitingForMigrationDataDeletedReply);
+                SetCurrentStatus(MigrationServiceStatus.AwaitingDeleteDataReply);
 
                 log.InfoFormat("Sent delete migration data request to {0}", state.Server.EndpointAddress);
             }
@@ -3075,10 +3084,10 @@ namespace Evtenia.Management.Services.Sddma
                     "Failed to send the delete migration data request to {0}. Caught exception:\n{1}",
                     state.Server.EndpointAddress, e);
 
-                SetCurrentStatus(MigrationServiceStatus.FailedToSendDeleteMigrationDataRequest);
+                SetCurrentStatus(MigrationServiceStatus.FailedToSendDeleteDataRequest);
 
                 ProcessingError pe = new ProcessingError();
-                pe.type = ProcessingErrorType.SdmFailedToSendDeleteMigrationDataRequest;
+                pe.type = ProcessingErrorType.FailedToSendDeleteDataMigrationRequest;
 
                 // The existing migration result is kept and only the processing error is attached.
                 // The policies were already migrated at this point, so a failed cleanup request
@@ -3102,19 +3111,19 @@ namespace Evtenia.Management.Services.Sddma
             string productName = "SDDMALERT";
             string productLine = "Migration";
 
-            if (state.Server.MigrationResult == MigrationResult.EMLibraryHasUncommonConfiguration ||
-                state.Server.MigrationResult == MigrationResult.ServerCouldNotCreateAllServerPolicies ||
-                state.Server.MigrationResult == MigrationResult.ServerCouldNotProvideMigrationData)
+            if (state.Server.MigrationResult == MigrationResult.RecoverableFailure ||
+                state.Server.MigrationResult == MigrationResult.RecoverableFailure ||
+                state.Server.MigrationResult == MigrationResult.RecoverableFailure)
             {
                 // Raise an alert if the migration failed because of a problem related to the server being migrated
 
-                Notifications.IErrorRepository notificationsErrorRepository =
+                Management.Notifications.IErrorRepository notificationsErrorRepository =
                     NotificationsService.CreateErrorRepository(uow);
                 Contract.Assert(notificationsErrorRepository != null);
 
                 ITranslatable translatableMessage = new TranslatableEntity(errorType, component);
 
-                Notifications.IError error = new Notifications.Error(state.Server.EndpointId,
+                Management.Notifications.IError error = new Management.Notifications.Error(state.Server.EndpointId,
                     productName,
                     productLine,
                     DateTime.UtcNow,
@@ -3127,10 +3136,10 @@ namespace Evtenia.Management.Services.Sddma
 
                 uow.Commit();
             }
-            else if (state.Server.MigrationResult == MigrationResult.Cancelled ||
-                     state.Server.MigrationResult == MigrationResult.MigratedPendingUpdate ||
-                     state.Server.MigrationResult == MigrationResult.Failed ||
-                     state.Server.MigrationResult == MigrationResult.CompletedAndUpdated)
+            else if (state.Server.MigrationResult == MigrationResult.Abandoned ||
+                     state.Server.MigrationResult == MigrationResult.Success ||
+                     state.Server.MigrationResult == MigrationResult.Failure ||
+                     state.Server.MigrationResult == MigrationResult.SuccessWithSuccessfulFirstUpdate)
             {
                 // Clear the alert if such has been raised
 
@@ -3149,7 +3158,7 @@ namespace Evtenia.Management.Services.Sddma
             if (state.Cancelled)
             {
                 state.SetAsHavingBeenCancelled();
-                SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                SetCurrentStatus(MigrationServiceStatus.Idle);
                 log.InfoFormat("Migration of server {0} was cancelled.", state.Server.IdentityTag);
                 return true;
             }
@@ -3199,10 +3208,10 @@ namespace Evtenia.Management.Services.Sddma
                     {
                         log.ErrorFormat("Timed out waiting for migration check reply from {0}",
                             state.Server.EndpointAddress);
-                        SetCurrentStatus(MigrationServiceStatus.NotRecievedMigrationCheckReplyInTime);
+                        SetCurrentStatus(MigrationServiceStatus.FailedToReceiveCheckReply);
                         ProcessingError pe = new ProcessingError();
-                        pe.type = ProcessingErrorType.MigrationCheckReplyWasNotReceivedAfterDoActionRequestWasSent;
-                        state.SetCompletedWithError(MigrationResult.ServerCouldNotProvideMigrationData, pe);
+                        pe.type = ProcessingErrorType.FailedToReceiveMigrationCheckReply;
+                        state.SetCompletedWithError(MigrationResult.RecoverableFailure, pe);
                         Service.ResetAllPolicies(state.Server);
                     }
                     else
@@ -3214,7 +3223,7 @@ namespace Evtenia.Management.Services.Sddma
                             return;
                         ProcessMigrationData();
 
-                        SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                        SetCurrentStatus(MigrationServiceStatus.Idle);
                     }
                 }
                 /*
@@ -3230,9 +3239,9 @@ namespace Evtenia.Management.Services.Sddma
                 // results such as ServerCouldNotProvideMigrationData keep the data on the server
                 // so that Retry can read it again.
                 if (state.Server.MigrationStatus == MigrationStatus.Completed
-                    && (state.Server.MigrationResult == MigrationResult.MigratedPendingUpdate ||
-                        state.Server.MigrationResult == MigrationResult.CompletedAndUpdated ||
-                        state.Server.MigrationResult == MigrationResult.Failed))
+                    && (state.Server.MigrationResult == MigrationResult.Success ||
+                        state.Server.MigrationResult == MigrationResult.SuccessWithSuccessfulFirstUpdate ||
+                        state.Server.MigrationResult == MigrationResult.Failure))
                 {
                     if (SendDeleteMigrationDataRequest())
                     {
@@ -3244,17 +3253,17 @@ namespace Evtenia.Management.Services.Sddma
                         {
                             log.ErrorFormat("Timed out waiting for migration data deleted reply from {0}",
                                             state.Server.EndpointAddress);
-                            SetCurrentStatus(MigrationServiceStatus.NotReceivedMigrationDataDeletedReplyInTime);
+                            SetCurrentStatus(MigrationServiceStatus.FailedToReceiveDeleteDataReply);
                             ProcessingError pe = new ProcessingError();
                             pe.type =
-                                ProcessingErrorType.SdmTimedOutWhileWaitingForMigrationDataDeletedReplyFromServer;
+                                ProcessingErrorType.FailedToReceiveDeleteMigrationDataReply;
                             // Keeps the migration result for the same reason as the send failure:
                             // the data cleanup timed out, but the policies were migrated.
                             state.SetCompletedWithError(state.Server.MigrationResult, pe);
                         }
                         else
                         {
-                            SetCurrentStatus(MigrationServiceStatus.NotInitialised);
+                            SetCurrentStatus(MigrationServiceStatus.Idle);
                         }
                     }
                 }
@@ -3270,11 +3279,11 @@ namespace Evtenia.Management.Services.Sddma
                 // Results that would suggest a clean or unfinished run are overwritten, so an
                 // unexpected exception always ends as a reported failure. Results that already
                 // describe a failure are left as they are, so the original reason is kept.
-                if (state.Server.MigrationResult == MigrationResult.MigratedPendingUpdate ||
-                    state.Server.MigrationResult == MigrationResult.Cancelled ||
-                    state.Server.MigrationResult == MigrationResult.NotYetMigrated)
+                if (state.Server.MigrationResult == MigrationResult.Success ||
+                    state.Server.MigrationResult == MigrationResult.Abandoned ||
+                    state.Server.MigrationResult == MigrationResult.NotAvailable)
                 {
-                    state.UpdateServerMigrationResult(MigrationResult.ServerCouldNotCreateAllServerPolicies);
+                    state.UpdateServerMigrationResult(MigrationResult.RecoverableFailure);
                 }
             }
 
@@ -3321,7 +3330,7 @@ namespace Evtenia.Management.Services.Sddma
             // before the work is queued. The caller therefore sees the new status as soon as Start
             // returns, even in non-blocking mode.
             server.MigrationStatus = MigrationStatus.InProgress;
-            server.MigrationResult = MigrationResult.NotYetMigrated;
+            server.MigrationResult = MigrationResult.NotAvailable;
             uow.Commit();
 
             // The state is replaced only after the server row has been committed. A failed lookup
@@ -3438,12 +3447,12 @@ namespace Evtenia.Management.Services.Sddma
                 // These four service statuses are the communication failures in which the server
                 // did not answer or could not be reached. ServerCouldNotProvideMigrationData is
                 // also counted as recoverable, but only once a state exists.
-                return CurrentStatus == MigrationServiceStatus.FailedToSendMigrationCheckRequest ||
-                       CurrentStatus == MigrationServiceStatus.NotRecievedMigrationCheckReplyInTime ||
-                       CurrentStatus == MigrationServiceStatus.FailedToSendDeleteMigrationDataRequest ||
-                       CurrentStatus == MigrationServiceStatus.NotReceivedMigrationDataDeletedReplyInTime ||
+                return CurrentStatus == MigrationServiceStatus.FailedToSendCheckRequest ||
+                       CurrentStatus == MigrationServiceStatus.FailedToReceiveCheckReply ||
+                       CurrentStatus == MigrationServiceStatus.FailedToSendDeleteDataRequest ||
+                       CurrentStatus == MigrationServiceStatus.FailedToReceiveDeleteDataReply ||
                        (state.IsInitialised &&
-                        state.Server.MigrationResult == MigrationResult.ServerCouldNotProvideMigrationData);
+                        state.Server.MigrationResult == MigrationResult.RecoverableFailure);
             }
         }
 

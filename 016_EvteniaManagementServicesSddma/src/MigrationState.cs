@@ -5,6 +5,7 @@ using Evtenia.Management.Protocol;
 using Evtenia.Management.Protocol.Parser;
 using Evtenia.Management.Sddma;
 using Action = Evtenia.Management.Protocol.Parser.Action;
+using MigrationResult = Evtenia.Management.Sddma.MigrationResult;
 
 namespace Evtenia.Management.Services.Sddma
 {
@@ -54,7 +55,7 @@ namespace Evtenia.Management.Services.Sddma
             migrationReport.protocolVersion = "1.0";
             // Seeded from the server's stored result, but the call below overwrites it with
             // Pending.
-            migrationReport.result = this.server.MigrationResult;
+            migrationReport.result = (Protocol.Parser.MigrationResult)this.server.MigrationResult;
             migrationReport.actions = new Actions();
             migrationReport.warnings = new Warnings();
             migrationReport.errors = new Errors();
@@ -65,7 +66,7 @@ namespace Evtenia.Management.Services.Sddma
             // Persists the new record at once, so the server shows InProgress/Pending before any
             // migration work starts.
             UpdateServerMigrationRecord(
-                    MigrationStatus.InProgress, MigrationResult.Pending,
+                    MigrationStatus.InProgress, MigrationResult.NotAvailable,
                     true, true);
         }
 
@@ -145,7 +146,7 @@ namespace Evtenia.Management.Services.Sddma
                 server.MigrationResult = migrationResult;
                 // Keeps the report's result matching the server's, since the report is serialised
                 // right after.
-                migrationReport.result = migrationResult;
+                migrationReport.result = (Protocol.Parser.MigrationResult)migrationResult;
             }
             // Before SetMigrationData is called, an empty string is stored rather than XML.
             server.MigrationData = (null == migrationData ? "" : dataScribe.ToXml(migrationData));
@@ -158,14 +159,14 @@ namespace Evtenia.Management.Services.Sddma
             AssertInitialised();
             // Result is passed only to fill the parameter; persistResult false leaves it
             // unchanged.
-            UpdateServerMigrationRecord(migrationStatus, MigrationResult.Pending, true, false);
+            UpdateServerMigrationRecord(migrationStatus, MigrationResult.NotAvailable, true, false);
         }
 
         public void UpdateServerMigrationResult(MigrationResult migrationResult)
         {
             AssertInitialised();
             // Status is ignored here because persistStatus is false.
-            UpdateServerMigrationRecord(MigrationStatus.NotInProgress, migrationResult, false, true);
+            UpdateServerMigrationRecord(MigrationStatus.NotStarted, migrationResult, false, true);
         }
 
         /// <summary>
@@ -279,7 +280,7 @@ namespace Evtenia.Management.Services.Sddma
         {
             UpdateServerMigrationRecord
             (
-                MigrationStatus.InProgress, MigrationResult.Pending,
+                MigrationStatus.InProgress, MigrationResult.NotAvailable,
                 true, true // status, result
             );
         }
@@ -295,7 +296,7 @@ namespace Evtenia.Management.Services.Sddma
 
         public void SetAsHavingBeenCancelled()
         {
-            SetCompleted(MigrationResult.Cancelled);
+            SetCompleted(MigrationResult.Abandoned);
         }
 
         /// <summary>
@@ -325,8 +326,8 @@ namespace Evtenia.Management.Services.Sddma
         public void SetCompleted()
         {
             SetCompleted((null != migrationReport.warnings.Items && 0 < migrationReport.warnings.Items.Length)
-                    ? MigrationResult.CompletedWithWarnings
-                    : MigrationResult.CompletedWithNoWarnings
+                    ? MigrationResult.PartialSuccess
+                    : MigrationResult.Success
                 );
         }
     }

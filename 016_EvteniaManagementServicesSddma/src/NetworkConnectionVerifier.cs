@@ -6,6 +6,7 @@ using Evtenia.Management.Protocol.Parser;
 using Evtenia.Management.Sddma;
 using Evtenia.Management.DomainInfrastructure;
 using Evtenia.Management.Common;
+using SourceSite = Evtenia.Management.Protocol.Parser.SourceSite;
 
 namespace Evtenia.Management.Services.Sddma
 {
@@ -51,7 +52,7 @@ namespace Evtenia.Management.Services.Sddma
             Contract.Assert(exception.code != "SDDM_WAREHOUSE_CHECK_SUCCESS");
 
             protocolExceptionInfo = new ProtocolExceptionInfo(exception);
-            result = NetworkConnectionVerificationResult.ProtocolExceptionEncountered;
+            result = NetworkConnectionVerificationResult.VerificationFailure;
             doneEvent.Set();
         }
 
@@ -85,7 +86,7 @@ namespace Evtenia.Management.Services.Sddma
             }
             else
             {
-                result = NetworkConnectionVerificationResult.Success;
+                result = NetworkConnectionVerificationResult.VerificationSuccess;
                 doneEvent.Set();
             }
 
@@ -126,7 +127,7 @@ namespace Evtenia.Management.Services.Sddma
 
             // The default holds unless a reply arrives before the wait ends, so a timeout needs no
             // extra handling.
-            result = NetworkConnectionVerificationResult.RequestTimedOut;
+            result = NetworkConnectionVerificationResult.TimeoutError;
             protocolExceptionInfo = null;
 
             // Cancel comes before done: if both are signalled, WaitAny returns the cancel handle,

@@ -12,6 +12,8 @@ using Evtenia.Management.Sddma;
 using Evtenia.Management.Protocol.Parser;
 using Evtenia.Management.Common;
 using Evtenia.Management.Services;
+using Error = Evtenia.Management.Notifications.Error;
+using Exception = System.Exception;
 
 namespace Evtenia.Management.Services.Sddma
 {
@@ -193,7 +195,7 @@ namespace Evtenia.Management.Services.Sddma
             foreach (MetadataType type in receivedSignatures.Keys)
             {
                 string value = receivedSignatures[type];
-                if (type == MetadataType.LicenseInformation)
+                if (type == MetadataType.license)
                 {
                     const string key = "LicenseString";
                     value = value.Trim();
@@ -278,7 +280,7 @@ namespace Evtenia.Management.Services.Sddma
             const string LicenseHasChangedAlert = "LicenseHasChanged";
             IStringDictionary args = new StringDictionary();
             args.Add("1", string.Empty);
-            var translation = this.TranslationService.Translate("EmailBodyLicenseHasChanged", "LicenseChange");
+            var translation = this.TranslationService.Translate("EmailBodyLicenseHasChanged", "LicenseChange", null);
             // The translated template receives the old licence as {0} and the new licence as {1}.
             args.Add("body", string.Format(CultureInfo.InvariantCulture, translation, new object[] { oldLicenseValue, newLicenseValue }));
             this.EmailAlertSender.Initialize();

@@ -93,7 +93,7 @@ namespace Evtenia.Management.Services.Sddma
                         if ((!String.IsNullOrEmpty(guid)) && (!String.IsNullOrEmpty(version)) && (!String.IsNullOrEmpty(releaseID)))
                         {
                             string guidWithoutBrackets = guid.Replace("{", String.Empty).Replace("}", String.Empty).Trim();
-                            ProductRelease productReleaseInfo = new ProductRelease(guidWithoutBrackets, baseVersion, version, baseVersion == null ? ProductReleaseType.General : ProductReleaseType.StartingPoint, releaseID);
+                            ProductRelease productReleaseInfo = new ProductRelease(guidWithoutBrackets, baseVersion, version, baseVersion == null ? ProductReleaseType.Generic : ProductReleaseType.Absolute, releaseID);
                             productReleases.Add(subKeyName, productReleaseInfo);
                             // For example, Line "{A}", Version "1" and no BaseVersion give "{A}#1,
                             // 2;". With BaseVersion "0" the same values give "{A}#0:1, 2;". The

@@ -67,7 +67,7 @@ namespace Evtenia.Management.Services.Sddma
             // have been enabled based on a configuration set, even though
             // the SDDMADaliDataSource will not have discovered such a 
             // difference and ticked this.
-            service.ClockTicker.Tick(ClockName.ProductData);
+            service.ClockTicker.Tick(ClockName.ProductReleaseData);
         }
 
         public void Update(IDomainObject domainObject, AuditEventBatch auditEventBatch)
@@ -99,7 +99,7 @@ namespace Evtenia.Management.Services.Sddma
             // have been enabled based on a configuration set, even though
             // the SDDMADaliDataSource will not have discovered such a 
             // difference and ticked this.
-            service.ClockTicker.Tick(ClockName.ProductData);
+            service.ClockTicker.Tick(ClockName.ProductReleaseData);
         }
 
         #endregion

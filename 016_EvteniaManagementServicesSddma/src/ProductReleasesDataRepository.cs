@@ -4,11 +4,10 @@ namespace Evtenia.Management.Services.Sddma
 
     using Common.Dali;
 
-    using DomainInfrastructure;
+    using Evtenia.Management.DomainInfrastructure;
 
     using Evtenia.Management.Sddma;
 
-    using Services.Dali.Lucan;
 
     /// <summary>
     /// Repository for product releases data domain objects.

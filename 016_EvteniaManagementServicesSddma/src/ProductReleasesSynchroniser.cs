@@ -57,7 +57,7 @@ namespace Evtenia.Management.Services.Sddma
 
         public override MetadataType MetadataType
         {
-            get { return MetadataType.ProductReleases; }
+            get { return MetadataType.product; }
         }
 
         #endregion Public properties

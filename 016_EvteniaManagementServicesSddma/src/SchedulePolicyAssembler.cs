@@ -41,7 +41,7 @@ namespace Evtenia.Management.Services.Sddma
         public SchedulePolicy CreateDomainObject(IComputerBasedPolicyDto dataTransferObject)
         {
             Contract.Requires(dataTransferObject != null);
-            Contract.Requires(dataTransferObject.Type == (int)PolicyType.Schedule);
+            Contract.Requires(dataTransferObject.Type == (int)PolicyType.UpdateManagerSchedule);
             Contract.Requires(!string.IsNullOrEmpty(dataTransferObject.Name));
             Contract.Requires(!string.IsNullOrEmpty(dataTransferObject.ContentXml));
 
@@ -98,7 +98,7 @@ namespace Evtenia.Management.Services.Sddma
 
             dataTransferObject.Name = domainObject.Name;
             dataTransferObject.IdentityTag = domainObject.IdentityTag;
-            dataTransferObject.Type = (int)PolicyType.Schedule;
+            dataTransferObject.Type = (int)PolicyType.UpdateManagerSchedule;
             // The whole policy is stored as XML in the content column; reading it back needs the
             // same scribe and encoding.
             dataTransferObject.ContentXml = policyScribe.ToXml(p);
@@ -115,7 +115,7 @@ namespace Evtenia.Management.Services.Sddma
         public void UpdateDomainObject(IComputerBasedPolicyDto dataTransferObject, SchedulePolicy domainObject)
         {
             Contract.Requires(dataTransferObject != null);
-            Contract.Requires(dataTransferObject.Type == (int)PolicyType.Schedule);
+            Contract.Requires(dataTransferObject.Type == (int)PolicyType.UpdateManagerSchedule);
             Contract.Requires(domainObject != null);
             Contract.Requires(domainObject.Id == dataTransferObject.Id);
             Contract.Requires(!string.IsNullOrEmpty(dataTransferObject.Name));

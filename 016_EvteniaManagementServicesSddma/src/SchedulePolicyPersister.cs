@@ -4,7 +4,6 @@ using Evtenia.Management.Common;
 using Evtenia.Management.Common.Dali;
 using Evtenia.Management.DomainInfrastructure;
 using Evtenia.Management.Sddma;
-using Evtenia.Management.Sddma.Database;
 
 namespace Evtenia.Management.Services.Sddma
 {

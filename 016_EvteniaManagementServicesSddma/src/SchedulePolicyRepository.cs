@@ -4,7 +4,6 @@ using Evtenia.Management.Dali;
 using Evtenia.Management.Data.Common.Dali;
 using Evtenia.Management.DomainInfrastructure;
 using Evtenia.Management.Sddma;
-using Evtenia.Management.Sddma.Database;
 using log4net;
 
 namespace Evtenia.Management.Services.Sddma

@@ -176,7 +176,7 @@ namespace Evtenia.Management.Services.Sddma
         {
             // A default policy named "Site A" of the updating recommendation type is audited as
             // "Recommended"; a non-default one keeps "Site A".
-            if (policyType == (int) PolicyType.UpdatingRecommendationPolicy)
+            if (policyType == (int) PolicyType.ComputerUpdating)
             {
                 return IsDefaultPolicy(policyName, policyType, policyDao) ? k_UpdRecommendationPolicyName : policyName;
             }

@@ -13,7 +13,6 @@ namespace Evtenia.Management.Services.Sddma
     using Evtenia.Management.DomainInfrastructure;
     using Evtenia.Management.Sddma;
     using Evtenia.Management.Sddma.Dali;
-    using Evtenia.Management.Services.Dali.Lucan;
 
     /// <summary>
     /// This class implements the SddmaService interface.
@@ -29,11 +28,11 @@ namespace Evtenia.Management.Services.Sddma
         /// </summary>
         private static readonly List<PolicyType> ServerPolicyTypes = new List<PolicyType>
         {
-            PolicyType.Upstream,
-            PolicyType.Downstream,
-            PolicyType.ServerSubscription,
-            PolicyType.General,
-            PolicyType.Schedule
+            PolicyType.UpdateManagerUpstream,
+            PolicyType.UpdateManagerDownstream,
+            PolicyType.UpdateManagerSubscription,
+            PolicyType.UpdateManagerGeneral,
+            PolicyType.UpdateManagerSchedule
         };
 
         #endregion
@@ -378,6 +377,17 @@ namespace Evtenia.Management.Services.Sddma
         }
 
         /// <summary>
+        /// Creates an object for accessing the bootstrap data.
+        /// </summary>
+        /// <param name="unitOfWork">The transaction controller for the new repository to use</param>
+        /// <returns>The new <see cref="IBootstrapDataRepository"/></returns>
+        public IBootstrapDataRepository CreateBootstrapDataRepository(IUnitOfWork unitOfWork)
+        {
+            Contract.Requires(unitOfWork != null);
+            return new BootstrapDataRepository(unitOfWork, this);
+        }
+
+        /// <summary>
         /// A <see cref="ILocationFactory"/> object.
         /// </summary>
         /// <remarks>
@@ -535,31 +545,31 @@ namespace Evtenia.Management.Services.Sddma
             Contract.Requires(ServerPolicyTypes.Contains(policyType));
 
             IUnitOfWork unitOfWork = this.CreateUnitOfWork();
-            if (policyType == PolicyType.Upstream)
+            if (policyType == PolicyType.UpdateManagerUpstream)
             {
                 IUpstreamPolicyRepository repository = this.CreateUpstreamPolicyRepository(unitOfWork);
                 IUpstreamPolicy policy = repository.GetByServer(server);
                 policy.Reset();
             }
-            else if (policyType == PolicyType.Downstream)
+            else if (policyType == PolicyType.UpdateManagerDownstream)
             {
                 IDownstreamPolicyRepository repository = this.CreateDownstreamPolicyRepository(unitOfWork);
                 IDownstreamPolicy policy = repository.GetByServer(server);
                 policy.Reset();
             }
-            else if (policyType == PolicyType.ServerSubscription)
+            else if (policyType == PolicyType.UpdateManagerSubscription)
             {
                 IServerSubscriptionPolicyRepository repository = this.CreateServerSubscriptionPolicyRepository(unitOfWork);
                 IServerSubscriptionPolicy policy = repository.GetByServer(server);
                 policy.Reset();
             }
-            else if (policyType == PolicyType.Schedule)
+            else if (policyType == PolicyType.UpdateManagerSchedule)
             {
                 ISchedulePolicyRepository repository = this.CreateSchedulePolicyRepository(unitOfWork);
                 ISchedulePolicy policy = repository.GetByServer(server);
                 policy.Reset();
             }
-            else if (policyType == PolicyType.General)
+            else if (policyType == PolicyType.UpdateManagerGeneral)
             {
                 IGeneralPolicyRepository repository = this.CreateGeneralPolicyRepository(unitOfWork);
                 IGeneralPolicy policy = repository.GetByServer(server);
@@ -690,35 +700,35 @@ namespace Evtenia.Management.Services.Sddma
             // policy for the server, and the commit persists any policy added by that call.
             switch (policyType)
             {
-                case PolicyType.Upstream:
+                case PolicyType.UpdateManagerUpstream:
                     IUpstreamPolicyRepository upstreamRepository = this.CreateUpstreamPolicyRepository(unitOfWork);
                     Contract.Assert(upstreamRepository != null);
                     IUpstreamPolicy upstreamPolicy = upstreamRepository.GetByServer(server);
                     Contract.Assert(upstreamPolicy != null);
                     break;
                     
-                case PolicyType.Downstream:
+                case PolicyType.UpdateManagerDownstream:
                     IDownstreamPolicyRepository downstreamRepository = this.CreateDownstreamPolicyRepository(unitOfWork);
                     Contract.Assert(downstreamRepository != null);
                     IDownstreamPolicy downstreamPolicy = downstreamRepository.GetByServer(server);
                     Contract.Assert(downstreamPolicy != null);
                     break;
                     
-                case PolicyType.ServerSubscription:
+                case PolicyType.UpdateManagerSubscription:
                     IServerSubscriptionPolicyRepository serverSubscriptionRepository = this.CreateServerSubscriptionPolicyRepository(unitOfWork);
                     Contract.Assert(serverSubscriptionRepository != null);
                     IServerSubscriptionPolicy serverSubscriptionPolicy = serverSubscriptionRepository.GetByServer(server);
                     Contract.Assert(serverSubscriptionPolicy != null);
                     break;
 
-                case PolicyType.Schedule:
+                case PolicyType.UpdateManagerSchedule:
                     ISchedulePolicyRepository scheduleRepository = this.CreateSchedulePolicyRepository(unitOfWork);
                     Contract.Assert(scheduleRepository != null);
                     ISchedulePolicy schedulePolicy = scheduleRepository.GetByServer(server);
                     Contract.Assert(schedulePolicy != null);
                     break;
 
-                case PolicyType.General:
+                case PolicyType.UpdateManagerGeneral:
                     IGeneralPolicyRepository generalRepository = this.CreateGeneralPolicyRepository(unitOfWork);
                     Contract.Assert(generalRepository != null);
                     IGeneralPolicy generalPolicy = generalRepository.GetByServer(server);
@@ -812,7 +822,7 @@ namespace Evtenia.Management.Services.Sddma
                 catch (GeneralException)
                 {
                     // Using the special name (SelfUpdate) ensures that it will not be displayed in the GUI
-                    selfUpdateTargetLocation = new Location("SelfUpdate", string.Empty, Location.SelfUpdateTargetAddress, LocationType.EvteniaSource, string.Empty);
+                    selfUpdateTargetLocation = new Location("SelfUpdate", string.Empty, Location.SelfUpdateTargetAddress, LocationType.Predefined, string.Empty);
                     log.WarnFormat("Adding the missing self-update target location {0}.", selfUpdateTargetLocation.Address);
                     locationRepository.Add(selfUpdateTargetLocation);
 

@@ -7,6 +7,7 @@ using Evtenia.Management.Protocol.Parser;
 using Evtenia.Management.Sddma;
 using Evtenia.Management.Utils;
 using SddmaDali = Evtenia.Management.Sddma.Dali;
+using MigrationResult = Evtenia.Management.Sddma.MigrationResult;
 using log4net;
 
 namespace Evtenia.Management.Services.Sddma

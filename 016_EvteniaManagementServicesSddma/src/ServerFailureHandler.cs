@@ -75,11 +75,11 @@ namespace Evtenia.Management.Services.Sddma
             // leaves just these three.
             switch (result)
             {
-                case UpdateOperationResult.CompletedPartially:
+                case UpdateOperationResult.PartialFailure:
                     return ErrorType.ProgramsPartialFailure;
-                case UpdateOperationResult.CompletedWithErrors:
+                case UpdateOperationResult.TotalFailure:
                     return ErrorType.ProgramsTotalFailure;
-                case UpdateOperationResult.Unknown:
+                case UpdateOperationResult.UnknownResult:
                     return ErrorType.ProgramsUnknownResult;
                 default:
                     // After the assert, any other value is reported as an unknown result instead
@@ -102,11 +102,11 @@ namespace Evtenia.Management.Services.Sddma
             // this switch is reached.
             switch (result)
             {
-                case UpdateOperationResult.CompletedPartially:
+                case UpdateOperationResult.PartialFailure:
                     return ErrorType.SupplementsPartialFailure;
-                case UpdateOperationResult.CompletedWithErrors:
+                case UpdateOperationResult.TotalFailure:
                     return ErrorType.SupplementsTotalFailure;
-                case UpdateOperationResult.Unknown:
+                case UpdateOperationResult.UnknownResult:
                     return ErrorType.SupplementsUnknownResult;
                 default:
                     Contract.Assert(false,
@@ -129,15 +129,15 @@ namespace Evtenia.Management.Services.Sddma
             {
                 case DistributionDeliveryResult.CannotReadSourceFailure:
                     return ErrorType.DistributionCannotReadSourceFailure;
-                case DistributionDeliveryResult.CannotReadSourceByProxyFailure:
+                case DistributionDeliveryResult.CannotReadSrcByProxyFailure:
                     return ErrorType.DistributionCannotReadSrcByProxyFailure;
-                case DistributionDeliveryResult.CannotWriteDestinationFailure:
+                case DistributionDeliveryResult.CannotWriteDstFailure:
                     return ErrorType.DistributionCannotWriteDstFailure;
-                case DistributionDeliveryResult.InvalidDestinationDataFailure:
+                case DistributionDeliveryResult.InvalidDstDataFailure:
                     return ErrorType.DistributionInvalidDstDataFailure;
-                case DistributionDeliveryResult.InvalidSourceDataFailure:
+                case DistributionDeliveryResult.InvalidSrcDataFailure:
                     return ErrorType.DistributionInvalidSrcDataFailure;
-                case DistributionDeliveryResult.Unknown:
+                case DistributionDeliveryResult.UnknownResult:
                     return ErrorType.DistributionUnknownResult;
                 default:
                     Contract.Assert(false,
@@ -297,9 +297,9 @@ namespace Evtenia.Management.Services.Sddma
             // exactly one error, so this returns 0 or 1.
             if (status.IsProgramsUpdateOperationResultAvailable
                 &&
-                status.ProgramsUpdateOperationResult != UpdateOperationResult.CompletedSuccessfully
+                status.ProgramsUpdateOperationResult != UpdateOperationResult.NonNullSuccess
                 &&
-                status.ProgramsUpdateOperationResult != UpdateOperationResult.CompletedNoSignificantChange
+                status.ProgramsUpdateOperationResult != UpdateOperationResult.NullSuccess
                 )
             {
                 // The programs finish time is passed through as is; if it is DateTime.MinValue,
@@ -326,9 +326,9 @@ namespace Evtenia.Management.Services.Sddma
             // nothing.
             if (status.IsSupplementsUpdateOperationResultAvailable
                 &&
-                status.SupplementsUpdateOperationResult != UpdateOperationResult.CompletedSuccessfully
+                status.SupplementsUpdateOperationResult != UpdateOperationResult.NonNullSuccess
                 &&
-                status.SupplementsUpdateOperationResult != UpdateOperationResult.CompletedNoSignificantChange
+                status.SupplementsUpdateOperationResult != UpdateOperationResult.NullSuccess
                 )
             {
                 CreateError(repository, server, ProblemWithSupplements(status.SupplementsUpdateOperationResult),
@@ -354,9 +354,9 @@ namespace Evtenia.Management.Services.Sddma
             if (status.IsDistributionDeliveryResultAvailable(distribution))
             {
                 var result = status.GetDistributionDeliveryResult(distribution);
-                if (result != DistributionDeliveryResult.CompletedSuccessfully
+                if (result != DistributionDeliveryResult.NonNullSuccess
                     &&
-                    result != DistributionDeliveryResult.CompletedNoSignificantChange
+                    result != DistributionDeliveryResult.NullSuccess
                     )
                 {
                     // A failed delivery is recorded even without a finish time; MinValue makes
@@ -526,7 +526,7 @@ namespace Evtenia.Management.Services.Sddma
             var distributionErrors = 0;
 
             // A policy with no distributions is treated as an empty list instead of failing.
-            foreach (var distribution in (policy.Distributions ?? new IDistribution[0]))
+            foreach (IDistribution distribution in (policy.Distributions ?? new IDistribution[0]))
             {
                 var errors = CollectErrorsFromDistribution(repository, server, distribution);
                 distributionErrors += errors;

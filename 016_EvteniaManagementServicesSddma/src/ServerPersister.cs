@@ -53,7 +53,7 @@ namespace Evtenia.Management.Services.Sddma
 
             // Both the server table clock and the status table clock are ticked, since a deleted
             // server also drops out of status listings.
-            ticker.Tick(ClockName.ServerTable);
+            ticker.Tick(ClockName.UpdateManager);
             ticker.Tick(ClockName.ServerStatusTable);
 
             auditEventBatch.Add(AuditAction.Deleted, AuditTargetType.Server, 
@@ -73,7 +73,7 @@ namespace Evtenia.Management.Services.Sddma
             // an empty LastName.
             serverDto.LastName = string.Empty;
 
-            ticker.Tick(ClockName.ServerTable);
+            ticker.Tick(ClockName.UpdateManager);
             ticker.Tick(ClockName.ServerStatusTable);
         }
 
@@ -94,12 +94,12 @@ namespace Evtenia.Management.Services.Sddma
             serverDto.LastName = server.Name;
             serverDto.ModifiedFlag = true;
 
-            ticker.Tick(ClockName.ServerTable);
+            ticker.Tick(ClockName.UpdateManager);
             if (statusChanged)
             {
                 // The status clock is ticked only when the status XML actually differs, to avoid
                 // needless refreshes by status readers.
-                ticker.Tick(ClockName.ServerStatus);
+                ticker.Tick(ClockName.UpdateManagerStatusChange);
             }
         }
         #endregion

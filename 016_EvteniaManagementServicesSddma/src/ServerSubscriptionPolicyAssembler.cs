@@ -81,7 +81,7 @@ namespace Evtenia.Management.Services.Sddma
             Contract.Requires(dataTransferObject != null);
             // The server is looked up by the policy name, so a policy's Name must equal its
             // server's identity tag; a name with no matching server fails the assertion below.
-            Contract.Requires(dataTransferObject.Type == PolicyType.ServerSubscription);
+            Contract.Requires(dataTransferObject.Type == (int)PolicyType.UpdateManagerSubscription);
             Contract.Requires(!string.IsNullOrEmpty(dataTransferObject.Name));
             Contract.Requires(!string.IsNullOrEmpty(dataTransferObject.ContentXml));
 
@@ -136,7 +136,7 @@ namespace Evtenia.Management.Services.Sddma
 
             dataTransferObject.Name = domainObject.Name;
             dataTransferObject.IdentityTag = domainObject.IdentityTag;
-            dataTransferObject.Type = PolicyType.ServerSubscription;
+            dataTransferObject.Type = (int)PolicyType.UpdateManagerSubscription;
             dataTransferObject.ContentXml = this.policyScribe.ToXml(parsePolicy);
             // RevisionId travels as CorrelationId; UpdateDomainObject copies it back, so the two
             // stay paired across a save and load.
@@ -157,7 +157,7 @@ namespace Evtenia.Management.Services.Sddma
             ServerSubscriptionPolicy domainObject)
         {
             Contract.Requires(dataTransferObject != null);
-            Contract.Requires(dataTransferObject.Type == PolicyType.ServerSubscription);
+            Contract.Requires(dataTransferObject.Type == (int)PolicyType.UpdateManagerSubscription);
             Contract.Requires(domainObject != null);
             Contract.Requires(domainObject.Id == dataTransferObject.Id);
             Contract.Requires(!string.IsNullOrEmpty(dataTransferObject.Name));

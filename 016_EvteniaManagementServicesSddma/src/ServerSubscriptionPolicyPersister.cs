@@ -78,7 +78,7 @@ namespace Evtenia.Management.Services.Sddma
             
             // Every change to a server policy advances the ServerPolicy clock, so insert, update
             // and delete each tick it once.
-            this.service.ClockTicker.Tick(ClockName.ServerPolicy);
+            this.service.ClockTicker.Tick(ClockName.UpdateManagerServerSubscriptionPolicyChange);
 
             SddmaAuditingHelper.CreateDeletePolicyEvent(domainObject, auditEventBatch);
         }
@@ -108,7 +108,7 @@ namespace Evtenia.Management.Services.Sddma
             dataTransferObject.ComputerId = serverPolicy.Server.EndpointId;
 
             // Unlike Delete and Update, Insert creates no audit event.
-            this.service.ClockTicker.Tick(ClockName.ServerPolicy);
+            this.service.ClockTicker.Tick(ClockName.UpdateManagerServerSubscriptionPolicyChange);
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace Evtenia.Management.Services.Sddma
             // alone.
             dataTransferObject.ModifiedFlag = true;
 
-            this.service.ClockTicker.Tick(ClockName.ServerPolicy);
+            this.service.ClockTicker.Tick(ClockName.UpdateManagerServerSubscriptionPolicyChange);
 
             SddmaAuditingHelper.CreateUpdatePolicyEvent(
                 dataTransferObject, subscriptionPolicy.Server.Name, auditEventBatch);

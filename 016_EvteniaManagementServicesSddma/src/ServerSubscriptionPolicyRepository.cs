@@ -204,7 +204,7 @@ namespace Evtenia.Management.Services.Sddma
 
             // When no stored row matches, the DAO is expected to throw ObjectNotFoundException,
             // which GetByServer relies on to fall back to a default policy.
-            IComputerBasedPolicyDto dataTransferObject = this.dao.FetchByTypeAndName(PolicyType.ServerSubscription, policyName);
+            IComputerBasedPolicyDto dataTransferObject = this.dao.FetchByTypeAndName((int)PolicyType.UpdateManagerSubscription, policyName);
             Contract.Assert(dataTransferObject != null);
 
             ServerSubscriptionPolicy domainObject = this.assembler.CreateDomainObject(dataTransferObject);

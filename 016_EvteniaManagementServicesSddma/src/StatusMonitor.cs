@@ -5,13 +5,15 @@ namespace Evtenia.Management.Services.Sddma
     using Evtenia.Management;
     using Evtenia.Management.Common;
     using Evtenia.Management.DomainInfrastructure;
-    using Evtenia.Management.Framework;
     using Evtenia.Management.Notifications;
     using Evtenia.Management.Protocol.Parser;
     using Evtenia.Management.Sddma;
     using Spring.Objects.Factory;
     using log4net;
     using Evtenia.Management.Protocol;
+    using Error = Evtenia.Management.Notifications.Error;
+    using Exception = System.Exception;
+using MigrationResult = Evtenia.Management.Sddma.MigrationResult;
 
     /// <summary>
     /// Monitors an update manager's status and other things.
@@ -220,8 +222,8 @@ namespace Evtenia.Management.Services.Sddma
                 // may supply currency data. If the variable is missing or false, any candidate
                 // top-level server is accepted instead.
                 if (this.SystemEnvironment.TryGetBoolValue(
-                        Management.SystemVariableName.SusInstall.ToString(),
-                        ref installingSus)
+                        Management.SystemVariableName.AcceptCurrencyDataOnlyFromAuthoritativeServer.ToString(),
+                        out installingSus)
                     && installingSus == true)
                 {
                     string sus = this.AuthoritativeServerSelector.GetServerIdentityTag();
@@ -311,8 +313,8 @@ namespace Evtenia.Management.Services.Sddma
                     // A server with no migration, or with an incomplete one, is marked as
                     // completed, so later messages do not repeat this while its status stays
                     // Completed.
-                    if (server.MigrationStatus == MigrationStatus.None
-                        || server.MigrationResult == MigrationResult.Incomplete)
+                    if (server.MigrationStatus == MigrationStatus.NotStarted
+                        || server.MigrationResult == MigrationResult.NotAvailable)
                     {
                         this.SimulateMigrationCompleted(server.IdentityTag);
                     }
@@ -322,7 +324,7 @@ namespace Evtenia.Management.Services.Sddma
                     log.Info("Migration is enabled.");
                     // Migration is started only for servers that have never begun one; servers
                     // that are already migrating or finished are left alone.
-                    if (server.MigrationStatus == MigrationStatus.None)
+                    if (server.MigrationStatus == MigrationStatus.NotStarted)
                     {
                         IMigrationService migrationService =
                             this.ObjectFactory.GetObject("MigrationService") as IMigrationService;
@@ -419,7 +421,7 @@ namespace Evtenia.Management.Services.Sddma
                         Contract.Assert(distribution.distributionSite.Item is Custom);
                         // The package location is the URI of the distribution site item, which the
                         // asserts require to be a Custom site.
-                        location = distribution.distributionSite.Item.uri;
+                        location = ((Custom)distribution.distributionSite.Item).uri;
 
                         Contract.Ensures(timeStamp > DateTime.MinValue);
                         Contract.Ensures(!string.IsNullOrEmpty(location));
@@ -560,7 +562,7 @@ namespace Evtenia.Management.Services.Sddma
             Contract.Assert(this.SystemEnvironment != null);
             bool result = false;
             // If the variable is missing or unreadable, migration is treated as disabled.
-            this.SystemEnvironment.TryGetBoolValue(SystemVariableName.MigrationEnabled.ToString(), ref result);
+            this.SystemEnvironment.TryGetBoolValue(SystemVariableName.EnableMigration.ToString(), out result);
             return result;
         }
         /// <summary>
@@ -578,7 +580,7 @@ namespace Evtenia.Management.Services.Sddma
             IServer server = repository.GetByIdentityTag(identityTag);
             Contract.Assert(server != null);
             server.MigrationStatus = MigrationStatus.Completed;
-            server.MigrationResult = MigrationResult.NonNullSuccess;
+            server.MigrationResult = MigrationResult.Success;
             unitOfWork.Commit();
         }
         /// <summary>
@@ -688,7 +690,7 @@ namespace Evtenia.Management.Services.Sddma
 
             Contract.Assert(this.Service != null);
             // Ticking the notification clock lets the new alert be picked up for notification.
-            this.Service.ClockTicker.Tick(ClockName.NotificationGenerator);
+            this.Service.ClockTicker.Tick(ClockName.Alert);
         }
         /// <summary>
         /// Clears a reboot required alert in SUM-Status protocol for a given server.
@@ -709,7 +711,7 @@ namespace Evtenia.Management.Services.Sddma
                 AlertProtocol);
             Contract.Assert(this.Service != null);
             // Ticking the notification clock lets the cleared alert be reflected in notifications.
-            this.Service.ClockTicker.Tick(ClockName.NotificationGenerator);
+            this.Service.ClockTicker.Tick(ClockName.Alert);
         }
     }
 }

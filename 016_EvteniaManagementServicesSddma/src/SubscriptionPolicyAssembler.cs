@@ -4,8 +4,6 @@ namespace Evtenia.Management.Services.Sddma
     using System.Globalization;
     using Evtenia.Management;
     using Evtenia.Management.DomainInfrastructure;
-    using Evtenia.Management.Entities;
-    using Evtenia.Management.Framework;
     using Evtenia.Management.Protocol;
     using Evtenia.Management.Protocol.Parser;
     using Evtenia.Management.Sddma;
@@ -95,7 +93,7 @@ namespace Evtenia.Management.Services.Sddma
             // IPolicyDto properties.
             dataTransferObject.Name = domainObject.Name;
             dataTransferObject.IdentityTag = domainObject.IdentityTag;
-            dataTransferObject.Type = (int)EntityType.SubscriptionPolicy;
+            dataTransferObject.Type = (int)PolicyType.ComputerSubscription;
             dataTransferObject.ContentXml = this.policyScribe.ToXml(updatePolicy);
             // RevisionId round-trips through CorrelationId, as in CreateDomainObject.
             dataTransferObject.CorrelationId = domainObject.RevisionId;
@@ -108,7 +106,7 @@ namespace Evtenia.Management.Services.Sddma
         public void UpdateDomainObject(Management.Common.Dali.IPolicyDto dataTransferObject, SubscriptionPolicy domainObject)
         {
             Contract.Requires(dataTransferObject != null);
-            Contract.Requires(dataTransferObject.Type == (int)EntityType.SubscriptionPolicy);
+            Contract.Requires(dataTransferObject.Type == (int)PolicyType.ComputerSubscription);
             Contract.Requires(domainObject != null);
             Contract.Requires(domainObject.Id == dataTransferObject.Id);
             Contract.Requires(!string.IsNullOrEmpty(dataTransferObject.Name));

@@ -81,9 +81,9 @@ namespace Evtenia.Management.Services.Sddma
                 Contract.Assert(sourceSpecification != null);
                 Contract.Assert(sourceSpecification.Location != null);
 
-                if (sourceSpecification.Location.Protocol == LocationProtocol.UnknownProtocol)
+                if (sourceSpecification.Location.Protocol == LocationProtocol.Unknown)
                 {
-                    problem = new UpdateHierarchyProblem(sourceSpecification.Location, server, UpdateHierarchyProblemIndicators.UnknownSourceProtocol);
+                    problem = new UpdateHierarchyProblem(sourceSpecification.Location, server, UpdateHierarchyProblemIndicators.CannotDeduceProtocolOfSourceLocation);
                     problems.Add(problem);
                 }
             }
@@ -95,9 +95,9 @@ namespace Evtenia.Management.Services.Sddma
                 Contract.Assert(targetSpecification != null);
                 Contract.Assert(targetSpecification.Location != null);
                 
-                if (targetSpecification.Location.Protocol == LocationProtocol.UnknownProtocol)
+                if (targetSpecification.Location.Protocol == LocationProtocol.Unknown)
                 {
-                    problem = new UpdateHierarchyProblem(targetSpecification.Location, server, UpdateHierarchyProblemIndicators.UnknownTargetProtocol);
+                    problem = new UpdateHierarchyProblem(targetSpecification.Location, server, UpdateHierarchyProblemIndicators.CannotDeduceProtocolOfTargetLocation);
                     problems.Add(problem);
                 }
             }
@@ -147,7 +147,7 @@ namespace Evtenia.Management.Services.Sddma
                 ITreeNode existingNodeInUpdateHierarchy = null;
                 
                 if (hierarchy.Tree.FindNode(UpdateHierarchySearchCriteria.And(predicateList.ToArray()),
-                                            ref existingNodeInUpdateHierarchy))
+                                            out existingNodeInUpdateHierarchy))
                 {
                     Contract.Assert(existingNodeInUpdateHierarchy != null);
                     Contract.Assert(existingNodeInUpdateHierarchy.HasParent);
@@ -205,13 +205,13 @@ namespace Evtenia.Management.Services.Sddma
 
                 // A source that is neither in the tree nor a default source is unmanaged. A
                 // default source that is missing from the tree is accepted.
-                if (!hierarchy.Tree.FindNode(UpdateHierarchySearchCriteria.NodeMatchesLocation(sourceSpecification.Location.Address), ref existingNodeInUpdateHierarchy) &&
+                if (!hierarchy.Tree.FindNode(UpdateHierarchySearchCriteria.NodeMatchesLocation(sourceSpecification.Location.Address), out existingNodeInUpdateHierarchy) &&
                     !sourceSpecification.Location.IsDefaultSource)
                 {
                     Contract.Assert(existingNodeInUpdateHierarchy == null);
                     Contract.Assert(!sourceSpecification.Location.IsDefaultTarget, "We don't expect the location passed in to be default target of some server and not be known (i.e., in the update hierarchy). Just a sanity-check.");
                     
-                    UpdateHierarchyProblem problem = new UpdateHierarchyProblem(sourceSpecification.Location, server, UpdateHierarchyProblemIndicators.UnmanagedSourceLocation);
+                    UpdateHierarchyProblem problem = new UpdateHierarchyProblem(sourceSpecification.Location, server, UpdateHierarchyProblemIndicators.SourceLocationIsUnmanaged);
                     
                     problems.Add(problem);
                 }
@@ -231,7 +231,7 @@ namespace Evtenia.Management.Services.Sddma
 
                         string location = locationNode.Address;
 
-                        UpdateHierarchyProblem problem = new UpdateHierarchyProblem(LoadLocation(location), server, UpdateHierarchyProblemIndicators.UnmanagedSourceLocation);
+                        UpdateHierarchyProblem problem = new UpdateHierarchyProblem(LoadLocation(location), server, UpdateHierarchyProblemIndicators.SourceLocationIsUnmanaged);
 
                         problems.Add(problem);
                     }
@@ -280,7 +280,7 @@ namespace Evtenia.Management.Services.Sddma
                 
                 ITreeNode hierarchyNode = null;
                 
-                if (hierarchy.Tree.FindNode(criteria, ref hierarchyNode))
+                if (hierarchy.Tree.FindNode(criteria, out hierarchyNode))
                 {
                     Contract.Assert(hierarchyNode != null);
                     Contract.Assert(hierarchyNode.Value != null);
@@ -293,7 +293,7 @@ namespace Evtenia.Management.Services.Sddma
                     
                     // The ancestor lookup runs inside the assert. matchingAncestor is only filled
                     // in if assertions are evaluated, and the next lines depend on that.
-                    Contract.Assert(hierarchyNode.FindAncestor(UpdateHierarchySearchCriteria.NodeIsUnmanagedLocation, ref matchingAncestor) > 0);
+                    Contract.Assert(hierarchyNode.FindAncestor(UpdateHierarchySearchCriteria.NodeIsUnmanagedLocation, out matchingAncestor) > 0);
                     Contract.Assert(matchingAncestor != null);
                     Contract.Assert(matchingAncestor.Value != null);
                     
@@ -301,7 +301,7 @@ namespace Evtenia.Management.Services.Sddma
 
                     // The problem points at the unmanaged ancestor, not at the source the caller
                     // supplied.
-                    UpdateHierarchyProblem problemReport = new UpdateHierarchyProblem(LoadLocation(unmanagedLocationAddress), server, UpdateHierarchyProblemIndicators.UnmanagedSourceLocationInChain);
+                    UpdateHierarchyProblem problemReport = new UpdateHierarchyProblem(LoadLocation(unmanagedLocationAddress), server, UpdateHierarchyProblemIndicators.UpdatingChainContainsAnUnmanagedLocation);
                     
                     problems.Add(problemReport);
                 }
@@ -360,11 +360,11 @@ namespace Evtenia.Management.Services.Sddma
 
                 ITreeNode hierarchyNode = null;
 
-                if (hierarchy.Tree.FindNode(criteria, ref hierarchyNode))
+                if (hierarchy.Tree.FindNode(criteria, out hierarchyNode))
                 {
                     Contract.Assert(hierarchyNode != null);
                     
-                    UpdateHierarchyProblem problemReport = new UpdateHierarchyProblem(sourceSpecification.Location, server, UpdateHierarchyProblemIndicators.LoopInUpdatingChain);
+                    UpdateHierarchyProblem problemReport = new UpdateHierarchyProblem(sourceSpecification.Location, server, UpdateHierarchyProblemIndicators.SourceLocationWillCauseUpdatingLoop);
                     problems.Add(problemReport);
                 }
             }

@@ -38,7 +38,7 @@ namespace Evtenia.Management.Services.Sddma
         public UpdateHierarchyProblem(ILocation location, IServer server, UpdateHierarchyProblemIndicators indicators)
         {
             // AllCases is a catch-all value, so each problem must carry a specific indicator.
-            Contract.Requires(indicators != UpdateHierarchyProblemIndicators.AllCases, "Specific problem type required.");
+            Contract.Requires(indicators != UpdateHierarchyProblemIndicators.All, "Specific problem type required.");
             // Either reference may be null, but not both. Callers should check for null before
             // reading Location or Server.
             Contract.Requires(location != null || server != null, "Both, location and server, cannot be null.");

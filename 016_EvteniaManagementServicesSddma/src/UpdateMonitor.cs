@@ -178,13 +178,13 @@ namespace Evtenia.Management.Services.Sddma
 
                 // Policy compliance is checked before the finish time, so a non-compliant server
                 // stops the wait even if the update never finishes.
-                if (!latestStatus.IsPolicyCompliant(PolicyType.Eal))
+                if (!latestStatus.IsPolicyCompliant(PolicyType.UpdateManagerSubscription))
                 {
                     UpdateResult = (UpdateResult)(-3);
                     return false;
                 }
 
-                if (!latestStatus.IsPolicyCompliant(PolicyType.Csu))
+                if (!latestStatus.IsPolicyCompliant(PolicyType.UpdateManagerDownstream))
                 {
                     UpdateResult = (UpdateResult)(-4);
                     return false;
@@ -199,13 +199,13 @@ namespace Evtenia.Management.Services.Sddma
                 Contract.Assert(latestStatus.IsProgramsUpdateOperationResultAvailable);
 
                 // UpToDate counts as success: nothing needed installing.
-                if ((latestStatus.ProgramsUpdateOperationResult == UpdateOperationResult.UpToDate) || 
-                    (latestStatus.ProgramsUpdateOperationResult == UpdateOperationResult.Successful))
+                if ((latestStatus.ProgramsUpdateOperationResult == UpdateOperationResult.NullSuccess) || 
+                    (latestStatus.ProgramsUpdateOperationResult == UpdateOperationResult.NonNullSuccess))
                 {                    
-                    UpdateResult = UpdateResult.Successful;                    
+                    UpdateResult = UpdateResult.Succeeded;                    
                 }
-                else if ((latestStatus.ProgramsUpdateOperationResult == UpdateOperationResult.FailedWithErrors) ||
-                         (latestStatus.ProgramsUpdateOperationResult == UpdateOperationResult.FailedWithWarnings))
+                else if ((latestStatus.ProgramsUpdateOperationResult == UpdateOperationResult.TotalFailure) ||
+                         (latestStatus.ProgramsUpdateOperationResult == UpdateOperationResult.PartialFailure))
                 {
                     UpdateResult = UpdateResult.Failed;
                 }

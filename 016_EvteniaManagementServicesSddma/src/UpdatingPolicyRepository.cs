@@ -113,7 +113,7 @@ namespace Evtenia.Management.Services.Sddma
 
             // If no policy with this name exists the DAO result is asserted non-null, so the
             // method does not return null for a missing name.
-            IPolicyDto dto = dao.FetchByTypeAndName((int)PolicyType.Updating, name);
+            IPolicyDto dto = dao.FetchByTypeAndName((int)PolicyType.ComputerUpdating, name);
             Contract.Assert(dto != null);
 
             UpdatingPolicy obj = assembler.CreateDomainObject(dto);
@@ -154,7 +154,7 @@ namespace Evtenia.Management.Services.Sddma
         {
             // The default id is looked up for the updating type specifically, then resolved
             // through GetById so a cached instance is reused.
-            int defaultPolicyId = dao.GetDefaultPolicyId((int)PolicyType.Updating);
+            int defaultPolicyId = dao.GetDefaultPolicyId((int)PolicyType.ComputerUpdating);
             return GetById(defaultPolicyId);
         }
 
@@ -228,7 +228,7 @@ namespace Evtenia.Management.Services.Sddma
 		/// </summary>
 		public ReadOnlyCollection<IUpdatingPolicy> GetAll()
 		{
-			ICollection<IPolicyDto> dtoColl = dao.FetchAllByType((int) PolicyType.Updating);
+			ICollection<IPolicyDto> dtoColl = dao.FetchAllByType((int) PolicyType.ComputerUpdating);
 			Contract.Assert(dtoColl != null);
 
 			List<IUpdatingPolicy> policyList = new List<IUpdatingPolicy>(dtoColl.Count);

@@ -39,7 +39,7 @@ namespace Evtenia.Management.Services.Sddma
         public UpstreamPolicy CreateDomainObject(IComputerBasedPolicyDto dataTransferObject)
         {
             Contract.Requires(dataTransferObject != null);
-            Contract.Requires(dataTransferObject.Type == (int)SddmaType.UpstreamPolicy);
+            Contract.Requires(dataTransferObject.Type == (int)PolicyType.UpdateManagerUpstream);
             Contract.Requires(!String.IsNullOrEmpty(dataTransferObject.Name));
             Contract.Requires(!String.IsNullOrEmpty(dataTransferObject.ContentXml));
 
@@ -78,7 +78,7 @@ namespace Evtenia.Management.Services.Sddma
 
             dataTransferObject.Name = domainObject.Name;
             dataTransferObject.IdentityTag = domainObject.IdentityTag;
-            dataTransferObject.Type = (int)SddmaType.UpstreamPolicy;
+            dataTransferObject.Type = (int)PolicyType.UpdateManagerUpstream;
             dataTransferObject.ContentXml = this.policyScribe.ToXml(policyXml);
             // The revision id travels in the record's CorrelationId and is read back into
             // RevisionId on load.
@@ -90,7 +90,7 @@ namespace Evtenia.Management.Services.Sddma
         public void UpdateDomainObject(IComputerBasedPolicyDto dataTransferObject, UpstreamPolicy domainObject)
         {
             Contract.Requires(dataTransferObject != null);
-            Contract.Requires(dataTransferObject.Type == (int)SddmaType.UpstreamPolicy);
+            Contract.Requires(dataTransferObject.Type == (int)PolicyType.UpdateManagerUpstream);
             Contract.Requires(domainObject != null);
             Contract.Requires(domainObject.Id == dataTransferObject.Id);
             Contract.Requires(!String.IsNullOrEmpty(dataTransferObject.Name));

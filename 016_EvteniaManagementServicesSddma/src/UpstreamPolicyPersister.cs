@@ -49,7 +49,7 @@ namespace Evtenia.Management.Services.Sddma
             // Deleting only flags the record; the row stays in place.
             policyDto.DeletedFlag = true;
 
-            this.service.ClockTicker.Tick(ClockName.UpstreamPolicyTable);
+            this.service.ClockTicker.Tick(ClockName.UpdateManagerUpstreamPolicyChange);
 
             SddmaAuditingHelper.CreateDeletePolicyEvent(domainObject, auditEventBatch);
         }
@@ -69,7 +69,7 @@ namespace Evtenia.Management.Services.Sddma
             policyDto.ComputerId = policy.Server.EndpointId;
 
             // Insert adds no audit event; only update and delete are audited.
-            this.service.ClockTicker.Tick(ClockName.UpstreamPolicyTable);
+            this.service.ClockTicker.Tick(ClockName.UpdateManagerUpstreamPolicyChange);
         }
 
         public void Update(IDomainObject domainObject, AuditEventBatch auditEventBatch)
@@ -87,7 +87,7 @@ namespace Evtenia.Management.Services.Sddma
             policyDto.CorrelationId = Guid.NewGuid().ToString();
             policyDto.ModifiedFlag = true;
 
-            this.service.ClockTicker.Tick(ClockName.UpstreamPolicyTable);
+            this.service.ClockTicker.Tick(ClockName.UpdateManagerUpstreamPolicyChange);
 
             SddmaAuditingHelper.CreateUpdatePolicyEvent(policyDto, policy.Server.Name, auditEventBatch);
         }

@@ -1,7 +1,6 @@
 using Evtenia.Management.Common.Dali;
 using Evtenia.Management.Dali;
 using Evtenia.Management.DomainInfrastructure;
-using Evtenia.Management.Services.Persistence;
 using Evtenia.Management.Sddma;
 using Evtenia.Management.Data.Common.Dali;
 using log4net;

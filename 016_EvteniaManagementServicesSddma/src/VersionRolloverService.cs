@@ -149,7 +149,7 @@ namespace Evtenia.Management.Services.Sddma
                 log.InfoFormat("Sending subscription configuration to {0} server(s).", servers.Count);
                 // Policies are applied only after the commit, so each server receives the stored
                 // configuration.
-                servers.ForEach(server => Service.ApplyPolicy(server, PolicyType.ServerSubscriptionPolicy));
+                servers.ForEach(server => Service.ApplyPolicy(server, PolicyType.UpdateManagerSubscription));
 
                 // Save the latest predefined subscriptions.
                 previousPredefinedSubscriptions = newPredefinedSubscriptions.ToDictionary(pair => pair.Key, pair => pair.Value);
@@ -181,8 +181,8 @@ namespace Evtenia.Management.Services.Sddma
             unitOfWork.Discard();
 
             // Just in case...
-            current.QueryMode = QueryMode.Full;
-            previous.QueryMode = QueryMode.Full;
+            current.QueryMode = QueryMode.ShowAll;
+            previous.QueryMode = QueryMode.ShowAll;
 
             Contract.Ensures(current != null);
             Contract.Ensures(previous != null);
@@ -437,7 +437,7 @@ namespace Evtenia.Management.Services.Sddma
                     // Only recommend resubscriptions of the same type.
                     relevantResubscriptionsForThisSubscription.RemoveAll(
                         release => release.Type != subscription.Type);
-                    if (subscription.Type == ProductReleaseType.Fixed)
+                    if (subscription.Type == ProductReleaseType.Absolute)
                     {
                         // Don't recommend resubscriptions to the same version.
                         relevantResubscriptionsForThisSubscription.RemoveAll(
@@ -465,14 +465,14 @@ namespace Evtenia.Management.Services.Sddma
                         // A subscription is handled automatically when the policy allows
                         // fixed-version rollover or when the subscription is Fixed. Otherwise it
                         // is only reported for manual action.
-                        if (policy.PerformFixedVersionRollover || subscription.Type == ProductReleaseType.Fixed)
+                        if (policy.PerformFixedVersionRollover || subscription.Type == ProductReleaseType.Absolute)
                             automaticRetirements.Add(subscription, relevantResubscriptionsForThisSubscription);
                         else
                             manualRetirements.Add(subscription, relevantResubscriptionsForThisSubscription);
                     }
                     else
                     {
-                        if (policy.PerformFixedVersionRollover || subscription.Type == ProductReleaseType.Fixed)
+                        if (policy.PerformFixedVersionRollover || subscription.Type == ProductReleaseType.Absolute)
                             automaticResubscriptions.Add(subscription, relevantResubscriptionsForThisSubscription);
                         else
                             manualResubscriptions.Add(subscription, relevantResubscriptionsForThisSubscription);
@@ -497,8 +497,8 @@ namespace Evtenia.Management.Services.Sddma
                 transitionedSubscriptionPolicies.ConvertAll<string>(
                     policy => policy.Name));
 
-            policyActions.SendOutPolicies(PolicyType.SubscriptionPolicy, identityTags,
-                numberOfPoliciesToBeSent > 0 ? SendMode.Failover : SendMode.Normal);
+            policyActions.SendOutPolicies(PolicyType.ComputerSubscription, identityTags,
+                numberOfPoliciesToBeSent > 0 ? SendMode.DoNotIncludeDefaultPolicy : SendMode.IncludeDefaultPolicy);
         }
 
         private void DealWithAffectedServers(List<ISubscriptionPolicy> affectedSubscriptionPolicies)
@@ -523,7 +523,7 @@ namespace Evtenia.Management.Services.Sddma
             }
             foreach (IServer server in serverArray)
             {
-                Service.ApplyPolicy(server, PolicyType.ServerSubscriptionPolicy);
+                Service.ApplyPolicy(server, PolicyType.UpdateManagerSubscription);
             }
         }
 

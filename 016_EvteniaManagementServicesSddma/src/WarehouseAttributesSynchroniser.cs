@@ -70,7 +70,7 @@ namespace Evtenia.Management.Services.Sddma
         /// </summary>
         public override MetadataType MetadataType
         {
-            get { return MetadataType.sddmwarehouseattributesmetadata; }
+            get { return MetadataType.text; }
         }
 
         /// <summary>

@@ -39,6 +39,8 @@ namespace Evtenia.Management.Sddma
         IUpdateLocationFactory UpdateLocationFactory { get; }
 
         IProductReleasesDataRepository CreateProductReleasesDataRepository(IUnitOfWork unitOfWorkArg);
+
+        IBootstrapDataRepository CreateBootstrapDataRepository(IUnitOfWork unitOfWorkArg);
         
         ILocationFactory LocationFactory { get; }
 

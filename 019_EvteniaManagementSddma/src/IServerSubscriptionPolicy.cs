@@ -53,6 +53,12 @@ namespace Evtenia.Management.Sddma
         IProductRelease UpdateManagerSubscription { get; set; }
 
         /// <summary>
+        /// Guards ManagementApplicationSubscription, so check it before reading that property.
+        /// </summary>
+        bool IsManagementApplicationSubscriptionAvailable { get; }
+        IProductRelease ManagementApplicationSubscription { get; set; }
+
+        /// <summary>
         /// Generic collections cannot cross COM interop, so this and PredefinedSubscriptions are
         /// hidden from COM clients.
         /// </summary>

@@ -12,6 +12,7 @@ namespace Evtenia.Management.Sddma
         /// Implicit values 0 and 1, so reordering the members changes them for the back end.
         /// </summary>
         Normal,
-        Verbose
+        Verbose,
+        Debug
     }
 }

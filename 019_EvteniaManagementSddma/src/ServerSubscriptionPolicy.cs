@@ -194,6 +194,16 @@ namespace Evtenia.Management.Sddma
       }
     }
 
+    public bool IsManagementApplicationSubscriptionAvailable
+    {
+      get
+      {
+        return (ManagementApplicationSubscription != null);
+      }
+    }
+
+    public IProductRelease ManagementApplicationSubscription { get; set; }
+
     public ICollection<IProductRelease> DownstreamUpdateManagerSubscriptions
     {
       get

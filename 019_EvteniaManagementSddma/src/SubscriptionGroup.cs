@@ -17,6 +17,7 @@ namespace Evtenia.Management.Sddma
         SAV95 = 0x3,
         MacOSX = 0x4,
         Linux = 0x5,
-        Unix = 0x6
+        Unix = 0x6,
+        Ips = 0x7
     }
 }

@@ -84,6 +84,66 @@ namespace Evtenia.Management.Protocol.Parser
             get { return this.subscriptionGroupIdField; }
             set { this.subscriptionGroupIdField = value; }
         }
+
+        private string publisherField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string publisher
+        {
+            get { return this.publisherField; }
+            set { this.publisherField = value; }
+        }
+
+        private string addressField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string address
+        {
+            get { return this.addressField; }
+            set { this.addressField = value; }
+        }
+
+        private string distributionAddressField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string distributionAddress
+        {
+            get { return this.distributionAddressField; }
+            set { this.distributionAddressField = value; }
+        }
+
+        private string deliveryResultField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string deliveryResult
+        {
+            get { return this.deliveryResultField; }
+            set { this.deliveryResultField = value; }
+        }
+
+        private string productLineField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string productLine
+        {
+            get { return this.productLineField; }
+            set { this.productLineField = value; }
+        }
+
+        private string versionField;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string version
+        {
+            get { return this.versionField; }
+            set { this.versionField = value; }
+        }
     }
 
     /// <remarks/>

@@ -946,7 +946,7 @@ namespace Evtenia.Management.Protocol.Parser
 
         private string idesChecksumField;
 
-        private string rolloutField;
+        private System.DateTime rolloutField;
 
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
@@ -990,7 +990,7 @@ namespace Evtenia.Management.Protocol.Parser
 
         /// <remarks/>
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public string rollout
+        public System.DateTime rollout
         {
             get { return this.rolloutField; }
             set { this.rolloutField = value; }

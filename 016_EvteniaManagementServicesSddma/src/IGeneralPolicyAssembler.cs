@@ -1,0 +1,14 @@
+using Evtenia.Management.DomainInfrastructure;
+using Evtenia.Management.Sddma;
+using Evtenia.Management.Common.Dali;
+
+
+namespace Evtenia.Management.Services.Sddma
+{
+    /// <summary>
+    /// Maps general policies to and from their records.
+    /// </summary>
+    internal interface IGeneralPolicyAssembler : IAssembler<GeneralPolicy, IComputerBasedPolicyDto>
+    {
+    }
+}
