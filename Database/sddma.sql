@@ -111,7 +111,8 @@ CREATE OR REPLACE VIEW dbo.SDDMServerView AS
     FROM dbo.SDDMServer s JOIN dbo.ComputerHost c ON c.ID = s.ComputerID;
 
 -- dbo.SDDMStatusSet: 008's insert and update of a server (all 16 columns; @ID, @ComputerID, @ComputerName and
--- @LastName come back). A new server takes the computer of its RMS address; an address with no computer fails.
+-- @LastName come back). A server takes the computer of its RMS address (an address with no computer fails), and its
+-- name as the last name when it has none.
 CREATE OR REPLACE FUNCTION dbo.SDDMStatusSet(
     INOUT id                  integer   DEFAULT NULL,
     rmsaddress                varchar   DEFAULT NULL,
@@ -154,6 +155,11 @@ BEGIN
     END IF;
     computerid := computer;
     SELECT c.Name INTO computername FROM dbo.ComputerHost c WHERE c.ID = computer;
+    -- A new server (no last name yet) takes its computer's name as its last name.
+    IF coalesce($10, '') = '' THEN
+        lastname := computername;
+        UPDATE dbo.SDDMServer s SET LastName = computername WHERE s.ID = sddmstatusset.id;
+    END IF;
 END
 $$;
 
@@ -299,10 +305,16 @@ RETURNS SETOF dbo.SDDMLocation LANGUAGE sql STABLE AS $$
     SELECT * FROM dbo.SDDMLocation l ORDER BY l.ID
 $$;
 
--- dbo.SDDMLocationGetByAddress @Address: the location of that address (addresses compare without case), or no row.
+-- dbo.SDDMLocationGetByAddress @Address: the location of that address (addresses compare without case); status 22
+-- when there is none (016's LocationPersister then inserts, its LocationRepository reports a GeneralException).
 CREATE OR REPLACE FUNCTION dbo.SDDMLocationGetByAddress(address varchar)
-RETURNS SETOF dbo.SDDMLocation LANGUAGE sql STABLE AS $$
-    SELECT * FROM dbo.SDDMLocation l WHERE lower(l.Address) = lower($1) ORDER BY l.ID LIMIT 1
+RETURNS SETOF dbo.SDDMLocation LANGUAGE plpgsql AS $$
+BEGIN
+    RETURN QUERY SELECT * FROM dbo.SDDMLocation l WHERE lower(l.Address) = lower($1) ORDER BY l.ID LIMIT 1;
+    IF NOT FOUND THEN
+        RAISE EXCEPTION 'no location at %', $1 USING ERRCODE = 'R0022';
+    END IF;
+END
 $$;
 
 -- dbo.SDDMLocationGetByOwnership @Owned (1: published by a server, 0: by none), @IncludeLocal (1: shares and local
@@ -404,12 +416,13 @@ RETURNS void LANGUAGE sql AS $$
     UPDATE dbo.SddmPackage p SET Expired = true WHERE p.ComputerID = $1 AND p.NotificationTime < $2
 $$;
 
--- The address of a policy's first source (upstream policy XML: the sourceSite of the lowest searchOrder).
+-- The address of a policy's first source (upstream policy XML, as 016 stores it: a byte order mark and a UTF-16
+-- declaration, which are dropped, then the policy; its sourceSite of the lowest searchOrder).
 CREATE OR REPLACE FUNCTION dbo.SDDMPrimarySourceAddress(policyxml text)
 RETURNS varchar LANGUAGE sql IMMUTABLE AS $$
     SELECT (xpath('/*/*/@uri', site))[1]::text
     FROM unnest(xpath('//*[local-name()="sourceSite"]',
-                      coalesce(nullif(regexp_replace(coalesce($1, ''), '^\s*<\?xml[^>]*\?>', ''), ''), '<none/>')::xml)) AS site
+                      coalesce(nullif(regexp_replace(coalesce($1, ''), '^[\s\uFEFF]*(<\?xml[^>]*\?>)?', ''), ''), '<none/>')::xml)) AS site
     ORDER BY (xpath('/*/@searchOrder', site))[1]::text::integer NULLS LAST
     LIMIT 1
 $$;
@@ -473,4 +486,23 @@ RETURNS void LANGUAGE sql AS $$
     SELECT '\\' || c.Name || '\EvteniaUpdate', 1, 'Default', '', 2, s.IdentityTag
     FROM dbo.SDDMServer s JOIN dbo.ComputerHost c ON c.ID = s.ComputerID
     WHERE NOT EXISTS (SELECT 1 FROM dbo.SDDMLocation l WHERE lower(l.Address) = lower('\\' || c.Name || '\EvteniaUpdate'))
+$$;
+
+-- The default computer subscription policy (policy.sql, type 17), which 016 reads as the recommended subscription
+-- (SubscriptionPolicyRepository.GetDefault, e.g. when a status is scanned for update errors): short tag REC, no
+-- releases yet, in the policy envelope that 016's SubscriptionPolicyAssembler writes.
+DO $$
+DECLARE
+    policy integer;
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM dbo.DefaultPolicy d WHERE d.PolicyType = 17) THEN
+        INSERT INTO dbo.Policy (Type, Name, CorrelationID, PolicyXML, IdentityTag)
+        VALUES (17, 'Recommended', '{4E1F2A6C-5B3D-4C7E-9A8F-1D2E3F4A5B6C}',
+                '<policy xmlns="http://www.evtenia.com/msys/sddm/common.xsd" type="SubscriptionPolicy">'
+                || '<SubscriptionPolicy xmlns="http://www.evtenia.com/xml/msys/subscriptionpolicy.xsd" shortTag="REC"/></policy>',
+                '{0A5E7C3B-2F14-4D8B-B6A9-3C1E5D7F9B20}')
+        RETURNING ID INTO policy;
+        INSERT INTO dbo.DefaultPolicy (PolicyType, PolicyID) VALUES (17, policy);
+    END IF;
+END
 $$;

@@ -524,8 +524,9 @@ namespace Evtenia.Management.Services.Sddma
         {
             Contract.Assert(ClockWatcher != null, "ClockWatcher is unexpectedly null."); 
             
-            // A change to any of the three watched clocks invalidates the cached hierarchy.
-            ClockWatcher.StartWatching(ClockName.EvteniaDeviceDataManagementServicePolicies, ClockName.PersistenceStore, ClockName.EvteniaDeviceDataManagementServiceMessaging);
+            // A change to the servers' upstream or downstream policies, or to the servers, invalidates the
+            // cached hierarchy.
+            ClockWatcher.StartWatching(ClockName.UpdateManagerUpstreamPolicyChange, ClockName.UpdateManagerDownstreamPolicyChange, ClockName.UpdateManager);
         }
     }
 }

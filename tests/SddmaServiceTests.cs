@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
+using Evtenia.Management;
+using Evtenia.Management.DomainInfrastructure;
+using Evtenia.Management.Sddma;
+using Evtenia.Management.Services.Com;
+using Xunit;
+
+namespace Evtenia.Tests
+{
+    /// <summary>
+    /// The update manager (016) as the host drives it: status packets from update-manager servers through the
+    /// Application's Messaging, and its ISddmaService, handed out by the Application's services, for the policies.
+    /// </summary>
+    public class SddmaServiceTests : IClassFixture<ManagementToolsKeyFixture>, IClassFixture<ApplicationFixture>, IMessagingEvents
+    {
+        private const string SddmNs = "http://www.evtenia.com/msys/sddm/sddm.xsd";
+
+        private readonly ApplicationFixture fixture;
+        private readonly List<Tuple<string, string, PacketType, byte[]>> sent = new List<Tuple<string, string, PacketType, byte[]>>();
+
+        public SddmaServiceTests(ApplicationFixture fixture)
+        {
+            this.fixture = fixture;
+            fixture.Application.Messaging.Sink = this;
+        }
+
+        public void SendDataPackets(string[] rmsAddressesArg, string[] applicationsArg, PacketType[] typesArg, object[] dataArg)
+        {
+            for (int i = 0; i < dataArg.Length; i++)
+            {
+                sent.Add(Tuple.Create(rmsAddressesArg[i], applicationsArg[i], typesArg[i], (byte[])dataArg[i]));
+            }
+        }
+
+        private ISddmaService Service
+        {
+            get { return (ISddmaService)fixture.Application.Services.GetService("SddmaService"); }
+        }
+
+        private List<object[]> Query(string sql, params object[] values)
+        {
+            var rows = new List<object[]>();
+            using (var connection = new SqlConnection(fixture.ConnectionString))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                connection.Open();
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        var row = new object[reader.FieldCount];
+                        reader.GetValues(row);
+                        rows.Add(row);
+                    }
+                }
+            }
+            return rows;
+        }
+
+        /// <summary>A new computer (name and RMS address) that the host knows.</summary>
+        private string NewComputer(out string name)
+        {
+            name = "SUM" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            string address = "rms://" + name.ToLowerInvariant();
+            Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
+            return address;
+        }
+
+        /// <summary>The example host's update-manager status packet, with <paramref name="change"/> applied to its text.</summary>
+        private static string Status(Func<string, string> change = null)
+        {
+            string text = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "packets", "sddm-status.xml"));
+            return change == null ? text : change(text);
+        }
+
+        private void SendStatus(string address, string status)
+        {
+            fixture.Application.Messaging.SyncronouslyProcessDataPackets(new[] { address }, new[] { "SDDM" },
+                new[] { PacketType.Status }, new object[] { Encoding.UTF8.GetBytes(status) });
+        }
+
+        [Fact]
+        public void AStatusFromANewServerCreatesItWithItsDefaultsAndTheNextUpdatesIt()
+        {
+            string name;
+            string address = NewComputer(out name);
+
+            SendStatus(address, Status());
+
+            object[] server = Query("SELECT IdentityTag, SDDMVersion, LastName FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single();
+            string tag = (string)server[0];
+            Assert.Equal("2.1.3", server[1]);
+            Assert.Equal(new object[] { 9, 10, 11, 12, 13 }, Query("SELECT Type FROM dbo.ComputerBasedPolicy WHERE Name = @p0 ORDER BY Type", tag).Select(r => r[0]));
+            Assert.Equal(tag, Query("SELECT PublisherIdentityTag FROM dbo.SDDMLocation WHERE Address = @p0", @"\\" + name + @"\EvteniaUpdate").Single()[0]);
+
+            SendStatus(address, Status(s => s.Replace("softwareVersion=\"2.1.3\"", "softwareVersion=\"2.2.0\"")));
+
+            Assert.Equal(new object[] { tag, "2.2.0" }, Query("SELECT IdentityTag, SDDMVersion FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single());
+        }
+            [Fact]
+        public void AnUpdateFailureInAStatusRaisesAnAlertForTheServer()
+        {
+            string name;
+            string address = NewComputer(out name);
+            SendStatus(address, Status());
+            int computerId = (int)Query("SELECT ComputerID FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single()[0];
+            Assert.Empty(Query("SELECT ID FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding", computerId));
+
+            SendStatus(address, Status(s => s.Replace("finishedResult=\"NonNullSuccess\"", "finishedResult=\"TotalFailure\"")));
+
+            Assert.Single(Query("SELECT ID FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding", computerId));
+        }
+
+        [Fact]
+        public void AnUpstreamPolicyChangedAndAppliedGoesOutToTheServerAndResetRestoresIt()
+        {
+            string name;
+            string address = NewComputer(out name);
+            SendStatus(address, Status());
+            ISddmaService service = Service;
+            // The host enforces the invariants first: the default source and self-update locations exist.
+            service.EnforceInvariants();
+            Assert.Single(Query("SELECT ID FROM dbo.SDDMLocation WHERE Address = 'EVTENIA'"));
+            using (var products = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evtenia\EE\Products"))
+            {
+                Assert.Equal(Location.SelfUpdateTargetAddress, products.GetValue("SDFRootPath"));
+            }
+
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            IServer server = service.CreateServerRepository(unitOfWork).GetByEndpointAddress(address);
+            IUpstreamPolicy upstream = service.CreateUpstreamPolicyRepository(unitOfWork).GetByServer(server);
+            IUpstreamPolicyFactory factory = service.UpstreamPolicyFactory;
+            upstream.AddSource(factory.CreateDefaultSourceSite("", "", factory.CreateProxySpecification("", 0, "", ""), false), 0);
+            unitOfWork.Commit();
+
+            service.ApplyPolicy(server, PolicyType.UpdateManagerUpstream);
+
+            var packet = sent.Single();
+            Assert.Equal(new object[] { address, "SDDM", PacketType.ApplyPolicy }, new object[] { packet.Item1, packet.Item2, packet.Item3 });
+            Assert.Equal((int)PolicyType.UpdateManagerUpstream, BitConverter.ToInt32(packet.Item4, 0));
+            Assert.Contains("EVTENIA", UpstreamXml(server));
+
+            service.ResetPolicy(server, PolicyType.UpdateManagerUpstream);
+
+            Assert.DoesNotContain("EVTENIA", UpstreamXml(server));
+            Assert.Equal(2, sent.Count);
+        }
+
+        private string UpstreamXml(IServer server)
+        {
+            return (string)Query("SELECT PolicyXML FROM dbo.ComputerBasedPolicy WHERE Type = 9 AND Name = @p0", server.IdentityTag).Single()[0];
+        }
+    }
+}
