@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
+using Evtenia.Management;
+using Evtenia.Management.DomainInfrastructure;
+using Evtenia.Management.Sddma;
+using Evtenia.Management.Services;
+using Evtenia.Management.Services.Com;
+using Xunit;
+
+namespace Evtenia.Tests
+{
+    /// <summary>
+    /// The update manager's update-now, hierarchy, authoritative server, server table and subscriptions (016), as
+    /// the host drives them: servers made by their status packets through the Application's Messaging, and the
+    /// services that the Application hands out by name.
+    /// </summary>
+    public class SddmaUpdatesTests : IClassFixture<ManagementToolsKeyFixture>, IClassFixture<ApplicationFixture>, IMessagingEvents
+    {
+        private const string StatusNs = "http://www.evtenia.com/xml/msys/status.xsd";
+        private const string SddmNs = "http://www.evtenia.com/msys/sddm/sddm.xsd";
+
+        private readonly ApplicationFixture fixture;
+        private readonly List<Tuple<string, PacketType, string>> sent = new List<Tuple<string, PacketType, string>>();
+
+        public SddmaUpdatesTests(ApplicationFixture fixture)
+        {
+            this.fixture = fixture;
+            fixture.Application.Messaging.Sink = this;
+        }
+
+        void IMessagingEvents.SendDataPackets(string[] rmsAddressesArg, string[] applicationsArg, PacketType[] typesArg, object[] dataArg)
+        {
+            for (int i = 0; i < dataArg.Length; i++)
+            {
+                sent.Add(Tuple.Create(rmsAddressesArg[i], typesArg[i], Encoding.UTF8.GetString((byte[])dataArg[i])));
+            }
+        }
+
+        private T Get<T>(string name)
+        {
+            return (T)fixture.Application.Services.GetService(name);
+        }
+
+        private ISddmaService Service
+        {
+            get { return Get<ISddmaService>("SddmaService"); }
+        }
+
+        private List<object[]> Query(string sql, params object[] values)
+        {
+            var rows = new List<object[]>();
+            using (var connection = new SqlConnection(fixture.ConnectionString))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                connection.Open();
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        var row = new object[reader.FieldCount];
+                        reader.GetValues(row);
+                        rows.Add(row);
+                    }
+                }
+            }
+            return rows;
+        }
+
+        /// <summary>An update manager server known to the host, made by its first status; its RMS address.</summary>
+        private string NewServer(out string name)
+        {
+            name = "SUU" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            string address = "rms://" + name.ToLowerInvariant();
+            Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
+            SendStatus(address, DateTime.UtcNow.AddDays(-1), "NonNullSuccess");
+            return address;
+        }
+
+        /// <summary>A status whose programs update finished at <paramref name="finished"/> with <paramref name="result"/>,
+        /// its downstream and subscription policies as sent.</summary>
+        private void SendStatus(string address, DateTime finished, string result)
+        {
+            string at = finished.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            string status = "<status type='sddm' xmlns='" + StatusNs + "'><meta protocolVersion='1.0' softwareVersion='2.1' timestamp='" + at + "'/>" +
+                            "<CompRes xmlns='com.evtenia\\msys\\csc' policyType='10' RevID='r1' Res='Same'/>" +
+                            "<CompRes xmlns='com.evtenia\\msys\\csc' policyType='12' RevID='r2' Res='Same'/>" +
+                            "<UpdateManagerStatus xmlns='" + SddmNs + "' softwareVersion='2.1.3' status=''>" +
+                            "<defaultShare user='CORP\\sum-share' password='share-password'/>" +
+                            "<updateOperation id='programsUpdate' lastFinishedAt='" + at + "' lastNonNullFinishedAt='" + at + "' finishedResult='" + result + "'/>" +
+                            "</UpdateManagerStatus></status>";
+            Process(address, PacketType.Status, status);
+        }
+
+        private void SendEvent(string address, string item)
+        {
+            Process(address, PacketType.Event, "<EntityEvent xmlns='" + SddmNs + "'>" + item + "</EntityEvent>");
+        }
+
+        private void Process(string address, PacketType type, string body)
+        {
+            fixture.Application.Messaging.SyncronouslyProcessDataPackets(new[] { address }, new[] { "SDDM" },
+                new[] { type }, new object[] { Encoding.UTF8.GetBytes(body) });
+        }
+
+        private IServer Server(string address)
+        {
+            IUnitOfWork unitOfWork = Service.CreateUnitOfWork();
+            IServer server = Service.CreateServerRepository(unitOfWork).GetByEndpointAddress(address);
+            unitOfWork.Discard();
+            return server;
+        }
+
+        /// <summary>The correlation id of the one UpdateNow request sent to <paramref name="address"/>.</summary>
+        private string UpdateNowSentTo(string address)
+        {
+            var packet = sent.Single(p => p.Item1 == address && p.Item2 == PacketType.DoAction);
+            XElement request = XDocument.Parse(packet.Item3).Root.Element(XName.Get("UpdateNow", SddmNs));
+            return request.Element(XName.Get("action", SddmNs)).Attribute("correlationID").Value;
+        }
+
+        [Fact]
+        public void UpdateNowFromARequestToItsCompletedResultIsAudited()
+        {
+            string name;
+            string address = NewServer(out name);
+            var clientServices = (ClientServicesCore)fixture.Application.ClientServices;
+            IUserSession session = fixture.Application.UserSession;
+            session.SessionId = Guid.NewGuid().ToString();
+            clientServices.UserSession = session;
+            // The host's client services give the (singleton) service the user's session, under which it audits.
+            var service = (ISddmaService)clientServices.GetService("SddmaService");
+            IUpdateMonitor monitor = service.UpdateNow(Server(address));
+
+            string correlationId = UpdateNowSentTo(address);
+            Assert.True(monitor.IsUpdating());
+            SendEvent(address, "<UpdateNowReply><actionReply correlationID='" + correlationId + "'/></UpdateNowReply>");
+            Assert.True(monitor.IsUpdating());
+            SendStatus(address, DateTime.UtcNow.AddMinutes(1), "NonNullSuccess");
+
+            Assert.False(monitor.IsUpdating());
+            monitor.Stop();
+            Assert.Equal(UpdateResult.Succeeded, monitor.UpdateResult);
+            Assert.Equal(new object[] { true }, Query("SELECT Succeeded FROM dbo.AuditEvents WHERE TargetName = @p0 AND Action = 18", name).Select(r => r[0]));
+        }
+
+        /// <summary>A server that replies but sends no later status is still updating when the caller stops waiting:
+        /// the result is not available, which the migration reads as its timeout.</summary>
+        [Fact]
+        public void UpdateNowWithoutALaterStatusEndsWithoutAResult()
+        {
+            string name;
+            string address = NewServer(out name);
+            IUpdateMonitor monitor = Service.UpdateNow(Server(address));
+            SendEvent(address, "<UpdateNowReply><actionReply correlationID='" + UpdateNowSentTo(address) + "'/></UpdateNowReply>");
+            SendStatus(address, DateTime.UtcNow.AddDays(-1), "TotalFailure");
+
+            Assert.True(monitor.IsUpdating());
+            monitor.Stop();
+            Assert.Equal(UpdateResult.NotAvailable, monitor.UpdateResult);
+        }
+
+        /// <summary>Server <paramref name="address"/> made to update from the default share of the server named
+        /// <paramref name="sourceName"/>.</summary>
+        private void UpdateFrom(string address, string sourceName)
+        {
+            IUnitOfWork unitOfWork = Service.CreateUnitOfWork();
+            IUpstreamPolicy upstream = Service.CreateUpstreamPolicyRepository(unitOfWork).GetByServer(
+                Service.CreateServerRepository(unitOfWork).GetByEndpointAddress(address));
+            upstream.AddSource(SourceSite(unitOfWork, sourceName), 0);
+            unitOfWork.Commit();
+        }
+
+        private ILocationSpecification SourceSite(IUnitOfWork unitOfWork, string serverName)
+        {
+            ILocation share = Service.CreateLocationRepository(unitOfWork).GetByAddress(@"\\" + serverName + @"\EvteniaUpdate");
+            IUpstreamPolicyFactory factory = Service.UpstreamPolicyFactory;
+            return factory.CreateSourceSite(share, "", "", factory.CreateProxySpecification("", 0, "", ""), false);
+        }
+
+        /// <summary>B updates from A's share; A taking B's share as its source would close a loop.</summary>
+        [Fact]
+        public void ASourceBelowTheServersOwnTargetIsReportedAsALoop()
+        {
+            string a, b;
+            string addressA = NewServer(out a);
+            string addressB = NewServer(out b);
+            UpdateFrom(addressB, a);
+
+            IUnitOfWork unitOfWork = Service.CreateUnitOfWork();
+            IServer server = Service.CreateServerRepository(unitOfWork).GetByEndpointAddress(addressA);
+            IUpstreamPolicy upstream = Service.CreateUpstreamPolicyRepository(unitOfWork).GetByServer(server);
+            IDownstreamPolicy downstream = Service.CreateDownstreamPolicyRepository(unitOfWork).GetByServer(server);
+            upstream.AddSource(SourceSite(unitOfWork, b), 0);
+
+            var problem = (IUpdateHierarchyProblem)Get<IUpdateHierarchyMonitor>("UpdateHierarchyMonitor")
+                .GetPotentialUpdateHierarchyProblems(server, upstream, downstream).Cast<object>().Single();
+            unitOfWork.Discard();
+            Assert.Equal(UpdateHierarchyProblemIndicators.SourceLocationWillCauseUpdatingLoop, problem.Indicators);
+            Assert.Equal(@"\\" + b + @"\EvteniaUpdate", problem.Location.Address, StringComparer.OrdinalIgnoreCase);
+        }
+    }
+}
