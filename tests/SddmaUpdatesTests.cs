@@ -206,5 +206,30 @@ namespace Evtenia.Tests
             Assert.Equal(UpdateHierarchyProblemIndicators.SourceLocationWillCauseUpdatingLoop, problem.Indicators);
             Assert.Equal(@"\\" + b + @"\EvteniaUpdate", problem.Location.Address, StringComparer.OrdinalIgnoreCase);
         }
+        /// <summary>The server table's line for each server: identity tag, ids, name, address, version, times as OLE
+        /// dates, notifications, activity, configuration, downstream targets, primary source, migration.</summary>
+        [Fact]
+        public void TheServerTableHasALineForEachServerWithItsActivityFromUpdateStatusEvents()
+        {
+            string a, b;
+            string addressA = NewServer(out a);
+            string addressB = NewServer(out b);
+            SendEvent(addressA, "<UpdateStatus isUpdating='true'/>");
+
+            string[] lines = Get<IServerDataProvider>("ServerDataProvider").GetData(null).Split('\n');
+
+            Assert.Contains(TableLine(addressA, "1"), lines);
+            Assert.Contains(TableLine(addressB, "0"), lines);
+        }
+
+        /// <summary>The server table line that the server at <paramref name="address"/> should have: one default
+        /// target, no source, no notifications.</summary>
+        private string TableLine(string address, string activity)
+        {
+            object[] row = Query("SELECT s.IdentityTag, s.ID, s.ComputerID, c.Name, s.LastDataUpdate, s.LastBinaryUpdate, s.MigrationStatus, " +
+                                 "s.MigrationResult FROM dbo.SDDMServer s JOIN dbo.ComputerHost c ON c.ID = s.ComputerID WHERE s.RmsAddress = @p0", address).Single();
+            Func<object, string> date = value => ((DateTime)value).ToOADate().ToString(System.Globalization.CultureInfo.InvariantCulture);
+            return string.Join("\t", row[0], row[1], row[2], row[3], address, "2.1.3", date(row[4]), date(row[5]), "", "", activity, "0", "1", "0", row[6], row[7]);
+        }
     }
 }
