@@ -168,13 +168,16 @@ namespace Evtenia.Tests
         }
 
         /// <summary>Server <paramref name="address"/> made to update from the default share of the server named
-        /// <paramref name="sourceName"/>.</summary>
+        /// <paramref name="sourceName"/>, or from the default source when that is null.</summary>
         private void UpdateFrom(string address, string sourceName)
         {
             IUnitOfWork unitOfWork = Service.CreateUnitOfWork();
             IUpstreamPolicy upstream = Service.CreateUpstreamPolicyRepository(unitOfWork).GetByServer(
                 Service.CreateServerRepository(unitOfWork).GetByEndpointAddress(address));
-            upstream.AddSource(SourceSite(unitOfWork, sourceName), 0);
+            IUpstreamPolicyFactory factory = Service.UpstreamPolicyFactory;
+            upstream.AddSource(sourceName == null
+                ? factory.CreateDefaultSourceSite("", "", factory.CreateProxySpecification("", 0, "", ""), false)
+                : SourceSite(unitOfWork, sourceName), 0);
             unitOfWork.Commit();
         }
 
@@ -230,6 +233,25 @@ namespace Evtenia.Tests
                                  "s.MigrationResult FROM dbo.SDDMServer s JOIN dbo.ComputerHost c ON c.ID = s.ComputerID WHERE s.RmsAddress = @p0", address).Single();
             Func<object, string> date = value => ((DateTime)value).ToOADate().ToString(System.Globalization.CultureInfo.InvariantCulture);
             return string.Join("\t", row[0], row[1], row[2], row[3], address, "2.1.3", date(row[4]), date(row[5]), "", "", activity, "0", "1", "0", row[6], row[7]);
+        }
+        [Fact]
+        public void TheAuthoritativeServerIsTheOverrideElseOneUpdatingFromTheDefaultSource()
+        {
+            string a, b;
+            string addressA = NewServer(out a);
+            string addressB = NewServer(out b);
+            Service.EnforceInvariants();
+            UpdateFrom(addressA, null);
+            var selector = Get<IAuthoritativeServerSelector>("AuthoritativeServerSelector");
+
+            string[] candidates = selector.GetCandidateServerIdentityTags();
+            Assert.Contains(Server(addressA).IdentityTag, candidates);
+            Assert.DoesNotContain(Server(addressB).IdentityTag, candidates);
+
+            selector.SetOverride(addressB);
+            Assert.Equal(addressB, selector.GetServer().EndpointAddress);
+            selector.SetOverride(null);
+            Assert.True(string.IsNullOrEmpty(selector.GetOverride()));
         }
     }
 }
