@@ -253,5 +253,32 @@ namespace Evtenia.Tests
             selector.SetOverride(null);
             Assert.True(string.IsNullOrEmpty(selector.GetOverride()));
         }
+        /// <summary>A new subscription policy distributed by server <paramref name="address"/> to its default share.</summary>
+        private ISubscriptionPolicy Distribute(string address)
+        {
+            IUnitOfWork unitOfWork = Service.CreateUnitOfWork();
+            ISubscriptionPolicy policy = Service.SubscriptionPolicyFactory.CreateSubscriptionPolicy("Sub " + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Service.CreateSubscriptionPolicyRepository(unitOfWork).Add(policy);
+            unitOfWork.Commit();
+            unitOfWork = Service.CreateUnitOfWork();
+            IServer server = Service.CreateServerRepository(unitOfWork).GetByEndpointAddress(address);
+            policy = Service.CreateSubscriptionPolicyRepository(unitOfWork).GetByIdentityTag(policy.IdentityTag);
+            Service.CreateServerSubscriptionPolicyRepository(unitOfWork).GetByServer(server).AddDistribution(
+                new Distribution(policy, Service.CreateDownstreamPolicyRepository(unitOfWork).GetByServer(server).DefaultTarget));
+            unitOfWork.Commit();
+            return policy;
+        }
+
+        [Fact]
+        public void SubscriptionDataGivesTheServersAndLocationsOfASubscription()
+        {
+            string a;
+            string addressA = NewServer(out a);
+            ISubscriptionPolicy policy = Distribute(addressA);
+
+            var provider = Get<ISubscriptionDataProvider>("SubscriptionDataProvider");
+            Assert.Equal(addressA, provider.GetServersUsingSubscriptionPolicy(policy).Cast<IServer>().Single().EndpointAddress);
+            Assert.Equal(@"\\" + a + @"\EvteniaUpdate", provider.GetLocationsForSubscriptionPolicy(policy).Cast<ILocation>().Single().Address, StringComparer.OrdinalIgnoreCase);
+        }
     }
 }

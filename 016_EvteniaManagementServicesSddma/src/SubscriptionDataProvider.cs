@@ -211,10 +211,12 @@ namespace Evtenia.Management.Services.Sddma
         {
             Contract.Assert(ClockWatcher != null, "ClockWatcher is unexpectedly null.");
 
+            // The clocks that the persisters tick when the servers' subscription policies, the servers and the
+            // subscription policies change.
             ClockWatcher.StartWatching(
-                ClockName.SddmaServerAndSubscriptionPolicyStaleness, 
-                ClockName.SddmaServerStaleness,
-                ClockName.SddmaSubscriptionPolicyStaleness);
+                ClockName.UpdateManagerServerSubscriptionPolicyChange, 
+                ClockName.UpdateManager,
+                ClockName.Subscriptions);
         }
 
         #endregion
