@@ -280,5 +280,22 @@ namespace Evtenia.Tests
             Assert.Equal(addressA, provider.GetServersUsingSubscriptionPolicy(policy).Cast<IServer>().Single().EndpointAddress);
             Assert.Equal(@"\\" + a + @"\EvteniaUpdate", provider.GetLocationsForSubscriptionPolicy(policy).Cast<ILocation>().Single().Address, StringComparer.OrdinalIgnoreCase);
         }
+        /// <summary>B updates from A, so A must carry what B distributes: propagating B's subscriptions adds them to
+        /// A's default share and sends A its policies.</summary>
+        [Fact]
+        public void ASubscriptionDistributedDownstreamIsAddedUpTheUpdatingChain()
+        {
+            string a, b;
+            string addressA = NewServer(out a);
+            string addressB = NewServer(out b);
+            UpdateFrom(addressB, a);
+            ISubscriptionPolicy policy = Distribute(addressB);
+
+            Get<IAutomaticSubscriptionsAgent>("AutomaticSubscriptionsAgent").PropagateSubscriptionsForServer(Server(addressB).IdentityTag, true);
+
+            Assert.Equal(addressA, Get<ISubscriptionDataProvider>("SubscriptionDataProvider").GetServersUsingSubscriptionPolicy(policy)
+                .Cast<IServer>().Select(s => s.EndpointAddress).Single(address => address != addressB));
+            Assert.Contains(sent, p => p.Item1 == addressA && p.Item2 == PacketType.ApplyPolicy);
+        }
     }
 }
