@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using Evtenia.Management;
+using Evtenia.Management.Common;
 using Evtenia.Management.DomainInfrastructure;
 using Evtenia.Management.Sddma;
 using Evtenia.Management.Services;
@@ -296,6 +297,34 @@ namespace Evtenia.Tests
             Assert.Equal(addressA, Get<ISubscriptionDataProvider>("SubscriptionDataProvider").GetServersUsingSubscriptionPolicy(policy)
                 .Cast<IServer>().Select(s => s.EndpointAddress).Single(address => address != addressB));
             Assert.Contains(sent, p => p.Item1 == addressA && p.Item2 == PacketType.ApplyPolicy);
+        }
+        [Fact]
+        public void PredefinedSubscriptionsAreMirroredFromTheRegistryIntoTheSettingsRegistry()
+        {
+            // Mono's registry keeps key names in lower case.
+            string product = "product" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string key = @"SOFTWARE\Evtenia\EE\Products\" + product;
+            using (var values = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key))
+            {
+                values.SetValue("Line", "{5C1D2E3F-0A1B-4C2D-8E9F-102132435465}");
+                values.SetValue("Version", "1");
+                values.SetValue("ReleaseId", "2");
+            }
+            try
+            {
+                IProductRelease release = Get<IPredefinedSubscriptionsProvider>("PredefinedSubscriptionsProvider").ReadPredefinedSubscriptions()[product];
+
+                Assert.Equal("5C1D2E3F-0A1B-4C2D-8E9F-102132435465", release.Line);
+                var settings = Get<ISettingsRegistryService>("SettingsRegistryService");
+                IUnitOfWork unitOfWork = settings.CreateUnitOfWork();
+                Assert.Equal("{5C1D2E3F-0A1B-4C2D-8E9F-102132435465}#1, 2;",
+                    settings.CreateSettingsRegistryRepository(unitOfWork).GetByName("PredefinedSubscriptions").Dictionary.ItemAt(product));
+                unitOfWork.Discard();
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(key);
+            }
         }
     }
 }
