@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Xml.Linq;
 using Evtenia.Management;
 using Evtenia.Management.DomainInfrastructure;
 using Evtenia.Management.Sddma;
@@ -19,8 +18,6 @@ namespace Evtenia.Tests
     /// </summary>
     public class SddmaServiceTests : IClassFixture<ManagementToolsKeyFixture>, IClassFixture<ApplicationFixture>, IMessagingEvents
     {
-        private const string SddmNs = "http://www.evtenia.com/msys/sddm/sddm.xsd";
-
         private readonly ApplicationFixture fixture;
         private readonly List<Tuple<string, string, PacketType, byte[]>> sent = new List<Tuple<string, string, PacketType, byte[]>>();
 
@@ -89,6 +86,7 @@ namespace Evtenia.Tests
                 new[] { PacketType.Status }, new object[] { Encoding.UTF8.GetBytes(status) });
         }
 
+        /// <summary>A status from a new server creates it, with its five policies and its default target location.</summary>
         [Fact]
         public void AStatusFromANewServerCreatesItWithItsDefaultsAndTheNextUpdatesIt()
         {
@@ -107,7 +105,8 @@ namespace Evtenia.Tests
 
             Assert.Equal(new object[] { tag, "2.2.0" }, Query("SELECT IdentityTag, SDDMVersion FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single());
         }
-            [Fact]
+            /// <summary>A failed programs update in a server's status raises an outstanding error for its computer.</summary>
+        [Fact]
         public void AnUpdateFailureInAStatusRaisesAnAlertForTheServer()
         {
             string name;
@@ -121,12 +120,20 @@ namespace Evtenia.Tests
             Assert.Single(Query("SELECT ID FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding", computerId));
         }
 
+        /// <summary>
+        /// An upstream policy changed and applied goes out to the server as an ApplyPolicy packet; once the server
+        /// updates from Evtenia it is top-level, so its currency data is taken; a reset takes the source away again.
+        /// </summary>
         [Fact]
         public void AnUpstreamPolicyChangedAndAppliedGoesOutToTheServerAndResetRestoresIt()
         {
             string name;
             string address = NewComputer(out name);
-            SendStatus(address, Status());
+            string currency = "<currency><entity line='AV' version='10.8' engineVersion='3.9' virusDataVersion='4.1' idesChecksum='c' rollout='2024-03-05T08:00:00Z'/></currency>";
+            SendStatus(address, Status(s => s.Replace("</UpdateManagerStatus>", currency + "</UpdateManagerStatus>")));
+            const string packages = "SELECT ID FROM dbo.SddmPackage WHERE ComputerID = (SELECT ComputerID FROM dbo.SDDMServer WHERE RmsAddress = @p0)";
+            Assert.Empty(Query(packages, address));
+
             ISddmaService service = Service;
             // The host enforces the invariants first: the default source and self-update locations exist.
             service.EnforceInvariants();
@@ -149,6 +156,8 @@ namespace Evtenia.Tests
             Assert.Equal(new object[] { address, "SDDM", PacketType.ApplyPolicy }, new object[] { packet.Item1, packet.Item2, packet.Item3 });
             Assert.Equal((int)PolicyType.UpdateManagerUpstream, BitConverter.ToInt32(packet.Item4, 0));
             Assert.Contains("EVTENIA", UpstreamXml(server));
+            SendStatus(address, Status(s => s.Replace("</UpdateManagerStatus>", currency + "</UpdateManagerStatus>")));
+            Assert.Single(Query(packages, address));
 
             service.ResetPolicy(server, PolicyType.UpdateManagerUpstream);
 
