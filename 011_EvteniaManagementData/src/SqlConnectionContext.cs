@@ -295,6 +295,9 @@ namespace Evtenia.Management.Data
             // The connection is attached at use time because it is closed after each business
             // method and may be replaced by CloseConnection.
             cmd.Connection = Connection;
+            // A command run while a transaction is pending must carry it (SqlClient refuses it
+            // otherwise), so reads inside a nested scope join the open transaction.
+            cmd.Transaction = NestedSqlTransaction.SqlTransaction;
             cmd.CommandTimeout = DatabaseAccessConfiguration.CommandTimeout;
         }
 

@@ -137,10 +137,12 @@ namespace Evtenia.Management.DeviceControl
         private string GetFactoryconfig()
         {
             // Builds an unsaved policy inside a nested transaction scope that is never committed,
-            // so creating it leaves no policy row behind; only its XML is kept.
+            // so creating it leaves no policy row behind; only its XML is kept, and the policy
+            // leaves the session again.
             using ( m_session.CreateNestedDatabaseTransactionScope() )
             {
-                IDeviceControlPolicy policy = CreatePolicy();
+                DeviceControlPolicy policy = (DeviceControlPolicy) CreatePolicy();
+                m_session.Unregister( policy );
                 return policy.ToXml();
             }
         }
@@ -320,8 +322,9 @@ namespace Evtenia.Management.DeviceControl
                         // A GUID name keeps the generated default from colliding with a
                         // user-chosen policy name.
                         policyDto.Name = Guid.NewGuid().ToString();
-                        // Committed before SetDefaultPolicyId so the new row and its Id exist when
-                        // it is marked as default.
+                        // Submitted and committed before SetDefaultPolicyId so the new row and its
+                        // Id exist when it is marked as default.
+                        m_policyDao.Submit( policyDto );
                         ts.Commit();
 
                         m_policyDao.SetDefaultPolicyId( policyDto.Id );
