@@ -19,8 +19,10 @@ namespace Evtenia.Tests
 {
     /// <summary>
     /// The dynamic data catalogues (014 DynamicData.Service over 021) and device control (017 over 020) as the
-    /// Application's services hand them out, against the database of scripts/database.sh.
+    /// Application's services hand them out, against the database of scripts/database.sh. They run alone: the
+    /// catalogues are read through the graph's one shared database session, which is not made for parallel callers.
     /// </summary>
+    [Collection(nameof(DeviceControlTests))]
     public class DeviceControlTests : IClassFixture<ApplicationFixture>
     {
         private readonly ApplicationFixture fixture;
@@ -150,5 +152,10 @@ namespace Evtenia.Tests
                 return Convert.ToInt32(command.ExecuteScalar());
             }
         }
+    }
+
+    [CollectionDefinition(nameof(DeviceControlTests), DisableParallelization = true)]
+    public class DeviceControlTestsCollection
+    {
     }
 }
