@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using Evtenia.Management;
 using Evtenia.Management.Auditing.Interfaces;
+using Evtenia.Management.Collections;
 using Evtenia.Management.Common.Dali;
 using Evtenia.Management.DeviceControl;
 using Evtenia.Management.DynamicData;
@@ -138,6 +140,54 @@ namespace Evtenia.Tests
             IDeviceControlPolicy second = service.CreatePolicy();
             Assert.Throws<DuplicateNameException>(() => second.Name = name);
             service.Session.Cancel();
+        }
+
+        /// <summary>
+        /// An exemption applied to the policies reaches each policy that does not exempt the device yet, and the
+        /// policies go out through the host's IPolicies; while the host has set none, nothing is sent.
+        /// </summary>
+        [Fact]
+        public void AnExemptionAppliedToThePoliciesReachesThemAndGoesOutThroughTheHostsPolicies()
+        {
+            var dynamicData = (IService)fixture.Application.Services.GetService("DynamicDataService");
+            var service = (IDeviceControlService)fixture.Application.Services.GetService("DeviceControlService");
+            Assert.NotNull(service.DefaultPolicy);
+            service.Session.BeginEdit();
+            service.CreatePolicy().Name = name;
+            service.Session.Save();
+
+            IDeviceType wireless = service.GetDeviceCategories().Single(c => c.Id == "network").DeviceTypes.ItemAt(0);
+            IDevice device = service.GetDevice(wireless, @"PCI\VEN_8086", name, "Wi-Fi card");
+            var sent = new SentPolicies();
+            dynamicData.Policies = sent;
+            try
+            {
+                service.ApplyExemptionToPolicies(device, Accessibility.Block, ExemptPolicyLevel.PoliciesWhichDeviceIsNotYetExempt);
+            }
+            finally
+            {
+                dynamicData.Policies = null;
+            }
+            service.ApplyExemptionToPolicies(device, Accessibility.Allow, ExemptPolicyLevel.PoliciesWhichDeviceIsNotYetExempt);
+
+            Assert.Equal(PolicyType.DeviceControl, Assert.Single(sent.Types));
+            Assert.Contains(name, sent.Names);
+            var reader = (IDeviceControlService)fixture.Application.Services.GetService("DeviceControlService");
+            IExemptionCollection exemptions = reader.GetPolicy(name).DeviceCategories.GetDeviceType("network", "wireless").Exemptions;
+            Assert.Equal(1, exemptions.Count);
+            Assert.Equal(Accessibility.Block, exemptions.ItemAt(0).AccessLevel);
+        }
+
+        private sealed class SentPolicies : IPolicies
+        {
+            public readonly List<PolicyType> Types = new List<PolicyType>();
+            public readonly List<string> Names = new List<string>();
+
+            public void SendOutPolicies(PolicyType typeArg, IStringCollection policyNamesArg, SendMode sendModeArg)
+            {
+                Types.Add(typeArg);
+                Names.AddRange(policyNamesArg.Cast<string>());
+            }
         }
 
         private int AuditedUpdates(string targetName)
