@@ -298,33 +298,64 @@ namespace Evtenia.Tests
                 .Cast<IServer>().Select(s => s.EndpointAddress).Single(address => address != addressB));
             Assert.Contains(sent, p => p.Item1 == addressA && p.Item2 == PacketType.ApplyPolicy);
         }
+        /// <summary>A product added under the registry's Products key reaches the settings registry, and every server
+        /// gets its subscription policy again, through the Application's change notifier (polling quickly here).</summary>
         [Fact]
-        public void PredefinedSubscriptionsAreMirroredFromTheRegistryIntoTheSettingsRegistry()
+        public void PredefinedSubscriptionsChangedInTheRegistryAreMirroredAndSentToTheServers()
         {
+            string name;
+            string address = NewServer(out name);
             // Mono's registry keeps key names in lower case.
             string product = "product" + Guid.NewGuid().ToString("N").Substring(0, 8);
             string key = @"SOFTWARE\Evtenia\EE\Products\" + product;
-            using (var values = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key))
-            {
-                values.SetValue("Line", "{5C1D2E3F-0A1B-4C2D-8E9F-102132435465}");
-                values.SetValue("Version", "1");
-                values.SetValue("ReleaseId", "2");
-            }
+            var notifier = (RegistryWatcher)Spring.Context.Support.ContextRegistry.GetContext().GetObject("PredefinedSubscriptionsChangeNotifier");
+            Restart(notifier, 100);
+            int before = sent.Count;
             try
             {
-                IProductRelease release = Get<IPredefinedSubscriptionsProvider>("PredefinedSubscriptionsProvider").ReadPredefinedSubscriptions()[product];
+                using (var values = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key))
+                {
+                    values.SetValue("Line", "{5C1D2E3F-0A1B-4C2D-8E9F-102132435465}");
+                    values.SetValue("Version", "1");
+                    values.SetValue("ReleaseId", "2");
+                }
 
-                Assert.Equal("5C1D2E3F-0A1B-4C2D-8E9F-102132435465", release.Line);
-                var settings = Get<ISettingsRegistryService>("SettingsRegistryService");
-                IUnitOfWork unitOfWork = settings.CreateUnitOfWork();
-                Assert.Equal("{5C1D2E3F-0A1B-4C2D-8E9F-102132435465}#1, 2;",
-                    settings.CreateSettingsRegistryRepository(unitOfWork).GetByName("PredefinedSubscriptions").Dictionary.ItemAt(product));
-                unitOfWork.Discard();
+                Assert.True(Eventually(() => PredefinedSubscription(product) == "{5C1D2E3F-0A1B-4C2D-8E9F-102132435465}#1, 2;" &&
+                                             sent.Skip(before).Any(p => p.Item1 == address && p.Item2 == PacketType.ApplyPolicy)));
             }
             finally
             {
+                // The removal goes the same way, so the next rollover starts from no predefined subscriptions.
                 Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(key);
+                Eventually(() => PredefinedSubscription(product) == null);
+                Restart(notifier, 60000);
             }
+        }
+
+        private static void Restart(RegistryWatcher notifier, int pollingInterval)
+        {
+            notifier.Stop();
+            notifier.PollingInterval = pollingInterval;
+            notifier.Start();
+        }
+
+        private static bool Eventually(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            return condition();
+        }
+
+        private string PredefinedSubscription(string product)
+        {
+            var settings = Get<ISettingsRegistryService>("SettingsRegistryService");
+            IUnitOfWork unitOfWork = settings.CreateUnitOfWork();
+            Evtenia.Management.Collections.IStringDictionary entries = settings.CreateSettingsRegistryRepository(unitOfWork).GetByName("PredefinedSubscriptions").Dictionary;
+            string value = entries.Keys.Contains(product) ? entries.ItemAt(product) : null;
+            unitOfWork.Discard();
+            return value;
         }
     }
 }

@@ -8,7 +8,7 @@ using Microsoft.Win32;
 namespace Evtenia.Management
 {
     /// <summary>
-    /// Watches one key under HKEY_LOCAL_MACHINE by reading its values every polling interval, and
+    /// Watches one key under HKEY_LOCAL_MACHINE by reading its values and its subkeys' every polling interval, and
     /// raises <see cref="RegChanged"/> when they differ from the previous reading.
     /// </summary>
     public sealed class RegistryWatcher : IRegistryWatcher
@@ -95,14 +95,22 @@ namespace Evtenia.Management
             }
         }
 
-        /// <summary>The key's value names and values as one string; null when the key does not exist.</summary>
+        /// <summary>The key's value names and values, then its subkeys' in the same way, as one string; null when
+        /// the key does not exist.</summary>
         private string Read()
         {
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(KeyName))
             {
-                return key == null ? null : string.Join("\n", key.GetValueNames().OrderBy(n => n, StringComparer.Ordinal)
-                                                                   .Select(n => n + "=" + Convert.ToString(key.GetValue(n))));
+                return Read(key);
             }
+        }
+
+        private static string Read(RegistryKey key)
+        {
+            return key == null ? null : string.Join("\n", key.GetValueNames().OrderBy(n => n, StringComparer.Ordinal)
+                                                               .Select(n => n + "=" + Convert.ToString(key.GetValue(n)))
+                                                               .Concat(key.GetSubKeyNames().OrderBy(n => n, StringComparer.Ordinal)
+                                                               .Select(n => { using (RegistryKey sub = key.OpenSubKey(n)) { return n + "{" + Read(sub) + "}"; } })));
         }
     }
 }

@@ -63,6 +63,13 @@ namespace Evtenia.Management.Services.Com
                     (DatabaseAccessConfiguration) ctx.GetObject("DatabaseAccessConfigurationComWrapper");
                 PredefinedSubscriptionsChangeNotifier =
                     (IRegistryWatcher)ctx.GetObject("PredefinedSubscriptionsChangeNotifier");
+                // A change to the predefined subscriptions in the registry goes to every server's subscription
+                // policy through the version rollover service.
+                PredefinedSubscriptionsChangeNotifier.RegChanged += delegate
+                {
+                    ((Evtenia.Management.Sddma.IVersionRolloverService)ctx.GetObject("VersionRolloverService")).PerformPredefinedVersionRollover();
+                };
+                PredefinedSubscriptionsChangeNotifier.Start();
             }
             catch (Exception ex)
             {
