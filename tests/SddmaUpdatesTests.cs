@@ -210,6 +210,34 @@ namespace Evtenia.Tests
             Assert.Equal(UpdateHierarchyProblemIndicators.SourceLocationWillCauseUpdatingLoop, problem.Indicators);
             Assert.Equal(@"\\" + b + @"\EvteniaUpdate", problem.Location.Address, StringComparer.OrdinalIgnoreCase);
         }
+        /// <summary>A target that another server publishes to, and a source that the hierarchy does not know, are
+        /// reported together.</summary>
+        [Fact]
+        public void AnOwnedTargetAndAnUnmanagedSourceAreReported()
+        {
+            string a, b;
+            string addressA = NewServer(out a);
+            string addressB = NewServer(out b);
+            IUnitOfWork unitOfWork = Service.CreateUnitOfWork();
+            var share = new Location("Shared", "", @"\\share-" + b + @"\updates", LocationType.UserDefined, Server(addressB).IdentityTag);
+            Service.CreateLocationRepository(unitOfWork).Add(share);
+            unitOfWork.Commit();
+
+            unitOfWork = Service.CreateUnitOfWork();
+            IServer server = Service.CreateServerRepository(unitOfWork).GetByEndpointAddress(addressA);
+            IUpstreamPolicy upstream = Service.CreateUpstreamPolicyRepository(unitOfWork).GetByServer(server);
+            IDownstreamPolicy downstream = Service.CreateDownstreamPolicyRepository(unitOfWork).GetByServer(server);
+            IUpstreamPolicyFactory factory = Service.UpstreamPolicyFactory;
+            var elsewhere = new Location("Elsewhere", "", @"\\elsewhere-" + a + @"\share", LocationType.UserDefined, "");
+            upstream.AddSource(factory.CreateSourceSite(elsewhere, "", "", factory.CreateProxySpecification("", 0, "", ""), false), 0);
+            downstream.AddTarget(Service.DownstreamPolicyFactory.CreateTargetSite(share, "", ""));
+
+            var problems = Get<IUpdateHierarchyMonitor>("UpdateHierarchyMonitor").GetPotentialUpdateHierarchyProblems(server, upstream, downstream)
+                .Cast<IUpdateHierarchyProblem>().Select(p => p.Indicators + " " + p.Server.Name + " " + p.Location.Name);
+            unitOfWork.Discard();
+            Assert.Equal(new[] { "TargetLocationIsAlreadyOwned " + b + " Shared", "SourceLocationIsUnmanaged " + a + " Elsewhere" }, problems);
+        }
+
         /// <summary>The server table's line for each server: identity tag, ids, name, address, version, times as OLE
         /// dates, notifications, activity, configuration, downstream targets, primary source, migration.</summary>
         [Fact]
