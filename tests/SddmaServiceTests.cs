@@ -29,9 +29,21 @@ namespace Evtenia.Tests
 
         public void SendDataPackets(string[] rmsAddressesArg, string[] applicationsArg, PacketType[] typesArg, object[] dataArg)
         {
-            for (int i = 0; i < dataArg.Length; i++)
+            lock (sent)
             {
-                sent.Add(Tuple.Create(rmsAddressesArg[i], applicationsArg[i], typesArg[i], (byte[])dataArg[i]));
+                for (int i = 0; i < dataArg.Length; i++)
+                {
+                    sent.Add(Tuple.Create(rmsAddressesArg[i], applicationsArg[i], typesArg[i], (byte[])dataArg[i]));
+                }
+            }
+        }
+
+        /// <summary>The policies that have gone out to that address (the sink is the process's, which other work reaches too).</summary>
+        private List<Tuple<string, string, PacketType, byte[]>> PoliciesSentTo(string address)
+        {
+            lock (sent)
+            {
+                return sent.Where(p => p.Item1 == address && p.Item3 == PacketType.ApplyPolicy).ToList();
             }
         }
 
@@ -152,7 +164,7 @@ namespace Evtenia.Tests
 
             service.ApplyPolicy(server, PolicyType.UpdateManagerUpstream);
 
-            var packet = sent.Single();
+            var packet = PoliciesSentTo(address).Single();
             Assert.Equal(new object[] { address, "SDDM", PacketType.ApplyPolicy }, new object[] { packet.Item1, packet.Item2, packet.Item3 });
             Assert.Equal((int)PolicyType.UpdateManagerUpstream, BitConverter.ToInt32(packet.Item4, 0));
             Assert.Contains("EVTENIA", UpstreamXml(server));
@@ -162,7 +174,7 @@ namespace Evtenia.Tests
             service.ResetPolicy(server, PolicyType.UpdateManagerUpstream);
 
             Assert.DoesNotContain("EVTENIA", UpstreamXml(server));
-            Assert.Equal(2, sent.Count);
+            Assert.Equal(2, PoliciesSentTo(address).Count);
         }
 
         private string UpstreamXml(IServer server)
