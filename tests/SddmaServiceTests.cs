@@ -107,9 +107,12 @@ namespace Evtenia.Tests
 
             SendStatus(address, Status());
 
-            object[] server = Query("SELECT IdentityTag, SDDMVersion, LastName FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single();
+            object[] server = Query("SELECT IdentityTag, SDDMVersion, StatusXML FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single();
             string tag = (string)server[0];
             Assert.Equal("2.1.3", server[1]);
+            // The default share's password is kept in the secret store; the stored status holds its ticket.
+            Assert.DoesNotContain("share-password", (string)server[2]);
+            Assert.Contains("CORP\\sum-share", (string)server[2]);
             Assert.Equal(new object[] { 9, 10, 11, 12, 13 }, Query("SELECT Type FROM dbo.ComputerBasedPolicy WHERE Name = @p0 ORDER BY Type", tag).Select(r => r[0]));
             Assert.Equal(tag, Query("SELECT PublisherIdentityTag FROM dbo.SDDMLocation WHERE Address = @p0", @"\\" + name + @"\EvteniaUpdate").Single()[0]);
 
