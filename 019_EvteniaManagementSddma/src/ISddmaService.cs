@@ -39,8 +39,6 @@ namespace Evtenia.Management.Sddma
         IUpdateLocationFactory UpdateLocationFactory { get; }
 
         IProductReleasesDataRepository CreateProductReleasesDataRepository(IUnitOfWork unitOfWorkArg);
-
-        IBootstrapDataRepository CreateBootstrapDataRepository(IUnitOfWork unitOfWorkArg);
         
         ILocationFactory LocationFactory { get; }
 
@@ -103,5 +101,7 @@ namespace Evtenia.Management.Sddma
         /// Checks and restores the rules the domain data must keep.
         /// </summary>
         void EnforceInvariants();
+
+        IBootstrapDataRepository CreateBootstrapDataRepository(IUnitOfWork unitOfWorkArg);
     }
 }

@@ -53,12 +53,6 @@ namespace Evtenia.Management.Sddma
         IProductRelease UpdateManagerSubscription { get; set; }
 
         /// <summary>
-        /// Guards ManagementApplicationSubscription, so check it before reading that property.
-        /// </summary>
-        bool IsManagementApplicationSubscriptionAvailable { get; }
-        IProductRelease ManagementApplicationSubscription { get; set; }
-
-        /// <summary>
         /// Generic collections cannot cross COM interop, so this and PredefinedSubscriptions are
         /// hidden from COM clients.
         /// </summary>
@@ -75,5 +69,11 @@ namespace Evtenia.Management.Sddma
         /// </summary>
         /// <returns>Zero or more system wide validation errors.</returns>
         new IEnumerable Validate ( );
+
+        /// <summary>
+        /// Guards ManagementApplicationSubscription, so check it before reading that property.
+        /// </summary>
+        bool IsManagementApplicationSubscriptionAvailable { get; }
+        IProductRelease ManagementApplicationSubscription { get; set; }
     }
 }
