@@ -149,7 +149,7 @@ namespace Evtenia.Tests
             Assert.False(monitor.IsUpdating());
             monitor.Stop();
             Assert.Equal(UpdateResult.Succeeded, monitor.UpdateResult);
-            Assert.Equal(new object[] { true }, Query("SELECT Succeeded FROM dbo.AuditEvents WHERE TargetName = @p0 AND Action = 18", name).Select(r => r[0]));
+            Assert.Equal(new object[] { true }, Query("SELECT Succeeded FROM dbo.AuditEvents WHERE TargetName = @p0 AND Action = @p1", name, (int)Evtenia.Management.Auditing.Interfaces.AuditAction.UpdateNow).Select(r => r[0]));
         }
 
         /// <summary>A server that replies but sends no later status is still updating when the caller stops waiting:
