@@ -210,6 +210,7 @@ namespace Evtenia.Tests
             Assert.Equal(UpdateHierarchyProblemIndicators.SourceLocationWillCauseUpdatingLoop, problem.Indicators);
             Assert.Equal(@"\\" + b + @"\EvteniaUpdate", problem.Location.Address, StringComparer.OrdinalIgnoreCase);
         }
+
         /// <summary>A target that another server publishes to, and a source that the hierarchy does not know, are
         /// reported together.</summary>
         [Fact]
