@@ -120,7 +120,8 @@ namespace Evtenia.Tests
 
             Assert.Equal(new object[] { tag, "2.2.0" }, Query("SELECT IdentityTag, SDDMVersion FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single());
         }
-            /// <summary>A failed programs update in a server's status raises an outstanding error for its computer.</summary>
+
+        /// <summary>A failed programs update in a server's status raises an outstanding error for its computer.</summary>
         [Fact]
         public void AnUpdateFailureInAStatusRaisesAnAlertForTheServer()
         {
