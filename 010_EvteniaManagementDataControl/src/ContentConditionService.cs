@@ -167,7 +167,11 @@ namespace Evtenia.Management.DataControl
         public void DeleteContentCondition(string nameArg)
         {
             // An unknown name throws before Delete runs; built-in conditions ignore Delete.
-            GetContentCondition(nameArg).Delete();
+            IContentCondition contentCondition = GetContentCondition(nameArg);
+            if (!(contentCondition is IPredefinedContentCondition))
+            {
+                contentCondition.Delete();
+            }
         }
         #endregion
 

@@ -451,9 +451,10 @@ namespace Evtenia.Management.DataControl
 					m_rulesScribe = new RuleScribe();
 				}
 				// A modified rule gets a fresh identifier before export, so its XML is not
-				// confused with the version already saved under the old one. The cast assumes the
-				// rule is a persistent object.
-				if ((ruleToExportArg as IPersistentObject).Modified)
+				// confused with the version already saved under the old one. A rule that is not a
+				// persistent object (a surrogate, an imported rule) keeps its identifier.
+				var persistentRule = ruleToExportArg as IPersistentObject;
+				if (persistentRule != null && persistentRule.Modified)
 				{
 					ruleToExportArg.NewGuid();
 				}

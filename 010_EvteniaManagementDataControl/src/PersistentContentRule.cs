@@ -271,11 +271,9 @@ namespace Evtenia.Management.DataControl
                     {
                         PersistentCustomContentCondition customCondition = contentCondition as PersistentCustomContentCondition;
 
-                        // Anything that is not predefined is treated here as custom; the link is
-                        // created from customCondition before the null check that follows.
-                        IRuleCCLDto newRule = m_ruleCcDao.CreateNew(customCondition.DBContentCondition);
                         if (customCondition != null)
                         {
+                            IRuleCCLDto newRule = m_ruleCcDao.CreateNew(customCondition.DBContentCondition);
                             customCondition.UpdateDatabaseObject(auditEventBatch);
                             m_dbRule.ContentConditions2.Add(customCondition.DBContentCondition, newRule);
                         }
@@ -397,6 +395,7 @@ namespace Evtenia.Management.DataControl
                     && !DirtyDestinationDeviceConditions
                     && !DirtyDestinationApplicationCategoryConditions
                     && !DirtyDestinationApplicationIdentityConditions
+                    && !DirtyExcludedFileTypeConditions
                     && !DirtyContentConditions)
                     ? false : true;
             }
@@ -410,6 +409,7 @@ namespace Evtenia.Management.DataControl
             DirtyDestinationDeviceConditions = false;
             DirtyDestinationApplicationCategoryConditions = false;
             DirtyDestinationApplicationIdentityConditions = false;
+            DirtyExcludedFileTypeConditions = false;
             DirtyContentConditions = false;
         }
 

@@ -202,6 +202,7 @@ namespace Evtenia.Management.DataControl
             {
                 // Update the database object using private data
                 m_dbContentCondition.Name = Name;
+                m_dbContentCondition.Comment = Comment;
                 // IsReadOnly flag in DAL managed object is ignored, so use
                 // this DAL interface property instead of setting
                 // DBContentCondition.IsReadOnly

@@ -267,6 +267,7 @@ namespace Evtenia.Management.DataControl
                 && !DirtyDestinationDeviceConditions
                 && !DirtyDestinationApplicationCategoryConditions
                 && !DirtyDestinationApplicationIdentityConditions
+                && !DirtyExcludedFileTypeConditions
                 && !DirtyFileNameConditions
                 && !DirtyFileTypeConditions)
                 ? false : true;
@@ -281,6 +282,7 @@ namespace Evtenia.Management.DataControl
             DirtyDestinationDeviceConditions = false;
             DirtyDestinationApplicationCategoryConditions = false;
             DirtyDestinationApplicationIdentityConditions = false;
+            DirtyExcludedFileTypeConditions = false;
             DirtyFileNameConditions = false;
             DirtyFileTypeConditions = false;
         }

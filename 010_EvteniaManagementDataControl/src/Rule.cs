@@ -43,6 +43,7 @@ namespace Evtenia.Management.DataControl
         protected bool DirtyDestinationDeviceConditions { get { return m_destinationDeviceConditions.Dirty; } set { m_destinationDeviceConditions.Dirty = value; } }
         protected bool DirtyDestinationApplicationCategoryConditions { get { return m_destinationApplicationCategoryConditions.Dirty; } set { m_destinationApplicationCategoryConditions.Dirty = value; } }
         protected bool DirtyDestinationApplicationIdentityConditions { get { return m_destinationApplicationIdentityConditions.Dirty; } set { m_destinationApplicationIdentityConditions.Dirty = value; } }
+        protected bool DirtyExcludedFileTypeConditions { get { return m_excludedFileTypeConditions.Dirty; } set { m_excludedFileTypeConditions.Dirty = value; } }
 
         /// <summary>
         /// Each collection is rebuilt from the source rule, so later edits to the copy do not show
