@@ -273,15 +273,11 @@ BEGIN
 END
 $$;
 
--- dbo.RuleContentControlListDelete @ID; status 22 when there is no such link.
+-- dbo.RuleContentControlListDelete @ID. A key that names no row deletes nothing: a saved rule is rewritten as a copy
+-- whose new links (negative temporary keys, never written) are dropped in the same save (010 PersistentContentRule).
 CREATE OR REPLACE FUNCTION dbo.RuleContentControlListDelete(id integer)
-RETURNS void LANGUAGE plpgsql AS $$
-BEGIN
-    DELETE FROM dbo.RuleContentControlList l WHERE l.ID = $1;
-    IF NOT FOUND THEN
-        RAISE EXCEPTION 'rule content condition link % not found', $1 USING ERRCODE = 'R0022';
-    END IF;
-END
+RETURNS void LANGUAGE sql AS $$
+    DELETE FROM dbo.RuleContentControlList l WHERE l.ID = $1
 $$;
 
 -- dbo.RuleRuleCCLMappingsGet @RuleID: the links of the rule.

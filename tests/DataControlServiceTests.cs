@@ -79,6 +79,8 @@ namespace Evtenia.Tests
             var clientServices = (ClientServicesCore)fixture.Application.ClientServices;
             clientServices.UserSession = new UserSession { ActiveSubEstate = 1, SessionId = Guid.NewGuid().ToString() };
             var service = (IDataControlService)clientServices.GetService("DataControlService");
+            IDataControlPolicy defaultPolicy = service.DataControlPolicyService.GetDefaultPolicy();
+            Assert.Equal(defaultPolicy.Name, NewService().DataControlPolicyService.GetDefaultPolicy().Name);
             service.Session.BeginEdit();
             IDataControlPolicy policy = service.DataControlPolicyService.CreatePolicy();
             policy.Name = policyName;
@@ -93,10 +95,7 @@ namespace Evtenia.Tests
             Assert.Contains(policyName, reader.DataControlPolicyService.GetPolicyNames());
             Validate(read.ToXml());
             Assert.Contains("Create True", AuditRows(policyName));
-
-            IDataControlPolicy defaultPolicy = reader.DataControlPolicyService.GetDefaultPolicy();
-            Assert.Equal(defaultPolicy.Name, NewService().DataControlPolicyService.GetDefaultPolicy().Name);
-            Validate(defaultPolicy.ToXml());
+            Validate(reader.DataControlPolicyService.GetDefaultPolicy().ToXml());
         }
 
         [Fact]
@@ -109,11 +108,13 @@ namespace Evtenia.Tests
             service.Session.Save();
             string xml = service.ExportRule(rule);
 
+            service = NewService();
+            service.Session.BeginEdit();
+            service.RuleService.DeleteRule(ruleName);
+            service.ContentConditionService.DeleteContentCondition(conditionName);
+            service.Session.Save();
+
             IDataControlService target = NewService();
-            target.Session.BeginEdit();
-            target.RuleService.DeleteRule(ruleName);
-            target.ContentConditionService.DeleteContentCondition(conditionName);
-            target.Session.Save();
             target.Session.BeginEdit();
             IImportRuleResult imported = target.ImportRule(xml);
             Assert.Contains(ruleName, target.ExportRule(imported.RuleCollection.ItemAt(0)));

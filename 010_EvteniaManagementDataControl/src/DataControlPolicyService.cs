@@ -158,8 +158,9 @@ namespace Evtenia.Management.DataControl
                     dbPolicy = m_policyDao.CreatePolicy();
                     // A GUID gives the new policy a unique name with no user input.
                     dbPolicy.Name = Guid.NewGuid().ToString();
-                    // The commit comes before setting the default, so the default id points at a
-                    // saved row.
+                    // Submitted and committed before setting the default, so the default id points
+                    // at a saved row.
+                    m_policyDao.Submit(dbPolicy);
                     scope.Commit();
                     m_policyDao.SetDefaultPolicyId(dbPolicy.Id);
                     // Load object again to get version number.

@@ -1,11 +1,12 @@
 using System.Collections.Generic;
+using Evtenia.Management.Dali;
 
 namespace Evtenia.Management.DataControl.Dali
 {
 	/// <summary>
 	/// Data access for policies, including which policy is the default.
 	/// </summary>
-	public interface IDataControlPolicyDao
+	public interface IDataControlPolicyDao : IDao<IDBDataControlPolicy>
 	{
 		IDBDataControlPolicy CreatePolicy();
 
