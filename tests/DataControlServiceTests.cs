@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using System.IO;
 using System.Linq;
-using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Schema;
 using Evtenia.Management;
 using Evtenia.Management.DataControl;
 using Evtenia.Management.Protocol;
@@ -94,7 +94,7 @@ namespace Evtenia.Tests
             Assert.Equal(2, read.Rules.Count);
             Assert.Contains(policyName, reader.DataControlPolicyService.GetPolicyNames());
             Validate(read.ToXml());
-            Assert.Contains("Create True", AuditRows(policyName));
+            Assert.Equal(new[] { "AddedAction True" }, AuditRows(policyName));
             Validate(reader.DataControlPolicyService.GetDefaultPolicy().ToXml());
         }
 
@@ -161,15 +161,15 @@ namespace Evtenia.Tests
             return rule;
         }
 
+        /// <summary>Validates <paramref name="xml"/> (the scribes' text, which starts with a byte order mark) against common.xsd and DataControl.xsd.</summary>
         private static void Validate(string xml)
         {
-            var settings = new XmlReaderSettings { ValidationType = ValidationType.Schema, Schemas = XmlResources.Schemas.AllSchemas };
-            using (XmlReader reader = XmlReader.Create(new StringReader(xml), settings))
-            {
-                while (reader.Read())
-                {
-                }
-            }
+            var schemas = new XmlSchemaSet();
+            schemas.Add(XmlResources.Schemas.Common);
+            schemas.Add(XmlResources.Schemas.DataControl);
+            XDocument document = XDocument.Parse(xml.TrimStart('\uFEFF'));
+            document.Validate(schemas, null, true);
+            Assert.Equal(XmlSchemaValidity.Valid, document.Root.GetSchemaInfo().Validity);
         }
 
         private IDataControlService NewService()
