@@ -41,6 +41,25 @@ namespace Evtenia.Tests
             Assert.Equal("internal papers", Scalar("SELECT Comment FROM dbo.ContentControlList WHERE Name = @Name", name));
         }
 
+        /// <summary>
+        /// The first service seeds the predefined conditions and the shipped rules from DynamicData's resources; once
+        /// seeded, a rule deleted stays deleted for the next service.
+        /// </summary>
+        [Fact]
+        public void DataControlIsSeededFromTheResourcesOnce()
+        {
+            const string seededRule = "Archives to removable storage";
+            IDataControlService service = NewService();
+            Assert.Equal(5, CreditCards(service).ParameterInfo.DefaultQuantityValue);
+            var fileRule = (IFileRule)service.RuleService.GetRule(seededRule);
+            Assert.Equal(new[] { "archive" }, fileRule.FileTypeConditions.Cast<IFileType>().Select(t => t.Id));
+
+            service.Session.BeginEdit();
+            fileRule.Delete();
+            service.Session.Save();
+            Assert.DoesNotContain(seededRule, NewService().RuleService.GetRuleDescriptions().Cast<IRuleDescription>().Select(r => r.Name));
+        }
+
         [Fact]
         public void AContentRuleAndAFileRuleAreSavedAndReadBack()
         {

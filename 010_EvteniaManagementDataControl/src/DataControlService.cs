@@ -167,10 +167,11 @@ namespace Evtenia.Management.DataControl
 				if (m_contentConditionService == null)
 				{
 					// Built on first access, and the built-in content conditions are imported from
-					// resources at that moment, so the import runs once per service instance.
+					// resources at that moment, so the import runs once per service instance. The
+					// import comes first, so the service's first load already holds them.
+					m_dynamicDataService.ImportContentConditionsFromResource();
 					m_contentConditionService = new ContentConditionService(DynamicData, SyntaxChecker, m_session,
 					                                                        ContentConditionDao);
-					m_dynamicDataService.ImportContentConditionsFromResource();
 				}
 				return m_contentConditionService;
 			}
@@ -187,9 +188,10 @@ namespace Evtenia.Management.DataControl
 				if (m_ruleService == null)
 				{
 					// The rule import from resources uses the current Language, so Language should
-					// be set before RuleService is first read.
-					m_ruleService = new RuleService(DynamicData, m_session, RuleDao, RuleCcDao, ContentConditionDao, SyntaxChecker);
+					// be set before RuleService is first read. The import comes first, so the
+					// service's rule list already holds the imported rules.
 					m_dynamicDataService.ImportRulesFromResource(Language);
+					m_ruleService = new RuleService(DynamicData, m_session, RuleDao, RuleCcDao, ContentConditionDao, SyntaxChecker);
 				}
 				return m_ruleService;
 			}
