@@ -1,5 +1,4 @@
 using Evtenia.Management.DataControl;
-using ExpressionCheckerLib;
 using Xunit;
 
 namespace Evtenia.Tests
@@ -7,8 +6,15 @@ namespace Evtenia.Tests
     /// <summary>
     /// Data control (010): expressions of a custom content condition checked as they are set.
     /// </summary>
-    public class DataControlTests
+    public class DataControlTests : IClassFixture<ApplicationFixture>
     {
+        private readonly ApplicationFixture fixture;
+
+        public DataControlTests(ApplicationFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         [Theory]
         [InlineData(false, "confidential & (\"top secret\" | secr*) & !public", ExpressionCheckResult.Ok, -1)]
         [InlineData(true, @"\d{3}-\d{4}", ExpressionCheckResult.Ok, -1)]
@@ -18,10 +24,8 @@ namespace Evtenia.Tests
         [InlineData(true, "ab[c", ExpressionCheckResult.InvalidRegex, 2)]
         public void SetExpressionGivesTheCheckersResultAndKeepsTheText(bool regex, string text, ExpressionCheckResult expected, int expectedOffset)
         {
-            // What ContentConditionService.CreateRegexExpression / CreateSimpleExpression hand out, with the checker
-            // that DataControlService creates when it is given none.
-            ISyntaxChecker checker = new SyntaxCheckerClass();
-            IExpression expression = regex ? (IExpression)new RegexExpression(checker) : new SimpleExpression(checker);
+            var service = (IDataControlService)fixture.Application.Services.GetService("DataControlService");
+            IExpression expression = regex ? service.ContentConditionService.CreateRegexExpression() : service.ContentConditionService.CreateSimpleExpression();
 
             int offset;
             Assert.Equal(expected, expression.SetExpression(text, out offset));
