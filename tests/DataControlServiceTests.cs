@@ -43,7 +43,7 @@ namespace Evtenia.Tests
 
         /// <summary>
         /// The first service seeds the predefined conditions and the shipped rules from DynamicData's resources; once
-        /// seeded, a rule deleted stays deleted for the next service.
+        /// seeded, a rule deleted stays deleted for the next service. A predefined condition is not deleted.
         /// </summary>
         [Fact]
         public void DataControlIsSeededFromTheResourcesOnce()
@@ -56,7 +56,9 @@ namespace Evtenia.Tests
 
             service.Session.BeginEdit();
             fileRule.Delete();
+            service.ContentConditionService.DeleteContentCondition(CreditCards(service).Name);
             service.Session.Save();
+            Assert.NotNull(CreditCards(NewService()));
             Assert.DoesNotContain(seededRule, NewService().RuleService.GetRuleDescriptions().Cast<IRuleDescription>().Select(r => r.Name));
         }
 
@@ -71,6 +73,7 @@ namespace Evtenia.Tests
             service.Session.Save();
 
             IDataControlService reader = NewService();
+            reader.Session.BeginEdit();
             var contentRule = (IContentRule)reader.RuleService.GetRule(contentRuleName);
             IPredefinedContentCondition creditCards = CreditCards(reader);
             int quantity;
@@ -84,7 +87,6 @@ namespace Evtenia.Tests
             Assert.Equal(new[] { "Removable storage" }, fileRule.DestinationDeviceConditions.Cast<IDeviceTypeDefn>().Select(d => d.Name));
 
             // A change to the excluded file types alone is saved too.
-            reader.Session.BeginEdit();
             contentRule.ExcludedFileTypeConditions.Add(reader.RuleService.GetFileTypes().Cast<IFileType>().Single(t => t.Id == "document"));
             reader.Session.Save();
             contentRule = (IContentRule)NewService().RuleService.GetRule(contentRuleName);
@@ -180,14 +182,11 @@ namespace Evtenia.Tests
             return rule;
         }
 
-        /// <summary>Validates <paramref name="xml"/> (the scribes' text, which starts with a byte order mark) against common.xsd and DataControl.xsd.</summary>
+        /// <summary>Validates <paramref name="xml"/> (the scribes' text, which starts with a byte order mark) against the compiled schemas, DataControl.xsd among them.</summary>
         private static void Validate(string xml)
         {
-            var schemas = new XmlSchemaSet();
-            schemas.Add(XmlResources.Schemas.Common);
-            schemas.Add(XmlResources.Schemas.DataControl);
             XDocument document = XDocument.Parse(xml.TrimStart('\uFEFF'));
-            document.Validate(schemas, null, true);
+            document.Validate(XmlResources.Schemas.AllSchemas, null, true);
             Assert.Equal(XmlSchemaValidity.Valid, document.Root.GetSchemaInfo().Validity);
         }
 
