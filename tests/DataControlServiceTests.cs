@@ -14,8 +14,10 @@ namespace Evtenia.Tests
 {
     /// <summary>
     /// Data control through the Application's DataControlService: content conditions, rules and policies edited in a
-    /// session, saved and read back by a new service.
+    /// session, saved and read back by a new service. It shares a collection with DataControlTests, so the two do not run
+    /// side by side.
     /// </summary>
+    [Collection("DataControl")]
     public class DataControlServiceTests : IClassFixture<ApplicationFixture>
     {
         private readonly ApplicationFixture fixture;
