@@ -14,8 +14,8 @@ namespace Evtenia.Tests
 {
     /// <summary>
     /// Data control through the Application's DataControlService: content conditions, rules and policies edited in a
-    /// session, saved and read back by a new service. It shares a collection with DataControlTests, so the two do not run
-    /// side by side.
+    /// session, saved and read back by a new service. With DataControlTests they run alone: the first service seeds data
+    /// control through the graph's DynamicDataService, whose database session is not made for parallel callers.
     /// </summary>
     [Collection("DataControl")]
     public class DataControlServiceTests : IClassFixture<ApplicationFixture>
@@ -243,5 +243,10 @@ namespace Evtenia.Tests
                 return command.ExecuteScalar();
             }
         }
+    }
+
+    [CollectionDefinition("DataControl", DisableParallelization = true)]
+    public class DataControlCollection
+    {
     }
 }
