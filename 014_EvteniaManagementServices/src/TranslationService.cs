@@ -328,11 +328,9 @@ namespace Evtenia.Management.Services
 				log.InfoFormat("Switching culture from {0} to {1}.", this.CultureName, cultureName);
 			}
 
-			// Cleared outside the lock, so a reader that takes no lock could see null until
-			// InitializeForCulture finishes; if that throws, the field stays null.
-			translationTable = null;
 			lock (locker)
 			{
+				translationTable = null;
 				InitializeForCulture(cultureName);
 			}
 			Contract.Ensures(translationTable != null);
@@ -410,6 +408,12 @@ namespace Evtenia.Management.Services
 					// Keeps only the primary language subtag, e.g. "pt-br" becomes "pt"; the
 					// result is not checked again against SupportedCultures.
 					returnValue = returnValue.Split(new char[] { '-' })[0];
+				}
+				// The invariant culture (Mono's under the C locale) has no tag: the fallback culture
+				// of InitializeForCulture stands in.
+				if (returnValue.Length == 0)
+				{
+					returnValue = "en";
 				}
 				Contract.Ensures(!string.IsNullOrEmpty(returnValue));
 				return returnValue;

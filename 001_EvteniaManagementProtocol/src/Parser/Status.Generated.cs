@@ -25,8 +25,6 @@ namespace Evtenia.Management.Protocol.Parser
 
         private object itemField;
 
-        private object[] itemsField;
-
         private string typeField;
 
         /// <remarks/>
@@ -64,21 +62,11 @@ namespace Evtenia.Management.Protocol.Parser
         /// <remarks/>
         [System.Xml.Serialization.XmlElementAttribute("AutoUpdateStatus", typeof(AutoUpdateStatus), Namespace = "http://www.evtenia.com/xml/msys/autoupdatestatus.xsd")]
         [System.Xml.Serialization.XmlElementAttribute("Nac", typeof(Nac), Namespace = "http://www.evtenia.com/xml/msys/nacstatus.xsd")]
+        [System.Xml.Serialization.XmlElementAttribute("UpdateManagerStatus", typeof(UpdateManagerStatus), Namespace = "http://www.evtenia.com/msys/sddm/sddm.xsd")]
         public object Item
         {
             get { return this.itemField; }
             set { this.itemField = value; }
-        }
-
-        /// <remarks>
-        /// Not serialised: the product status blocks are read into <see cref="Item"/>, and one XML element can
-        /// map to only one member. Kept for the callers of the earlier form of the envelope.
-        /// </remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        public object[] Items
-        {
-            get { return this.itemsField; }
-            set { this.itemsField = value; }
         }
 
         /// <remarks/>
