@@ -14,10 +14,8 @@ namespace Evtenia.Tests
 {
     /// <summary>
     /// Data control through the Application's DataControlService: content conditions, rules and policies edited in a
-    /// session, saved and read back by a new service. With DataControlTests they run alone: the first service seeds data
-    /// control through the graph's DynamicDataService, whose database session is not made for parallel callers.
+    /// session, saved and read back by a new service.
     /// </summary>
-    [Collection("DataControl")]
     public class DataControlServiceTests : IClassFixture<ApplicationFixture>
     {
         private readonly ApplicationFixture fixture;
@@ -243,10 +241,5 @@ namespace Evtenia.Tests
                 return command.ExecuteScalar();
             }
         }
-    }
-
-    [CollectionDefinition("DataControl", DisableParallelization = true)]
-    public class DataControlCollection
-    {
     }
 }

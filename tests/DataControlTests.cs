@@ -6,7 +6,6 @@ namespace Evtenia.Tests
     /// <summary>
     /// Data control (010): expressions of a custom content condition checked as they are set.
     /// </summary>
-    [Collection("DataControl")]
     public class DataControlTests : IClassFixture<ApplicationFixture>
     {
         private readonly ApplicationFixture fixture;
