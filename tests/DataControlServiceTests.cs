@@ -108,6 +108,7 @@ namespace Evtenia.Tests
             policy.SetToFactoryConfiguration();
             policy.Rules.Add(NewContentRule(service, Unique("Card numbers out"), NewCondition(service, Unique("Papers"), "secret")));
             policy.Rules.Add(NewFileRule(service, Unique("Archives out")));
+            Assert.Equal(new[] { policyName }, service.GetAffectedPolicyNames());
             service.Session.Save();
 
             IDataControlService reader = NewService();
