@@ -22,7 +22,8 @@ CREATE TABLE IF NOT EXISTS dbo.DefaultPolicy (
 );
 
 -- dbo.PolicyAdd @Type, @Name, @CorrelationID, @PolicyXML, @IdentityTag, @ID OUTPUT. The data-control and
--- device-control policies send no correlation id or identity tag: each gets a new one, as the policy service needs.
+-- device-control policies send no correlation id or identity tag (null, or their DTO's empty default): each gets a
+-- new one, as the policy service needs.
 CREATE OR REPLACE FUNCTION dbo.PolicyAdd(
     type          integer,
     name          varchar DEFAULT NULL,
@@ -32,7 +33,8 @@ CREATE OR REPLACE FUNCTION dbo.PolicyAdd(
     OUT id        integer)
 LANGUAGE sql AS $$
     INSERT INTO dbo.Policy (Type, Name, CorrelationID, PolicyXML, IdentityTag)
-    VALUES ($1, $2, COALESCE($3, gen_random_uuid()::text), $4, COALESCE($5, gen_random_uuid()::text)) RETURNING ID
+    VALUES ($1, $2, COALESCE(NULLIF($3, ''), gen_random_uuid()::text), $4,
+            COALESCE(NULLIF($5, ''), gen_random_uuid()::text)) RETURNING ID
 $$;
 
 -- dbo.PolicyDetailsGet @ID: the policy's row; status 22 when there is none.
@@ -46,8 +48,8 @@ BEGIN
 END
 $$;
 
--- dbo.PolicyUpdate @ID, @Type, @Name, @CorrelationID, @PolicyXML, @IdentityTag (a null one keeps the stored value);
--- status 22 when there is no such policy.
+-- dbo.PolicyUpdate @ID, @Type, @Name, @CorrelationID, @PolicyXML, @IdentityTag (a null or empty one keeps the stored
+-- value); status 22 when there is no such policy.
 CREATE OR REPLACE FUNCTION dbo.PolicyUpdate(
     id            integer,
     type          integer,
@@ -57,8 +59,8 @@ CREATE OR REPLACE FUNCTION dbo.PolicyUpdate(
     identitytag   varchar DEFAULT NULL)
 RETURNS void LANGUAGE plpgsql AS $$
 BEGIN
-    UPDATE dbo.Policy p SET Type = $2, Name = $3, CorrelationID = COALESCE($4, p.CorrelationID), PolicyXML = $5,
-        IdentityTag = COALESCE($6, p.IdentityTag)
+    UPDATE dbo.Policy p SET Type = $2, Name = $3, CorrelationID = COALESCE(NULLIF($4, ''), p.CorrelationID),
+        PolicyXML = $5, IdentityTag = COALESCE(NULLIF($6, ''), p.IdentityTag)
     WHERE p.ID = $1 AND NOT p.Deleted;
     IF NOT FOUND THEN
         RAISE EXCEPTION 'policy % not found', $1 USING ERRCODE = 'R0022';
