@@ -3401,10 +3401,9 @@ namespace Evtenia.Management.Services.Sddma
             Cancel();
             int waitIterations = 0;
 
-            // Cancel has already set Cancelled, so this loop only runs to its limit if the state
-            // does not keep that value. The limit is 120 one-second sleeps, about two minutes,
-            // after which it throws.
-            while (!(state.Cancelled))
+            // Waits until the running migration has seen the cancel and recorded its end. The
+            // limit is 120 one-second sleeps, about two minutes, after which it throws.
+            while (IsInProgress)
             {
                 Thread.Sleep(1000);
                 waitIterations++;

@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+using Evtenia.Management;
+using Evtenia.Management.DomainInfrastructure;
+using Evtenia.Management.Sddma;
+using Evtenia.Management.Services.Com;
+using Xunit;
+
+namespace Evtenia.Tests
+{
+    /// <summary>
+    /// The update manager's migration of a legacy server, metadata exchange and bootstrap data, driven as the host
+    /// drives them: requests going out through the Application's sink and the servers' replies coming back as
+    /// update-manager events through its Messaging.
+    /// </summary>
+    public class SddmaMigrationTests : IClassFixture<ManagementToolsKeyFixture>, IClassFixture<ApplicationFixture>, IMessagingEvents
+    {
+        private const string SddmNs = "http://www.evtenia.com/msys/sddm/sddm.xsd";
+        private const string MigrationDataNs = "http://www.evtenia.com/xml/msys/emlibrarymigrationdata.xsd";
+
+        private readonly ApplicationFixture fixture;
+        private readonly List<Tuple<string, XElement>> actions = new List<Tuple<string, XElement>>();
+
+        public SddmaMigrationTests(ApplicationFixture fixture)
+        {
+            this.fixture = fixture;
+            fixture.Application.Messaging.Sink = this;
+        }
+
+        /// <summary>Keeps each DoAction packet (address and request element); requests go out from worker threads too.</summary>
+        public void SendDataPackets(string[] rmsAddressesArg, string[] applicationsArg, PacketType[] typesArg, object[] dataArg)
+        {
+            lock (actions)
+            {
+                for (int i = 0; i < dataArg.Length; i++)
+                {
+                    if (typesArg[i] == PacketType.DoAction)
+                    {
+                        XElement doAction = XElement.Parse(Encoding.UTF8.GetString((byte[])dataArg[i]));
+                        actions.Add(Tuple.Create(rmsAddressesArg[i], doAction.Elements().Single()));
+                    }
+                }
+            }
+        }
+
+        private object Service(string name)
+        {
+            return fixture.Application.Services.GetService(name);
+        }
+
+        private List<object[]> Query(string sql, params object[] values)
+        {
+            var rows = new List<object[]>();
+            using (var connection = new SqlConnection(fixture.ConnectionString))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                connection.Open();
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        var row = new object[reader.FieldCount];
+                        reader.GetValues(row);
+                        rows.Add(row);
+                    }
+                }
+            }
+            return rows;
+        }
+
+        /// <summary>A server the host knows, discovered through the example host's update-manager status; gives its identity tag.</summary>
+        private string NewServer(out string address)
+        {
+            string name = "MIG" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            address = "rms://" + name.ToLowerInvariant();
+            Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
+            string status = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "packets", "sddm-status.xml"));
+            Send(address, PacketType.Status, status);
+            return (string)Query("SELECT IdentityTag FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single()[0];
+        }
+
+        private void Send(string address, PacketType type, string xml)
+        {
+            fixture.Application.Messaging.SyncronouslyProcessDataPackets(new[] { address }, new[] { "SDDM" },
+                new[] { type }, new object[] { Encoding.UTF8.GetBytes(xml) });
+        }
+
+        /// <summary>Sends the server's reply to a request, as an update-manager event carrying its correlation id.</summary>
+        private void Reply(string address, XElement request, string replyName, string content)
+        {
+            string id = (string)request.Element(XName.Get("action", SddmNs)).Attribute("correlationID");
+            Send(address, PacketType.Event, "<EntityEvent xmlns=\"" + SddmNs + "\"><" + replyName + "><actionReply correlationID=\"" + id
+                + "\"/>" + content + "</" + replyName + "></EntityEvent>");
+        }
+
+        /// <summary>Waits for the next request of the given name that went out to the address.</summary>
+        private XElement AwaitRequest(string address, string name)
+        {
+            for (int i = 0; i < 300; i++)
+            {
+                lock (actions)
+                {
+                    var found = actions.FirstOrDefault(a => a.Item1 == address && a.Item2.Name.LocalName == name);
+                    if (found != null)
+                    {
+                        actions.Remove(found);
+                        return found.Item2;
+                    }
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException(name + " never went out to " + address);
+        }
+
+        /// <summary>Sets the administrator's EnableMigration flag; null removes it.</summary>
+        private static void EnableMigration(int? value)
+        {
+            using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ManagementToolsKeyFixture.ManagementToolsKey, true))
+            {
+                if (value.HasValue)
+                {
+                    key.SetValue("EnableMigration", value.Value, Microsoft.Win32.RegistryValueKind.DWord);
+                }
+                else
+                {
+                    key.DeleteValue("EnableMigration", false);
+                }
+            }
+        }
+
+        private IServer Server(string identityTag)
+        {
+            var service = (ISddmaService)Service("SddmaService");
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            IServer server = service.CreateServerRepository(unitOfWork).GetByIdentityTag(identityTag);
+            unitOfWork.Discard();
+            return server;
+        }
+
+        private IServer AwaitMigrationResult(string identityTag, MigrationResult result)
+        {
+            for (int i = 0; i < 300; i++)
+            {
+                IServer server = Server(identityTag);
+                if (server.MigrationStatus == MigrationStatus.Completed && server.MigrationResult == result)
+                {
+                    return server;
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("The migration of " + identityTag + " never ended " + result);
+        }
+
+        [Fact]
+        public void AMigrationWithNoLegacyDataGoesFromCheckRequestToACompletedReportAndDeletesTheData()
+        {
+            // With migration enabled, the first status of a server starts its migration.
+            EnableMigration(1);
+            string address;
+            string tag;
+            try
+            {
+                tag = NewServer(out address);
+            }
+            finally
+            {
+                EnableMigration(null);
+            }
+
+            Reply(address, AwaitRequest(address, "MigrationCheckRequest"), "MigrationCheckReply",
+                "<MigrationData xmlns=\"" + MigrationDataNs + "\"><NoMigrationData/></MigrationData>");
+            Reply(address, AwaitRequest(address, "DeleteMigrationDataRequest"), "DeleteMigrationDataReply", "<MigrationDataDeleted/>");
+
+            XDocument report = XDocument.Parse(AwaitMigrationResult(tag, MigrationResult.Success).MigrationReport.TrimStart('\uFEFF'));
+            Assert.Equal(new[] { "SentMigrationCheckRequest", "ReceivedMigrationCheckReply" },
+                report.Root.Descendants().Where(e => e.Parent.Name.LocalName == "actions").Select(e => e.Name.LocalName));
+        }
+
+        [Fact]
+        public void AMigrationCancelledIsAbandonedAndARetryWaitsForTheCancelThenAsksAgain()
+        {
+            // With migration disabled the status marks the server migrated; the host may still start one.
+            EnableMigration(0);
+            string address;
+            string tag;
+            try
+            {
+                tag = NewServer(out address);
+            }
+            finally
+            {
+                EnableMigration(null);
+            }
+            var migration = (IMigrationService)Service("MigrationService");
+            migration.Start(tag);
+            AwaitRequest(address, "MigrationCheckRequest");
+
+            // Retry cancels the migration waiting for its reply, waits until that has ended, and starts over.
+            migration.Retry();
+
+            AwaitRequest(address, "MigrationCheckRequest");
+            Assert.True(migration.IsInProgress);
+            migration.Cancel();
+            Assert.Contains("Abandoned", AwaitMigrationResult(tag, MigrationResult.Abandoned).MigrationReport);
+        }
+    }
+}
