@@ -7,6 +7,8 @@ using System.Text;
 using System.Threading;
 using System.Xml.Linq;
 using Evtenia.Management;
+using Evtenia.Management.Collections;
+using Evtenia.Management.Common;
 using Evtenia.Management.DomainInfrastructure;
 using Evtenia.Management.Sddma;
 using Evtenia.Management.Services.Com;
@@ -213,5 +215,48 @@ namespace Evtenia.Tests
             migration.Cancel();
             Assert.Contains("Abandoned", AwaitMigrationResult(tag, MigrationResult.Abandoned).MigrationReport);
         }
-    }
+    
+        /// <summary>The server whose announcements of new metadata are obeyed: the authoritative one, else any.</summary>
+        private string MetadataSource()
+        {
+            string address;
+            NewServer(out address);
+            IServer authoritative = ((IAuthoritativeServerSelector)Service("AuthoritativeServerSelector")).GetServer();
+            return authoritative == null ? address : authoritative.EndpointAddress;
+        }
+
+        private void AnnounceMetadata(string address, string signatures)
+        {
+            Send(address, PacketType.Event, "<EntityEvent xmlns=\"" + SddmNs + "\"><NewMetadataAvailable timestamp=\"2026-01-02T03:04:05Z\">"
+                + signatures + "</NewMetadataAvailable></EntityEvent>");
+        }
+
+        [Fact]
+        public void NewMetadataAnnouncedIsRequestedAndEachReplyStoredWithItsSignature()
+        {
+            string address = MetadataSource();
+            string product = Guid.NewGuid().ToString("N"), text = Guid.NewGuid().ToString("N");
+
+            AnnounceMetadata(address, "<signature type=\"product\" value=\"" + product + "\"/><signature type=\"text\" value=\"" + text + "\"/>");
+
+            Reply(address, AwaitRequest(address, "GetProductReleases"), "ProductReleasesReply",
+                "<result name=\"EndpointSoftware\"><productRelease productLine=\"AV\" version=\"10.8.1\" type=\"absolute\"/></result>");
+            Reply(address, AwaitRequest(address, "GetWarehouseAttributes"), "WarehouseAttributesReply",
+                "<attribute id=\"Features\"/><Translations namespace=\"WarehouseAttributes\" xmlns=\"http://www.evtenia.com/msys/sddm/translation.xsd\">"
+                + "<trans name=\"CORE\" group=\"Features\" type=\"short\" lang=\"en\">Core protection</trans></Translations>");
+            var settings = (ISettingsRegistryService)Service("SettingsRegistryService");
+            IUnitOfWork unitOfWork = settings.CreateUnitOfWork();
+            IStringDictionary signatures = settings.CreateSettingsRegistryRepository(unitOfWork).GetByName("MetadataSignatures").Dictionary;
+            Assert.Equal(new[] { product, text }, new[] { signatures.ItemAt("product"), signatures.ItemAt("text") });
+            var service = (ISddmaService)Service("SddmaService");
+            Assert.Contains(service.CreateProductReleasesDataRepository(unitOfWork).GetCurrent().ProductInstances.Cast<IProductInstance>(), i => i.Line == "AV");
+
+            // The same signatures announced again ask for nothing.
+            AnnounceMetadata(address, "<signature type=\"product\" value=\"" + product + "\"/>");
+            lock (actions)
+            {
+                Assert.DoesNotContain(actions, a => a.Item2.Name.LocalName == "GetProductReleases");
+            }
+        }
+}
 }

@@ -549,6 +549,7 @@ namespace Evtenia.Management.Protocol.Parser
 
         /// <remarks/>
         [System.Xml.Serialization.XmlElementAttribute("attribute", typeof(WarehouseAttribute))]
+        [System.Xml.Serialization.XmlElementAttribute("Translations", typeof(Translations), Namespace = "http://www.evtenia.com/msys/sddm/translation.xsd")]
         public object[] Items
         {
             get { return this.itemsField; }
