@@ -258,5 +258,48 @@ namespace Evtenia.Tests
                 Assert.DoesNotContain(actions, a => a.Item2.Name.LocalName == "GetProductReleases");
             }
         }
+
+        /// <summary>The host's mailer, handed to the Application through its e-mail alert sender proxy.</summary>
+        private sealed class Mailer : Evtenia.Management.Services.IEmailAlertSender
+        {
+            internal readonly List<Tuple<string, string>> Sent = new List<Tuple<string, string>>();
+
+            public void Initialize()
+            {
+            }
+
+            public bool IsServerConnectionAvailable(string serverAddressArg, int serverPortArg, string senderAddressArg)
+            {
+                return true;
+            }
+
+            public void SendAlert(string subjectTagArg, IStringDictionary insertsArg)
+            {
+                Sent.Add(Tuple.Create(subjectTagArg, insertsArg.ItemAt("body")));
+            }
+        }
+
+        [Fact]
+        public void AChangedLicenceDescriptionRaisesAnAlertOnTheLocalServerAndAnEmail()
+        {
+            string address = MetadataSource();
+            if (Query("SELECT ID FROM dbo.SDDMServerView WHERE ComputerName = @p0", Environment.MachineName).Count == 0)
+            {
+                Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", Environment.MachineName, "rms://local-" + Guid.NewGuid().ToString("N"));
+                Send((string)Query("SELECT RmsAddress FROM dbo.ComputerHost WHERE Name = @p0", Environment.MachineName).First()[0], PacketType.Status,
+                    File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "packets", "sddm-status.xml")));
+            }
+            var mailer = new Mailer();
+            ((Evtenia.Management.Services.IEmailAlertSenderProxy)Service("EmailAlertSender")).Implementation = mailer;
+            string gold = "Gold " + Guid.NewGuid().ToString("N"), silver = "Silver " + Guid.NewGuid().ToString("N");
+            AnnounceMetadata(address, "<signature type=\"license\" value=\"" + gold + "\"/>");
+            mailer.Sent.Clear();
+
+            AnnounceMetadata(address, "<signature type=\"license\" value=\"" + silver + "\"/>");
+
+            Assert.Equal(Tuple.Create("LicenseHasChanged", "The license has changed from " + gold + " to " + silver + "."), mailer.Sent.Single());
+            Assert.Single(Query("SELECT e.ID FROM dbo.Error e JOIN dbo.SDDMServerView s ON s.ComputerID = e.ComputerID "
+                + "WHERE s.ComputerName = @p0 AND e.Outstanding AND e.Insert5 LIKE @p1", Environment.MachineName, "%" + silver + "%"));
+        }
 }
 }
