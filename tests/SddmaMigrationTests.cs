@@ -301,5 +301,28 @@ namespace Evtenia.Tests
             Assert.Single(Query("SELECT e.ID FROM dbo.Error e JOIN dbo.SDDMServerView s ON s.ComputerID = e.ComputerID "
                 + "WHERE s.ComputerName = @p0 AND e.Outstanding AND e.Insert5 LIKE @p1", Environment.MachineName, "%" + silver + "%"));
         }
+
+        [Fact]
+        public void BootstrapDataListsEachCommandWithTheServerDeliveringToItsSiteAndTheResult()
+        {
+            string name = "BST" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            string address = "rms://" + name.ToLowerInvariant(), site = @"\\" + name + @"\EvteniaUpdate\dist";
+            Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
+            Send(address, PacketType.Status, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "packets", "sddm-status.xml"))
+                .Replace("</UpdateManagerStatus>", "<distributionGroup id=\"g1\"><distribution subscriptionId=\"s1\" deliveryResult=\"Succeeded\">"
+                    + "<distributionSite><unc uri=\"" + site + "\"/></distributionSite></distribution></distributionGroup></UpdateManagerStatus>"));
+            // The bootstrap data as BootstrapDataService keeps it: one command installing from that site.
+            Query("DELETE FROM dbo.DataSourceEntry WHERE DataSourceName = 'BootstrapData'");
+            Query("INSERT INTO dbo.DataSourceEntry (DataSourceName, Version, Data) VALUES ('BootstrapData', '1', @p0)",
+                "<BootstrapData xmlns=\"http://www.evtenia.com/xml/msys/bootstrapdata.xsd\"><bootstrapCommand subscriptionGroupId=\"EvteniaSUM\">"
+                + "<bootstrapper name=\"setup.exe\" args=\"\"><unc uri=\"" + site + "\"/></bootstrapper>"
+                + "<distributionSite><unc xmlns=\"" + SddmNs + "\" uri=\"" + site + "\"/></distributionSite>"
+                + "<targetSite><unc xmlns=\"" + SddmNs + "\" uri=\"\\\\share\"/></targetSite>"
+                + "<productInstance productLine=\"SUM\" version=\"2.1\"/></bootstrapCommand></BootstrapData>");
+
+            string data = ((IBootstrapDataProvider)Service("BootstrapDataProvider")).GetData();
+
+            Assert.Equal(string.Join("\t", name, "EvteniaSUM", site, site, "Succeeded", "SUM", "2.1"), data);
+        }
 }
 }
