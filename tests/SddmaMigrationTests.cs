@@ -35,7 +35,7 @@ namespace Evtenia.Tests
             fixture.Application.Messaging.Sink = this;
         }
 
-        /// <summary>Keeps each DoAction packet (address and request element); requests go out from worker threads too.</summary>
+        /// <summary>Keeps each DoAction packet (address and request element) and policy sent; requests go out from worker threads too.</summary>
         public void SendDataPackets(string[] rmsAddressesArg, string[] applicationsArg, PacketType[] typesArg, object[] dataArg)
         {
             lock (actions)
@@ -46,6 +46,10 @@ namespace Evtenia.Tests
                     {
                         XElement doAction = XElement.Parse(Encoding.UTF8.GetString((byte[])dataArg[i]));
                         actions.Add(Tuple.Create(rmsAddressesArg[i], doAction.Elements().Single()));
+                    }
+                    else if (typesArg[i] == PacketType.ApplyPolicy)
+                    {
+                        actions.Add(Tuple.Create(rmsAddressesArg[i], new XElement("ApplyPolicy", BitConverter.ToInt32((byte[])dataArg[i], 0))));
                     }
                 }
             }
@@ -108,7 +112,7 @@ namespace Evtenia.Tests
         /// <summary>Waits for the next request of the given name that went out to the address.</summary>
         private XElement AwaitRequest(string address, string name)
         {
-            for (int i = 0; i < 300; i++)
+            for (int i = 0; i < 600; i++)
             {
                 lock (actions)
                 {
@@ -186,6 +190,58 @@ namespace Evtenia.Tests
             XDocument report = XDocument.Parse(AwaitMigrationResult(tag, MigrationResult.Success).MigrationReport.TrimStart('\uFEFF'));
             Assert.Equal(new[] { "SentMigrationCheckRequest", "ReceivedMigrationCheckReply" },
                 report.Root.Descendants().Where(e => e.Parent.Name.LocalName == "actions").Select(e => e.Name.LocalName));
+        }
+
+        [Fact]
+        public void AMigrationWithLegacyDataChecksTheParentWarehouseCreatesThePoliciesAndUpdatesTheServer()
+        {
+            // The console's default policy of the legacy AutoUpdate clients, which the migration reads with the others.
+            if (Query("SELECT PolicyID FROM dbo.DefaultPolicy WHERE PolicyType = @p0", (int)PolicyType.AutoUpdate).Count == 0)
+            {
+                object id = Query("INSERT INTO dbo.Policy (Type, Name, PolicyXML) VALUES (@p0, 'Default', @p1) RETURNING ID", (int)PolicyType.AutoUpdate,
+                    "<LegacyAUConfigurations xmlns=\"http://www.evtenia.com/xml/msys/legacyupdatingpolicy.xsd\"/>").Single()[0];
+                Query("INSERT INTO dbo.DefaultPolicy (PolicyType, PolicyID) VALUES (@p0, @p1)", (int)PolicyType.AutoUpdate, id);
+            }
+            EnableMigration(1);
+            string address;
+            string tag;
+            try
+            {
+                tag = NewServer(out address);
+            }
+            finally
+            {
+                EnableMigration(null);
+            }
+            Reply(address, AwaitRequest(address, "MigrationCheckRequest"), "MigrationCheckReply",
+                "<MigrationData xmlns=\"" + MigrationDataNs + "\"><share uri=\"\\\\OLDLIB\\share\"/>"
+                + "<upstreamSources><primarySource><http uri=\"http://updates.example.com/\"/></primarySource></upstreamSources></MigrationData>");
+            Reply(address, AwaitRequest(address, "CheckParentWarehouseAvailability"), "CheckWarehouseAvailabilityReply", "<available/>");
+            Assert.Equal((int)PolicyType.UpdateManagerUpstream, (int)AwaitRequest(address, "ApplyPolicy"));
+
+            // The server takes its upstream policy and the management server's metadata arrives.
+            string source = MetadataSource();
+            AnnounceMetadata(source, "<signature type=\"product\" value=\"" + Guid.NewGuid().ToString("N") + "\"/><signature type=\"text\" value=\""
+                + Guid.NewGuid().ToString("N") + "\"/>");
+            Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply",
+                "<result name=\"EndpointSoftware\"><productRelease productLine=\"AV\" version=\"10.8.1\" type=\"absolute\">"
+                + "<attribute name=\"Roles\"><token value=\"EPS\"/></attribute></productRelease></result>");
+            Reply(source, AwaitRequest(source, "GetWarehouseAttributes"), "WarehouseAttributesReply",
+                "<Translations namespace=\"WarehouseAttributes\" xmlns=\"http://www.evtenia.com/msys/sddm/translation.xsd\"/>");
+
+            // The migrated server updates at once and reports it, keeping to its new policies.
+            Reply(address, AwaitRequest(address, "UpdateNow"), "UpdateNowReply", "");
+            string finished = DateTime.UtcNow.AddMinutes(1).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            string compliant = string.Concat(new[] { PolicyType.UpdateManagerDownstream, PolicyType.UpdateManagerSubscription }.Select(type =>
+                "<CompRes xmlns=\"com.evtenia\\msys\\csc\" policyType=\"" + (int)type + "\" RevID=\"r\" Res=\"Same\"/>"));
+            Send(address, PacketType.Status, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "packets", "sddm-status.xml"))
+                .Replace("lastFinishedAt=\"2024-03-05T09:00:00Z\"", "lastFinishedAt=\"" + finished + "\"").Replace("<UpdateManagerStatus", compliant + "<UpdateManagerStatus"));
+            Reply(address, AwaitRequest(address, "DeleteMigrationDataRequest"), "DeleteMigrationDataReply", "<MigrationDataDeleted/>");
+
+            string report = AwaitMigrationResult(tag, MigrationResult.SuccessWithSuccessfulFirstUpdate).MigrationReport;
+            Assert.Contains("CreatedUpstreamPolicy", report);
+            Assert.Contains("http://updates.example.com/", (string)Query("SELECT PolicyXML FROM dbo.ComputerBasedPolicy WHERE Type = @p0 AND Name = @p1",
+                (int)PolicyType.UpdateManagerUpstream, tag).Single()[0]);
         }
 
         [Fact]

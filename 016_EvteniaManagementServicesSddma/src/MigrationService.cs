@@ -1570,9 +1570,9 @@ namespace Evtenia.Management.Services.Sddma
                 new TDaoFactory<IPolicyDao>(unitOfWorkForLegacyUpdatingPolicies.DatabaseSessionHolder.PersistSession);
             IPolicyDao policyDao = policyDaoFactory.Create();
             Contract.Assert(policyDao != null);
-            int idOfDefaultLegacyUpdatingPolicy = policyDao.GetDefaultPolicyId((int)PolicyType.ComputerUpdating);
+            int idOfDefaultLegacyUpdatingPolicy = policyDao.GetDefaultPolicyId((int)PolicyType.AutoUpdate);
             List<LegacyUpdatingPolicy> legacyUpdatingPolicies = new List<LegacyUpdatingPolicy>();
-            foreach (IPolicyDto policyDto in policyDao.FetchAllByType((int)PolicyType.ComputerUpdating))
+            foreach (IPolicyDto policyDto in policyDao.FetchAllByType((int)PolicyType.AutoUpdate))
             {
                 Contract.Assert(policyDto != null);
                 // Skip the global policy and legacy policies that are marked as deleted

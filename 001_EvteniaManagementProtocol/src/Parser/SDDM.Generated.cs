@@ -313,7 +313,9 @@ namespace Evtenia.Management.Protocol.Parser
         private object itemField;
 
         /// <remarks/>
-        [System.Xml.Serialization.XmlElementAttribute("sourceSite", typeof(SourceSite))]
+        [System.Xml.Serialization.XmlElementAttribute("http", typeof(Http))]
+        [System.Xml.Serialization.XmlElementAttribute("unc", typeof(Unc))]
+        [System.Xml.Serialization.XmlElementAttribute("custom", typeof(Custom))]
         public object Item
         {
             get { return this.itemField; }
