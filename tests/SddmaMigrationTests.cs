@@ -198,8 +198,9 @@ namespace Evtenia.Tests
             // The console's default policy of the legacy AutoUpdate clients, which the migration reads with the others.
             if (Query("SELECT PolicyID FROM dbo.DefaultPolicy WHERE PolicyType = @p0", (int)PolicyType.AutoUpdate).Count == 0)
             {
-                object id = Query("INSERT INTO dbo.Policy (Type, Name, PolicyXML) VALUES (@p0, 'Default', @p1) RETURNING ID", (int)PolicyType.AutoUpdate,
-                    "<LegacyAUConfigurations xmlns=\"http://www.evtenia.com/xml/msys/legacyupdatingpolicy.xsd\"/>").Single()[0];
+                object id = Query("INSERT INTO dbo.Policy (Type, Name, CorrelationID, PolicyXML, IdentityTag) VALUES (@p0, 'Default', @p1, @p2, @p3) RETURNING ID",
+                    (int)PolicyType.AutoUpdate, Guid.NewGuid().ToString("B"), "<LegacyAUConfigurations xmlns=\"http://www.evtenia.com/xml/msys/legacyupdatingpolicy.xsd\"/>",
+                    Guid.NewGuid().ToString("B")).Single()[0];
                 Query("INSERT INTO dbo.DefaultPolicy (PolicyType, PolicyID) VALUES (@p0, @p1)", (int)PolicyType.AutoUpdate, id);
             }
             EnableMigration(1);
@@ -379,6 +380,29 @@ namespace Evtenia.Tests
             string data = ((IBootstrapDataProvider)Service("BootstrapDataProvider")).GetData();
 
             Assert.Equal(string.Join("\t", name, "EvteniaSUM", site, site, "Succeeded", "SUM", "2.1"), data);
+        }
+
+        [Fact]
+        public void AnUpdatingPolicyIsExportedForLegacyClientsWithItsSubscriptionPolicy()
+        {
+            var service = (ISddmaService)Service("SddmaService");
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            ISubscriptionPolicy subscription = service.CreateSubscriptionPolicyRepository(unitOfWork).GetDefault();
+            string name = "Legacy " + Guid.NewGuid().ToString("N");
+            IUpdatingPolicy updating = service.UpdatingPolicyFactory.CreateUpdatingPolicy(name);
+            updating.SubscriptionPolicy = subscription;
+            service.CreateUpdatingPolicyRepository(unitOfWork).Add(updating);
+            unitOfWork.Commit();
+            unitOfWork = service.CreateUnitOfWork();
+            updating = service.CreateUpdatingPolicyRepository(unitOfWork).GetByName(name);
+            unitOfWork.Discard();
+            var handler = (ILegacyUpdatingPolicyHandler)Service("LegacyUpdatingPolicyHandler");
+
+            Assert.Equal(subscription.Id, handler.GetAssociatedSubscriptionPolicyId(updating.Id));
+            Assert.Equal("*" + updating.RevisionId + "*" + subscription.RevisionId, handler.GenerateLegacyUpdatingPolicyName(updating.Id));
+            XElement legacy = XDocument.Parse(handler.GenerateLegacyUpdatingPolicyXml(updating.Id).TrimStart('\uFEFF')).Root;
+            Assert.Equal(subscription.IdentityTag, (string)legacy.Elements().Single(e => e.Name.LocalName == "intelligent_updating").Attribute("SubscriptionPolicy"));
+            Assert.NotEmpty(legacy.Elements().Where(e => e.Name.LocalName == "AUConfig"));
         }
 }
 }
