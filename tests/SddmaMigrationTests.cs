@@ -319,7 +319,7 @@ namespace Evtenia.Tests
         /// <summary>The host's mailer, handed to the Application through its e-mail alert sender proxy.</summary>
         private sealed class Mailer : Evtenia.Management.Services.IEmailAlertSender
         {
-            internal readonly List<Tuple<string, string>> Sent = new List<Tuple<string, string>>();
+            internal readonly List<Tuple<string, IStringDictionary>> Sent = new List<Tuple<string, IStringDictionary>>();
 
             public void Initialize()
             {
@@ -332,7 +332,7 @@ namespace Evtenia.Tests
 
             public void SendAlert(string subjectTagArg, IStringDictionary insertsArg)
             {
-                Sent.Add(Tuple.Create(subjectTagArg, insertsArg.ItemAt("body")));
+                Sent.Add(Tuple.Create(subjectTagArg, insertsArg));
             }
         }
 
@@ -354,7 +354,8 @@ namespace Evtenia.Tests
 
             AnnounceMetadata(address, "<signature type=\"license\" value=\"" + silver + "\"/>");
 
-            Assert.Equal(Tuple.Create("LicenseHasChanged", "The license has changed from " + gold + " to " + silver + "."), mailer.Sent.Single());
+            var mail = mailer.Sent.Single();
+            Assert.Equal(new[] { "LicenseHasChanged", "The license has changed from " + gold + " to " + silver + "." }, new[] { mail.Item1, mail.Item2.ItemAt("body") });
             Assert.Single(Query("SELECT e.ID FROM dbo.Error e JOIN dbo.SDDMServerView s ON s.ComputerID = e.ComputerID "
                 + "WHERE s.ComputerName = @p0 AND e.Outstanding AND e.Insert5 LIKE @p1", Environment.MachineName, "%" + silver + "%"));
         }
@@ -403,6 +404,41 @@ namespace Evtenia.Tests
             XElement legacy = XDocument.Parse(handler.GenerateLegacyUpdatingPolicyXml(updating.Id).TrimStart('\uFEFF')).Root;
             Assert.Equal(subscription.IdentityTag, (string)legacy.Elements().Single(e => e.Name.LocalName == "intelligent_updating").Attribute("SubscriptionPolicy"));
             Assert.NotEmpty(legacy.Elements().Where(e => e.Name.LocalName == "AUConfig"));
+        }
+
+        [Fact]
+        public void AReleaseRetiringInNewMetadataIsMailedForTheSubscriptionPolicyThatStillUsesIt()
+        {
+            string line = "RL" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            string name = "Rollover " + line;
+            var service = (ISddmaService)Service("SddmaService");
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            ISubscriptionPolicy policy = service.SubscriptionPolicyFactory.CreateSubscriptionPolicy(name);
+            policy.AddSubscription(new ProductRelease(line, "10", "Recommended"));
+            service.CreateSubscriptionPolicyRepository(unitOfWork).Add(policy);
+            unitOfWork.Commit();
+            var mailer = new Mailer();
+            ((Evtenia.Management.Services.IEmailAlertSenderProxy)Service("EmailAlertSender")).Implementation = mailer;
+            string source = MetadataSource();
+
+            // The product's recommended release of base version 10 retires; base version 11 replaces it.
+            AnnounceMetadata(source, "<signature type=\"product\" value=\"" + Guid.NewGuid().ToString("N") + "\"/>");
+            Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply",
+                "<result name=\"EndpointSoftware\"><productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\">"
+                + "<attribute name=\"Roles\"><token value=\"EPS\"/></attribute><attribute name=\"Lifestage\"><token value=\"RETIRING\"/></attribute>"
+                + "<attribute name=\"ReleaseTags\"><releaseTag><element name=\"BaseVersion\"><string value=\"10\"/></element>"
+                + "<element name=\"Tag\"><token value=\"Recommended\"/></element><element name=\"Label\"><token value=\"Rec\"/></element></releaseTag></attribute>"
+                + "<attribute name=\"Resubscriptions\"><resubscription><element name=\"Line\"><token value=\"" + line + "\"/></element>"
+                + "<element name=\"BaseVersion\"><string value=\"11\"/></element><element name=\"FullVersion\"><string value=\"\"/></element>"
+                + "</resubscription></attribute></productRelease></result>");
+
+            var mail = mailer.Sent.Single();
+            Assert.Equal(new[] { "IsRetired", name }, new[] { mail.Item1, mail.Item2.ItemAt("1") });
+
+            // The next metadata has the product no longer retiring, so that no later catalogue retires it again.
+            AnnounceMetadata(source, "<signature type=\"product\" value=\"" + Guid.NewGuid().ToString("N") + "\"/>");
+            Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply",
+                "<result name=\"EndpointSoftware\"><productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\"/></result>");
         }
 }
 }
