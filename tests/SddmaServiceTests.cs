@@ -29,9 +29,21 @@ namespace Evtenia.Tests
 
         public void SendDataPackets(string[] rmsAddressesArg, string[] applicationsArg, PacketType[] typesArg, object[] dataArg)
         {
-            for (int i = 0; i < dataArg.Length; i++)
+            lock (sent)
             {
-                sent.Add(Tuple.Create(rmsAddressesArg[i], applicationsArg[i], typesArg[i], (byte[])dataArg[i]));
+                for (int i = 0; i < dataArg.Length; i++)
+                {
+                    sent.Add(Tuple.Create(rmsAddressesArg[i], applicationsArg[i], typesArg[i], (byte[])dataArg[i]));
+                }
+            }
+        }
+
+        /// <summary>The policies that have gone out to that address (the sink is the process's, which other work reaches too).</summary>
+        private List<Tuple<string, string, PacketType, byte[]>> PoliciesSentTo(string address)
+        {
+            lock (sent)
+            {
+                return sent.Where(p => p.Item1 == address && p.Item3 == PacketType.ApplyPolicy).ToList();
             }
         }
 
@@ -95,9 +107,12 @@ namespace Evtenia.Tests
 
             SendStatus(address, Status());
 
-            object[] server = Query("SELECT IdentityTag, SDDMVersion, LastName FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single();
+            object[] server = Query("SELECT IdentityTag, SDDMVersion, StatusXML FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single();
             string tag = (string)server[0];
             Assert.Equal("2.1.3", server[1]);
+            // The default share's password is kept in the secret store; the stored status holds its ticket.
+            Assert.DoesNotContain("share-password", (string)server[2]);
+            Assert.Contains("CORP\\sum-share", (string)server[2]);
             Assert.Equal(new object[] { 9, 10, 11, 12, 13 }, Query("SELECT Type FROM dbo.ComputerBasedPolicy WHERE Name = @p0 ORDER BY Type", tag).Select(r => r[0]));
             Assert.Equal(tag, Query("SELECT PublisherIdentityTag FROM dbo.SDDMLocation WHERE Address = @p0", @"\\" + name + @"\EvteniaUpdate").Single()[0]);
 
@@ -105,7 +120,8 @@ namespace Evtenia.Tests
 
             Assert.Equal(new object[] { tag, "2.2.0" }, Query("SELECT IdentityTag, SDDMVersion FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single());
         }
-            /// <summary>A failed programs update in a server's status raises an outstanding error for its computer.</summary>
+
+        /// <summary>A failed programs update in a server's status raises an outstanding error for its computer.</summary>
         [Fact]
         public void AnUpdateFailureInAStatusRaisesAnAlertForTheServer()
         {
@@ -152,7 +168,7 @@ namespace Evtenia.Tests
 
             service.ApplyPolicy(server, PolicyType.UpdateManagerUpstream);
 
-            var packet = sent.Single();
+            var packet = PoliciesSentTo(address).Single();
             Assert.Equal(new object[] { address, "SDDM", PacketType.ApplyPolicy }, new object[] { packet.Item1, packet.Item2, packet.Item3 });
             Assert.Equal((int)PolicyType.UpdateManagerUpstream, BitConverter.ToInt32(packet.Item4, 0));
             Assert.Contains("EVTENIA", UpstreamXml(server));
@@ -162,7 +178,7 @@ namespace Evtenia.Tests
             service.ResetPolicy(server, PolicyType.UpdateManagerUpstream);
 
             Assert.DoesNotContain("EVTENIA", UpstreamXml(server));
-            Assert.Equal(2, sent.Count);
+            Assert.Equal(2, PoliciesSentTo(address).Count);
         }
 
         private string UpstreamXml(IServer server)
