@@ -19,17 +19,20 @@ RETURNS TABLE (BootstrapData text) LANGUAGE sql STABLE AS $$
                (xpath('/b:bootstrapCommand/b:productInstance/@productLine', c.cmd, ns.ns))[1]::text AS line,
                (xpath('/b:bootstrapCommand/b:productInstance/@version', c.cmd, ns.ns))[1]::text AS version
         FROM dbo.DataSourceEntry e, ns,
-             unnest(xpath('/b:BootstrapData/b:bootstrapCommand', ltrim(e.Data, chr(65279))::xml, ns.ns))
+             unnest(xpath('/b:BootstrapData/b:bootstrapCommand', CASE WHEN xml_is_well_formed_document(ltrim(e.Data, chr(65279)))
+                                                                       THEN ltrim(e.Data, chr(65279))::xml END, ns.ns))
                  WITH ORDINALITY AS c(cmd, n)
-        WHERE e.DataSourceName = 'BootstrapData' AND xml_is_well_formed_document(ltrim(e.Data, chr(65279)))
+        WHERE e.DataSourceName = 'BootstrapData'
     ), deliveries AS (
         SELECT v.ComputerName AS publisher,
                (xpath('/s:distribution/s:distributionSite/*/@uri', d, ns.ns))[1]::text AS site,
                (xpath('/s:distribution/@deliveryResult', d, ns.ns))[1]::text AS result
         FROM dbo.SDDMServerView v, ns,
-             unnest(xpath('//s:UpdateManagerStatus/s:distributionGroup/s:distribution',
-                          ltrim(v.StatusXML, chr(65279))::xml, ns.ns)) AS d
-        WHERE xml_is_well_formed_document(ltrim(v.StatusXML, chr(65279)))
+             -- Only the status's update manager block is read: the comparison results beside it name a namespace
+             -- (com.evtenia\msys\csc) that PostgreSQL's XML parser refuses as no URI.
+             substring(v.StatusXML from '<UpdateManagerStatus[ >].*</UpdateManagerStatus>') AS b(block),
+             unnest(xpath('/s:UpdateManagerStatus/s:distributionGroup/s:distribution',
+                          CASE WHEN xml_is_well_formed_document(b.block) THEN b.block::xml END, ns.ns)) AS d
     )
     SELECT xmlelement(name "BootstrapData", xmlattributes('http://www.evtenia.com/xml/msys/bootstrapdata.xsd' AS xmlns),
                (SELECT xmlagg(xmlelement(name "bootstrapCommand",

@@ -556,11 +556,12 @@ namespace Evtenia.Management.Services.Sddma
             IServerSubscriptionPolicyRepository serverSubscriptionRepository = Service.CreateServerSubscriptionPolicyRepository(unitOfWork);
             Contract.Assert(serverSubscriptionRepository != null);
 
-            // A server's self-subscription is moved only when its release is retiring, has at
-            // least one resubscription, and is not already equivalent to the first one. This keeps
-            // servers that are already on the target from being sent their policy again.
+            // A server's self-subscription is moved only when it has one, its release is retiring,
+            // has at least one resubscription, and is not already equivalent to the first one. This
+            // keeps servers that are already on the target from being sent their policy again.
             return serverRepository.GetAll().Select(server => serverSubscriptionRepository.GetByServer(server)).Where(
-                policy => retiredReleases.ContainsKey(policy.UpdateManagerSubscription) &&
+                policy => policy.IsUpdateManagerSubscriptionAvailable &&
+                retiredReleases.ContainsKey(policy.UpdateManagerSubscription) &&
                 relevantResubscriptions.ContainsKey(policy.UpdateManagerSubscription) &&
                 relevantResubscriptions[policy.UpdateManagerSubscription].Count > 0 &&
                 !ProductRelease.AreEquivalentSubscriptions(policy.UpdateManagerSubscription, relevantResubscriptions[policy.UpdateManagerSubscription][0])
