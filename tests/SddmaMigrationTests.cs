@@ -440,5 +440,28 @@ namespace Evtenia.Tests
             Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply",
                 "<result name=\"EndpointSoftware\"><productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\"/></result>");
         }
+
+        [Fact]
+        public void ProxyDetailsAreThoseOfTheProxiedUpstreamSourceOfAServerInTheHierarchy()
+        {
+            string address;
+            string tag = NewServer(out address);
+            var service = (ISddmaService)Service("SddmaService");
+            // As the host does at start: the default source location exists.
+            service.EnforceInvariants();
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            IServer server = service.CreateServerRepository(unitOfWork).GetByIdentityTag(tag);
+            IUpstreamPolicyFactory factory = service.UpstreamPolicyFactory;
+            service.CreateUpstreamPolicyRepository(unitOfWork).GetByServer(server).AddSource(
+                factory.CreateDefaultSourceSite("", "", factory.CreateProxySpecification("http://proxy.example", 8080, @"CORP\proxy", ""), true), 0);
+            unitOfWork.Commit();
+            string proxyServer, userName, password;
+            int port;
+            bool authenticate;
+
+            ((IProxyDetailsProvider)Service("ProxyDetailsProvider")).GetProxyDetails(out proxyServer, out port, out authenticate, out userName, out password);
+
+            Assert.Equal(new object[] { "proxy.example", 8080, true, @"CORP\proxy", "" }, new object[] { proxyServer, port, authenticate, userName, password });
+        }
 }
 }
