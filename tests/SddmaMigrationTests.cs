@@ -17,9 +17,10 @@ using Xunit;
 namespace Evtenia.Tests
 {
     /// <summary>
-    /// The update manager's migration of a legacy server, metadata exchange and bootstrap data, driven as the host
-    /// drives them: requests going out through the Application's sink and the servers' replies coming back as
-    /// update-manager events through its Messaging.
+    /// The update manager's migration of a legacy server, metadata exchange with its licence alert and version rollover,
+    /// legacy policy export, bootstrap data and proxy details, driven as the host drives them: requests going out through
+    /// the Application's sink, the servers' replies coming back as update-manager events through its Messaging, and its
+    /// services taken by name.
     /// </summary>
     public class SddmaMigrationTests : IClassFixture<ManagementToolsKeyFixture>, IClassFixture<ApplicationFixture>, IMessagingEvents
     {
@@ -90,9 +91,14 @@ namespace Evtenia.Tests
             string name = "MIG" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
             address = "rms://" + name.ToLowerInvariant();
             Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
-            string status = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "packets", "sddm-status.xml"));
-            Send(address, PacketType.Status, status);
+            Send(address, PacketType.Status, StatusPacket);
             return (string)Query("SELECT IdentityTag FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single()[0];
+        }
+
+        /// <summary>The example host's update-manager status packet.</summary>
+        private static string StatusPacket
+        {
+            get { return File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "packets", "sddm-status.xml")); }
         }
 
         private void Send(string address, PacketType type, string xml)
@@ -235,7 +241,7 @@ namespace Evtenia.Tests
             string finished = DateTime.UtcNow.AddMinutes(1).ToString("yyyy-MM-ddTHH:mm:ssZ");
             string compliant = string.Concat(new[] { PolicyType.UpdateManagerDownstream, PolicyType.UpdateManagerSubscription }.Select(type =>
                 "<CompRes xmlns=\"com.evtenia\\msys\\csc\" policyType=\"" + (int)type + "\" RevID=\"r\" Res=\"Same\"/>"));
-            Send(address, PacketType.Status, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "packets", "sddm-status.xml"))
+            Send(address, PacketType.Status, StatusPacket
                 .Replace("lastFinishedAt=\"2024-03-05T09:00:00Z\"", "lastFinishedAt=\"" + finished + "\"").Replace("<UpdateManagerStatus", compliant + "<UpdateManagerStatus"));
             Reply(address, AwaitRequest(address, "DeleteMigrationDataRequest"), "DeleteMigrationDataReply", "<MigrationDataDeleted/>");
 
@@ -344,7 +350,7 @@ namespace Evtenia.Tests
             {
                 Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", Environment.MachineName, "rms://local-" + Guid.NewGuid().ToString("N"));
                 Send((string)Query("SELECT RmsAddress FROM dbo.ComputerHost WHERE Name = @p0", Environment.MachineName).First()[0], PacketType.Status,
-                    File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "packets", "sddm-status.xml")));
+                    StatusPacket);
             }
             var mailer = new Mailer();
             ((Evtenia.Management.Services.IEmailAlertSenderProxy)Service("EmailAlertSender")).Implementation = mailer;
@@ -366,7 +372,7 @@ namespace Evtenia.Tests
             string name = "BST" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
             string address = "rms://" + name.ToLowerInvariant(), site = @"\\" + name + @"\EvteniaUpdate\dist";
             Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
-            Send(address, PacketType.Status, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "packets", "sddm-status.xml"))
+            Send(address, PacketType.Status, StatusPacket
                 .Replace("</UpdateManagerStatus>", "<distributionGroup id=\"g1\"><distribution subscriptionId=\"s1\" deliveryResult=\"Succeeded\">"
                     + "<distributionSite><unc uri=\"" + site + "\"/></distributionSite></distribution></distributionGroup></UpdateManagerStatus>"));
             // The bootstrap data as BootstrapDataService keeps it: one command installing from that site.
