@@ -252,6 +252,38 @@ namespace Evtenia.Tests
         }
 
         [Fact]
+        public void AMigrationWhoseDataHasNoUpstreamSourceFailsRecoverablyWithAnAlertAndKeepsTheData()
+        {
+            EnableMigration(1);
+            string address;
+            string tag;
+            try
+            {
+                tag = NewServer(out address);
+            }
+            finally
+            {
+                EnableMigration(null);
+            }
+
+            Reply(address, AwaitRequest(address, "MigrationCheckRequest"), "MigrationCheckReply",
+                "<MigrationData xmlns=\"" + MigrationDataNs + "\"><share uri=\"\\\\OLDLIB\\share\"/></MigrationData>");
+
+            Assert.Contains("EMLibraryHasNoPrimaryUpstreamSource", AwaitMigrationResult(tag, MigrationResult.RecoverableFailure).MigrationReport);
+            int computerId = (int)Query("SELECT ComputerID FROM dbo.SDDMServer WHERE IdentityTag = @p0", tag).Single()[0];
+            const string alert = "SELECT ID FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding AND Number = -2147220444";
+            for (int i = 0; i < 50 && Query(alert, computerId).Count == 0; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Single(Query(alert, computerId));
+            lock (actions)
+            {
+                Assert.DoesNotContain(actions, a => a.Item2.Name.LocalName == "DeleteMigrationDataRequest");
+            }
+        }
+
+        [Fact]
         public void AMigrationCancelledIsAbandonedAndARetryWaitsForTheCancelThenAsksAgain()
         {
             // With migration disabled the status marks the server migrated; the host may still start one.
