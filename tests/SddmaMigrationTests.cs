@@ -220,8 +220,18 @@ namespace Evtenia.Tests
             {
                 EnableMigration(null);
             }
+            // The legacy server published one fixed-version package of a product to a folder on the migrating server,
+            // from which a legacy updating policy has its clients update.
+            string product = Guid.NewGuid().ToString("B").ToUpperInvariant(), legacy = "Legacy " + product;
+            string cid = @"\\" + address.Substring("rms://".Length).ToUpperInvariant() + @"\EvteniaUpdate\CIDs\S000\SAVSCFXP";
+            Query("INSERT INTO dbo.Policy (Type, Name, CorrelationID, PolicyXML, IdentityTag) VALUES (@p0, @p1, @p2, @p3, @p4)", (int)PolicyType.AutoUpdate,
+                legacy, Guid.NewGuid().ToString("B"), "<LegacyAUConfigurations xmlns=\"http://www.evtenia.com/xml/msys/legacyupdatingpolicy.xsd\">"
+                + "<AUConfig platform=\"Falcon\"><primary_location><server ConnectionAddress=\"" + cid + "\" UseEvtenia=\"false\"/></primary_location>"
+                + "<schedule/><logging/></AUConfig></LegacyAUConfigurations>", Guid.NewGuid().ToString("B"));
             Reply(address, AwaitRequest(address, "MigrationCheckRequest"), "MigrationCheckReply",
                 "<MigrationData xmlns=\"" + MigrationDataNs + "\"><share uri=\"\\\\OLDLIB\\share\"/>"
+                + "<packages><package id=\"p1\" name=\"Anti-Virus\" productGuid=\"" + product + "\" version=\"10.8.1\" published=\"true\" latest=\"false\" subscribed=\"true\"/></packages>"
+                + "<cids><cid><package id=\"p1\"/><share uri=\"" + cid + "\"/></cid></cids>"
                 + "<upstreamSources><primarySource><http uri=\"http://updates.example.com/\"/></primarySource></upstreamSources></MigrationData>");
             Reply(address, AwaitRequest(address, "CheckParentWarehouseAvailability"), "CheckWarehouseAvailabilityReply", "<available/>");
             Assert.Equal((int)PolicyType.UpdateManagerUpstream, (int)AwaitRequest(address, "ApplyPolicy"));
@@ -231,7 +241,7 @@ namespace Evtenia.Tests
             AnnounceMetadata(source, "<signature type=\"product\" value=\"" + Guid.NewGuid().ToString("N") + "\"/><signature type=\"text\" value=\""
                 + Guid.NewGuid().ToString("N") + "\"/>");
             Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply",
-                "<result name=\"EndpointSoftware\"><productRelease productLine=\"AV\" version=\"10.8.1\" type=\"absolute\">"
+                "<result name=\"EndpointSoftware\"><productRelease productLine=\"" + product.Trim('{', '}') + "\" version=\"10.8.1\" type=\"absolute\">"
                 + "<attribute name=\"Roles\"><token value=\"EPS\"/></attribute></productRelease></result>");
             Reply(source, AwaitRequest(source, "GetWarehouseAttributes"), "WarehouseAttributesReply",
                 "<Translations namespace=\"WarehouseAttributes\" xmlns=\"http://www.evtenia.com/msys/sddm/translation.xsd\"/>");
@@ -247,6 +257,8 @@ namespace Evtenia.Tests
 
             string report = AwaitMigrationResult(tag, MigrationResult.SuccessWithSuccessfulFirstUpdate).MigrationReport;
             Assert.Contains("CreatedUpstreamPolicy", report);
+            Assert.Contains("MigratedLegacyUpdatingPolicy", report);
+            Assert.Single(Query("SELECT ID FROM dbo.Policy WHERE Type = @p0 AND Name = @p1", (int)PolicyType.ComputerUpdating, legacy + " (Migrated)"));
             Assert.Contains("http://updates.example.com/", (string)Query("SELECT PolicyXML FROM dbo.ComputerBasedPolicy WHERE Type = @p0 AND Name = @p1",
                 (int)PolicyType.UpdateManagerUpstream, tag).Single()[0]);
         }
