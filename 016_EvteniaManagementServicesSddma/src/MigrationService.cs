@@ -1570,9 +1570,9 @@ namespace Evtenia.Management.Services.Sddma
                 new TDaoFactory<IPolicyDao>(unitOfWorkForLegacyUpdatingPolicies.DatabaseSessionHolder.PersistSession);
             IPolicyDao policyDao = policyDaoFactory.Create();
             Contract.Assert(policyDao != null);
-            int idOfDefaultLegacyUpdatingPolicy = policyDao.GetDefaultPolicyId((int)PolicyType.ComputerUpdating);
+            int idOfDefaultLegacyUpdatingPolicy = policyDao.GetDefaultPolicyId((int)PolicyType.AutoUpdate);
             List<LegacyUpdatingPolicy> legacyUpdatingPolicies = new List<LegacyUpdatingPolicy>();
-            foreach (IPolicyDto policyDto in policyDao.FetchAllByType((int)PolicyType.ComputerUpdating))
+            foreach (IPolicyDto policyDto in policyDao.FetchAllByType((int)PolicyType.AutoUpdate))
             {
                 Contract.Assert(policyDto != null);
                 // Skip the global policy and legacy policies that are marked as deleted
@@ -3401,10 +3401,9 @@ namespace Evtenia.Management.Services.Sddma
             Cancel();
             int waitIterations = 0;
 
-            // Cancel has already set Cancelled, so this loop only runs to its limit if the state
-            // does not keep that value. The limit is 120 one-second sleeps, about two minutes,
-            // after which it throws.
-            while (!(state.Cancelled))
+            // Waits until the running migration has seen the cancel and recorded its end. The
+            // limit is 120 one-second sleeps, about two minutes, after which it throws.
+            while (IsInProgress)
             {
                 Thread.Sleep(1000);
                 waitIterations++;

@@ -313,7 +313,9 @@ namespace Evtenia.Management.Protocol.Parser
         private object itemField;
 
         /// <remarks/>
-        [System.Xml.Serialization.XmlElementAttribute("sourceSite", typeof(SourceSite))]
+        [System.Xml.Serialization.XmlElementAttribute("http", typeof(Http))]
+        [System.Xml.Serialization.XmlElementAttribute("unc", typeof(Unc))]
+        [System.Xml.Serialization.XmlElementAttribute("custom", typeof(Custom))]
         public object Item
         {
             get { return this.itemField; }
@@ -549,6 +551,7 @@ namespace Evtenia.Management.Protocol.Parser
 
         /// <remarks/>
         [System.Xml.Serialization.XmlElementAttribute("attribute", typeof(WarehouseAttribute))]
+        [System.Xml.Serialization.XmlElementAttribute("Translations", typeof(Translations), Namespace = "http://www.evtenia.com/msys/sddm/translation.xsd")]
         public object[] Items
         {
             get { return this.itemsField; }

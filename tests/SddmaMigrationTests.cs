@@ -1,0 +1,517 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+using Evtenia.Management;
+using Evtenia.Management.Collections;
+using Evtenia.Management.Common;
+using Evtenia.Management.DomainInfrastructure;
+using Evtenia.Management.Sddma;
+using Evtenia.Management.Services.Com;
+using Xunit;
+
+namespace Evtenia.Tests
+{
+    /// <summary>
+    /// The update manager's migration of a legacy server, metadata exchange with its licence alert and version rollover,
+    /// legacy policy export, bootstrap data and proxy details, driven as the host drives them: requests going out through
+    /// the Application's sink, the servers' replies coming back as update-manager events through its Messaging, and its
+    /// services taken by name.
+    /// </summary>
+    public class SddmaMigrationTests : IClassFixture<ManagementToolsKeyFixture>, IClassFixture<ApplicationFixture>, IMessagingEvents
+    {
+        private const string SddmNs = "http://www.evtenia.com/msys/sddm/sddm.xsd";
+        private const string MigrationDataNs = "http://www.evtenia.com/xml/msys/emlibrarymigrationdata.xsd";
+
+        private readonly ApplicationFixture fixture;
+        private readonly List<Tuple<string, XElement>> actions = new List<Tuple<string, XElement>>();
+
+        public SddmaMigrationTests(ApplicationFixture fixture)
+        {
+            this.fixture = fixture;
+            fixture.Application.Messaging.Sink = this;
+        }
+
+        /// <summary>Keeps each DoAction packet (address and request element) and policy sent; requests go out from worker threads too.</summary>
+        public void SendDataPackets(string[] rmsAddressesArg, string[] applicationsArg, PacketType[] typesArg, object[] dataArg)
+        {
+            lock (actions)
+            {
+                for (int i = 0; i < dataArg.Length; i++)
+                {
+                    if (typesArg[i] == PacketType.DoAction)
+                    {
+                        XElement doAction = XElement.Parse(Encoding.UTF8.GetString((byte[])dataArg[i]));
+                        actions.Add(Tuple.Create(rmsAddressesArg[i], doAction.Elements().Single()));
+                    }
+                    else if (typesArg[i] == PacketType.ApplyPolicy)
+                    {
+                        actions.Add(Tuple.Create(rmsAddressesArg[i], new XElement("ApplyPolicy", BitConverter.ToInt32((byte[])dataArg[i], 0))));
+                    }
+                }
+            }
+        }
+
+        private object Service(string name)
+        {
+            return fixture.Application.Services.GetService(name);
+        }
+
+        private List<object[]> Query(string sql, params object[] values)
+        {
+            var rows = new List<object[]>();
+            using (var connection = new SqlConnection(fixture.ConnectionString))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                connection.Open();
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        var row = new object[reader.FieldCount];
+                        reader.GetValues(row);
+                        rows.Add(row);
+                    }
+                }
+            }
+            return rows;
+        }
+
+        /// <summary>A server the host knows, discovered through the example host's update-manager status; gives its identity tag.</summary>
+        private string NewServer(out string address)
+        {
+            string name = "MIG" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            address = "rms://" + name.ToLowerInvariant();
+            Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
+            Send(address, PacketType.Status, StatusPacket);
+            return (string)Query("SELECT IdentityTag FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single()[0];
+        }
+
+        /// <summary>The example host's update-manager status packet.</summary>
+        private static string StatusPacket
+        {
+            get { return File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "packets", "sddm-status.xml")); }
+        }
+
+        private void Send(string address, PacketType type, string xml)
+        {
+            fixture.Application.Messaging.SyncronouslyProcessDataPackets(new[] { address }, new[] { "SDDM" },
+                new[] { type }, new object[] { Encoding.UTF8.GetBytes(xml) });
+        }
+
+        /// <summary>Sends the server's reply to a request, as an update-manager event carrying its correlation id.</summary>
+        private void Reply(string address, XElement request, string replyName, string content)
+        {
+            string id = (string)request.Element(XName.Get("action", SddmNs)).Attribute("correlationID");
+            Send(address, PacketType.Event, "<EntityEvent xmlns=\"" + SddmNs + "\"><" + replyName + "><actionReply correlationID=\"" + id
+                + "\"/>" + content + "</" + replyName + "></EntityEvent>");
+        }
+
+        /// <summary>Waits for the next request of the given name that went out to the address.</summary>
+        private XElement AwaitRequest(string address, string name)
+        {
+            for (int i = 0; i < 600; i++)
+            {
+                lock (actions)
+                {
+                    var found = actions.FirstOrDefault(a => a.Item1 == address && a.Item2.Name.LocalName == name);
+                    if (found != null)
+                    {
+                        actions.Remove(found);
+                        return found.Item2;
+                    }
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException(name + " never went out to " + address);
+        }
+
+        /// <summary>Sets the administrator's EnableMigration flag; null removes it.</summary>
+        private static void EnableMigration(int? value)
+        {
+            using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ManagementToolsKeyFixture.ManagementToolsKey, true))
+            {
+                if (value.HasValue)
+                {
+                    key.SetValue("EnableMigration", value.Value, Microsoft.Win32.RegistryValueKind.DWord);
+                }
+                else
+                {
+                    key.DeleteValue("EnableMigration", false);
+                }
+            }
+        }
+
+        private IServer Server(string identityTag)
+        {
+            var service = (ISddmaService)Service("SddmaService");
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            IServer server = service.CreateServerRepository(unitOfWork).GetByIdentityTag(identityTag);
+            unitOfWork.Discard();
+            return server;
+        }
+
+        private IServer AwaitMigrationResult(string identityTag, MigrationResult result)
+        {
+            for (int i = 0; i < 300; i++)
+            {
+                IServer server = Server(identityTag);
+                if (server.MigrationStatus == MigrationStatus.Completed && server.MigrationResult == result)
+                {
+                    return server;
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("The migration of " + identityTag + " never ended " + result);
+        }
+
+        [Fact]
+        public void AMigrationWithNoLegacyDataGoesFromCheckRequestToACompletedReportAndDeletesTheData()
+        {
+            // With migration enabled, the first status of a server starts its migration.
+            EnableMigration(1);
+            string address;
+            string tag;
+            try
+            {
+                tag = NewServer(out address);
+            }
+            finally
+            {
+                EnableMigration(null);
+            }
+
+            Reply(address, AwaitRequest(address, "MigrationCheckRequest"), "MigrationCheckReply",
+                "<MigrationData xmlns=\"" + MigrationDataNs + "\"><NoMigrationData/></MigrationData>");
+            Reply(address, AwaitRequest(address, "DeleteMigrationDataRequest"), "DeleteMigrationDataReply", "<MigrationDataDeleted/>");
+
+            XDocument report = XDocument.Parse(AwaitMigrationResult(tag, MigrationResult.Success).MigrationReport.TrimStart('\uFEFF'));
+            Assert.Equal(new[] { "SentMigrationCheckRequest", "ReceivedMigrationCheckReply" },
+                report.Root.Descendants().Where(e => e.Parent.Name.LocalName == "actions").Select(e => e.Name.LocalName));
+        }
+
+        [Fact]
+        public void AMigrationWithLegacyDataChecksTheParentWarehouseCreatesThePoliciesAndUpdatesTheServer()
+        {
+            // The console's default policy of the legacy AutoUpdate clients, which the migration reads with the others.
+            if (Query("SELECT PolicyID FROM dbo.DefaultPolicy WHERE PolicyType = @p0", (int)PolicyType.AutoUpdate).Count == 0)
+            {
+                object id = Query("INSERT INTO dbo.Policy (Type, Name, CorrelationID, PolicyXML, IdentityTag) VALUES (@p0, 'Default', @p1, @p2, @p3) RETURNING ID",
+                    (int)PolicyType.AutoUpdate, Guid.NewGuid().ToString("B"), "<LegacyAUConfigurations xmlns=\"http://www.evtenia.com/xml/msys/legacyupdatingpolicy.xsd\"/>",
+                    Guid.NewGuid().ToString("B")).Single()[0];
+                Query("INSERT INTO dbo.DefaultPolicy (PolicyType, PolicyID) VALUES (@p0, @p1)", (int)PolicyType.AutoUpdate, id);
+            }
+            EnableMigration(1);
+            string address;
+            string tag;
+            try
+            {
+                tag = NewServer(out address);
+            }
+            finally
+            {
+                EnableMigration(null);
+            }
+            // The legacy server published one fixed-version package of a product to a folder on the migrating server,
+            // from which a legacy updating policy has its clients update.
+            string product = Guid.NewGuid().ToString("B").ToUpperInvariant(), legacy = "Legacy " + product;
+            string cid = @"\\" + address.Substring("rms://".Length).ToUpperInvariant() + @"\EvteniaUpdate\CIDs\S000\SAVSCFXP";
+            Query("INSERT INTO dbo.Policy (Type, Name, CorrelationID, PolicyXML, IdentityTag) VALUES (@p0, @p1, @p2, @p3, @p4)", (int)PolicyType.AutoUpdate,
+                legacy, Guid.NewGuid().ToString("B"), "<LegacyAUConfigurations xmlns=\"http://www.evtenia.com/xml/msys/legacyupdatingpolicy.xsd\">"
+                + "<AUConfig platform=\"Falcon\"><primary_location><server ConnectionAddress=\"" + cid + "\" UseEvtenia=\"false\"/></primary_location>"
+                + "<schedule/><logging/></AUConfig></LegacyAUConfigurations>", Guid.NewGuid().ToString("B"));
+            Reply(address, AwaitRequest(address, "MigrationCheckRequest"), "MigrationCheckReply",
+                "<MigrationData xmlns=\"" + MigrationDataNs + "\"><share uri=\"\\\\OLDLIB\\share\"/>"
+                + "<packages><package id=\"p1\" name=\"Anti-Virus\" productGuid=\"" + product + "\" version=\"10.8.1\" published=\"true\" latest=\"false\" subscribed=\"true\"/></packages>"
+                + "<cids><cid><package id=\"p1\"/><share uri=\"" + cid + "\"/></cid></cids>"
+                + "<upstreamSources><primarySource><http uri=\"http://updates.example.com/\"/></primarySource></upstreamSources></MigrationData>");
+            Reply(address, AwaitRequest(address, "CheckParentWarehouseAvailability"), "CheckWarehouseAvailabilityReply", "<available/>");
+            Assert.Equal((int)PolicyType.UpdateManagerUpstream, (int)AwaitRequest(address, "ApplyPolicy"));
+
+            // The server takes its upstream policy and the management server's metadata arrives.
+            string source = MetadataSource();
+            AnnounceMetadata(source, "<signature type=\"product\" value=\"" + Guid.NewGuid().ToString("N") + "\"/><signature type=\"text\" value=\""
+                + Guid.NewGuid().ToString("N") + "\"/>");
+            Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply",
+                "<result name=\"EndpointSoftware\"><productRelease productLine=\"" + product.Trim('{', '}') + "\" version=\"10.8.1\" type=\"absolute\">"
+                + "<attribute name=\"Roles\"><token value=\"EPS\"/></attribute></productRelease></result>");
+            Reply(source, AwaitRequest(source, "GetWarehouseAttributes"), "WarehouseAttributesReply",
+                "<Translations namespace=\"WarehouseAttributes\" xmlns=\"http://www.evtenia.com/msys/sddm/translation.xsd\"/>");
+
+            // The migrated server updates at once and reports it, keeping to its new policies.
+            Reply(address, AwaitRequest(address, "UpdateNow"), "UpdateNowReply", "");
+            string finished = DateTime.UtcNow.AddMinutes(1).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            string compliant = string.Concat(new[] { PolicyType.UpdateManagerDownstream, PolicyType.UpdateManagerSubscription }.Select(type =>
+                "<CompRes xmlns=\"com.evtenia\\msys\\csc\" policyType=\"" + (int)type + "\" RevID=\"r\" Res=\"Same\"/>"));
+            Send(address, PacketType.Status, StatusPacket
+                .Replace("lastFinishedAt=\"2024-03-05T09:00:00Z\"", "lastFinishedAt=\"" + finished + "\"").Replace("<UpdateManagerStatus", compliant + "<UpdateManagerStatus"));
+            Reply(address, AwaitRequest(address, "DeleteMigrationDataRequest"), "DeleteMigrationDataReply", "<MigrationDataDeleted/>");
+
+            string report = AwaitMigrationResult(tag, MigrationResult.SuccessWithSuccessfulFirstUpdate).MigrationReport;
+            Assert.Contains("CreatedUpstreamPolicy", report);
+            Assert.Contains("MigratedLegacyUpdatingPolicy", report);
+            Assert.Single(Query("SELECT ID FROM dbo.Policy WHERE Type = @p0 AND Name = @p1", (int)PolicyType.ComputerUpdating, legacy + " (Migrated)"));
+            Assert.Contains("http://updates.example.com/", (string)Query("SELECT PolicyXML FROM dbo.ComputerBasedPolicy WHERE Type = @p0 AND Name = @p1",
+                (int)PolicyType.UpdateManagerUpstream, tag).Single()[0]);
+        }
+
+        [Fact]
+        public void AMigrationWhoseDataHasNoUpstreamSourceFailsRecoverablyWithAnAlertAndKeepsTheData()
+        {
+            EnableMigration(1);
+            string address;
+            string tag;
+            try
+            {
+                tag = NewServer(out address);
+            }
+            finally
+            {
+                EnableMigration(null);
+            }
+
+            Reply(address, AwaitRequest(address, "MigrationCheckRequest"), "MigrationCheckReply",
+                "<MigrationData xmlns=\"" + MigrationDataNs + "\"><share uri=\"\\\\OLDLIB\\share\"/></MigrationData>");
+
+            Assert.Contains("EMLibraryHasNoPrimaryUpstreamSource", AwaitMigrationResult(tag, MigrationResult.RecoverableFailure).MigrationReport);
+            int computerId = (int)Query("SELECT ComputerID FROM dbo.SDDMServer WHERE IdentityTag = @p0", tag).Single()[0];
+            const string alert = "SELECT ID FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding AND Number = -2147220444";
+            for (int i = 0; i < 50 && Query(alert, computerId).Count == 0; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Single(Query(alert, computerId));
+            lock (actions)
+            {
+                Assert.DoesNotContain(actions, a => a.Item2.Name.LocalName == "DeleteMigrationDataRequest");
+            }
+        }
+
+        [Fact]
+        public void AMigrationCancelledIsAbandonedAndARetryWaitsForTheCancelThenAsksAgain()
+        {
+            // With migration disabled the status marks the server migrated; the host may still start one.
+            EnableMigration(0);
+            string address;
+            string tag;
+            try
+            {
+                tag = NewServer(out address);
+            }
+            finally
+            {
+                EnableMigration(null);
+            }
+            var migration = (IMigrationService)Service("MigrationService");
+            migration.Start(tag);
+            AwaitRequest(address, "MigrationCheckRequest");
+
+            // Retry cancels the migration waiting for its reply, waits until that has ended, and starts over.
+            migration.Retry();
+
+            AwaitRequest(address, "MigrationCheckRequest");
+            Assert.True(migration.IsInProgress);
+            migration.Cancel();
+            Assert.Contains("Abandoned", AwaitMigrationResult(tag, MigrationResult.Abandoned).MigrationReport);
+        }
+    
+        /// <summary>The server whose announcements of new metadata are obeyed: the authoritative one, else any.</summary>
+        private string MetadataSource()
+        {
+            string address;
+            NewServer(out address);
+            IServer authoritative = ((IAuthoritativeServerSelector)Service("AuthoritativeServerSelector")).GetServer();
+            return authoritative == null ? address : authoritative.EndpointAddress;
+        }
+
+        private void AnnounceMetadata(string address, string signatures)
+        {
+            Send(address, PacketType.Event, "<EntityEvent xmlns=\"" + SddmNs + "\"><NewMetadataAvailable timestamp=\"2026-01-02T03:04:05Z\">"
+                + signatures + "</NewMetadataAvailable></EntityEvent>");
+        }
+
+        [Fact]
+        public void NewMetadataAnnouncedIsRequestedAndEachReplyStoredWithItsSignature()
+        {
+            string address = MetadataSource();
+            string product = Guid.NewGuid().ToString("N"), text = Guid.NewGuid().ToString("N");
+
+            AnnounceMetadata(address, "<signature type=\"product\" value=\"" + product + "\"/><signature type=\"text\" value=\"" + text + "\"/>");
+
+            Reply(address, AwaitRequest(address, "GetProductReleases"), "ProductReleasesReply",
+                "<result name=\"EndpointSoftware\"><productRelease productLine=\"AV\" version=\"10.8.1\" type=\"absolute\"/></result>");
+            Reply(address, AwaitRequest(address, "GetWarehouseAttributes"), "WarehouseAttributesReply",
+                "<attribute id=\"Features\"/><Translations namespace=\"WarehouseAttributes\" xmlns=\"http://www.evtenia.com/msys/sddm/translation.xsd\">"
+                + "<trans name=\"CORE\" group=\"Features\" type=\"short\" lang=\"en\">Core protection</trans></Translations>");
+            var settings = (ISettingsRegistryService)Service("SettingsRegistryService");
+            IUnitOfWork unitOfWork = settings.CreateUnitOfWork();
+            IStringDictionary signatures = settings.CreateSettingsRegistryRepository(unitOfWork).GetByName("MetadataSignatures").Dictionary;
+            Assert.Equal(new[] { product, text }, new[] { signatures.ItemAt("product"), signatures.ItemAt("text") });
+            var service = (ISddmaService)Service("SddmaService");
+            Assert.Contains(service.CreateProductReleasesDataRepository(unitOfWork).GetCurrent().ProductInstances.Cast<IProductInstance>(), i => i.Line == "AV");
+
+            // The same signatures announced again ask for nothing.
+            AnnounceMetadata(address, "<signature type=\"product\" value=\"" + product + "\"/>");
+            lock (actions)
+            {
+                Assert.DoesNotContain(actions, a => a.Item2.Name.LocalName == "GetProductReleases");
+            }
+        }
+
+        /// <summary>The host's mailer, handed to the Application through its e-mail alert sender proxy.</summary>
+        private sealed class Mailer : Evtenia.Management.Services.IEmailAlertSender
+        {
+            internal readonly List<Tuple<string, IStringDictionary>> Sent = new List<Tuple<string, IStringDictionary>>();
+
+            public void Initialize()
+            {
+            }
+
+            public bool IsServerConnectionAvailable(string serverAddressArg, int serverPortArg, string senderAddressArg)
+            {
+                return true;
+            }
+
+            public void SendAlert(string subjectTagArg, IStringDictionary insertsArg)
+            {
+                Sent.Add(Tuple.Create(subjectTagArg, insertsArg));
+            }
+        }
+
+        [Fact]
+        public void AChangedLicenceDescriptionRaisesAnAlertOnTheLocalServerAndAnEmail()
+        {
+            string address = MetadataSource();
+            if (Query("SELECT ID FROM dbo.SDDMServerView WHERE ComputerName = @p0", Environment.MachineName).Count == 0)
+            {
+                Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", Environment.MachineName, "rms://local-" + Guid.NewGuid().ToString("N"));
+                Send((string)Query("SELECT RmsAddress FROM dbo.ComputerHost WHERE Name = @p0", Environment.MachineName).First()[0], PacketType.Status,
+                    StatusPacket);
+            }
+            var mailer = new Mailer();
+            ((Evtenia.Management.Services.IEmailAlertSenderProxy)Service("EmailAlertSender")).Implementation = mailer;
+            string gold = "Gold " + Guid.NewGuid().ToString("N"), silver = "Silver " + Guid.NewGuid().ToString("N");
+            AnnounceMetadata(address, "<signature type=\"license\" value=\"" + gold + "\"/>");
+            mailer.Sent.Clear();
+
+            AnnounceMetadata(address, "<signature type=\"license\" value=\"" + silver + "\"/>");
+
+            var mail = mailer.Sent.Single();
+            Assert.Equal(new[] { "LicenseHasChanged", "The license has changed from " + gold + " to " + silver + "." }, new[] { mail.Item1, mail.Item2.ItemAt("body") });
+            Assert.Single(Query("SELECT e.ID FROM dbo.Error e JOIN dbo.SDDMServerView s ON s.ComputerID = e.ComputerID "
+                + "WHERE s.ComputerName = @p0 AND e.Outstanding AND e.Insert5 LIKE @p1", Environment.MachineName, "%" + silver + "%"));
+        }
+
+        [Fact]
+        public void BootstrapDataListsEachCommandWithTheServerDeliveringToItsSiteAndTheResult()
+        {
+            string name = "BST" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            string address = "rms://" + name.ToLowerInvariant(), site = @"\\" + name + @"\EvteniaUpdate\dist";
+            Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
+            Send(address, PacketType.Status, StatusPacket
+                .Replace("</UpdateManagerStatus>", "<distributionGroup id=\"g1\"><distribution subscriptionId=\"s1\" deliveryResult=\"Succeeded\">"
+                    + "<distributionSite><unc uri=\"" + site + "\"/></distributionSite></distribution></distributionGroup></UpdateManagerStatus>"));
+            // The bootstrap data as BootstrapDataService keeps it: one command installing from that site.
+            Query("DELETE FROM dbo.DataSourceEntry WHERE DataSourceName = 'BootstrapData'");
+            Query("INSERT INTO dbo.DataSourceEntry (DataSourceName, Version, Data) VALUES ('BootstrapData', '1', @p0)",
+                "<BootstrapData xmlns=\"http://www.evtenia.com/xml/msys/bootstrapdata.xsd\"><bootstrapCommand subscriptionGroupId=\"EvteniaSUM\">"
+                + "<bootstrapper name=\"setup.exe\" args=\"\"><unc uri=\"" + site + "\"/></bootstrapper>"
+                + "<distributionSite><unc xmlns=\"" + SddmNs + "\" uri=\"" + site + "\"/></distributionSite>"
+                + "<targetSite><unc xmlns=\"" + SddmNs + "\" uri=\"\\\\share\"/></targetSite>"
+                + "<productInstance productLine=\"SUM\" version=\"2.1\"/></bootstrapCommand></BootstrapData>");
+
+            string data = ((IBootstrapDataProvider)Service("BootstrapDataProvider")).GetData();
+
+            Assert.Equal(string.Join("\t", name, "EvteniaSUM", site, site, "Succeeded", "SUM", "2.1"), data);
+        }
+
+        [Fact]
+        public void AnUpdatingPolicyIsExportedForLegacyClientsWithItsSubscriptionPolicy()
+        {
+            var service = (ISddmaService)Service("SddmaService");
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            ISubscriptionPolicy subscription = service.CreateSubscriptionPolicyRepository(unitOfWork).GetDefault();
+            string name = "Legacy " + Guid.NewGuid().ToString("N");
+            IUpdatingPolicy updating = service.UpdatingPolicyFactory.CreateUpdatingPolicy(name);
+            updating.SubscriptionPolicy = subscription;
+            service.CreateUpdatingPolicyRepository(unitOfWork).Add(updating);
+            unitOfWork.Commit();
+            unitOfWork = service.CreateUnitOfWork();
+            updating = service.CreateUpdatingPolicyRepository(unitOfWork).GetByName(name);
+            unitOfWork.Discard();
+            var handler = (ILegacyUpdatingPolicyHandler)Service("LegacyUpdatingPolicyHandler");
+
+            Assert.Equal(subscription.Id, handler.GetAssociatedSubscriptionPolicyId(updating.Id));
+            Assert.Equal("*" + updating.RevisionId + "*" + subscription.RevisionId, handler.GenerateLegacyUpdatingPolicyName(updating.Id));
+            XElement legacy = XDocument.Parse(handler.GenerateLegacyUpdatingPolicyXml(updating.Id).TrimStart('\uFEFF')).Root;
+            Assert.Equal(subscription.IdentityTag, (string)legacy.Elements().Single(e => e.Name.LocalName == "intelligent_updating").Attribute("SubscriptionPolicy"));
+            Assert.NotEmpty(legacy.Elements().Where(e => e.Name.LocalName == "AUConfig"));
+        }
+
+        [Fact]
+        public void AReleaseRetiringInNewMetadataIsMailedForTheSubscriptionPolicyThatStillUsesIt()
+        {
+            string line = "RL" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            string name = "Rollover " + line;
+            var service = (ISddmaService)Service("SddmaService");
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            ISubscriptionPolicy policy = service.SubscriptionPolicyFactory.CreateSubscriptionPolicy(name);
+            policy.AddSubscription(new ProductRelease(line, "10", "Recommended"));
+            service.CreateSubscriptionPolicyRepository(unitOfWork).Add(policy);
+            unitOfWork.Commit();
+            var mailer = new Mailer();
+            ((Evtenia.Management.Services.IEmailAlertSenderProxy)Service("EmailAlertSender")).Implementation = mailer;
+            string source = MetadataSource();
+
+            // The product's recommended release of base version 10 retires; base version 11 replaces it.
+            AnnounceMetadata(source, "<signature type=\"product\" value=\"" + Guid.NewGuid().ToString("N") + "\"/>");
+            Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply",
+                "<result name=\"EndpointSoftware\"><productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\">"
+                + "<attribute name=\"Roles\"><token value=\"EPS\"/></attribute><attribute name=\"Lifestage\"><token value=\"RETIRING\"/></attribute>"
+                + "<attribute name=\"ReleaseTags\"><releaseTag><element name=\"BaseVersion\"><string value=\"10\"/></element>"
+                + "<element name=\"Tag\"><token value=\"Recommended\"/></element><element name=\"Label\"><token value=\"Rec\"/></element></releaseTag></attribute>"
+                + "<attribute name=\"Resubscriptions\"><resubscription><element name=\"Line\"><token value=\"" + line + "\"/></element>"
+                + "<element name=\"BaseVersion\"><string value=\"11\"/></element><element name=\"FullVersion\"><string value=\"\"/></element>"
+                + "</resubscription></attribute></productRelease></result>");
+
+            var mail = mailer.Sent.Single();
+            Assert.Equal(new[] { "IsRetired", name }, new[] { mail.Item1, mail.Item2.ItemAt("1") });
+
+            // The next metadata has the product no longer retiring, so that no later catalogue retires it again.
+            AnnounceMetadata(source, "<signature type=\"product\" value=\"" + Guid.NewGuid().ToString("N") + "\"/>");
+            Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply",
+                "<result name=\"EndpointSoftware\"><productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\"/></result>");
+        }
+
+        [Fact]
+        public void ProxyDetailsAreThoseOfTheProxiedUpstreamSourceOfAServerInTheHierarchy()
+        {
+            string address;
+            string tag = NewServer(out address);
+            var service = (ISddmaService)Service("SddmaService");
+            // As the host does at start: the default source location exists.
+            service.EnforceInvariants();
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            IServer server = service.CreateServerRepository(unitOfWork).GetByIdentityTag(tag);
+            IUpstreamPolicyFactory factory = service.UpstreamPolicyFactory;
+            service.CreateUpstreamPolicyRepository(unitOfWork).GetByServer(server).AddSource(
+                factory.CreateDefaultSourceSite("", "", factory.CreateProxySpecification("http://proxy.example", 8080, @"CORP\proxy", ""), true), 0);
+            unitOfWork.Commit();
+            string proxyServer, userName, password;
+            int port;
+            bool authenticate;
+
+            ((IProxyDetailsProvider)Service("ProxyDetailsProvider")).GetProxyDetails(out proxyServer, out port, out authenticate, out userName, out password);
+
+            Assert.Equal(new object[] { "proxy.example", 8080, true, @"CORP\proxy", "" }, new object[] { proxyServer, port, authenticate, userName, password });
+        }
+}
+}
