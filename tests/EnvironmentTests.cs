@@ -150,31 +150,44 @@ namespace Evtenia.Tests
         public void SystemVariablesOfEachKindAreSetAndReadBackAndAReadOnlyOneIsRefused()
         {
             var environment = Service<ISystemEnvironment>("SystemEnvironment");
-
-            environment.SetStringValue("AuthoritativeServer", "server-1");
-            Assert.Equal("server-1", environment.GetStringValue("AuthoritativeServer"));
-
-            int number;
-            Assert.True(environment.TrySetNumericValue("MigrationInProgress", 2));
-            Assert.True(environment.TryGetNumericValue("MigrationInProgress", out number));
-            Assert.Equal(2, number);
-
-            // An absent flag reads as its default.
-            Assert.False(environment.GetBoolValue("AcceptCurrencyDataOnlyFromAuthoritativeServer"));
-
-            // Configurable variables are set in the registry by the administrator; the server refuses to write them.
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ManagementToolsKeyFixture.ManagementToolsKey, true))
+            try
             {
-                key.SetValue("EnableMigration", 1, RegistryValueKind.DWord);
-                key.SetValue("FeedbackUrl", "https://feedback.example/scc/", RegistryValueKind.String);
-            }
-            Assert.True(environment.GetBoolValue("EnableMigration"));
-            Assert.True(environment.IsReadOnly("EnableMigration"));
-            Assert.False(environment.TrySetBoolValue("EnableMigration", false));
-            Assert.True(environment.GetBoolValue("EnableMigration"));
+                environment.SetStringValue("AuthoritativeServer", "server-1");
+                Assert.Equal("server-1", environment.GetStringValue("AuthoritativeServer"));
 
-            // IsSmallBusinessInstallation is derived from the feedback URL.
-            Assert.True(environment.GetBoolValue("IsSmallBusinessInstallation"));
+                int number;
+                Assert.True(environment.TrySetNumericValue("MigrationInProgress", 2));
+                Assert.True(environment.TryGetNumericValue("MigrationInProgress", out number));
+                Assert.Equal(2, number);
+
+                // An absent flag reads as its default.
+                Assert.False(environment.GetBoolValue("AcceptCurrencyDataOnlyFromAuthoritativeServer"));
+
+                // Configurable variables are set in the registry by the administrator; the server refuses to write them.
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ManagementToolsKeyFixture.ManagementToolsKey, true))
+                {
+                    key.SetValue("EnableMigration", 1, RegistryValueKind.DWord);
+                    key.SetValue("FeedbackUrl", "https://feedback.example/scc/", RegistryValueKind.String);
+                }
+                Assert.True(environment.GetBoolValue("EnableMigration"));
+                Assert.True(environment.IsReadOnly("EnableMigration"));
+                Assert.False(environment.TrySetBoolValue("EnableMigration", false));
+                Assert.True(environment.GetBoolValue("EnableMigration"));
+
+                // IsSmallBusinessInstallation is derived from the feedback URL.
+                Assert.True(environment.GetBoolValue("IsSmallBusinessInstallation"));
+            }
+            finally
+            {
+                // The registry is the process's: the update manager's tests must not find these set.
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ManagementToolsKeyFixture.ManagementToolsKey, true))
+                {
+                    foreach (string name in new[] { "AuthoritativeServer", "MigrationInProgress", "EnableMigration", "FeedbackUrl" })
+                    {
+                        key.DeleteValue(name, false);
+                    }
+                }
+            }
         }
 
         [Fact]
