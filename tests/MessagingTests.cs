@@ -152,6 +152,9 @@ namespace Evtenia.Tests
             Assert.Equal(new object[] { "3.1", true, (int)EncryptionState.FullyEncrypted, "C:" }, Query("SELECT AgentVersion, Ready, EncryptionState, EncryptedVolumes FROM dbo.StatusEncryption WHERE ComputerID = @p0", computerId)[0]);
             Assert.Equal(new object[] { "E-1", @"CORP\ann", "0x1002" }, Query("SELECT Name, UserName, MessageId FROM dbo.EncryptionEvent WHERE ComputerID = @p0", computerId)[0]);
 
+            // The policy service offers the policy types of the feature packs whose agents have sent a status.
+            Assert.Equal(new[] { 8, 20, 21, 22, 23 }, ((Evtenia.Management.IPolicyService)fixture.Application.Services.GetService("PolicyService")).GetAvailablePolicyTypes());
+
             // Auto-update status in the older namespace is skipped.
             Process(address, Tuple.Create("AutoUpdate", PacketType.Status, "<status xmlns='http://www.evtenia.com/EE/EESauStatus' version='9'/>"));
             Assert.Equal("3.4.2", Query("SELECT SauVersion FROM dbo.StatusSau WHERE ComputerID = @p0", computerId)[0][0]);
