@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Win32;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
@@ -35,6 +36,13 @@ namespace Evtenia.Tests
         {
             ConnectionString = Environment.GetEnvironmentVariable("EVTENIA_CONNECTION_STRING");
             Assert.False(string.IsNullOrEmpty(ConnectionString), "EVTENIA_CONNECTION_STRING is not set: run the tests through scripts/database.sh run");
+            // The key-backup job would run on its own thread, over the graph's shared database session, while the tests
+            // use it: its first run is put off past the tests (MessagingTests runs the job itself).
+            new ManagementToolsKeyFixture();
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ManagementToolsKeyFixture.ManagementToolsKey, true))
+            {
+                key.SetValue("EncryptionKeyBackupScheduledJobStartupDelayInSeconds", 3600, RegistryValueKind.DWord);
+            }
             Application = new Application();
             Application.DatabaseAccessConfiguration.Connection = ConnectionString;
             ((AuditEventFactory)ContextRegistry.GetContext().GetObject("IAuditEventFactory")).ConnectionString = ConnectionString;

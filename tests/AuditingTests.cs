@@ -12,7 +12,7 @@ namespace Evtenia.Tests
     /// The audit event factory as the object graph hands it out under "IAuditEventFactory", writing to the
     /// database of scripts/database.sh (run the tests through `scripts/database.sh run dotnet test ...`).
     /// </summary>
-    public class AuditingTests
+    public class AuditingTests : IClassFixture<ApplicationFixture>
     {
         [Fact]
         public void AuditEventFromTheContainersFactoryIsStoredWithItsSuccessFlag()

@@ -18,7 +18,7 @@ namespace Evtenia.Tests
     /// "IAuditEventFactory"; against the database of scripts/database.sh (run the tests through
     /// `scripts/database.sh run dotnet test ...`).
     /// </summary>
-    public class RbacTests
+    public class RbacTests : IClassFixture<ApplicationFixture>
     {
         private readonly string connectionString = Environment.GetEnvironmentVariable("EVTENIA_CONNECTION_STRING");
         private readonly string tag = Guid.NewGuid().ToString("N").Substring(0, 8);

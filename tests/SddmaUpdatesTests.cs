@@ -35,9 +35,12 @@ namespace Evtenia.Tests
 
         void IMessagingEvents.SendDataPackets(string[] rmsAddressesArg, string[] applicationsArg, PacketType[] typesArg, object[] dataArg)
         {
-            for (int i = 0; i < dataArg.Length; i++)
+            lock (sent)
             {
-                sent.Add(Tuple.Create(rmsAddressesArg[i], typesArg[i], Encoding.UTF8.GetString((byte[])dataArg[i])));
+                for (int i = 0; i < dataArg.Length; i++)
+                {
+                    sent.Add(Tuple.Create(rmsAddressesArg[i], typesArg[i], Encoding.UTF8.GetString((byte[])dataArg[i])));
+                }
             }
         }
 
@@ -338,6 +341,11 @@ namespace Evtenia.Tests
             string product = "product" + Guid.NewGuid().ToString("N").Substring(0, 8);
             string key = @"SOFTWARE\Evtenia\EE\Products\" + product;
             var notifier = (RegistryWatcher)Spring.Context.Support.ContextRegistry.GetContext().GetObject("PredefinedSubscriptionsChangeNotifier");
+            // The settings entry exists, as after the first rollover, so that no other reader creates it at the same time.
+            var settings = Get<ISettingsRegistryService>("SettingsRegistryService");
+            IUnitOfWork created = settings.CreateUnitOfWork();
+            settings.CreateSettingsRegistryRepository(created).GetByName("PredefinedSubscriptions");
+            created.Commit();
             Restart(notifier, 100);
             int before = sent.Count;
             try
@@ -349,16 +357,33 @@ namespace Evtenia.Tests
                     values.SetValue("ReleaseId", "2");
                 }
 
-                Assert.True(Eventually(() => PredefinedSubscription(product) == "{5C1D2E3F-0A1B-4C2D-8E9F-102132435465}#1, 2;" &&
-                                             sent.Skip(before).Any(p => p.Item1 == address && p.Item2 == PacketType.ApplyPolicy)));
+                // The rollover runs on the notifier's thread over the graph's shared database session: the test reads
+                // the database only once the rollover has sent its last packet.
+                Assert.True(RolloverSentPolicyTo(address, before));
+                Assert.Equal("{5C1D2E3F-0A1B-4C2D-8E9F-102132435465}#1, 2;", PredefinedSubscription(product));
             }
             finally
             {
                 // The removal goes the same way, so the next rollover starts from no predefined subscriptions.
+                before = sent.Count;
                 Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(key);
-                Eventually(() => PredefinedSubscription(product) == null);
+                RolloverSentPolicyTo(address, before);
                 Restart(notifier, 60000);
             }
+            Assert.Null(PredefinedSubscription(product));
+        }
+
+        /// <summary>Waits for an ApplyPolicy packet to <paramref name="address"/> after the first <paramref name="before"/>
+        /// packets, then until no packet has come for a second.</summary>
+        private bool RolloverSentPolicyTo(string address, int before)
+        {
+            Func<int> count = () => { lock (sent) { return sent.Count; } };
+            bool found = Eventually(() => { lock (sent) { return sent.Skip(before).Any(p => p.Item1 == address && p.Item2 == PacketType.ApplyPolicy); } });
+            for (int last = -1; last != count(); System.Threading.Thread.Sleep(1000))
+            {
+                last = count();
+            }
+            return found;
         }
 
         private static void Restart(RegistryWatcher notifier, int pollingInterval)
