@@ -53,6 +53,38 @@ namespace Evtenia.Tests
 
         public Application Application { get; }
 
+        /// <summary>The rows that <paramref name="sql"/> reads, its values bound to @p0, @p1, ...</summary>
+        public List<object[]> Query(string sql, params object[] values)
+        {
+            var rows = new List<object[]>();
+            using (var connection = new SqlConnection(ConnectionString))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                connection.Open();
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        var row = new object[reader.FieldCount];
+                        reader.GetValues(row);
+                        rows.Add(row);
+                    }
+                }
+            }
+            return rows;
+        }
+
+        /// <summary>The audit events recorded against <paramref name="targetName"/>: action and success, in order.</summary>
+        public List<string> AuditRows(string targetName)
+        {
+            return Query("SELECT Action, Succeeded FROM dbo.AuditEvents WHERE TargetName = @p0 ORDER BY ID", targetName)
+                .Select(row => (Evtenia.Management.Auditing.Interfaces.AuditAction)(int)row[0] + " " + (bool)row[1]).ToList();
+        }
+
         private sealed class NoSink : IMessagingEvents
         {
             public void SendDataPackets(string[] rmsAddressesArg, string[] applicationsArg, PacketType[] typesArg, object[] dataArg)
@@ -160,7 +192,7 @@ namespace Evtenia.Tests
             factory.RoleDao.DeleteRole(viewers);
 
             Assert.Null(factory.RoleDao.AllRoles.ItemByName(role));
-            Assert.Equal(new[] { "Create True", "Delete True" }, AuditRows(role));
+            Assert.Equal(new[] { "Create True", "Delete True" }, fixture.AuditRows(role));
         }
 
         private object[] Packet(string application, PacketType type, string body)
@@ -195,26 +227,6 @@ namespace Evtenia.Tests
             }
 
             return memory.GetEvents().ToList();
-        }
-
-        private List<string> AuditRows(string targetName)
-        {
-            var rows = new List<string>();
-            using (var connection = new SqlConnection(fixture.ConnectionString))
-            {
-                connection.Open();
-                var command = new SqlCommand("SELECT Action, Succeeded FROM dbo.AuditEvents WHERE TargetName = @TargetName ORDER BY ID", connection);
-                command.Parameters.AddWithValue("@TargetName", targetName);
-                using (SqlDataReader reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        rows.Add((Evtenia.Management.Auditing.Interfaces.AuditAction)reader.GetInt32(0) + " " + reader.GetBoolean(1));
-                    }
-                }
-            }
-
-            return rows;
         }
     }
 }

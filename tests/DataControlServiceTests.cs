@@ -116,7 +116,7 @@ namespace Evtenia.Tests
             Assert.Equal(2, read.Rules.Count);
             Assert.Contains(policyName, reader.DataControlPolicyService.GetPolicyNames());
             Validate(read.ToXml());
-            Assert.Equal(new[] { "AddedAction True" }, AuditRows(policyName));
+            Assert.Equal(new[] { "AddedAction True" }, fixture.AuditRows(policyName));
             Validate(reader.DataControlPolicyService.GetDefaultPolicy().ToXml());
         }
 
@@ -210,26 +210,6 @@ namespace Evtenia.Tests
             Assert.Equal(ExpressionCheckResult.Ok, simple.SetExpression(expression, out offset));
             condition.Expressions.Add(simple);
             return condition;
-        }
-
-        private List<string> AuditRows(string targetName)
-        {
-            var rows = new List<string>();
-            using (var connection = new SqlConnection(fixture.ConnectionString))
-            {
-                connection.Open();
-                var command = new SqlCommand("SELECT Action, Succeeded FROM dbo.AuditEvents WHERE TargetName = @TargetName ORDER BY ID", connection);
-                command.Parameters.AddWithValue("@TargetName", targetName);
-                using (SqlDataReader reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        rows.Add((Evtenia.Management.Auditing.Interfaces.AuditAction)reader.GetInt32(0) + " " + reader.GetBoolean(1));
-                    }
-                }
-            }
-
-            return rows;
         }
 
         private object Scalar(string sql, string name)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -60,32 +59,8 @@ namespace Evtenia.Tests
         private string NewComputer(out int computerId)
         {
             string address = "rms://" + Guid.NewGuid().ToString("N");
-            computerId = Convert.ToInt32(Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES ('PC', @p0) RETURNING ID", address)[0][0]);
+            computerId = Convert.ToInt32(fixture.Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES ('PC', @p0) RETURNING ID", address)[0][0]);
             return address;
-        }
-
-        private List<object[]> Query(string sql, params object[] values)
-        {
-            var rows = new List<object[]>();
-            using (var connection = new SqlConnection(fixture.ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                for (int i = 0; i < values.Length; i++)
-                {
-                    command.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                connection.Open();
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        var row = new object[reader.FieldCount];
-                        reader.GetValues(row);
-                        rows.Add(row);
-                    }
-                }
-            }
-            return rows;
         }
 
         /// <summary>Hands packets to Messaging as the host does: (application, Event|Status, text) for one address.</summary>
@@ -110,7 +85,7 @@ namespace Evtenia.Tests
 
         private object[] Session(string address)
         {
-            return Query("SELECT SessionGUID, State, KeyBackupData FROM dbo.EncryptionKeyBackupSession WHERE MessageSystemAddress = @p0 ORDER BY ID DESC", address)[0];
+            return fixture.Query("SELECT SessionGUID, State, KeyBackupData FROM dbo.EncryptionKeyBackupSession WHERE MessageSystemAddress = @p0 ORDER BY ID DESC", address)[0];
         }
 
         [Fact]
@@ -126,11 +101,11 @@ namespace Evtenia.Tests
                 Packet("SCF", PacketType.Event, "scf-event"), Packet("WebControl", PacketType.Event, "webcontrol-event")));
             Assert.Contains("Evtenia.Management.Services.Sav.MessageReceiver", failure.Message);
 
-            var events = Query("SELECT Name, UserName, EventTime, Action, RemotePort FROM dbo.EventEntry WHERE ComputerID = @p0 ORDER BY ID", computerId);
+            var events = fixture.Query("SELECT Name, UserName, EventTime, Action, RemotePort FROM dbo.EventEntry WHERE ComputerID = @p0 ORDER BY ID", computerId);
             Assert.Equal(new object[] { "Remote Desktop Tool", @"CORP\ann", new DateTime(2024, 3, 5, 10, 15, 0), 1, 0 }, events[0]);
             Assert.Equal(new object[] { "svc.exe", @"CORP\ann", new DateTime(2024, 3, 5, 10, 17, 0), 1, 80 }, events[1]);
             Assert.Equal(2, events.Count);
-            var webEvents = Query("SELECT Name, BlockedSite, RuleID, Category FROM dbo.EventWebControl WHERE ComputerID = @p0 ORDER BY ID", computerId);
+            var webEvents = fixture.Query("SELECT Name, BlockedSite, RuleID, Category FROM dbo.EventWebControl WHERE ComputerID = @p0 ORDER BY ID", computerId);
             Assert.Equal(new object[] { "http://malware.example/get", "malware.example", "r-3", 0 }, webEvents[0]);
             Assert.Equal(new object[] { "http://games.example/play", "games.example", "r-7", 12 }, webEvents[1]);
         }
@@ -145,19 +120,19 @@ namespace Evtenia.Tests
                          Packet("NAC", PacketType.Status, "nac-status"), Packet("Patch", PacketType.Status, "patch-status"),
                          Packet("Encryption", PacketType.Status, "encryption-status"), Packet("Encryption", PacketType.Event, "encryption-event"));
 
-            Assert.Equal(new object[] { "10.3", "2.0", true }, Query("SELECT SoftwareVersion, AgentVersion, Enabled FROM dbo.StatusWebControl WHERE ComputerID = @p0", computerId)[0]);
-            Assert.Equal(new object[] { "3.4.2", "{6F1C2A52-9D0B-4E1A-8E5B-2C3D4E5F6A7B}" }, Query("SELECT SauVersion, EndpointIdentityTag FROM dbo.StatusSau WHERE ComputerID = @p0", computerId)[0]);
-            Assert.Equal(new object[] { true, "3.0.1", (int)Evtenia.Management.Nac.AssessmentResult.Compliant }, Query("SELECT Installed, NacVersion, NacAssessmentResult FROM dbo.StatusNac WHERE ComputerID = @p0", computerId)[0]);
-            Assert.Equal(new object[] { "1.2", true, 3 }, Query("SELECT AgentVersion, ServiceRunning, WUAStatus FROM dbo.StatusPma WHERE ComputerID = @p0", computerId)[0]);
-            Assert.Equal(new object[] { "3.1", true, (int)EncryptionState.FullyEncrypted, "C:" }, Query("SELECT AgentVersion, Ready, EncryptionState, EncryptedVolumes FROM dbo.StatusEncryption WHERE ComputerID = @p0", computerId)[0]);
-            Assert.Equal(new object[] { "E-1", @"CORP\ann", "0x1002" }, Query("SELECT Name, UserName, MessageId FROM dbo.EncryptionEvent WHERE ComputerID = @p0", computerId)[0]);
+            Assert.Equal(new object[] { "10.3", "2.0", true }, fixture.Query("SELECT SoftwareVersion, AgentVersion, Enabled FROM dbo.StatusWebControl WHERE ComputerID = @p0", computerId)[0]);
+            Assert.Equal(new object[] { "3.4.2", "{6F1C2A52-9D0B-4E1A-8E5B-2C3D4E5F6A7B}" }, fixture.Query("SELECT SauVersion, EndpointIdentityTag FROM dbo.StatusSau WHERE ComputerID = @p0", computerId)[0]);
+            Assert.Equal(new object[] { true, "3.0.1", (int)Evtenia.Management.Nac.AssessmentResult.Compliant }, fixture.Query("SELECT Installed, NacVersion, NacAssessmentResult FROM dbo.StatusNac WHERE ComputerID = @p0", computerId)[0]);
+            Assert.Equal(new object[] { "1.2", true, 3 }, fixture.Query("SELECT AgentVersion, ServiceRunning, WUAStatus FROM dbo.StatusPma WHERE ComputerID = @p0", computerId)[0]);
+            Assert.Equal(new object[] { "3.1", true, (int)EncryptionState.FullyEncrypted, "C:" }, fixture.Query("SELECT AgentVersion, Ready, EncryptionState, EncryptedVolumes FROM dbo.StatusEncryption WHERE ComputerID = @p0", computerId)[0]);
+            Assert.Equal(new object[] { "E-1", @"CORP\ann", "0x1002" }, fixture.Query("SELECT Name, UserName, MessageId FROM dbo.EncryptionEvent WHERE ComputerID = @p0", computerId)[0]);
 
             // The policy service offers the policy types of the feature packs whose agents have sent a status.
             Assert.Equal(new[] { 8, 20, 21, 22, 23 }, ((Evtenia.Management.IPolicyService)fixture.Application.Services.GetService("PolicyService")).GetAvailablePolicyTypes());
 
             // Auto-update status in the older namespace is skipped.
             Process(address, Tuple.Create("AutoUpdate", PacketType.Status, "<status xmlns='http://www.evtenia.com/EE/EESauStatus' version='9'/>"));
-            Assert.Equal("3.4.2", Query("SELECT SauVersion FROM dbo.StatusSau WHERE ComputerID = @p0", computerId)[0][0]);
+            Assert.Equal("3.4.2", fixture.Query("SELECT SauVersion FROM dbo.StatusSau WHERE ComputerID = @p0", computerId)[0][0]);
         }
 
         [Fact]
@@ -186,7 +161,7 @@ namespace Evtenia.Tests
             Process(address, Response(sessionId, "<complete xmlns='" + EncryptionNs + "'/>"));
             Assert.Equal(new object[] { sessionId, (int)KeyBackupSessionState.Completed, "S2V5QmFja3Vw" }, Session(address));
             Assert.Equal(new[] { (int)KeyBackupMessageType.Get, (int)KeyBackupMessageType.Backup, (int)KeyBackupMessageType.Acknowledge, (int)KeyBackupMessageType.Complete },
-                Query("SELECT m.MessageType FROM dbo.EncryptionKeyBackupMessage m JOIN dbo.EncryptionKeyBackupSession s ON s.ID = m.SessionID WHERE s.SessionGUID = @p0 ORDER BY m.ID", sessionId).Select(r => (int)r[0]));
+                fixture.Query("SELECT m.MessageType FROM dbo.EncryptionKeyBackupMessage m JOIN dbo.EncryptionKeyBackupSession s ON s.ID = m.SessionID WHERE s.SessionGUID = @p0 ORDER BY m.ID", sessionId).Select(r => (int)r[0]));
         }
 
         [Fact]
@@ -204,19 +179,19 @@ namespace Evtenia.Tests
 
             Assert.Equal((int)KeyBackupSessionState.Failed, Session(address)[1]);
             Assert.Equal(new object[] { (int)KeyBackupErrorCode.FailedToSendBackup, sessionId, "n1=v1", "n5=v5", true },
-                Query("SELECT Number, EntityInfo, Insert1, Insert5, Outstanding FROM dbo.Error WHERE ComputerID = @p0 AND Source = 'Encryption'", computerId).Single());
+                fixture.Query("SELECT Number, EntityInfo, Insert1, Insert5, Outstanding FROM dbo.Error WHERE ComputerID = @p0 AND Source = 'Encryption'", computerId).Single());
 
             receiver.SendBackupRequest(address);
             sessionId = (string)Session(address)[0];
             Process(address, Response(sessionId, "<backup xmlns='" + EncryptionNs + "'> </backup>"));
             Assert.Equal((int)KeyBackupSessionState.Failed, Session(address)[1]);
-            Assert.Single(Query("SELECT 1 FROM dbo.Error WHERE ComputerID = @p0 AND Number = @p1", computerId, (int)KeyBackupErrorCode.NoBackupData));
+            Assert.Single(fixture.Query("SELECT 1 FROM dbo.Error WHERE ComputerID = @p0 AND Number = @p1", computerId, (int)KeyBackupErrorCode.NoBackupData));
 
             // A completed session clears the computer's key-backup errors.
             receiver.SendBackupRequest(address);
             sessionId = (string)Session(address)[0];
             Process(address, Response(sessionId, "<backup xmlns='" + EncryptionNs + "'>S2V5</backup>"), Response(sessionId, "<complete xmlns='" + EncryptionNs + "'/>"));
-            Assert.Empty(Query("SELECT 1 FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding", computerId));
+            Assert.Empty(fixture.Query("SELECT 1 FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding", computerId));
         }
 
         [Fact]
@@ -225,14 +200,14 @@ namespace Evtenia.Tests
             int computerId;
             string address = NewComputer(out computerId);
             string stale = Guid.NewGuid().ToString();
-            Query("INSERT INTO dbo.EncryptionKeyBackupSession (SessionGUID, MessageSystemAddress, State, LastUpdated) VALUES (@p0, @p1, @p2, @p3) RETURNING ID",
+            fixture.Query("INSERT INTO dbo.EncryptionKeyBackupSession (SessionGUID, MessageSystemAddress, State, LastUpdated) VALUES (@p0, @p1, @p2, @p3) RETURNING ID",
                        stale, address, (int)KeyBackupSessionState.RequestSent, DateTime.UtcNow.AddDays(-2));
 
             var job = new JobDetail("KeyBackupScheduledJob", null, typeof(KeyBackupScheduledJob));
             job.JobDataMap.Add("KeyBackupService", fixture.Application.Services.GetService("KeyBackupService"));
             new KeyBackupScheduledJob().Execute(new JobExecutionContext(job));
 
-            Assert.Equal((int)KeyBackupSessionState.Failed, Query("SELECT State FROM dbo.EncryptionKeyBackupSession WHERE SessionGUID = @p0", stale)[0][0]);
+            Assert.Equal((int)KeyBackupSessionState.Failed, fixture.Query("SELECT State FROM dbo.EncryptionKeyBackupSession WHERE SessionGUID = @p0", stale)[0][0]);
             string retry = RequestsTo(address).Single().Element(XName.Get("meta", DataExchangeNs)).Attribute("sessionId").Value;
             Assert.Equal(new object[] { retry, (int)KeyBackupSessionState.RequestSent, DBNull.Value }, Session(address));
         }
@@ -247,7 +222,7 @@ namespace Evtenia.Tests
             notification.SaveFirewallEvent(computerId, new DateTime(2024, 3, 5, 11, 0, 0), @"CORP\bob", "FW-9", "SCF", "app.exe", @"C:\Apps", "2.1", "abc123", 4);
 
             Assert.Equal(new object[] { (int)Evtenia.Management.EventType.Firewall, (int)Evtenia.Management.Services.EventViewer.EventAction.Blocked, "app.exe", @"C:\Apps", "abc123", 4, new DateTime(2024, 3, 5, 11, 0, 0) },
-                Query("SELECT EventType, Action, FileName, FilePath, FileChecksum, SubType, EventTime FROM dbo.EventEntry WHERE ComputerID = @p0", computerId).Single());
+                fixture.Query("SELECT EventType, Action, FileName, FilePath, FileChecksum, SubType, EventTime FROM dbo.EventEntry WHERE ComputerID = @p0", computerId).Single());
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -61,38 +60,14 @@ namespace Evtenia.Tests
             return fixture.Application.Services.GetService(name);
         }
 
-        private List<object[]> Query(string sql, params object[] values)
-        {
-            var rows = new List<object[]>();
-            using (var connection = new SqlConnection(fixture.ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                for (int i = 0; i < values.Length; i++)
-                {
-                    command.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                connection.Open();
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        var row = new object[reader.FieldCount];
-                        reader.GetValues(row);
-                        rows.Add(row);
-                    }
-                }
-            }
-            return rows;
-        }
-
         /// <summary>A server the host knows, discovered through the example host's update-manager status; gives its identity tag.</summary>
         private string NewServer(out string address)
         {
             string name = "MIG" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
             address = "rms://" + name.ToLowerInvariant();
-            Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
+            fixture.Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
             Send(address, PacketType.Status, StatusPacket);
-            return (string)Query("SELECT IdentityTag FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single()[0];
+            return (string)fixture.Query("SELECT IdentityTag FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single()[0];
         }
 
         /// <summary>The example host's update-manager status packet.</summary>
@@ -202,12 +177,12 @@ namespace Evtenia.Tests
         public void AMigrationWithLegacyDataChecksTheParentWarehouseCreatesThePoliciesAndUpdatesTheServer()
         {
             // The console's default policy of the legacy AutoUpdate clients, which the migration reads with the others.
-            if (Query("SELECT PolicyID FROM dbo.DefaultPolicy WHERE PolicyType = @p0", (int)PolicyType.AutoUpdate).Count == 0)
+            if (fixture.Query("SELECT PolicyID FROM dbo.DefaultPolicy WHERE PolicyType = @p0", (int)PolicyType.AutoUpdate).Count == 0)
             {
-                object id = Query("INSERT INTO dbo.Policy (Type, Name, CorrelationID, PolicyXML, IdentityTag) VALUES (@p0, 'Default', @p1, @p2, @p3) RETURNING ID",
+                object id = fixture.Query("INSERT INTO dbo.Policy (Type, Name, CorrelationID, PolicyXML, IdentityTag) VALUES (@p0, 'Default', @p1, @p2, @p3) RETURNING ID",
                     (int)PolicyType.AutoUpdate, Guid.NewGuid().ToString("B"), "<LegacyAUConfigurations xmlns=\"http://www.evtenia.com/xml/msys/legacyupdatingpolicy.xsd\"/>",
                     Guid.NewGuid().ToString("B")).Single()[0];
-                Query("INSERT INTO dbo.DefaultPolicy (PolicyType, PolicyID) VALUES (@p0, @p1)", (int)PolicyType.AutoUpdate, id);
+                fixture.Query("INSERT INTO dbo.DefaultPolicy (PolicyType, PolicyID) VALUES (@p0, @p1)", (int)PolicyType.AutoUpdate, id);
             }
             EnableMigration(1);
             string address;
@@ -224,7 +199,7 @@ namespace Evtenia.Tests
             // from which a legacy updating policy has its clients update.
             string product = Guid.NewGuid().ToString("B").ToUpperInvariant(), legacy = "Legacy " + product;
             string cid = @"\\" + address.Substring("rms://".Length).ToUpperInvariant() + @"\EvteniaUpdate\CIDs\S000\SAVSCFXP";
-            Query("INSERT INTO dbo.Policy (Type, Name, CorrelationID, PolicyXML, IdentityTag) VALUES (@p0, @p1, @p2, @p3, @p4)", (int)PolicyType.AutoUpdate,
+            fixture.Query("INSERT INTO dbo.Policy (Type, Name, CorrelationID, PolicyXML, IdentityTag) VALUES (@p0, @p1, @p2, @p3, @p4)", (int)PolicyType.AutoUpdate,
                 legacy, Guid.NewGuid().ToString("B"), "<LegacyAUConfigurations xmlns=\"http://www.evtenia.com/xml/msys/legacyupdatingpolicy.xsd\">"
                 + "<AUConfig platform=\"Falcon\"><primary_location><server ConnectionAddress=\"" + cid + "\" UseEvtenia=\"false\"/></primary_location>"
                 + "<schedule/><logging/></AUConfig></LegacyAUConfigurations>", Guid.NewGuid().ToString("B"));
@@ -258,8 +233,8 @@ namespace Evtenia.Tests
             string report = AwaitMigrationResult(tag, MigrationResult.SuccessWithSuccessfulFirstUpdate).MigrationReport;
             Assert.Contains("CreatedUpstreamPolicy", report);
             Assert.Contains("MigratedLegacyUpdatingPolicy", report);
-            Assert.Single(Query("SELECT ID FROM dbo.Policy WHERE Type = @p0 AND Name = @p1", (int)PolicyType.ComputerUpdating, legacy + " (Migrated)"));
-            Assert.Contains("http://updates.example.com/", (string)Query("SELECT PolicyXML FROM dbo.ComputerBasedPolicy WHERE Type = @p0 AND Name = @p1",
+            Assert.Single(fixture.Query("SELECT ID FROM dbo.Policy WHERE Type = @p0 AND Name = @p1", (int)PolicyType.ComputerUpdating, legacy + " (Migrated)"));
+            Assert.Contains("http://updates.example.com/", (string)fixture.Query("SELECT PolicyXML FROM dbo.ComputerBasedPolicy WHERE Type = @p0 AND Name = @p1",
                 (int)PolicyType.UpdateManagerUpstream, tag).Single()[0]);
         }
 
@@ -282,13 +257,13 @@ namespace Evtenia.Tests
                 "<MigrationData xmlns=\"" + MigrationDataNs + "\"><share uri=\"\\\\OLDLIB\\share\"/></MigrationData>");
 
             Assert.Contains("EMLibraryHasNoPrimaryUpstreamSource", AwaitMigrationResult(tag, MigrationResult.RecoverableFailure).MigrationReport);
-            int computerId = (int)Query("SELECT ComputerID FROM dbo.SDDMServer WHERE IdentityTag = @p0", tag).Single()[0];
+            int computerId = (int)fixture.Query("SELECT ComputerID FROM dbo.SDDMServer WHERE IdentityTag = @p0", tag).Single()[0];
             const string alert = "SELECT ID FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding AND Number = -2147220444";
-            for (int i = 0; i < 50 && Query(alert, computerId).Count == 0; i++)
+            for (int i = 0; i < 50 && fixture.Query(alert, computerId).Count == 0; i++)
             {
                 Thread.Sleep(100);
             }
-            Assert.Single(Query(alert, computerId));
+            Assert.Single(fixture.Query(alert, computerId));
             lock (actions)
             {
                 Assert.DoesNotContain(actions, a => a.Item2.Name.LocalName == "DeleteMigrationDataRequest");
@@ -390,10 +365,10 @@ namespace Evtenia.Tests
         public void AChangedLicenceDescriptionRaisesAnAlertOnTheLocalServerAndAnEmail()
         {
             string address = MetadataSource();
-            if (Query("SELECT ID FROM dbo.SDDMServerView WHERE ComputerName = @p0", Environment.MachineName).Count == 0)
+            if (fixture.Query("SELECT ID FROM dbo.SDDMServerView WHERE ComputerName = @p0", Environment.MachineName).Count == 0)
             {
-                Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", Environment.MachineName, "rms://local-" + Guid.NewGuid().ToString("N"));
-                Send((string)Query("SELECT RmsAddress FROM dbo.ComputerHost WHERE Name = @p0", Environment.MachineName).First()[0], PacketType.Status,
+                fixture.Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", Environment.MachineName, "rms://local-" + Guid.NewGuid().ToString("N"));
+                Send((string)fixture.Query("SELECT RmsAddress FROM dbo.ComputerHost WHERE Name = @p0", Environment.MachineName).First()[0], PacketType.Status,
                     StatusPacket);
             }
             var mailer = new Mailer();
@@ -406,7 +381,7 @@ namespace Evtenia.Tests
 
             var mail = mailer.Sent.Single();
             Assert.Equal(new[] { "LicenseHasChanged", "The license has changed from " + gold + " to " + silver + "." }, new[] { mail.Item1, mail.Item2.ItemAt("body") });
-            Assert.Single(Query("SELECT e.ID FROM dbo.Error e JOIN dbo.SDDMServerView s ON s.ComputerID = e.ComputerID "
+            Assert.Single(fixture.Query("SELECT e.ID FROM dbo.Error e JOIN dbo.SDDMServerView s ON s.ComputerID = e.ComputerID "
                 + "WHERE s.ComputerName = @p0 AND e.Outstanding AND e.Insert5 LIKE @p1", Environment.MachineName, "%" + silver + "%"));
         }
 
@@ -415,13 +390,13 @@ namespace Evtenia.Tests
         {
             string name = "BST" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
             string address = "rms://" + name.ToLowerInvariant(), site = @"\\" + name + @"\EvteniaUpdate\dist";
-            Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
+            fixture.Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
             Send(address, PacketType.Status, StatusPacket
                 .Replace("</UpdateManagerStatus>", "<distributionGroup id=\"g1\"><distribution subscriptionId=\"s1\" deliveryResult=\"Succeeded\">"
                     + "<distributionSite><unc uri=\"" + site + "\"/></distributionSite></distribution></distributionGroup></UpdateManagerStatus>"));
             // The bootstrap data as BootstrapDataService keeps it: one command installing from that site.
-            Query("DELETE FROM dbo.DataSourceEntry WHERE DataSourceName = 'BootstrapData'");
-            Query("INSERT INTO dbo.DataSourceEntry (DataSourceName, Version, Data) VALUES ('BootstrapData', '1', @p0)",
+            fixture.Query("DELETE FROM dbo.DataSourceEntry WHERE DataSourceName = 'BootstrapData'");
+            fixture.Query("INSERT INTO dbo.DataSourceEntry (DataSourceName, Version, Data) VALUES ('BootstrapData', '1', @p0)",
                 "<BootstrapData xmlns=\"http://www.evtenia.com/xml/msys/bootstrapdata.xsd\"><bootstrapCommand subscriptionGroupId=\"EvteniaSUM\">"
                 + "<bootstrapper name=\"setup.exe\" args=\"\"><unc uri=\"" + site + "\"/></bootstrapper>"
                 + "<distributionSite><unc xmlns=\"" + SddmNs + "\" uri=\"" + site + "\"/></distributionSite>"

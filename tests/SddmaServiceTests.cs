@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -52,36 +51,12 @@ namespace Evtenia.Tests
             get { return (ISddmaService)fixture.Application.Services.GetService("SddmaService"); }
         }
 
-        private List<object[]> Query(string sql, params object[] values)
-        {
-            var rows = new List<object[]>();
-            using (var connection = new SqlConnection(fixture.ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                for (int i = 0; i < values.Length; i++)
-                {
-                    command.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                connection.Open();
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        var row = new object[reader.FieldCount];
-                        reader.GetValues(row);
-                        rows.Add(row);
-                    }
-                }
-            }
-            return rows;
-        }
-
         /// <summary>A new computer (name and RMS address) that the host knows.</summary>
         private string NewComputer(out string name)
         {
             name = "SUM" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
             string address = "rms://" + name.ToLowerInvariant();
-            Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
+            fixture.Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
             return address;
         }
 
@@ -107,18 +82,18 @@ namespace Evtenia.Tests
 
             SendStatus(address, Status());
 
-            object[] server = Query("SELECT IdentityTag, SDDMVersion, StatusXML FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single();
+            object[] server = fixture.Query("SELECT IdentityTag, SDDMVersion, StatusXML FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single();
             string tag = (string)server[0];
             Assert.Equal("2.1.3", server[1]);
             // The default share's password is kept in the secret store; the stored status holds its ticket.
             Assert.DoesNotContain("share-password", (string)server[2]);
             Assert.Contains("CORP\\sum-share", (string)server[2]);
-            Assert.Equal(new object[] { 9, 10, 11, 12, 13 }, Query("SELECT Type FROM dbo.ComputerBasedPolicy WHERE Name = @p0 ORDER BY Type", tag).Select(r => r[0]));
-            Assert.Equal(tag, Query("SELECT PublisherIdentityTag FROM dbo.SDDMLocation WHERE Address = @p0", @"\\" + name + @"\EvteniaUpdate").Single()[0]);
+            Assert.Equal(new object[] { 9, 10, 11, 12, 13 }, fixture.Query("SELECT Type FROM dbo.ComputerBasedPolicy WHERE Name = @p0 ORDER BY Type", tag).Select(r => r[0]));
+            Assert.Equal(tag, fixture.Query("SELECT PublisherIdentityTag FROM dbo.SDDMLocation WHERE Address = @p0", @"\\" + name + @"\EvteniaUpdate").Single()[0]);
 
             SendStatus(address, Status(s => s.Replace("softwareVersion=\"2.1.3\"", "softwareVersion=\"2.2.0\"")));
 
-            Assert.Equal(new object[] { tag, "2.2.0" }, Query("SELECT IdentityTag, SDDMVersion FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single());
+            Assert.Equal(new object[] { tag, "2.2.0" }, fixture.Query("SELECT IdentityTag, SDDMVersion FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single());
         }
 
         /// <summary>A failed programs update in a server's status raises an outstanding error for its computer.</summary>
@@ -128,12 +103,12 @@ namespace Evtenia.Tests
             string name;
             string address = NewComputer(out name);
             SendStatus(address, Status());
-            int computerId = (int)Query("SELECT ComputerID FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single()[0];
-            Assert.Empty(Query("SELECT ID FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding", computerId));
+            int computerId = (int)fixture.Query("SELECT ComputerID FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single()[0];
+            Assert.Empty(fixture.Query("SELECT ID FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding", computerId));
 
             SendStatus(address, Status(s => s.Replace("finishedResult=\"NonNullSuccess\"", "finishedResult=\"TotalFailure\"")));
 
-            Assert.Single(Query("SELECT ID FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding", computerId));
+            Assert.Single(fixture.Query("SELECT ID FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding", computerId));
         }
 
         /// <summary>
@@ -148,12 +123,12 @@ namespace Evtenia.Tests
             string currency = "<currency><entity line='AV' version='10.8' engineVersion='3.9' virusDataVersion='4.1' idesChecksum='c' rollout='2024-03-05T08:00:00Z'/></currency>";
             SendStatus(address, Status(s => s.Replace("</UpdateManagerStatus>", currency + "</UpdateManagerStatus>")));
             const string packages = "SELECT ID FROM dbo.SddmPackage WHERE ComputerID = (SELECT ComputerID FROM dbo.SDDMServer WHERE RmsAddress = @p0)";
-            Assert.Empty(Query(packages, address));
+            Assert.Empty(fixture.Query(packages, address));
 
             ISddmaService service = Service;
             // The host enforces the invariants first: the default source and self-update locations exist.
             service.EnforceInvariants();
-            Assert.Single(Query("SELECT ID FROM dbo.SDDMLocation WHERE Address = 'EVTENIA'"));
+            Assert.Single(fixture.Query("SELECT ID FROM dbo.SDDMLocation WHERE Address = 'EVTENIA'"));
             using (var products = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evtenia\EE\Products"))
             {
                 Assert.Equal(Location.SelfUpdateTargetAddress, products.GetValue("SDFRootPath"));
@@ -173,7 +148,7 @@ namespace Evtenia.Tests
             Assert.Equal((int)PolicyType.UpdateManagerUpstream, BitConverter.ToInt32(packet.Item4, 0));
             Assert.Contains("EVTENIA", UpstreamXml(server));
             SendStatus(address, Status(s => s.Replace("</UpdateManagerStatus>", currency + "</UpdateManagerStatus>")));
-            Assert.Single(Query(packages, address));
+            Assert.Single(fixture.Query(packages, address));
 
             service.ResetPolicy(server, PolicyType.UpdateManagerUpstream);
 
@@ -183,7 +158,7 @@ namespace Evtenia.Tests
 
         private string UpstreamXml(IServer server)
         {
-            return (string)Query("SELECT PolicyXML FROM dbo.ComputerBasedPolicy WHERE Type = 9 AND Name = @p0", server.IdentityTag).Single()[0];
+            return (string)fixture.Query("SELECT PolicyXML FROM dbo.ComputerBasedPolicy WHERE Type = 9 AND Name = @p0", server.IdentityTag).Single()[0];
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
@@ -54,36 +53,12 @@ namespace Evtenia.Tests
             get { return Get<ISddmaService>("SddmaService"); }
         }
 
-        private List<object[]> Query(string sql, params object[] values)
-        {
-            var rows = new List<object[]>();
-            using (var connection = new SqlConnection(fixture.ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                for (int i = 0; i < values.Length; i++)
-                {
-                    command.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                connection.Open();
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        var row = new object[reader.FieldCount];
-                        reader.GetValues(row);
-                        rows.Add(row);
-                    }
-                }
-            }
-            return rows;
-        }
-
         /// <summary>An update manager server known to the host, made by its first status; its RMS address.</summary>
         private string NewServer(out string name)
         {
             name = "SUU" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
             string address = "rms://" + name.ToLowerInvariant();
-            Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
+            fixture.Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", name, address);
             SendStatus(address, DateTime.UtcNow.AddDays(-1), "NonNullSuccess");
             return address;
         }
@@ -152,7 +127,7 @@ namespace Evtenia.Tests
             Assert.False(monitor.IsUpdating());
             monitor.Stop();
             Assert.Equal(UpdateResult.Succeeded, monitor.UpdateResult);
-            Assert.Equal(new object[] { true }, Query("SELECT Succeeded FROM dbo.AuditEvents WHERE TargetName = @p0 AND Action = @p1", name, (int)Evtenia.Management.Auditing.Interfaces.AuditAction.UpdateNow).Select(r => r[0]));
+            Assert.Equal(new object[] { true }, fixture.Query("SELECT Succeeded FROM dbo.AuditEvents WHERE TargetName = @p0 AND Action = @p1", name, (int)Evtenia.Management.Auditing.Interfaces.AuditAction.UpdateNow).Select(r => r[0]));
         }
 
         /// <summary>A server that replies but sends no later status is still updating when the caller stops waiting:
@@ -262,7 +237,7 @@ namespace Evtenia.Tests
         /// target, no source, no notifications.</summary>
         private string TableLine(string address, string activity)
         {
-            object[] row = Query("SELECT s.IdentityTag, s.ID, s.ComputerID, c.Name, s.LastDataUpdate, s.LastBinaryUpdate, s.MigrationStatus, " +
+            object[] row = fixture.Query("SELECT s.IdentityTag, s.ID, s.ComputerID, c.Name, s.LastDataUpdate, s.LastBinaryUpdate, s.MigrationStatus, " +
                                  "s.MigrationResult FROM dbo.SDDMServer s JOIN dbo.ComputerHost c ON c.ID = s.ComputerID WHERE s.RmsAddress = @p0", address).Single();
             Func<object, string> date = value => ((DateTime)value).ToOADate().ToString(System.Globalization.CultureInfo.InvariantCulture);
             return string.Join("\t", row[0], row[1], row[2], row[3], address, "2.1.3", date(row[4]), date(row[5]), "", "", activity, "0", "1", "0", row[6], row[7]);
