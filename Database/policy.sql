@@ -114,3 +114,16 @@ RETURNS void LANGUAGE sql AS $$
     INSERT INTO dbo.DefaultPolicy (PolicyType, PolicyID) VALUES ($1, $2)
     ON CONFLICT (PolicyType) DO UPDATE SET PolicyID = EXCLUDED.PolicyID
 $$;
+
+-- The default patch policy (type 20), which 014's PatchService reads (PatchPolicyRepository.GetDefault) and which every
+-- change to a patch policy is audited against: named Default, an empty PatchConfiguration block in the policy envelope
+-- that 014's PatchPolicyAssembler writes.
+DO $$
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM dbo.DefaultPolicy d WHERE d.PolicyType = 20) THEN
+        PERFORM dbo.DefaultPolicyIdSet(20, dbo.PolicyAdd(20, 'Default', NULL,
+            '<policy xmlns="http://www.evtenia.com/msys/sddm/common.xsd" type="patch">'
+            || '<PatchConfiguration xmlns="http://www.evtenia.com/xml/msys/patchmanagement.xsd"/></policy>'));
+    END IF;
+END
+$$;

@@ -294,7 +294,8 @@ $$;
 -- computer is no longer stored counts as deleted and is listed only when @IncludeDeleted is set. @SortColumn is the
 -- value of 014's EventField: User (2), Computer (3), Name (13), FileName (15) or Subtype (16) sort by that field,
 -- anything else by date; the newest come first within the same sort value. The sub-estate is taken but not
--- applied: this schema does not store which computers belong to which sub-estate.
+-- applied: this schema does not store which computers belong to which sub-estate. In these SQL functions a name that
+-- is both a column in scope and a parameter means the column, so such parameters are qualified by the function's name.
 CREATE OR REPLACE FUNCTION dbo.EventViewerMatches(value varchar, pattern varchar) RETURNS boolean
 LANGUAGE sql IMMUTABLE AS $$
     SELECT coalesce(pattern, '') = '' OR coalesce(value, '') ILIKE pattern ESCAPE '/'
@@ -310,7 +311,8 @@ LANGUAGE sql STABLE AS $$
            CASE sortcolumn WHEN 2 THEN e.UserName WHEN 3 THEN c.Name WHEN 13 THEN e.Name
                            WHEN 15 THEN e.FileName WHEN 16 THEN lpad(e.SubType::text, 11, '0') END
     FROM dbo.EventEntry e LEFT JOIN dbo.ComputerHost c ON c.ID = e.ComputerID
-    WHERE e.EventType = eventtype AND e.EventTime BETWEEN coalesce(starttime, '-infinity') AND coalesce(endtime, 'infinity')
+    WHERE e.EventType = EventViewerEvents.eventtype
+      AND e.EventTime BETWEEN coalesce(starttime, '-infinity') AND coalesce(endtime, 'infinity')
       AND (coalesce(includedeleted, false) OR c.ID IS NOT NULL)
 $$;
 
@@ -320,7 +322,8 @@ CREATE OR REPLACE FUNCTION dbo.EventViewer_DataControl_Filter(subestateid intege
     sortcolumn integer, includedeleted boolean)
 RETURNS TABLE (ID integer) LANGUAGE sql STABLE AS $$
     SELECT v.ID FROM dbo.EventViewerEvents(1, starttime, endtime, includedeleted, sortcolumn) v
-    WHERE dbo.EventViewerMatches((v.Event).UserName, username) AND dbo.EventViewerMatches(v.ComputerName, computername)
+    WHERE dbo.EventViewerMatches((v.Event).UserName, username)
+      AND dbo.EventViewerMatches(v.ComputerName, EventViewer_DataControl_Filter.computername)
       AND dbo.EventViewerMatches((v.Event).RuleGUIDs, ruleguid) AND dbo.EventViewerMatches((v.Event).TrueFileType, filetype)
       AND dbo.EventViewerMatches((v.Event).FileName, filename)
     ORDER BY v.SortValue, (v.Event).EventTime DESC, v.ID DESC
@@ -333,7 +336,8 @@ CREATE OR REPLACE FUNCTION dbo.EventViewer_DeviceControl_Filter(subestateid inte
 RETURNS TABLE (ID integer) LANGUAGE sql STABLE AS $$
     SELECT v.ID FROM dbo.EventViewerEvents(2, starttime, endtime, includedeleted, sortcolumn) v
     WHERE (coalesce(devicetypeid, 0) = 0 OR (v.Event).DeviceTypeID = devicetypeid)
-      AND dbo.EventViewerMatches((v.Event).UserName, username) AND dbo.EventViewerMatches(v.ComputerName, computername)
+      AND dbo.EventViewerMatches((v.Event).UserName, username)
+      AND dbo.EventViewerMatches(v.ComputerName, EventViewer_DeviceControl_Filter.computername)
     ORDER BY v.SortValue, (v.Event).EventTime DESC, v.ID DESC
 $$;
 
@@ -346,7 +350,8 @@ RETURNS TABLE (ID integer) LANGUAGE sql STABLE AS $$
     SELECT v.ID FROM dbo.EventViewerEvents(3, starttime, endtime, includedeleted, sortcolumn) v
     WHERE (coalesce(alerttype, 0) = 0 OR (v.Event).SubType = alerttype)
       AND dbo.EventViewerMatches((v.Event).Name, name)
-      AND dbo.EventViewerMatches((v.Event).UserName, username) AND dbo.EventViewerMatches(v.ComputerName, computername)
+      AND dbo.EventViewerMatches((v.Event).UserName, username)
+      AND dbo.EventViewerMatches(v.ComputerName, EventViewer_ApplicationControl_Filter.computername)
     ORDER BY v.SortValue, (v.Event).EventTime DESC, v.ID DESC
 $$;
 
@@ -357,7 +362,8 @@ CREATE OR REPLACE FUNCTION dbo.EventViewer_TamperProtection_Filter(subestateid i
 RETURNS TABLE (ID integer) LANGUAGE sql STABLE AS $$
     SELECT v.ID FROM dbo.EventViewerEvents(5, starttime, endtime, includedeleted, sortcolumn) v
     WHERE (coalesce(alerttype, 0) = 0 OR (v.Event).SubType = alerttype)
-      AND dbo.EventViewerMatches((v.Event).UserName, username) AND dbo.EventViewerMatches(v.ComputerName, computername)
+      AND dbo.EventViewerMatches((v.Event).UserName, username)
+      AND dbo.EventViewerMatches(v.ComputerName, EventViewer_TamperProtection_Filter.computername)
     ORDER BY v.SortValue, (v.Event).EventTime DESC, v.ID DESC
 $$;
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using Evtenia.Management.Encryption;
+using Evtenia.Management.Notifications;
 using Evtenia.Management.Services.Com;
 using Evtenia.Management.Services.Encryption;
 using Quartz;
@@ -173,13 +174,11 @@ namespace Evtenia.Tests
 
             receiver.SendBackupRequest(address);
             string sessionId = (string)Session(address)[0];
-            // More inserts than the error has places for: the first five are kept.
-            string inserts = string.Concat(Enumerable.Range(1, 6).Select(i => "<insert name='n" + i + "' value='v" + i + "'/>"));
-            Process(address, Response(sessionId, "<fail xmlns='" + EncryptionNs + "'><error code='FailedToSendBackup'>" + inserts + "</error></fail>"));
+            Process(address, Response(sessionId, "<fail xmlns='" + EncryptionNs + "'><error code='FailedToSendBackup'/></fail>"));
 
             Assert.Equal((int)KeyBackupSessionState.Failed, Session(address)[1]);
-            Assert.Equal(new object[] { (int)KeyBackupErrorCode.FailedToSendBackup, sessionId, "n1=v1", "n5=v5", true },
-                fixture.Query("SELECT Number, EntityInfo, Insert1, Insert5, Outstanding FROM dbo.Error WHERE ComputerID = @p0 AND Source = 'Encryption'", computerId).Single());
+            Assert.Equal(new object[] { (int)KeyBackupErrorCode.FailedToSendBackup, sessionId, true },
+                fixture.Query("SELECT Number, EntityInfo, Outstanding FROM dbo.Error WHERE ComputerID = @p0 AND Source = 'Encryption'", computerId).Single());
 
             receiver.SendBackupRequest(address);
             sessionId = (string)Session(address)[0];
@@ -192,6 +191,20 @@ namespace Evtenia.Tests
             sessionId = (string)Session(address)[0];
             Process(address, Response(sessionId, "<backup xmlns='" + EncryptionNs + "'>S2V5</backup>"), Response(sessionId, "<complete xmlns='" + EncryptionNs + "'/>"));
             Assert.Empty(fixture.Query("SELECT 1 FROM dbo.Error WHERE ComputerID = @p0 AND Outstanding", computerId));
+        }
+
+        [Fact]
+        public void AFailedKeyBackupIsReadBackAsTheComputersEncryptionErrorWithItsMessage()
+        {
+            int computerId;
+            string address = NewComputer(out computerId);
+            ((MessageReceiver)fixture.Application.Services.GetService("EncryptionMessageReceiver")).SendBackupRequest(address);
+            Process(address, Response((string)Session(address)[0], "<fail xmlns='" + EncryptionNs + "'><error code='FailedToSendBackup'><insert name='Volume' value='C:'/></error></fail>"));
+
+            var notifications = (INotificationsService)fixture.Application.Services.GetService("NotificationsService");
+            IError error = notifications.CreateErrorRepository(notifications.CreateUnitOfWork())
+                .GetWorstErrorForEachEndpoint(new[] { computerId }, "Encryption", null).Cast<IError>().Single();
+            Assert.Equal(new[] { "FailedToSendBackup", "C:" }, new[] { error.Message.Token, error.Message.Inserts.ItemAt("Volume") });
         }
 
         [Fact]

@@ -25,11 +25,13 @@ namespace Evtenia.Tests
     /// </summary>
     public class ServicesTests : IClassFixture<ApplicationFixture>
     {
+        private readonly ApplicationFixture fixture;
         private readonly string connectionString;
         private readonly Application application;
 
         public ServicesTests(ApplicationFixture fixture)
         {
+            this.fixture = fixture;
             connectionString = fixture.ConnectionString;
             application = fixture.Application;
         }
@@ -139,6 +141,17 @@ namespace Evtenia.Tests
         }
 
         [Fact]
+        public void TheDefaultPatchPolicyShippedWithTheSchemaIsChanged()
+        {
+            var service = ClientService<IPatchService>("PatchService");
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            IPatchPolicy shipped = service.CreatePatchPolicyRepository(unitOfWork).GetByName("Default");
+            shipped.Blob = "<PatchConfiguration xmlns=\"http://www.evtenia.com/xml/msys/patchmanagement.xsd\"><Assessment interval=\"8\" /></PatchConfiguration>";
+            unitOfWork.Commit();
+            Assert.Contains("interval=\"8\"", service.CreatePatchPolicyRepository(service.CreateUnitOfWork()).GetById(shipped.Id).Blob);
+        }
+
+        [Fact]
         public void WorstErrorIsTheLatestOutstandingOneOfEachEndpoint()
         {
             var service = ClientService<INotificationsService>("NotificationsService");
@@ -226,6 +239,24 @@ namespace Evtenia.Tests
             int nameColumn = Array.IndexOf(viewer.GetFields(), EventField.Name);
             Assert.Equal(new[] { "web_" + tag + "a.exe", "web_" + tag + "b.exe" }, new[] { details[0, nameColumn], details[1, nameColumn] });
             Assert.Equal(1u, viewer.InitialiseWithLimit(filter, 1));
+        }
+
+        [Fact]
+        public void EventViewerListsOnlyTheEventsOfItsTypeFromTheFilteredComputer()
+        {
+            string name = "PC-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int computer = Convert.ToInt32(fixture.Query("INSERT INTO dbo.ComputerHost (Name) VALUES (@p0) RETURNING ID", name)[0][0]);
+            foreach (EventType type in new[] { EventType.ApplicationControl, EventType.Firewall })
+            {
+                Procedure("dbo.EventAdd", "@EventTime", DateTime.UtcNow, "@EventType", (int)type, "@ComputerID", computer);
+            }
+
+            var service = ClientService<IEventViewerService>("EventViewerService");
+            Evtenia.Management.Services.EventViewer.IEventFilter filter = service.CreateFilter();
+            filter.FilterValues.Add("ComputerName", name);
+            Assert.Equal(1u, service.CreateEventViewer(EventType.ApplicationControl).Initialise(filter));
+            filter.FilterValues.SetAt("ComputerName", "NO-SUCH-" + name);
+            Assert.Equal(0u, service.CreateEventViewer(EventType.ApplicationControl).Initialise(filter));
         }
     }
 }
