@@ -396,7 +396,9 @@ $$;
 
 -- dbo.EncryptionErrorAdd @MessageSystemAddress, @AlertTime, @UserName, @EntityInfo, @Number, @MessageCode,
 -- @Insert1..@Insert5: raises the key-backup error Number against the endpoint's computer (dbo.Error, source
--- "Encryption"), or refreshes it while it is still outstanding. Status 22 for an unknown address.
+-- "Encryption"), or refreshes it while it is still outstanding. Status 22 for an unknown address. The inserts come as
+-- "name=value" (or empty) and are stored as the notifications' ErrorRepository reads them: the message group in Insert1
+-- and the inserts as a serialised StringDictionary in Insert5.
 CREATE OR REPLACE FUNCTION dbo.EncryptionErrorAdd(
     messagesystemaddress varchar,
     alerttime            timestamp,
@@ -412,14 +414,19 @@ CREATE OR REPLACE FUNCTION dbo.EncryptionErrorAdd(
 RETURNS void LANGUAGE plpgsql AS $$
 DECLARE
     computer integer := dbo.ComputerIdByRmsAddress($1);
+    inserts  varchar := (SELECT xmlelement(name "serialisedDictionary",
+                                    xmlattributes('http://www.evtenia.com/msys/internal/SerialisedDictionary.xsd' AS xmlns),
+                                    xmlagg(xmlelement(name entry, xmlattributes(split_part(i, '=', 1) AS key,
+                                                                                substr(i, strpos(i, '=') + 1) AS value))))
+                           FROM unnest(ARRAY[$7, $8, $9, $10, $11]) i WHERE i <> '');
 BEGIN
-    UPDATE dbo.Error e SET AlertTime = $2, UserName = $3, EntityInfo = $4, MessageCode = $6, Insert1 = $7,
-           Insert2 = $8, Insert3 = $9, Insert4 = $10, Insert5 = $11
+    UPDATE dbo.Error e SET AlertTime = $2, UserName = $3, EntityInfo = $4, MessageCode = $6, Insert1 = 'Encryption',
+           Insert2 = NULL, Insert3 = NULL, Insert4 = NULL, Insert5 = inserts
      WHERE e.ComputerID = computer AND e.Source = 'Encryption' AND e.Number = $5 AND e.Outstanding;
     IF NOT FOUND THEN
-        INSERT INTO dbo.Error (AlertTime, ComputerID, EntityInfo, Insert1, Insert2, Insert3, Insert4, Insert5,
-            MessageCode, Number, Outstanding, Source, UserName)
-        VALUES ($2, computer, $4, $7, $8, $9, $10, $11, $6, $5, true, 'Encryption', $3);
+        INSERT INTO dbo.Error (AlertTime, ComputerID, EntityInfo, Insert1, Insert5, MessageCode, Number, Outstanding,
+            Source, UserName)
+        VALUES ($2, computer, $4, 'Encryption', inserts, $6, $5, true, 'Encryption', $3);
     END IF;
 END
 $$;

@@ -174,7 +174,9 @@ namespace Evtenia.Tests
 
             receiver.SendBackupRequest(address);
             string sessionId = (string)Session(address)[0];
-            Process(address, Response(sessionId, "<fail xmlns='" + EncryptionNs + "'><error code='FailedToSendBackup'/></fail>"));
+            // More inserts than the error has places for: the first five are kept.
+            string inserts = string.Concat(Enumerable.Range(1, 6).Select(i => "<insert name='n" + i + "' value='v" + i + "'/>"));
+            Process(address, Response(sessionId, "<fail xmlns='" + EncryptionNs + "'><error code='FailedToSendBackup'>" + inserts + "</error></fail>"));
 
             Assert.Equal((int)KeyBackupSessionState.Failed, Session(address)[1]);
             Assert.Equal(new object[] { (int)KeyBackupErrorCode.FailedToSendBackup, sessionId, true },

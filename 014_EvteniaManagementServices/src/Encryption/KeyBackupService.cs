@@ -13,7 +13,6 @@ using log4net;
 
 using Spring.Objects.Factory;
 
-using Evtenia.Management.Collections;
 using Evtenia.Management.Data;
 using Evtenia.Management.Data.Encryption;
 using Evtenia.Management.Dali;
@@ -271,14 +270,18 @@ namespace Evtenia.Management.Services.Encryption
         {
             var sql = new EncryptionKeyBackupSql(this.SqlConnectionContext);
 
-            // The error is stored as the notifications' ErrorRepository reads it back: the error
-            // name as message code, the message group in Insert1 and the inserts serialized in
-            // Insert5 (the message data). An insert with an empty key is left out.
-            var messageData = new StringDictionary();
-            foreach (var pair in inserts.Where(pair => !String.IsNullOrEmpty(pair.Key)))
-            {
-                messageData.SetAt(pair.Key.Trim(), pair.Value.Trim());
-            }
+            // An insert with an empty key becomes an empty string, so it still takes up one of the
+            // five slots.
+            var renderedInserts = from pair in inserts
+                                  select String.IsNullOrEmpty(pair.Key)
+                                             ? String.Empty
+                                             : pair.Key.Trim() + "=" + pair.Value.Trim();
+            var renderedInsertsList = renderedInserts.ToList();
+
+            // Empty strings pad the list to exactly five entries, matching the five insert
+            // parameters of AddOrUpdateError. For example, two inserts give ["a=1", "b=2", "", "",
+            // ""].
+            renderedInsertsList.AddRange(Enumerable.Repeat(String.Empty, Math.Max(0, 5 - renderedInsertsList.Count)));
 
             var description = String.Format(CultureInfo.InvariantCulture, "Adding key backup error {2}, timestamp {3} against endpoint with the address {1} within the context of session {0}.", sessionGuid, endpointAddress, errorCode, timestamp);
 
@@ -286,7 +289,7 @@ namespace Evtenia.Management.Services.Encryption
                 {
                     // DateTime.MinValue is replaced with the database default date, because the
                     // minimum .NET date is not stored as is.
-                    sql.AddOrUpdateError(endpointAddress, (timestamp == DateTime.MinValue) ? DefaultValues.DbDateTime : timestamp, string.Empty, sessionGuid, KeyBackupErrorCodeToInt(errorCode), errorCode, "KeyBackup", string.Empty, string.Empty, string.Empty, messageData.Serialize());
+                    sql.AddOrUpdateError(endpointAddress, (timestamp == DateTime.MinValue) ? DefaultValues.DbDateTime : timestamp, string.Empty, sessionGuid, KeyBackupErrorCodeToInt(errorCode), errorCode, renderedInsertsList[0], renderedInsertsList[1], renderedInsertsList[2], renderedInsertsList[3], renderedInsertsList[4]);
 
                     Log.InfoFormat(CultureInfo.InvariantCulture, "Added key backup error {2}, timestamp {3} against endpoint with address {1} within the context of session {0}.", sessionGuid, endpointAddress, errorCode, timestamp);
                 });
