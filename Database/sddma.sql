@@ -191,10 +191,15 @@ RETURNS SETOF dbo.SDDMServerView LANGUAGE sql STABLE AS $$
     SELECT * FROM dbo.SDDMServerView s ORDER BY s.ID
 $$;
 
--- dbo.SDDMServerGetByName @Name: the server of that computer name, or no row.
+-- dbo.SDDMServerGetByName @Name: the server of that computer name; status 22 when none.
 CREATE OR REPLACE FUNCTION dbo.SDDMServerGetByName(name varchar)
-RETURNS SETOF dbo.SDDMServerView LANGUAGE sql STABLE AS $$
-    SELECT * FROM dbo.SDDMServerView s WHERE s.ComputerName = $1 ORDER BY s.ID LIMIT 1
+RETURNS SETOF dbo.SDDMServerView LANGUAGE plpgsql AS $$
+BEGIN
+    RETURN QUERY SELECT * FROM dbo.SDDMServerView s WHERE s.ComputerName = $1 ORDER BY s.ID LIMIT 1;
+    IF NOT FOUND THEN
+        RAISE EXCEPTION 'no update manager server on %', $1 USING ERRCODE = 'R0022';
+    END IF;
+END
 $$;
 
 -- dbo.SDDMServerGetByEndpointAddress @MessageSystemAddress: the server of that RMS address; status 22 when none.

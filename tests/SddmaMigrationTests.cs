@@ -125,6 +125,20 @@ namespace Evtenia.Tests
             }
         }
 
+        /// <summary>A new server whose first status finds the administrator's EnableMigration flag set to <paramref name="enableMigration"/>.</summary>
+        private string NewServer(int enableMigration, out string address)
+        {
+            EnableMigration(enableMigration);
+            try
+            {
+                return NewServer(out address);
+            }
+            finally
+            {
+                EnableMigration(null);
+            }
+        }
+
         private IServer Server(string identityTag)
         {
             var service = (ISddmaService)Service("SddmaService");
@@ -152,17 +166,8 @@ namespace Evtenia.Tests
         public void AMigrationWithNoLegacyDataGoesFromCheckRequestToACompletedReportAndDeletesTheData()
         {
             // With migration enabled, the first status of a server starts its migration.
-            EnableMigration(1);
             string address;
-            string tag;
-            try
-            {
-                tag = NewServer(out address);
-            }
-            finally
-            {
-                EnableMigration(null);
-            }
+            string tag = NewServer(1, out address);
 
             Reply(address, AwaitRequest(address, "MigrationCheckRequest"), "MigrationCheckReply",
                 "<MigrationData xmlns=\"" + MigrationDataNs + "\"><NoMigrationData/></MigrationData>");
@@ -184,17 +189,8 @@ namespace Evtenia.Tests
                     Guid.NewGuid().ToString("B")).Single()[0];
                 fixture.Query("INSERT INTO dbo.DefaultPolicy (PolicyType, PolicyID) VALUES (@p0, @p1)", (int)PolicyType.AutoUpdate, id);
             }
-            EnableMigration(1);
             string address;
-            string tag;
-            try
-            {
-                tag = NewServer(out address);
-            }
-            finally
-            {
-                EnableMigration(null);
-            }
+            string tag = NewServer(1, out address);
             // The legacy server published one fixed-version package of a product to a folder on the migrating server,
             // from which a legacy updating policy has its clients update.
             string product = Guid.NewGuid().ToString("B").ToUpperInvariant(), legacy = "Legacy " + product;
@@ -241,17 +237,8 @@ namespace Evtenia.Tests
         [Fact]
         public void AMigrationWhoseDataHasNoUpstreamSourceFailsRecoverablyWithAnAlertAndKeepsTheData()
         {
-            EnableMigration(1);
             string address;
-            string tag;
-            try
-            {
-                tag = NewServer(out address);
-            }
-            finally
-            {
-                EnableMigration(null);
-            }
+            string tag = NewServer(1, out address);
 
             Reply(address, AwaitRequest(address, "MigrationCheckRequest"), "MigrationCheckReply",
                 "<MigrationData xmlns=\"" + MigrationDataNs + "\"><share uri=\"\\\\OLDLIB\\share\"/></MigrationData>");
@@ -274,17 +261,8 @@ namespace Evtenia.Tests
         public void AMigrationCancelledIsAbandonedAndARetryWaitsForTheCancelThenAsksAgain()
         {
             // With migration disabled the status marks the server migrated; the host may still start one.
-            EnableMigration(0);
             string address;
-            string tag;
-            try
-            {
-                tag = NewServer(out address);
-            }
-            finally
-            {
-                EnableMigration(null);
-            }
+            string tag = NewServer(0, out address);
             var migration = (IMigrationService)Service("MigrationService");
             migration.Start(tag);
             AwaitRequest(address, "MigrationCheckRequest");
@@ -296,6 +274,30 @@ namespace Evtenia.Tests
             Assert.True(migration.IsInProgress);
             migration.Cancel();
             Assert.Contains("Abandoned", AwaitMigrationResult(tag, MigrationResult.Abandoned).MigrationReport);
+        }
+
+        [Fact]
+        public void AMigrationKeepsAShareOnAComputerThatIsNoUpdateManagerAsASource()
+        {
+            string address;
+            string tag = NewServer(0, out address);
+            var migration = (IMigrationService)Service("MigrationService");
+            migration.Start(tag);
+
+            // The legacy server's secondary source is a share on a computer that is no update manager.
+            Reply(address, AwaitRequest(address, "MigrationCheckRequest"), "MigrationCheckReply",
+                "<MigrationData xmlns=\"" + MigrationDataNs + "\"><share uri=\"\\\\OLDLIB\\share\"/><upstreamSources>"
+                + "<primarySource><http uri=\"http://updates.example.com/\"/></primarySource>"
+                + "<secondarySource><unc uri=\"\\\\FILER\\updates\"/></secondarySource></upstreamSources></MigrationData>");
+            Reply(address, AwaitRequest(address, "CheckParentWarehouseAvailability"), "CheckWarehouseAvailabilityReply", "<available/>");
+            AwaitRequest(address, "ApplyPolicy");
+
+            string upstream = (string)fixture.Query("SELECT PolicyXML FROM dbo.ComputerBasedPolicy WHERE Type = @p0 AND Name = @p1",
+                (int)PolicyType.UpdateManagerUpstream, tag).Single()[0];
+            // The migration would wait for the metadata next.
+            migration.Cancel();
+            AwaitMigrationResult(tag, MigrationResult.Abandoned);
+            Assert.Contains(@"\\FILER\updates\EvteniaUpdate", upstream);
         }
     
         /// <summary>The server whose announcements of new metadata are obeyed: the authoritative one, else any.</summary>
@@ -339,6 +341,31 @@ namespace Evtenia.Tests
             {
                 Assert.DoesNotContain(actions, a => a.Item2.Name.LocalName == "GetProductReleases");
             }
+        }
+
+        /// <summary>New product metadata announced by <paramref name="source"/>, which replies with these product releases.</summary>
+        private void NewProductReleases(string source, string releases)
+        {
+            AnnounceMetadata(source, "<signature type=\"product\" value=\"" + Guid.NewGuid().ToString("N") + "\"/>");
+            Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply", "<result name=\"EndpointSoftware\">" + releases + "</result>");
+        }
+
+        [Fact]
+        public void TheRecommendedSubscriptionOfALineIsFoundBesideItsAbsoluteRelease()
+        {
+            string line = "RC" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            NewProductReleases(MetadataSource(), "<productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\">"
+                + "<attribute name=\"Roles\"><token value=\"EPS\"/></attribute><attribute name=\"ReleaseTags\"><releaseTag>"
+                + "<element name=\"BaseVersion\"><string value=\"10.8\"/></element><element name=\"Tag\"><token value=\"Recommended\"/></element>"
+                + "<element name=\"Label\"><token value=\"Rec\"/></element></releaseTag></attribute></productRelease>");
+            var service = (ISddmaService)Service("SddmaService");
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+
+            IProductRelease recommended = service.CreateProductReleasesDataRepository(unitOfWork).GetCurrent()
+                .GetRecommendedSubscriptions("Evtenia", line).Cast<IProductRelease>().Single();
+
+            unitOfWork.Discard();
+            Assert.Equal(new[] { line, "10.8" }, new[] { recommended.Line, recommended.BaseVersion });
         }
 
         /// <summary>The host's mailer, handed to the Application through its e-mail alert sender proxy.</summary>
@@ -408,20 +435,33 @@ namespace Evtenia.Tests
             Assert.Equal(string.Join("\t", name, "EvteniaSUM", site, site, "Succeeded", "SUM", "2.1"), data);
         }
 
+        /// <summary>A new updating policy of <paramref name="subscription"/> updating from <paramref name="locations"/>, committed with
+        /// the rest of <paramref name="unitOfWork"/>; as read back.</summary>
+        private IUpdatingPolicy StoreUpdatingPolicy(IUnitOfWork unitOfWork, ISubscriptionPolicy subscription, params IUpdateLocation[] locations)
+        {
+            var service = (ISddmaService)Service("SddmaService");
+            string name = "Legacy " + Guid.NewGuid().ToString("N");
+            IUpdatingPolicy updating = service.UpdatingPolicyFactory.CreateUpdatingPolicy(name);
+            updating.SubscriptionPolicy = subscription;
+            foreach (IUpdateLocation location in locations)
+            {
+                updating.UpdateLocations.AddLocation(location);
+            }
+            service.CreateUpdatingPolicyRepository(unitOfWork).Add(updating);
+            unitOfWork.Commit();
+            unitOfWork = service.CreateUnitOfWork();
+            updating = service.CreateUpdatingPolicyRepository(unitOfWork).GetByName(name);
+            unitOfWork.Discard();
+            return updating;
+        }
+
         [Fact]
         public void AnUpdatingPolicyIsExportedForLegacyClientsWithItsSubscriptionPolicy()
         {
             var service = (ISddmaService)Service("SddmaService");
             IUnitOfWork unitOfWork = service.CreateUnitOfWork();
             ISubscriptionPolicy subscription = service.CreateSubscriptionPolicyRepository(unitOfWork).GetDefault();
-            string name = "Legacy " + Guid.NewGuid().ToString("N");
-            IUpdatingPolicy updating = service.UpdatingPolicyFactory.CreateUpdatingPolicy(name);
-            updating.SubscriptionPolicy = subscription;
-            service.CreateUpdatingPolicyRepository(unitOfWork).Add(updating);
-            unitOfWork.Commit();
-            unitOfWork = service.CreateUnitOfWork();
-            updating = service.CreateUpdatingPolicyRepository(unitOfWork).GetByName(name);
-            unitOfWork.Discard();
+            IUpdatingPolicy updating = StoreUpdatingPolicy(unitOfWork, subscription);
             var handler = (ILegacyUpdatingPolicyHandler)Service("LegacyUpdatingPolicyHandler");
 
             Assert.Equal(subscription.Id, handler.GetAssociatedSubscriptionPolicyId(updating.Id));
@@ -429,6 +469,50 @@ namespace Evtenia.Tests
             XElement legacy = XDocument.Parse(handler.GenerateLegacyUpdatingPolicyXml(updating.Id).TrimStart('\uFEFF')).Root;
             Assert.Equal(subscription.IdentityTag, (string)legacy.Elements().Single(e => e.Name.LocalName == "intelligent_updating").Attribute("SubscriptionPolicy"));
             Assert.NotEmpty(legacy.Elements().Where(e => e.Name.LocalName == "AUConfig"));
+        }
+
+        [Fact]
+        public void TheSubscriptionPolicyOfAnUpdatingPolicyIsChangedForLegacyClients()
+        {
+            var service = (ISddmaService)Service("SddmaService");
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            ISubscriptionPolicy other = service.SubscriptionPolicyFactory.CreateSubscriptionPolicy("Other " + Guid.NewGuid().ToString("N"));
+            service.CreateSubscriptionPolicyRepository(unitOfWork).Add(other);
+            IUpdatingPolicy updating = StoreUpdatingPolicy(unitOfWork, service.CreateSubscriptionPolicyRepository(unitOfWork).GetDefault());
+            unitOfWork = service.CreateUnitOfWork();
+            int otherId = service.CreateSubscriptionPolicyRepository(unitOfWork).GetByIdentityTag(other.IdentityTag).Id;
+            unitOfWork.Discard();
+            var handler = (ILegacyUpdatingPolicyHandler)Service("LegacyUpdatingPolicyHandler");
+
+            handler.SetAssociatedSubscriptionPolicyId(updating.Id, otherId);
+
+            Assert.Equal(otherId, handler.GetAssociatedSubscriptionPolicyId(updating.Id));
+        }
+
+        [Fact]
+        public void AnUpdatingPolicyIsExportedWithItsShareForTheLegacyPlatformOfASubscribedLine()
+        {
+            // EE SAV for XP, a line of the legacy platform Falcon, with its home folder in the current metadata.
+            const string line = "80406593-8F6F-4E0F-89F2-0DB727FF9EAE";
+            NewProductReleases(MetadataSource(), "<productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\">"
+                + "<attribute name=\"Roles\"><token value=\"EPS\"/></attribute><attribute name=\"DefaultHomeFolder\"><string value=\"savscfxp\"/></attribute></productRelease>");
+            var service = (ISddmaService)Service("SddmaService");
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            ISubscriptionPolicy subscription = service.SubscriptionPolicyFactory.CreateSubscriptionPolicy("XP " + Guid.NewGuid().ToString("N"));
+            subscription.AddSubscription(new ProductRelease(line, "10.8.1"));
+            service.CreateSubscriptionPolicyRepository(unitOfWork).Add(subscription);
+            IUpstreamPolicyFactory factory = service.UpstreamPolicyFactory;
+            ILocationSpecification share = factory.CreateSourceSite(new Location("", "", @"\\FILER\updates", LocationType.UserDefined, ""), @"CORP\updater", "",
+                factory.CreateProxySpecification("", 0, "", ""), false);
+            IUpdatingPolicy updating = StoreUpdatingPolicy(unitOfWork, subscription, service.UpdateLocationFactory.CreateUpdateLocation(share, 0, 1, MacProtocol.UseDefault));
+
+            XElement legacy = XDocument.Parse(((ILegacyUpdatingPolicyHandler)Service("LegacyUpdatingPolicyHandler"))
+                .GenerateLegacyUpdatingPolicyXml(updating.Id).TrimStart('\uFEFF')).Root;
+
+            XElement server = legacy.Elements().Single(e => (string)e.Attribute("platform") == "Falcon").Elements().Single(e => e.Name.LocalName == "primary_location")
+                .Elements().Single(e => e.Name.LocalName == "server");
+            Assert.Equal(new[] { @"\\FILER\updates\CIDs\" + subscription.ShortTag + @"\savscfxp", @"CORP\updater" },
+                new[] { (string)server.Attribute("ConnectionAddress"), (string)server.Attribute("UserName") });
         }
 
         [Fact]
@@ -447,23 +531,19 @@ namespace Evtenia.Tests
             string source = MetadataSource();
 
             // The product's recommended release of base version 10 retires; base version 11 replaces it.
-            AnnounceMetadata(source, "<signature type=\"product\" value=\"" + Guid.NewGuid().ToString("N") + "\"/>");
-            Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply",
-                "<result name=\"EndpointSoftware\"><productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\">"
+            NewProductReleases(source, "<productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\">"
                 + "<attribute name=\"Roles\"><token value=\"EPS\"/></attribute><attribute name=\"Lifestage\"><token value=\"RETIRING\"/></attribute>"
                 + "<attribute name=\"ReleaseTags\"><releaseTag><element name=\"BaseVersion\"><string value=\"10\"/></element>"
                 + "<element name=\"Tag\"><token value=\"Recommended\"/></element><element name=\"Label\"><token value=\"Rec\"/></element></releaseTag></attribute>"
                 + "<attribute name=\"Resubscriptions\"><resubscription><element name=\"Line\"><token value=\"" + line + "\"/></element>"
                 + "<element name=\"BaseVersion\"><string value=\"11\"/></element><element name=\"FullVersion\"><string value=\"\"/></element>"
-                + "</resubscription></attribute></productRelease></result>");
+                + "</resubscription></attribute></productRelease>");
 
             var mail = mailer.Sent.Single();
             Assert.Equal(new[] { "IsRetired", name }, new[] { mail.Item1, mail.Item2.ItemAt("1") });
 
             // The next metadata has the product no longer retiring, so that no later catalogue retires it again.
-            AnnounceMetadata(source, "<signature type=\"product\" value=\"" + Guid.NewGuid().ToString("N") + "\"/>");
-            Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply",
-                "<result name=\"EndpointSoftware\"><productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\"/></result>");
+            NewProductReleases(source, "<productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\"/>");
         }
 
         [Fact]

@@ -342,7 +342,6 @@ namespace Evtenia.Management.Sddma
             // the best way to tell if a release is the preferred release (subscription
             // group = ES and version = 10.0)
 
-            Contract.Assert(!string.IsNullOrEmpty(release.BaseVersion));
             String preferredLine = NormaliseProductLine(release.Line);
             // Product lines are compared only after NormaliseProductLine, because protocol lines
             // are uppercase and delimited while the embedded data is lowercase and undelimited. A

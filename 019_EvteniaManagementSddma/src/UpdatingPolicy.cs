@@ -327,7 +327,7 @@ namespace Evtenia.Management.Sddma
         /// <inheritdoc/>
         public override Hash GetObjectHash()
         {
-            // The subscription policy is not part of the hash; it is only asserted to be set, so
+            // The subscription policy is hashed by its identity tag, the reference that is stored;
             // hashing a fresh or reset policy breaks this assertion.
             Contract.Assert(subscriptionPolicy != null);
             Contract.Assert(updateLocations != null);
@@ -346,6 +346,7 @@ namespace Evtenia.Management.Sddma
                 .With(alternativeInstallPath)
                 .With(updateLocations)
                 .With(useIntelligentUpdating)
+                .With(subscriptionPolicy.IdentityTag)
                 .Digest();
 
             // Combine the updating policy hash codes with their parent (the policy hash codes).

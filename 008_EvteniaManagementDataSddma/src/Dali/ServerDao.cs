@@ -68,7 +68,6 @@ namespace Evtenia.Management.Data.Sddma.Dali
 
             DataRow row = sddmServerSql.GetByName( name );
 
-            // Null is returned when no server has that name.
             return ObjectFromDataRow( row );
         }
 
