@@ -2,7 +2,8 @@
 -- servers (sddma.sql) and the server policies they keep in dbo.ComputerBasedPolicy. Loads after sddma.sql.
 
 -- dbo.SDDMSubscriptionDataGet: the subscription data (subscriptiondata.xsd). Each server is a publisher; each
--- subscription group of a server's subscription policy (type 12) is a subscription that the server consumes, named
+-- subscription group of a server's subscription policy (type 12) that names a subscription policy (its identityTag; the
+-- update manager's own and predefined groups name none) is a subscription that the server consumes, named
 -- after its subscription policy (dbo.Policy); each distribution group is a distribution of that subscription by the
 -- server to a target site: the server's default share for site "DEFAULT", else the target site of that id in its
 -- downstream policy (type 10). The policy XML is stored as 016 writes it: a byte order mark and a UTF-16 declaration,
@@ -20,7 +21,7 @@ RETURNS TABLE (SubscriptionData text) LANGUAGE sql STABLE AS $$
     groups AS (
         SELECT k.server, (xpath('/*/@id', g))[1]::text AS id, (xpath('/*/@identityTag', g))[1]::text AS subscription
         FROM configurations k, unnest(xpath('//*[local-name()="subscriptionGroup"]', k.doc)) AS g
-        WHERE k.type = 12),
+        WHERE k.type = 12 AND xpath_exists('/*/@identityTag', g)),
     sites AS (
         SELECT k.server, (xpath('/*/@id', t))[1]::text AS id, (xpath('/*/*/@uri', t))[1]::text AS address
         FROM configurations k, unnest(xpath('//*[local-name()="targetSite"]', k.doc)) AS t

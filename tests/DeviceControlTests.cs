@@ -178,7 +178,7 @@ namespace Evtenia.Tests
             Assert.Equal(Accessibility.Block, exemptions.ItemAt(0).AccessLevel);
         }
 
-        private sealed class SentPolicies : IPolicies
+        internal sealed class SentPolicies : IPolicies
         {
             public readonly List<PolicyType> Types = new List<PolicyType>();
             public readonly List<string> Names = new List<string>();

@@ -71,9 +71,9 @@ namespace Evtenia.Tests
             Assert.Equal("Default subscription", translations.Translate("DefaultSubscriptionPolicyName", "Other", null));
 
             // A "short" text that is missing falls back to the "none" one, and its insert is filled in.
-            var reboot = new TranslatableEntity("RebootRequired", "SUMStatus");
-            reboot.Inserts.Add("ServerName", "server-1");
-            Assert.Equal("The server server-1 must be restarted to finish installing updates.", translations.Render(reboot, "short"));
+            var failure = new TranslatableEntity("ProgramsTotalFailure", "SUMStatus");
+            failure.Inserts.Add("ServerName", "server-1");
+            Assert.Equal("The programs update on server-1 failed.", translations.Render(failure, "short"));
 
             // The default culture is the current one, without its region when only its language is there, and the
             // fallback culture when the current one is the invariant culture (Mono's under the C locale).

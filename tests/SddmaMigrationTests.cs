@@ -447,23 +447,60 @@ namespace Evtenia.Tests
             string source = MetadataSource();
 
             // The product's recommended release of base version 10 retires; base version 11 replaces it.
-            AnnounceMetadata(source, "<signature type=\"product\" value=\"" + Guid.NewGuid().ToString("N") + "\"/>");
-            Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply",
-                "<result name=\"EndpointSoftware\"><productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\">"
-                + "<attribute name=\"Roles\"><token value=\"EPS\"/></attribute><attribute name=\"Lifestage\"><token value=\"RETIRING\"/></attribute>"
-                + "<attribute name=\"ReleaseTags\"><releaseTag><element name=\"BaseVersion\"><string value=\"10\"/></element>"
-                + "<element name=\"Tag\"><token value=\"Recommended\"/></element><element name=\"Label\"><token value=\"Rec\"/></element></releaseTag></attribute>"
-                + "<attribute name=\"Resubscriptions\"><resubscription><element name=\"Line\"><token value=\"" + line + "\"/></element>"
-                + "<element name=\"BaseVersion\"><string value=\"11\"/></element><element name=\"FullVersion\"><string value=\"\"/></element>"
-                + "</resubscription></attribute></productRelease></result>");
+            PublishCatalogue(source, RetiringRelease(line, "10", line, "11"));
 
             var mail = mailer.Sent.Single();
             Assert.Equal(new[] { "IsRetired", name }, new[] { mail.Item1, mail.Item2.ItemAt("1") });
 
             // The next metadata has the product no longer retiring, so that no later catalogue retires it again.
+            PublishCatalogue(source, "<productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\"/>");
+        }
+
+        /// <summary>With fixed-version rollover, a policy subscribed to a retiring line is resubscribed to the line that
+        /// replaces it with its own version specifier, saved, and sent out through the host's policies.</summary>
+        [Fact]
+        public void ARetiringReleaseIsReplacedInAPolicyWithFixedVersionRollover()
+        {
+            string line = "FO" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant(), next = "FN" + line.Substring(2);
+            var service = (ISddmaService)Service("SddmaService");
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            ISubscriptionPolicy policy = service.SubscriptionPolicyFactory.CreateSubscriptionPolicy("Fixed " + line);
+            policy.AddSubscription(new ProductRelease(line, "2", "Recommended"));
+            policy.PerformFixedVersionRollover = true;
+            service.CreateSubscriptionPolicyRepository(unitOfWork).Add(policy);
+            unitOfWork.Commit();
+            var sent = new DeviceControlTests.SentPolicies();
+            ((IVersionRolloverService)Service("VersionRolloverService")).PolicyActions = sent;
+            string source = MetadataSource();
+
+            PublishCatalogue(source, RetiringRelease(line, "2", next, "1"));
+
+            unitOfWork = service.CreateUnitOfWork();
+            policy = service.CreateSubscriptionPolicyRepository(unitOfWork).GetByIdentityTag(policy.IdentityTag);
+            unitOfWork.Discard();
+            Assert.Equal(next + "#1:Recommended", policy.Subscriptions.Cast<IProductRelease>().Single().ToString());
+            Assert.Contains(policy.Name, sent.Names);
+            PublishCatalogue(source, "<productRelease productLine=\"" + line + "\" version=\"2.8.1\" type=\"absolute\"/>");
+        }
+
+        /// <summary>The authoritative server's new catalogue, announced and sent back on its request.</summary>
+        private void PublishCatalogue(string source, string releases)
+        {
             AnnounceMetadata(source, "<signature type=\"product\" value=\"" + Guid.NewGuid().ToString("N") + "\"/>");
-            Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply",
-                "<result name=\"EndpointSoftware\"><productRelease productLine=\"" + line + "\" version=\"10.8.1\" type=\"absolute\"/></result>");
+            Reply(source, AwaitRequest(source, "GetProductReleases"), "ProductReleasesReply", "<result name=\"EndpointSoftware\">" + releases + "</result>");
+        }
+
+        /// <summary>The recommended release of base version <paramref name="baseVersion"/> of a line, retiring for base
+        /// version <paramref name="nextBase"/> of line <paramref name="nextLine"/>.</summary>
+        private static string RetiringRelease(string line, string baseVersion, string nextLine, string nextBase)
+        {
+            return "<productRelease productLine=\"" + line + "\" version=\"" + baseVersion + ".8.1\" type=\"absolute\">"
+                + "<attribute name=\"Roles\"><token value=\"EPS\"/></attribute><attribute name=\"Lifestage\"><token value=\"RETIRING\"/></attribute>"
+                + "<attribute name=\"ReleaseTags\"><releaseTag><element name=\"BaseVersion\"><string value=\"" + baseVersion + "\"/></element>"
+                + "<element name=\"Tag\"><token value=\"Recommended\"/></element><element name=\"Label\"><token value=\"Rec\"/></element></releaseTag></attribute>"
+                + "<attribute name=\"Resubscriptions\"><resubscription><element name=\"Line\"><token value=\"" + nextLine + "\"/></element>"
+                + "<element name=\"BaseVersion\"><string value=\"" + nextBase + "\"/></element><element name=\"FullVersion\"><string value=\"\"/></element>"
+                + "</resubscription></attribute></productRelease>";
         }
 
         [Fact]

@@ -217,6 +217,18 @@ namespace Evtenia.Tests
             Assert.Equal(new[] { "TargetLocationIsAlreadyOwned " + b + " Shared", "SourceLocationIsUnmanaged " + a + " Elsewhere" }, problems);
         }
 
+        /// <summary>A server's default share is found among the shares that a server publishes to.</summary>
+        [Fact]
+        public void AServersDefaultShareIsAPublishedShare()
+        {
+            string name;
+            NewServer(out name);
+            IUnitOfWork unitOfWork = Service.CreateUnitOfWork();
+            var shares = Service.CreateLocationRepository(unitOfWork).GetByOwnership(true, false).Cast<ILocation>().Select(l => l.Address).ToList();
+            unitOfWork.Discard();
+            Assert.Contains(@"\\" + name + @"\EvteniaUpdate", shares, StringComparer.OrdinalIgnoreCase);
+        }
+
         /// <summary>The server table's line for each server: identity tag, ids, name, address, version, times as OLE
         /// dates, notifications, activity, configuration, downstream targets, primary source, migration.</summary>
         [Fact]
@@ -241,6 +253,18 @@ namespace Evtenia.Tests
                                  "s.MigrationResult FROM dbo.SDDMServer s JOIN dbo.ComputerHost c ON c.ID = s.ComputerID WHERE s.RmsAddress = @p0", address).Single();
             Func<object, string> date = value => ((DateTime)value).ToOADate().ToString(System.Globalization.CultureInfo.InvariantCulture);
             return string.Join("\t", row[0], row[1], row[2], row[3], address, "2.1.3", date(row[4]), date(row[5]), "", "", activity, "0", "1", "0", row[6], row[7]);
+        }
+
+        /// <summary>A failed programs update shows as its text in the server's update-failure column.</summary>
+        [Fact]
+        public void TheServerTableShowsTheTextOfAServersUpdateFailure()
+        {
+            string name;
+            string address = NewServer(out name);
+            SendStatus(address, DateTime.UtcNow, "TotalFailure");
+
+            string line = Get<IServerDataProvider>("ServerDataProvider").GetData("en").Split('\n').Single(l => l.Contains(address));
+            Assert.Equal("The programs update on " + name + " failed.", line.Split('\t')[8]);
         }
         [Fact]
         public void TheAuthoritativeServerIsTheOverrideElseOneUpdatingFromTheDefaultSource()
@@ -287,6 +311,24 @@ namespace Evtenia.Tests
             var provider = Get<ISubscriptionDataProvider>("SubscriptionDataProvider");
             Assert.Equal(addressA, provider.GetServersUsingSubscriptionPolicy(policy).Cast<IServer>().Single().EndpointAddress);
             Assert.Equal(@"\\" + a + @"\EvteniaUpdate", provider.GetLocationsForSubscriptionPolicy(policy).Cast<ILocation>().Single().Address, StringComparer.OrdinalIgnoreCase);
+        }
+
+        /// <summary>The update manager's own subscription group in a server's subscription policy names no subscription
+        /// policy: it is no subscription of the subscription data, which still gives the server's subscriptions.</summary>
+        [Fact]
+        public void SubscriptionDataLeavesOutTheUpdateManagersOwnSubscriptions()
+        {
+            string a;
+            string addressA = NewServer(out a);
+            ISubscriptionPolicy policy = Distribute(addressA);
+            IUnitOfWork unitOfWork = Service.CreateUnitOfWork();
+            IServer server = Service.CreateServerRepository(unitOfWork).GetByEndpointAddress(addressA);
+            Service.CreateServerSubscriptionPolicyRepository(unitOfWork).GetByServer(server).DownstreamUpdateManagerSubscriptions =
+                new IProductRelease[] { new ProductRelease(ProductInstance.UpdateManagerProductLine, "2", "RECOMMENDED") };
+            unitOfWork.Commit();
+
+            Assert.Equal(addressA, Get<ISubscriptionDataProvider>("SubscriptionDataProvider").GetServersUsingSubscriptionPolicy(policy)
+                .Cast<IServer>().Single().EndpointAddress);
         }
         /// <summary>B updates from A, so A must carry what B distributes: propagating B's subscriptions adds them to
         /// A's default share and sends A its policies.</summary>

@@ -69,6 +69,7 @@ namespace Evtenia.Management.Services.Sddma
             dataTransferObject.Address = domainObject.Address;
             dataTransferObject.Description = domainObject.Description;
             dataTransferObject.Name = domainObject.Name;
+            dataTransferObject.Protocol = (int)domainObject.Protocol;
             dataTransferObject.Type = (int)domainObject.Type;
             dataTransferObject.PublisherIdentityTag = domainObject.PublisherIdentityTag;
         }

@@ -442,13 +442,13 @@ namespace Evtenia.Management.Services.Sddma
                         // Don't recommend resubscriptions to the same version.
                         relevantResubscriptionsForThisSubscription.RemoveAll(
                             release => release.Line == subscription.Line && release.BaseVersion == subscription.BaseVersion);
-                        // Fixed subscriptions keep their own Version and take only the target's
-                        // line and base version. For example, a subscription with Line A, base 2
-                        // and Version 7 and a target with Line B, base 3 give a release with Line
-                        // B, base 3 and Version 7.
-                        relevantResubscriptionsForThisSubscription = relevantResubscriptionsForThisSubscription.ConvertAll<IProductRelease>(
-                            resubscription => new ProductRelease(resubscription.Line, resubscription.BaseVersion, subscription.Version));
                     }
+                    // Subscriptions keep their own Version and take only the target's line and
+                    // base version. For example, a subscription with Line A, base 2 and Version 7
+                    // and a target with Line B, base 3 give a release with Line B, base 3 and
+                    // Version 7.
+                    relevantResubscriptionsForThisSubscription = relevantResubscriptionsForThisSubscription.ConvertAll<IProductRelease>(
+                        resubscription => new ProductRelease(resubscription.Line, resubscription.BaseVersion, subscription.Version));
 
                     // If nothing is left after filtering, the subscription is not affected, and it
                     // is neither notified nor changed.
@@ -566,7 +566,9 @@ namespace Evtenia.Management.Services.Sddma
                 relevantResubscriptions[policy.UpdateManagerSubscription].Count > 0 &&
                 !ProductRelease.AreEquivalentSubscriptions(policy.UpdateManagerSubscription, relevantResubscriptions[policy.UpdateManagerSubscription][0])
             ).Select(policy => {
-                IProductRelease subscription = relevantResubscriptions[policy.UpdateManagerSubscription][0];
+                // The self-subscription keeps its own Version, as a policy's subscription does.
+                IProductRelease resubscription = relevantResubscriptions[policy.UpdateManagerSubscription][0];
+                IProductRelease subscription = new ProductRelease(resubscription.Line, resubscription.BaseVersion, policy.UpdateManagerSubscription.Version);
                 log.InfoFormat("SUM self subscription for server {0} changed from {1} to {2}", policy.Server.IdentityTag,
                     policy.UpdateManagerSubscription.ToString(), subscription.ToString());
                 policy.UpdateManagerSubscription = subscription;
