@@ -3430,7 +3430,8 @@ namespace Evtenia.Management.Services.Sddma
                 // Reads the persisted server status, not the service status.
                 if (!(state.IsInitialised))
                     return false;
-                return state.Server.MigrationStatus == MigrationStatus.InProgress;
+                lock (state)
+                    return state.Server.MigrationStatus == MigrationStatus.InProgress;
             }
         }
 

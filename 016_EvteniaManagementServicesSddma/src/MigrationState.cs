@@ -125,8 +125,10 @@ namespace Evtenia.Management.Services.Sddma
 
         /// <summary>
         /// The flags choose which of status and result are overwritten; data and report XML are
-        /// always reserialised and saved, so every call commits.
+        /// always reserialised and saved, so every call commits. The service's IsInProgress reads the
+        /// status under the same lock, so a new status is seen only once it is saved.
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         private void UpdateServerMigrationRecord
         (
             MigrationStatus migrationStatus,
