@@ -107,12 +107,13 @@ BEGIN
 END
 $$;
 
--- dbo.ContentControlListDelete @ID; status 22 when there is no such condition.
+-- dbo.ContentControlListDelete @ID; status 22 when there is no such condition. A condition created and deleted before
+-- the save comes with its negative temporary key (011 UnitOfWorkObject.State: Deleted before New) and deletes nothing.
 CREATE OR REPLACE FUNCTION dbo.ContentControlListDelete(id integer)
 RETURNS void LANGUAGE plpgsql AS $$
 BEGIN
     DELETE FROM dbo.ContentControlList c WHERE c.ID = $1;
-    IF NOT FOUND THEN
+    IF NOT FOUND AND $1 > 0 THEN
         RAISE EXCEPTION 'content condition % not found', $1 USING ERRCODE = 'R0022';
     END IF;
 END

@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
 using Evtenia.Management;
-using Evtenia.Management.Auditing;
 using Evtenia.Management.Common;
 using Evtenia.Management.Dali;
 using Evtenia.Management.DataControl;
@@ -20,7 +19,6 @@ using Evtenia.Management.Services.EventViewer;
 using log4net.Appender;
 using log4net.Core;
 using log4net.Repository.Hierarchy;
-using Spring.Context.Support;
 using Xunit;
 
 namespace Evtenia.Tests
@@ -45,7 +43,7 @@ namespace Evtenia.Tests
             }
             Application = new Application();
             Application.DatabaseAccessConfiguration.Connection = ConnectionString;
-            ((AuditEventFactory)ContextRegistry.GetContext().GetObject("IAuditEventFactory")).ConnectionString = ConnectionString;
+            Application.DatabaseAccessConfigurationForEvteniaSecurity.Connection = ConnectionString;
             Application.Messaging.Sink = new NoSink();
         }
 

@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using Evtenia.Management.Auditing;
 using Evtenia.Management.Auditing.Interfaces;
+using Evtenia.Management.RBAC.Core;
+using Evtenia.Management.Services.Com;
 using Spring.Context.Support;
 using Xunit;
 
@@ -14,16 +15,22 @@ namespace Evtenia.Tests
     /// </summary>
     public class AuditingTests : IClassFixture<ApplicationFixture>
     {
+        private readonly ApplicationFixture fixture;
+
+        public AuditingTests(ApplicationFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         [Fact]
         public void AuditEventFromTheContainersFactoryIsStoredWithItsSuccessFlag()
         {
             string connectionString = Environment.GetEnvironmentVariable("EVTENIA_CONNECTION_STRING");
             Assert.False(string.IsNullOrEmpty(connectionString), "EVTENIA_CONNECTION_STRING is not set: run the tests through scripts/database.sh run");
 
-            // The factory the object graph (ObjectsForAudting.xml) hands out, as 007's Session.Save takes it; its
-            // connection is set at run time, as the host does.
+            // The factory the object graph (ObjectsForAudting.xml) hands out, as 007's Session.Save takes it; the
+            // fixture sets its connection through the Application, as the host does.
             var factory = (IAuditEventFactory)ContextRegistry.GetContext().GetObject("IAuditEventFactory");
-            ((AuditEventFactory)factory).ConnectionString = connectionString;
             string sessionId = Guid.NewGuid().ToString();
 
             using (IAuditEvent succeeded = factory.Create(sessionId, AuditAction.Create, AuditTargetType.SAU, "Role A",
@@ -57,6 +64,30 @@ namespace Evtenia.Tests
             }
 
             Assert.Equal(new[] { "Create Role A  True", "RenameType Role A Role B False" }, rows);
+        }
+
+        /// <summary>
+        /// An audited change goes through the security connection set on the Application: it fails while that leads
+        /// nowhere and is recorded once it is set back.
+        /// </summary>
+        [Fact]
+        public void AuditEventsGoThroughTheSecurityConnectionSetOnTheApplication()
+        {
+            var factory = (IDaoFactory)fixture.Application.Services.GetService("RBADAOFactory");
+            IDatabaseAccessConfiguration security = fixture.Application.DatabaseAccessConfigurationForEvteniaSecurity;
+            string role = "Auditors " + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+            security.Connection = "Data Source=127.0.0.1,1;Initial Catalog=evtenia;User ID=evtenia;Password=evtenia;Connect Timeout=2;";
+            try
+            {
+                Assert.ThrowsAny<SqlException>(() => factory.RoleDao.AddRole(role));
+            }
+            finally
+            {
+                security.Connection = fixture.ConnectionString;
+            }
+            factory.RoleDao.AddRole(role);
+            Assert.Equal(new[] { "Create True" }, fixture.AuditRows(role));
         }
     }
 }

@@ -41,6 +41,19 @@ namespace Evtenia.Tests
             Assert.Equal("internal papers", Scalar("SELECT Comment FROM dbo.ContentControlList WHERE Name = @Name", name));
         }
 
+        [Fact]
+        public void AConditionCreatedAndDeletedBeforeSaveLeavesTheOtherChangesSaved()
+        {
+            string name = Unique("Papers");
+            IDataControlService service = NewService();
+            service.Session.BeginEdit();
+            NewCondition(service, name, "confidential");
+            service.ContentConditionService.DeleteContentCondition(NewCondition(service, Unique("Drafts"), "draft").Name);
+            service.Session.Save();
+
+            Assert.NotNull(NewService().ContentConditionService.GetContentCondition(name));
+        }
+
         /// <summary>
         /// The first service seeds the predefined conditions and the shipped rules from DynamicData's resources; once
         /// seeded, a rule deleted stays deleted for the next service. A predefined condition is not deleted.
@@ -97,9 +110,7 @@ namespace Evtenia.Tests
         public void APolicyHoldingBothRulesIsSavedAuditedAndValid()
         {
             string policyName = Unique("Finance");
-            var clientServices = (ClientServicesCore)fixture.Application.ClientServices;
-            clientServices.UserSession = new UserSession { ActiveSubEstate = 1, SessionId = Guid.NewGuid().ToString() };
-            var service = (IDataControlService)clientServices.GetService("DataControlService");
+            IDataControlService service = AuditedService();
             IDataControlPolicy defaultPolicy = service.DataControlPolicyService.GetDefaultPolicy();
             Assert.Equal(defaultPolicy.Name, NewService().DataControlPolicyService.GetDefaultPolicy().Name);
             service.Session.BeginEdit();
@@ -118,6 +129,19 @@ namespace Evtenia.Tests
             Validate(read.ToXml());
             Assert.Equal(new[] { "AddedAction True" }, fixture.AuditRows(policyName));
             Validate(reader.DataControlPolicyService.GetDefaultPolicy().ToXml());
+        }
+
+        [Fact]
+        public void TheFirstPolicySavedBeforeAnyDefaultIsSavedAndAudited()
+        {
+            fixture.Query("DELETE FROM dbo.DefaultPolicy WHERE PolicyType = @p0", (int)PolicyType.DataControl);
+            string policyName = Unique("First");
+            IDataControlService service = AuditedService();
+            service.Session.BeginEdit();
+            service.DataControlPolicyService.CreatePolicy().Name = policyName;
+            service.Session.Save();
+
+            Assert.Equal(new[] { "AddedAction True" }, fixture.AuditRows(policyName));
         }
 
         [Fact]
@@ -194,6 +218,14 @@ namespace Evtenia.Tests
         private IDataControlService NewService()
         {
             return (IDataControlService)fixture.Application.Services.GetService("DataControlService");
+        }
+
+        /// <summary>The service of the client services with a user session, whose saves are audited.</summary>
+        private IDataControlService AuditedService()
+        {
+            var clientServices = (ClientServicesCore)fixture.Application.ClientServices;
+            clientServices.UserSession = new UserSession { ActiveSubEstate = 1, SessionId = Guid.NewGuid().ToString() };
+            return (IDataControlService)clientServices.GetService("DataControlService");
         }
 
         private static string Unique(string name)

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
-using Evtenia.Management.Auditing;
 using Evtenia.Management.Auditing.Interfaces;
 using Evtenia.Management.Dali;
 using Evtenia.Management.Data;
 using Evtenia.Management.RBAC.Core;
-using Spring.Context.Support;
 using Xunit;
 
 namespace Evtenia.Tests
@@ -26,13 +24,12 @@ namespace Evtenia.Tests
 
         /// <summary>
         /// The factory as ServicesCore builds it for "RBADAOFactory" (over DatabaseSessionHolder's persist session),
-        /// with this test's session id in the configuration, as a user session gives it, and the object graph's
-        /// "IAuditEventFactory" pointed at the database, as the host sets it at run time.
+        /// with this test's session id in the configuration, as a user session gives it; the fixture points the
+        /// object graph's "IAuditEventFactory" at the database, as the host does.
         /// </summary>
         private IDaoFactory DaoFactory()
         {
             Assert.False(string.IsNullOrEmpty(connectionString), "EVTENIA_CONNECTION_STRING is not set: run the tests through scripts/database.sh run");
-            ((AuditEventFactory)ContextRegistry.GetContext().GetObject("IAuditEventFactory")).ConnectionString = connectionString;
             var configuration = new DatabaseAccessConfiguration(connectionString) { SessionId = sessionId };
             return new Evtenia.Management.Data.Rbac.DaoFactory(new PersistSessionFactory(configuration).Create());
         }

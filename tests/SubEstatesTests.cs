@@ -73,6 +73,22 @@ namespace Evtenia.Tests
         }
 
         [Fact]
+        public void ANewUserInTwoNewSubEstatesOfOneCommitIsStoredOnceForBoth()
+        {
+            string carol = "carol " + suffix;
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            foreach (string name in new[] { "North ", "South " })
+            {
+                ISubEstate subEstate = service.SubEstateFactory.CreateSubEstate(name + suffix);
+                subEstate.Users = new[] { carol };
+                service.CreateSubEstateRepository(unitOfWork).Add(subEstate);
+            }
+            unitOfWork.Commit();
+
+            Assert.Equal(2, service.CreateSubEstateRepository(service.CreateUnitOfWork()).GetByUser(carol).Cast<ISubEstate>().Count());
+        }
+
+        [Fact]
         public void AnEditedGroupIsSavedAndANewGroupIsRefused()
         {
             string tag = InsertGroup("Finance " + suffix);

@@ -471,13 +471,24 @@ namespace Evtenia.Management.DataControl
 
                 if (auditEventBatch != null)
                 {
+                    // A policy saved before any default exists is not the default.
+                    bool isDefault;
+                    try
+                    {
+                        isDefault = m_dbPolicy.Id == m_policyDao.GetDefaultPolicyId();
+                    }
+                    catch (ObjectNotFoundException)
+                    {
+                        isDefault = false;
+                    }
+
                     // The action code is cast to int inside an unchecked block, so an out-of-range
                     // value wraps instead of throwing.
                     unchecked
                     {
                         auditEventBatch.Add(AuditAction.AddedAction,
                             AuditTargetType.DataControlPolicy,
-                            (m_dbPolicy.Id == m_policyDao.GetDefaultPolicyId() ? "Default" :m_name),
+                            (isDefault ? "Default" :m_name),
                             AuditParameterType.String, string.Empty, (int)RemotingActionCode.MC_CREATE_UPDATE_CONTROL_POLICY, m_dbPolicy.ContentXml);
                     }
                 }

@@ -24,8 +24,8 @@ namespace Evtenia.Management.Auditing
     /// audited change is rolled back.
     /// </para>
     /// <para>
-    /// The object graph (ObjectsForAudting.xml) defines it under the name "IAuditEventFactory" and
-    /// sets <see cref="ConnectionString"/>; 014's Application checks for this exact type name.
+    /// The object graph (ObjectsForAudting.xml) defines it under the name "IAuditEventFactory";
+    /// 014's Application checks for this exact type name and sets <see cref="ConnectionString"/>.
     /// </para>
     /// </remarks>
     public class AuditEventFactory : IAuditEventFactory
@@ -38,16 +38,18 @@ namespace Evtenia.Management.Auditing
         private const string InsertProcedure = "dbo.AuditEventInsert";
         private const string SetSucceededProcedure = "dbo.AuditEventSetSucceeded";
 
-        private string connectionString;
+        private Func<string> connectionString;
 
         #endregion
 
         #region Public properties
 
         /// <summary>
-        /// ADO.NET connection string of the security database, set by the object graph.
+        /// Gives the ADO.NET connection string of the security database for each call: 014's
+        /// Application reads it from the connection that the host sets on its
+        /// DatabaseAccessConfigurationForEvteniaSecurity.
         /// </summary>
-        public string ConnectionString
+        public Func<string> ConnectionString
         {
             get { return connectionString; }
             set { connectionString = value; }
@@ -153,13 +155,14 @@ namespace Evtenia.Management.Auditing
 
         private SqlConnection OpenConnection()
         {
-            if (string.IsNullOrEmpty(connectionString))
+            string connectionStringValue = connectionString == null ? null : connectionString();
+            if (string.IsNullOrEmpty(connectionStringValue))
             {
                 throw new InvalidOperationException(
-                    "AuditEventFactory.ConnectionString is not set. Check if ObjectsForAudting.xml contains correct definitions.");
+                    "The security database's connection is not set: the host sets Application.DatabaseAccessConfigurationForEvteniaSecurity.Connection.");
             }
 
-            SqlConnection connection = new SqlConnection(connectionString);
+            SqlConnection connection = new SqlConnection(connectionStringValue);
             connection.Open();
             return connection;
         }

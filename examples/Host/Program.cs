@@ -40,6 +40,8 @@ namespace Evtenia.Examples.Host
             using (var application = new Application())
             {
                 application.DatabaseAccessConfiguration.Connection = ConfigurationManager.AppSettings["DatabaseConnection"];
+                // Audit events go to the security database, here the same one.
+                application.DatabaseAccessConfigurationForEvteniaSecurity.Connection = ConfigurationManager.AppSettings["DatabaseConnection"];
                 application.Messaging.Sink = new PrintingSink();
 
                 int count = args.Length / 4;

@@ -113,6 +113,10 @@ namespace Evtenia.Management.Services.Com
                     throw new InvalidOperationException(
                         "Unexpected object type of the UnitOfWork.AuditEventFactory property. Check if ObjectsForAudting.xml contains correct definitions.");
                 }
+
+                // Audit events are written through the security database's connection that the host sets.
+                ((Evtenia.Management.Auditing.AuditEventFactory)unitOfWork.AuditEventFactory).ConnectionString =
+                    () => databaseAccessConfigurationForEvteniaSecurity.Dac.DatabaseAccessConfiguration.ConnectionString;
             }
         }
 
