@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using System.Data.SqlClient;
 using Evtenia.Management.Auditing.Interfaces;
 using Evtenia.Management.RBAC.Core;
@@ -25,9 +25,6 @@ namespace Evtenia.Tests
         [Fact]
         public void AuditEventFromTheContainersFactoryIsStoredWithItsSuccessFlag()
         {
-            string connectionString = Environment.GetEnvironmentVariable("EVTENIA_CONNECTION_STRING");
-            Assert.False(string.IsNullOrEmpty(connectionString), "EVTENIA_CONNECTION_STRING is not set: run the tests through scripts/database.sh run");
-
             // The factory the object graph (ObjectsForAudting.xml) hands out, as 007's Session.Save takes it; the
             // fixture sets its connection through the Application, as the host does.
             var factory = (IAuditEventFactory)ContextRegistry.GetContext().GetObject("IAuditEventFactory");
@@ -46,22 +43,8 @@ namespace Evtenia.Tests
                 // The change fails: the event is not marked as succeeded.
             }
 
-            var rows = new List<string>();
-            using (var connection = new SqlConnection(connectionString))
-            {
-                connection.Open();
-                var command = new SqlCommand(
-                    "SELECT Action, TargetName, ParameterValue, Succeeded FROM dbo.AuditEvents WHERE SessionID = @SessionId ORDER BY ID",
-                    connection);
-                command.Parameters.AddWithValue("@SessionId", sessionId);
-                using (SqlDataReader reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        rows.Add((AuditAction)reader.GetInt32(0) + " " + reader.GetString(1) + " " + reader.GetString(2) + " " + reader.GetBoolean(3));
-                    }
-                }
-            }
+            var rows = fixture.Query("SELECT Action, TargetName, ParameterValue, Succeeded FROM dbo.AuditEvents WHERE SessionID = @p0 ORDER BY ID", sessionId)
+                .Select(row => (AuditAction)(int)row[0] + " " + row[1] + " " + row[2] + " " + (bool)row[3]);
 
             Assert.Equal(new[] { "Create Role A  True", "RenameType Role A Role B False" }, rows);
         }
