@@ -14,6 +14,8 @@ namespace Evtenia.Management.Collections
 	{
 		public StringDictionary():base(){}
 		
+		protected StringDictionary( SerializationInfo info, StreamingContext context ):base( info, context ){}
+		
 		/// <summary>
 		/// Clears existing entries before loading, so deserializing replaces the contents rather
 		/// than merging into them.
