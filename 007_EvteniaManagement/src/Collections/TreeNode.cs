@@ -103,6 +103,7 @@ namespace Evtenia.Management.Collections {
 			}
 			if( this.IsRoot) {
 				Contract.Assert(!this.HasParent);
+				if (parent == null) return;
 				Contract.Requires(false, "Cannot set a node as the parent of a root node.");
 			}
 			if(this.parent != null) {
