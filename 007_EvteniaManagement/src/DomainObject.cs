@@ -19,11 +19,10 @@ namespace Evtenia.Management
 		/// collide with the positive IDs assigned later through the internal setter.
 		/// </summary>
 		public DomainObject()
-            : this(nextId)
+            : this(System.Threading.Interlocked.Decrement(ref DomainObject.nextId) + 1)
         {
-		    // The decrement is not synchronised, so objects created at the same time on different
-		    // threads can receive the same temporary ID.
-		    DomainObject.nextId--;
+		    // The decrement is atomic, so objects created at the same time on different
+		    // threads receive distinct temporary IDs.
         }
 
 	    internal DomainObject(int id)
