@@ -123,7 +123,7 @@ namespace Evtenia.Management.Email
             try
             {
                 // A fresh client is built for each attempt so the fallback below does not inherit
-                // credentials or the SSL setting.
+                // credentials.
                 var client = new SmtpClient(server, port);
                 // Turned off so that only the explicit credentials below are offered to the
                 // server, never the process's Windows identity.
@@ -142,9 +142,9 @@ namespace Evtenia.Management.Email
                     m_log.InfoFormat("Falling back to non-authenticated email, specifying the following: Server: {0}; port: {1}",
                         server, port);
 
-                    // The fallback client sets neither EnableSsl nor Credentials, so it sends with
-                    // the SmtpClient defaults whatever useSSL was.
+                    // The fallback client sets no Credentials but keeps the requested SSL setting.
                     var client = new SmtpClient(server, port);
+                    client.EnableSsl = useSSL;
                     this.Send(client);
                 }
                 else
