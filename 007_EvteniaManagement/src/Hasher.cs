@@ -418,7 +418,7 @@ namespace Evtenia.Management
 			if (value == null)
 				this.UpdateDigest(null);
 			else
-				this.UpdateDigest(Encoding.Default.GetBytes(value));
+				this.UpdateDigest(Encoding.UTF8.GetBytes(value));
 			return this;
 		}
 
