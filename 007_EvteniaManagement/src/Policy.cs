@@ -158,10 +158,10 @@ namespace Evtenia.Management
 
                 // Setting the same name again leaves PreviousName as it was, so the pending rename
                 // is kept.
-                if(name != value)
+                if(name != value && previousName == null)
                 {
-                    // This records the name before the latest change, not the first loaded name;
-                    // two renames A to B to C leave PreviousName as B.
+                    // This records the name before the first change, which is the loaded name;
+                    // two renames A to B to C leave PreviousName as A.
                     PreviousName = name;
                 }
 
