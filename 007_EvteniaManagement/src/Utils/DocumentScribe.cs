@@ -52,7 +52,7 @@ namespace Evtenia.Management.Utils {
         protected string EncodingPreamble {
             get {
                 string preamble = WriterSettings.Encoding.GetString( WriterSettings.Encoding.GetPreamble() );
-                Contract.Ensures( ! string.IsNullOrEmpty( preamble ) );
+                Contract.Ensures( preamble != null );
                 return preamble;
             }
         }
