@@ -144,8 +144,8 @@ namespace Evtenia.Management
                 AssemblyName assemblyName = thisAssembly.GetName ();
                 int major = assemblyName.Version.Major;
                 int minor = assemblyName.Version.Minor;
-                int patch = assemblyName.Version.Revision;
-                int build = assemblyName.Version.Build;
+                int patch = assemblyName.Version.Build;
+                int build = assemblyName.Version.Revision;
                 return new Version (major, minor, patch, build);
             }
         }
@@ -314,7 +314,7 @@ namespace Evtenia.Management
 
         public override bool Equals (object obj)
         {
-            return Equals (obj as IVersion);
+            return (obj is IVersion) && Equals ((IVersion)obj);
         }
 
         public override int GetHashCode ()
@@ -338,17 +338,19 @@ namespace Evtenia.Management
         }
 
         /// <summary>
-        /// The operators call CompareTo on the first operand, so a null left side throws instead of
+        /// The operators other than == and != call CompareTo on the first operand, so a null left side throws instead of
         /// comparing.
         /// </summary>
         public static bool operator == (Version first, Version second)
         {
+            if (ReferenceEquals (first, null) || ReferenceEquals (second, null))
+                return ReferenceEquals (first, second);
             return (first.CompareTo (second) == 0);
         }
 
         public static bool operator != (Version first, Version second)
         {
-            return (first.CompareTo (second) != 0);
+            return !(first == second);
         }
 
         public static bool operator <= (Version first, Version second)
