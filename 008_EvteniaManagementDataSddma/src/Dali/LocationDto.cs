@@ -199,14 +199,14 @@ namespace Evtenia.Management.Data.Sddma.Dali
         /// </returns>
         public override int GetHashCode()
         {
-            // Every string property is dereferenced here, so GetHashCode throws if any of Address,
-            // Description, Name or PublisherIdentityTag is null.
-            return this.Address.GetHashCode() ^
-                this.Description.GetHashCode() ^
-                this.Name.GetHashCode() ^
+            // A null string property among Address, Description, Name or PublisherIdentityTag
+            // contributes zero to the hash code.
+            return ( this.Address == null ? 0 : this.Address.GetHashCode() ) ^
+                ( this.Description == null ? 0 : this.Description.GetHashCode() ) ^
+                ( this.Name == null ? 0 : this.Name.GetHashCode() ) ^
                 this.Protocol.GetHashCode() ^
                 this.Type.GetHashCode() ^
-                this.PublisherIdentityTag.GetHashCode();
+                ( this.PublisherIdentityTag == null ? 0 : this.PublisherIdentityTag.GetHashCode() );
         }
 
         #endregion
