@@ -330,17 +330,17 @@ namespace Evtenia.Management.Data.Sddma.Dali
         {
             // ExternalKey, Name and StatusXml are left out of the hash; that is consistent with
             // Equals, since equal objects still hash the same. A null string member among those
-            // used here makes this throw.
+            // used here hashes as zero.
             return this.EndpointId.GetHashCode() ^
-                this.IdentityTag.GetHashCode() ^
+                ( this.IdentityTag == null ? 0 : this.IdentityTag.GetHashCode() ) ^
                 this.MatchesConfiguration.GetHashCode() ^
                 this.LastStatusRefreshDateTime.GetHashCode() ^
                 this.LastBinaryUpdateDateTime.GetHashCode() ^
                 this.LastDataUpdateDateTime.GetHashCode() ^
-                this.LastName.GetHashCode() ^
-                this.SoftwareVersion.GetHashCode() ^
-                this.MigrationData.GetHashCode() ^
-                this.MigrationReport.GetHashCode() ^
+                ( this.LastName == null ? 0 : this.LastName.GetHashCode() ) ^
+                ( this.SoftwareVersion == null ? 0 : this.SoftwareVersion.GetHashCode() ) ^
+                ( this.MigrationData == null ? 0 : this.MigrationData.GetHashCode() ) ^
+                ( this.MigrationReport == null ? 0 : this.MigrationReport.GetHashCode() ) ^
                 this.MigrationStatus.GetHashCode() ^
                 this.MigrationResult.GetHashCode();
         }
