@@ -214,7 +214,10 @@ namespace Evtenia.Management.DataControl
             IDataControlPolicyDao dbPolicyDao,
             IDBDataControlPolicy dbPolicy)
         {
+            string storedCorrelationId = ((IPolicyDto)dbPolicy).CorrelationId;
             Initialise(dynamicData, session, ruleDao, ruleCcDao, contentConditionDao, syntaxChecker, dbPolicyDao, dbPolicy);
+            // The loaded record keeps its stored correlation ID; only a change gives it a new one.
+            ((IPolicyDto)dbPolicy).CorrelationId = storedCorrelationId;
             SetFromDataBaseObject();
             // A freshly loaded policy must not count as modified; loading went through the setters
             // and the collections, which raised the dirty flags.
