@@ -96,6 +96,7 @@ namespace Evtenia.Management.DataControl
 
             IRule result = new PersistentFileRule(this);
             result.Name = nameOfCopy;
+            m_session.Register<PersistentFileRule>((PersistentFileRule)result);
             return result;
         }
 
@@ -165,14 +166,15 @@ namespace Evtenia.Management.DataControl
         public void UpdateDatabaseObject(AuditEventBatch auditEventBatch = null)
         {
             // Refreshing policy links can call back into this method, and the flag stops that
-            // re-entry. An exception would leave the flag set.
+            // re-entry. The flag is cleared even when an exception is thrown.
             if (m_updateDatabaseObjectInProgress == true)
             {
                 m_log.Debug("Skipping UpdateDatabaseObject() since this method is already in progress");
                 return;
             }
             m_updateDatabaseObjectInProgress = true;
-
+            try
+            {
             if (Dirty == true)
             {
                 bool objectReplaced = false;
@@ -205,12 +207,16 @@ namespace Evtenia.Management.DataControl
 
                 Clean();
             }
-
-            m_updateDatabaseObjectInProgress = false;
+            }
+            finally
+            {
+                m_updateDatabaseObjectInProgress = false;
+            }
         }
 
         public void DatabaseObjectCommitted()
         {
+            m_oldDbRule = null;
             m_state = PersistentObjectState.Committed;
         }
 
