@@ -572,6 +572,7 @@ namespace Evtenia.Management.Data.Common.Dali
         .With(Desktop)
         .With(DestinationPath)
         .With(DestinationType)
+        .With(DestinationValue)
         .With(DeviceDescription)
         .With(DeviceInstance)
         .With(DeviceModel)
