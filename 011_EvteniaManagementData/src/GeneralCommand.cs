@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
+using System.IO;
 using System.Reflection;
 using System.Resources;
 using System.Xml;
@@ -205,9 +207,12 @@ namespace Evtenia.Management.Data
                 {
                     try
                     {
-                        // The reader is returned after the command and connection scope are
-                        // disposed, so it may not be readable by the caller.
-                        xmlReader = sqlCommand.ExecuteXmlReader();
+                        // The result is copied into memory so the returned reader stays
+                        // readable after the command and connection scope are disposed.
+                        using (XmlReader dbReader = sqlCommand.ExecuteXmlReader())
+                        {
+                            xmlReader = CopyXmlReader(dbReader);
+                        }
                     }
                     catch (InvalidOperationException)
                     {
@@ -235,6 +240,23 @@ namespace Evtenia.Management.Data
             }
 
             return xmlReader;
+        }
+
+        /// <summary>
+        /// Copy the whole content of the passed reader into an in-memory reader.
+        /// </summary>
+        private static XmlReader CopyXmlReader(XmlReader source)
+        {
+            StringWriter text = new StringWriter(CultureInfo.InvariantCulture);
+            XmlWriterSettings writerSettings = new XmlWriterSettings();
+            writerSettings.ConformanceLevel = ConformanceLevel.Fragment;
+            using (XmlWriter writer = XmlWriter.Create(text, writerSettings))
+            {
+                writer.WriteNode(source, true);
+            }
+            XmlReaderSettings readerSettings = new XmlReaderSettings();
+            readerSettings.ConformanceLevel = ConformanceLevel.Fragment;
+            return XmlReader.Create(new StringReader(text.ToString()), readerSettings);
         }
 
         /// <summary>
