@@ -81,7 +81,7 @@ namespace Evtenia.Management.Data
         public SqlParameter AddParameter(string name, object value)
         {
             // The SQL type is inferred from the value; a null value gives no type information.
-            SqlParameter p = new SqlParameter(name, value);
+            SqlParameter p = new SqlParameter(name, value ?? System.DBNull.Value);
             this.parameters.Add(p);
             return p;
         }
