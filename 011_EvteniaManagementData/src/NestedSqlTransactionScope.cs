@@ -27,8 +27,17 @@ namespace Evtenia.Management.Data
             // The connection scope is opened before Begin because BeginTransaction needs an open
             // connection, and it holds the context lock for the scope's lifetime.
             openConnectionScope = ccxt.CreateOpenConnectionScope();
-            nestedTransaction = ccxt.NestedTransaction;
-            transactionStateWhenConstructed = nestedTransaction.Begin();
+            try
+            {
+                nestedTransaction = ccxt.NestedTransaction;
+                transactionStateWhenConstructed = nestedTransaction.Begin();
+            }
+            catch
+            {
+                openConnectionScope.Dispose();
+                openConnectionScope = null;
+                throw;
+            }
         }
 
         #region ITransactionScope Members
