@@ -83,10 +83,16 @@ namespace Evtenia.Management.Data
             // so both are released together.
             if (!m_isDisposed)
             {
-                if (closer != null)
+                if (disposing && closer != null)
                 {
-                    closer.CloseConnection();
-                    Unlock();
+                    try
+                    {
+                        closer.CloseConnection();
+                    }
+                    finally
+                    {
+                        Unlock();
+                    }
                 }
             }
             m_isDisposed = true;
