@@ -33,7 +33,7 @@ namespace Evtenia.Management.Data.DataControl.Dali
         /// </summary>
         public override Type DtoType
         {
-            get { return typeof(IDBRule); }
+            get { return typeof(DBRule); }
         }
 
         /// <summary>
