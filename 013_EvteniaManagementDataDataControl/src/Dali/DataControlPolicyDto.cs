@@ -29,7 +29,7 @@ namespace Evtenia.Management.Data.DataControl.Dali
         /// </summary>
         public override Type DtoType
         {
-            get { return typeof(IDBDataControlPolicy); }
+            get { return typeof(DataControlPolicyDto); }
         }
 
         /// <summary>
