@@ -163,9 +163,11 @@ namespace Evtenia.Management.Data.DataControl.Dali
             if (otherObj == null)
                 return false;
 
-            // Equality and the hash code both rest on the quantity alone. Two links to different
-            // lists with the same quantity compare equal.
-            return otherObj.m_quantity == m_quantity;
+            // Equality rests on the ID, the linked list and the quantity; the hash code rests on
+            // the quantity alone.
+            return otherObj.m_id == m_id
+                && Equals(otherObj.m_contentControlList, m_contentControlList)
+                && otherObj.m_quantity == m_quantity;
         }
 
         /// <summary>
