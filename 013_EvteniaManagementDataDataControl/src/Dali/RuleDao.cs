@@ -68,8 +68,6 @@ namespace Evtenia.Management.Data.DataControl.Dali
             IDBRule newRule = this.CreateNew();
 
             newRule.Name = source.Name;
-            // The GUID is copied unchanged, so the source rule and the copy share it.
-            newRule.GUID = source.GUID;
             newRule.Comment = source.Comment;
             newRule.Configuration = source.Configuration;
             newRule.ApplyToAllPolicies = source.ApplyToAllPolicies;
@@ -138,7 +136,7 @@ namespace Evtenia.Management.Data.DataControl.Dali
             DataTable dt = ruleSqlPersister.FetchAllRuleDescriptions();
 
             ICrudCommandMetadata dd =
-                SqlContext.PersisterFactoryMap[DtoInterfaceType].CrudCommandMetadata;
+                SqlContext.PersisterFactoryMap[typeof(IDBRuleDescription)].CrudCommandMetadata;
 
             foreach (DataRow dr in dt.Rows)
             {
