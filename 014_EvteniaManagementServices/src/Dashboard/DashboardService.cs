@@ -204,6 +204,10 @@ namespace Evtenia.Management.Services.Dashboard
                 // that time. It is not rebuilt when the user session changes.
                 if (m_session == null)
                 {
+                    if (!m_isDaoUserSessionSet)
+                    {
+                        m_dao = null;
+                    }
                     SetUserSession();
                     m_session = new Evtenia.Management.Session.Session(m_dashboardDaoFactoryHolder.PersistSession);
                 }
