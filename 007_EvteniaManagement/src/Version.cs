@@ -373,6 +373,27 @@ namespace Evtenia.Management
             return (first.CompareTo (second) < 0);
         }
 
+        /// <summary>
+        /// Compares two version strings element by element, numbers by their value and anything else
+        /// ordinally, so "10" follows "9".
+        /// </summary>
+        public static int Compare (string first, string second)
+        {
+            if (first == null || second == null)
+                return string.CompareOrdinal (first, second);
+            string [] firstElements = first.Split ('.');
+            string [] secondElements = second.Split ('.');
+            for (int i = 0; i < firstElements.Length && i < secondElements.Length; i++)
+            {
+                int firstNumber, secondNumber;
+                int result = int.TryParse (firstElements [i], out firstNumber) && int.TryParse (secondElements [i], out secondNumber)
+                    ? firstNumber.CompareTo (secondNumber) : string.CompareOrdinal (firstElements [i], secondElements [i]);
+                if (result != 0)
+                    return result;
+            }
+            return firstElements.Length.CompareTo (secondElements.Length);
+        }
+
 
         #region IVersion Members
 

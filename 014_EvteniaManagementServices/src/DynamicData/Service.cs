@@ -136,9 +136,9 @@ namespace Evtenia.Management.Services.DynamicData
                     throw;
                 }
 
-                // Versions are compared ordinally as strings, so "10" sorts before "9". Only a
-                // strictly greater version is saved.
-                if (string.CompareOrdinal(newVersion, loadedVersion) > 0)
+                // Versions are compared by their numbers, so "10" follows "9". Only a strictly
+                // greater version is saved.
+                if (Version.Compare(newVersion, loadedVersion) > 0)
                 {
                     // Affected names are copied before Save, which may change what the service
                     // reports.
