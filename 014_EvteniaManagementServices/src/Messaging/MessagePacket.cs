@@ -22,8 +22,7 @@ namespace Evtenia.Management.Services.Messaging
 
             this.endpoint = endpoint;
             this.application = application;
-            // Data may be null; ToString handles that, but Equals and GetHashCode read it without
-            // a check.
+            // Data may be null; ToString, Equals and GetHashCode handle that.
             this.data = data;
             this.type = type;
         }
@@ -91,6 +90,11 @@ namespace Evtenia.Management.Services.Messaging
             bool equal = this.endpoint.Address.CompareTo(p.endpoint.Address) == 0;
             equal &= this.application.CompareTo(p.application) == 0;
             equal &= type == p.type;
+            if (this.data == null || p.data == null)
+            {
+                return equal && this.data == p.data;
+            }
+
             // Different lengths end the comparison before any bytes are read.
             equal &= this.data.Length == p.data.Length;
 
@@ -120,13 +124,12 @@ namespace Evtenia.Management.Services.Messaging
         /// <summary>
         /// Hash code of the packet
         /// </summary>
-        /// <returns>The XOR of the endpoint, application, data and type hash codes</returns>
+        /// <returns>The XOR of the endpoint, application, data length and type hash codes</returns>
         public override int GetHashCode()
         {
-            // The hash uses the stream object, not its bytes, so two equal packets with different
-            // stream instances can hash differently.
+            // The hash uses the stream length, not the stream object, so equal packets hash alike.
             return this.endpoint.GetHashCode() ^ this.application.GetHashCode() ^
-                   this.data.GetHashCode() ^ this.type.GetHashCode();
+                   (this.data != null ? this.data.Length.GetHashCode() : 0) ^ this.type.GetHashCode();
         }
 
         #endregion
