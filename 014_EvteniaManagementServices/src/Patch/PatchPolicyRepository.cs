@@ -119,6 +119,11 @@ namespace Evtenia.Management.Services.Patch
             Evtenia.Management.Patch.PatchPolicy policy = policyAssembler.CreateDomainObject(policyDTO);
             Contract.Assert(policy != null);
 
+            if (this.unitOfWork.IdentityMap.Contains<Evtenia.Management.Patch.PatchPolicy>(policy.Id))
+            {
+                return this.unitOfWork.IdentityMap.Find<Evtenia.Management.Patch.PatchPolicy>(policy.Id);
+            }
+
             this.unitOfWork.RegisterClean(policy);
 
             Contract.Ensures(policy != null);
