@@ -86,11 +86,12 @@ namespace Evtenia.Management.Services.Sddma
 
 				if(false == IsCorrupt)
 				{
-					// A null AUConfig array is treated as empty. Null entries are still added here
-					// as platform names, although GetConfig skips them.
+					// A null AUConfig array is treated as empty. Null entries are skipped here,
+					// as GetConfig skips them.
 					foreach(LegacyAUConfig config in (configs.AUConfig ?? new LegacyAUConfig[] { }))
 					{
-						platforms.Add(config.platform);
+						if(null != config)
+							platforms.Add(config.platform);
 					}
 				}
 
