@@ -345,8 +345,8 @@ namespace Evtenia.Management.Services.Sddma
 
                 // Platforms with no subscribed product get null locations, which gives empty
                 // server and proxy settings for them.
-                config.primary_location = LegacyLocationFromUpdateLocation(string.IsNullOrEmpty(homeFolder) ? null : primaryUpdateLocation, connectionAddressComposer, secretStore);
-                config.secondary_location = LegacyLocationFromUpdateLocation(string.IsNullOrEmpty(homeFolder) ? null : secondaryUpdateLocation, connectionAddressComposer, secretStore);
+                config.primary_location = LegacyLocationFromUpdateLocation(homeFolder == null ? null : primaryUpdateLocation, connectionAddressComposer, secretStore);
+                config.secondary_location = LegacyLocationFromUpdateLocation(homeFolder == null ? null : secondaryUpdateLocation, connectionAddressComposer, secretStore);
                 config.schedule = LegacyScheduleFromUpdatingPolicy(updatingPolicy);
                 config.logging = LegacyLoggingFromUpdatingPolicy(updatingPolicy);
                 // Must run after primary_location is set, because bootstrap reuses its connection
