@@ -354,6 +354,7 @@ namespace Evtenia.Management.Services.Sddma
             found.AddRange( //Add new locations found in the database
                 (from dto in dtoCollection
                 where !found.Exists(location => location.Id == dto.Id)
+                    && !unitOfWork.IdentityMap.Contains<Management.Sddma.Location>(dto.Id)
                 select ((Func<Management.Sddma.ILocation>)
                 (() => { Management.Sddma.ILocation location = assembler.CreateDomainObject(dto);
                 Contract.Assert(!(location == null));
