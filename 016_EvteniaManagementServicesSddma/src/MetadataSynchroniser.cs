@@ -167,15 +167,18 @@ namespace Evtenia.Management.Services.Sddma
             Protocol.Parser.Request request = GetRequestMessage();
             Contract.Assert(!(request == null));
 
-            // HandleReply is passed as the callback, so replies are matched to requests by the
-            // returned ticket.
-            string ticket = Sender.SendRequest(endpoint, request, HandleReply);
+            lock(locker)
+            {
+                // HandleReply is passed as the callback, so replies are matched to requests by the
+                // returned ticket.
+                string ticket = Sender.SendRequest(endpoint, request, HandleReply);
 
-            // Remembered so the single-argument overload can send the same signature again.
-            lastRequestSignature = newSignature;
+                // Remembered so the single-argument overload can send the same signature again.
+                lastRequestSignature = newSignature;
 
-            // Add throws if the sender returns a ticket already pending.
-            pendingRequests.Add(ticket, newSignature);
+                // Add throws if the sender returns a ticket already pending.
+                pendingRequests.Add(ticket, newSignature);
+            }
         }
 
         /// <summary>
