@@ -307,7 +307,7 @@ namespace Evtenia.Management.Services.Sddma
 					address += @"\" + shareName.Trim(@" \".ToCharArray());
 					if(folderPath.Length > 0)
 					{
-						address += @"\" + folderPath.Trim(@" \".ToCharArray());
+						address += @"\" + folderPath.Replace('/', '\\').Trim(@" \".ToCharArray());
 					}
 				}
 			}
