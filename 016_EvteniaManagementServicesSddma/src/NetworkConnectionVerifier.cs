@@ -35,6 +35,7 @@ namespace Evtenia.Management.Services.Sddma
 
         private ProtocolExceptionInfo protocolExceptionInfo;
         private string currentRequestTicket;
+        private readonly object ticketLock = new object();
 
         private NetworkConnectionVerifier()
         {
@@ -63,13 +64,16 @@ namespace Evtenia.Management.Services.Sddma
         {
             // Replies whose ticket does not match the outstanding request, including late replies
             // after a timeout, are ignored.
-            if (ticket != currentRequestTicket)
+            lock (ticketLock)
             {
-                return false;
+                if (ticket != currentRequestTicket)
+                {
+                    return false;
+                }
+                // Cleared at once so that a duplicate reply with the same ticket is not processed
+                // twice.
+                currentRequestTicket = null;
             }
-            // Cleared at once so that a duplicate reply with the same ticket is not processed
-            // twice.
-            currentRequestTicket = null;
             CheckWarehouseAvailabilityReply reply = message as CheckWarehouseAvailabilityReply;
             Contract.Requires(reply != null);
 
@@ -153,8 +157,11 @@ namespace Evtenia.Management.Services.Sddma
             request.Item = sourceSite.Item;
 
             // The ticket is stored before the wait so the callback can match it; a reply arriving
-            // before the assignment completes would be ignored.
-            currentRequestTicket = Sender.SendRequest(destinationEndpoint, request, ProcessReply);
+            // before the assignment completes waits on the lock until the ticket is stored.
+            lock (ticketLock)
+            {
+                currentRequestTicket = Sender.SendRequest(destinationEndpoint, request, ProcessReply);
+            }
 
             // The result is read whatever ended the wait; on cancel it stays RequestTimedOut
             // unless a reply was already processed.
