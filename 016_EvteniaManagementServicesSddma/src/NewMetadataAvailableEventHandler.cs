@@ -48,8 +48,8 @@ namespace Evtenia.Management.Services.Sddma
         private static string LastReceivedTimestampKey = "LastReceivedTimestamp";
 
         /// <summary>
-        /// Handle, LastReceivedTime and InitiateMetadataExchange lock on this object. ClearMetadata
-        /// locks on the instance itself, so it does not exclude those three.
+        /// Handle, LastReceivedTime, InitiateMetadataExchange and ClearMetadata lock on this
+        /// object, so each excludes the others.
         /// </summary>
         private readonly object locker = new object();
 
@@ -463,7 +463,7 @@ namespace Evtenia.Management.Services.Sddma
         /// </summary>
         public void ClearMetadata()
         {
-            lock (this)
+            lock (locker)
             {
                 foreach (IMetadataSynchroniser metadataSynchroniser in this.synchronisers)
                 {
