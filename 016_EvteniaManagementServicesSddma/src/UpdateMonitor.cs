@@ -67,6 +67,7 @@ namespace Evtenia.Management.Services.Sddma
             // IsUpdating ensures it has moved off -1 before returning false at its end.
             UpdateResult = (UpdateResult) (-1);
             ReceivedUpdateNowReply = false;
+            RequestSent = false;
             FailureInfo = null;
 
             Contract.Assert(StatusMonitor != null);
