@@ -352,14 +352,15 @@ namespace Evtenia.Management.Sddma
         this.updateIntervals[completelySubsumingUpdateInterval.Start] = updatedIntensiveScanInterval;
       }
 
-      if (!EndsAtTheSameTime(updateInterval, completelySubsumingUpdateInterval))
+      if (!EndsAtTheSameTime(updateInterval, completelySubsumingUpdateInterval) &&
+          (updateInterval.Start + updateInterval.Duration + 59) / 60 * 60 < completelySubsumingUpdateInterval.Start + completelySubsumingUpdateInterval.Duration)
       {
         // The tail begins at the new end rounded up to a whole hour, e.g. end 130 gives 180; time
         // between 130 and 180 stays uncovered until the gap fill.
         int idleStart = (updateInterval.Start + updateInterval.Duration + 59) / 60 * 60;
         int idleTimeSpan = completelySubsumingUpdateInterval.Start + completelySubsumingUpdateInterval.Duration - idleStart;
-        // Rounding up can reach or pass the enclosing end, in which case this span is zero or
-        // negative.
+        // The condition above keeps the rounded start before the enclosing end, so this span is
+        // positive.
         Contract.Assert(idleTimeSpan > 0);
         int idleTriggerPeriod = completelySubsumingUpdateInterval.TriggerPeriod;
         if (idleTimeSpan < idleTriggerPeriod) idleTriggerPeriod = idleTimeSpan;
@@ -443,13 +444,16 @@ namespace Evtenia.Management.Sddma
         // end rounded up to the next hour.
         int newIdleStart = (updateInterval.Start + updateInterval.Duration + 59) / 60 * 60;
         newTimeSpan = (succeedingOverlapping.Duration + succeedingOverlapping.Start) - newIdleStart;
-        newTriggerPeriod = succeedingOverlapping.TriggerPeriod;
-        if (newTimeSpan < newTriggerPeriod) newTriggerPeriod = newTimeSpan;
-        newUp = new UpdateInterval(newIdleStart, newTimeSpan, newTriggerPeriod);
-        newUp.IsEnabled = succeedingOverlapping.IsEnabled;
         // The old entry is removed before storing the trimmed one because its key (start) changes.
         this.updateIntervals.Remove(succeedingOverlapping.Start);
-        this.updateIntervals[newUp.Start] = newUp;
+        if (newTimeSpan > 0)
+        {
+          newTriggerPeriod = succeedingOverlapping.TriggerPeriod;
+          if (newTimeSpan < newTriggerPeriod) newTriggerPeriod = newTimeSpan;
+          newUp = new UpdateInterval(newIdleStart, newTimeSpan, newTriggerPeriod);
+          newUp.IsEnabled = succeedingOverlapping.IsEnabled;
+          this.updateIntervals[newUp.Start] = newUp;
+        }
       }
 
       // Returns false when nothing overlaps, leaving the plain insertion to the caller.
