@@ -118,9 +118,7 @@ namespace Evtenia.Management.Sddma
       {
         throw new ArgumentException(String.Format(CultureInfo.InvariantCulture, "The tag {0} is invalid.", tagArg), "tagArg");
       }
-      // The permanent tag is found by comparing with the current policy's short tag; after the
-      // policy is replaced, the old short tag becomes removable and the new one is not in the
-      // list.
+      // The permanent tag is found by comparing with the current policy's short tag.
       if (tagArg == this.policy.ShortTag)
       {
         throw new InvalidOperationException(String.Format(CultureInfo.InvariantCulture, "Cannot remove the permanent tag {0}.", tagArg));
@@ -157,6 +155,9 @@ namespace Evtenia.Management.Sddma
       {
         Contract.Requires(value != null);
         this.policy = value;
+        this.tags.RemoveAt(0);
+        this.tags.Remove(value.ShortTag);
+        this.tags.Insert(0, value.ShortTag);
       }
     }
 
