@@ -37,7 +37,7 @@ namespace Evtenia.Management.Sddma
 
             // Address is stored directly so the setter's acceptability check is not run on
             // construction; only the scheme is lower-cased.
-            Address = NormalizeAddressProtocol(address);
+            this.address = NormalizeAddressProtocol(address);
         }
 
         public static Location CreateDefaultSourceLocation()
