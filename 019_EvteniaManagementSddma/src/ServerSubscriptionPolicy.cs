@@ -154,9 +154,12 @@ namespace Evtenia.Management.Sddma
       Contract.Requires(distributionArg != null);
 
       distributions.RemoveAll(DistributionsMatching(distributionArg));
-      // Removing a user distribution also drops the system-defined companion for its policy, even
-      // if other user distributions for that policy remain.
-      if (!distributionArg.IsSystemDefined)
+      // Removing a user distribution also drops the system-defined companion for its policy once
+      // no other user distributions for that policy remain.
+      if (!distributionArg.IsSystemDefined && !distributions.Exists(delegate(IDistribution remaining)
+        {
+          return ((remaining.SubscriptionPolicy.IdentityTag == distributionArg.SubscriptionPolicy.IdentityTag) && !remaining.IsSystemDefined);
+        }))
       {
         distributions.RemoveAll(SystemDefinedDistributionsOf(distributionArg.SubscriptionPolicy));
       }
