@@ -447,7 +447,8 @@ namespace Evtenia.Management.Sddma
                 {
                     var parsedSubscription = ProductRelease.ToParsedSubscription(downstreamSubscription);
                     Contract.Assert(parsedSubscription != null);
-                    allSubscriptions.Add(parsedSubscription.id, parsedSubscription);
+                    if (!allSubscriptions.ContainsKey(parsedSubscription.id))
+                        allSubscriptions.Add(parsedSubscription.id, parsedSubscription);
 
                     var selector = new SubscriptionSelector();
                     selector.id = parsedSubscription.id;
