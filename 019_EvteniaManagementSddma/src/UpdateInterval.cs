@@ -158,8 +158,8 @@ namespace Evtenia.Management.Sddma
 
             set
             {
-                // With &&, this condition can never be true, so this range check never throws.
-                if (value < UpdateInterval.MinTriggerPeriod && value > UpdateInterval.MaxTriggerPeriod)
+                // Reject trigger periods outside the MinTriggerPeriod..MaxTriggerPeriod range.
+                if (value < UpdateInterval.MinTriggerPeriod || value > UpdateInterval.MaxTriggerPeriod)
                 {
                     throw new ArgumentOutOfRangeException("value", "Value is out of bounds.");
                 }
