@@ -153,9 +153,9 @@ namespace Evtenia.Management.Data.DeviceControl.Dali
 			{
 				return false;
 			}
-			// Only the exemption level is compared, so details for different devices with the same
-			// level count as equal.
-			return rhs.m_exemptionLevel == m_exemptionLevel;
+			// The Id and the exemption level are both compared, so distinct details with the same
+			// level do not count as equal.
+			return rhs.Id == Id && rhs.m_exemptionLevel == m_exemptionLevel;
 		}
 
 		/// <summary>
