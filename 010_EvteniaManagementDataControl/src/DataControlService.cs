@@ -622,11 +622,10 @@ namespace Evtenia.Management.DataControl
 				version = xmlPredefContentConditions.version;
 
 				// A null stored version or the value "reset" on either side forces the import;
-				// otherwise the versions are compared ordinally, so "10" sorts before "9" and
-				// version strings need fixed width to compare as numbers.
+				// otherwise the versions are compared by their numbers, so "10" follows "9".
 				if (oldVersion != null && oldVersion != "reset" && version != "reset")
 				{
-					if(string.CompareOrdinal(version, oldVersion) <= 0)
+					if(Evtenia.Management.Version.Compare(version, oldVersion) <= 0)
 					{
 						return;
 					}
