@@ -72,9 +72,8 @@ namespace Evtenia.Management.Services.DynamicData
             string downloadedData = DataSourceAccessor.Load(m_dataSourceName, out versionInDatabase, m_daoFactory);
             if (downloadedData != null)
             {
-                // Versions are compared as ordinal strings, so "10" sorts before "9"; they need a
-                // fixed width to order correctly.
-                if (version == null || version == "reset" || string.CompareOrdinal(versionInDatabase, version) >= 0)
+                // Versions are compared by their numbers, so "10" follows "9".
+                if (version == null || version == "reset" || Version.Compare(versionInDatabase, version) >= 0)
                 {
                     // When the stored XML does not parse, m_data is null and m_currentVersion is
                     // "reset", so the caller falls back to other sources.
@@ -151,7 +150,7 @@ namespace Evtenia.Management.Services.DynamicData
             // comparison and the download is accepted.
             if (m_currentVersion != "reset" &&
                 downloadedVersion != "reset" &&
-                string.CompareOrdinal(downloadedVersion, m_currentVersion) <= 0)
+                Version.Compare(downloadedVersion, m_currentVersion) <= 0)
             {
                 m_log.Warn(m_dataDescription + " downloaded version number older or same version as current version - ignoring downloaded data");
                 return;
