@@ -104,6 +104,7 @@ namespace Evtenia.Management.DataControl
 
             IRule result = new PersistentContentRule(this);
             result.Name = nameOfCopy;
+            m_session.Register<PersistentContentRule>((PersistentContentRule)result);
             return result;
         }
 
@@ -184,15 +185,15 @@ namespace Evtenia.Management.DataControl
         public void UpdateDatabaseObject(AuditEventBatch auditEventBatch = null)
         {
             // Saving a condition or refreshing policy links can call back into this method; the
-            // flag stops that re-entry. The flag is not reset if an exception is thrown, so later
-            // calls would then be skipped.
+            // flag stops that re-entry. The flag is cleared even when an exception is thrown.
             if (m_updateDatabaseObjectInProgress == true)
             {
                 m_log.Debug("Skipping UpdateDatabaseObject() since this method is already in progress");
                 return;
             }
             m_updateDatabaseObjectInProgress = true;
-
+            try
+            {
             if (Dirty == true)
             {
                 bool objectReplaced = false;
@@ -292,12 +293,16 @@ namespace Evtenia.Management.DataControl
                 // which resets every partial dirty flag at once.
                 Clean();
             }
-
-            m_updateDatabaseObjectInProgress = false;
+            }
+            finally
+            {
+                m_updateDatabaseObjectInProgress = false;
+            }
         }
 
         public void DatabaseObjectCommitted()
         {
+            m_oldDbRule = null;
             m_state = PersistentObjectState.Committed;
         }
 
