@@ -453,10 +453,10 @@ namespace Evtenia.Management.DataControl
                 return;
             }
 
-            // The flag is not reset if a rule save or serialisation throws, so later calls would
-            // return early.
+            // The flag is cleared even when a rule save or serialisation throws.
             m_updateDatabaseObjectInProgress = true;
-
+            try
+            {
             //Obvious check - should only update if not finished and is dirty
             if (!m_transactionFinished && Dirty)
             {
@@ -504,8 +504,11 @@ namespace Evtenia.Management.DataControl
                 // Clean runs only after the save succeeds; if it fails, the policy stays dirty.
                 this.Clean();
             }
-
-            m_updateDatabaseObjectInProgress = false;
+            }
+            finally
+            {
+                m_updateDatabaseObjectInProgress = false;
+            }
         }
 
         public void DatabaseObjectCommitted()
