@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using Evtenia.Management;
@@ -73,6 +75,36 @@ namespace Evtenia.Tests
             service.Session.Save();
             Assert.NotNull(CreditCards(NewService()));
             Assert.DoesNotContain(seededRule, NewService().RuleService.GetRuleDescriptions().Cast<IRuleDescription>().Select(r => r.Name));
+        }
+
+        /// <summary>
+        /// An updated predefined conditions file under MSDC is imported when its version is newer by number: 10 after 9.
+        /// </summary>
+        [Fact]
+        public void APredefinedConditionsFileOfVersion10IsImportedAfterVersion9()
+        {
+            string seed;
+            using (var reader = new StreamReader(fixture.Application.GetType().Assembly.GetManifestResourceStream(
+                       "Evtenia.Management.Services.DynamicData.PredefinedContentControlLists.xml")))
+            {
+                seed = reader.ReadToEnd();
+            }
+            // The handler that the supplemental data handler calls for MSDC/PredefinedContentControlLists.xml.
+            var dynamicData = (Evtenia.Management.Services.DynamicData.Service)fixture.Application.Services.GetService("DynamicDataService");
+            foreach (string version in new[] { "9", "10" })
+            {
+                string file = seed.Replace("version=\"1\">", "version=\"" + version + "\">").Replace(
+                    "</predefinedContentConditions>",
+                    "<predefinedContentCondition name=\"Version " + version + "\" id=\"90" + version + "\"><localisedNames>" +
+                    "<localisedName languageCode=\"en\" name=\"Version " + version + "\"/></localisedNames><localisedDescriptions>" +
+                    "<localisedDescription languageCode=\"en\" text=\"Version " + version + "\"/></localisedDescriptions><body>" +
+                    "<regularExpression xmlns=\"\" value=\"v" + version + "\" count=\"1\" weight=\"1\"/></body>" +
+                    "</predefinedContentCondition></predefinedContentConditions>");
+                dynamicData.LoadPredefinedContentConditions(new FileInfo("PredefinedContentControlLists.xml"), new MemoryStream(Encoding.UTF8.GetBytes(file)));
+            }
+
+            Assert.Contains("Version 10", NewService().ContentConditionService.GetContentConditions()
+                .OfType<IPredefinedContentCondition>().Select(c => c.LocalisedName));
         }
 
         [Fact]
