@@ -313,6 +313,45 @@ namespace Evtenia.Tests
             Assert.Equal(@"\\" + a + @"\EvteniaUpdate", provider.GetLocationsForSubscriptionPolicy(policy).Cast<ILocation>().Single().Address, StringComparer.OrdinalIgnoreCase);
         }
 
+        /// <summary>Of two shares that a server distributes a subscription to, one is removed: the server's default share,
+        /// which the other still needs, keeps the subscription.</summary>
+        [Fact]
+        public void RemovingOneOfTwoSharesOfASubscriptionKeepsItOnTheDefaultShare()
+        {
+            string a;
+            string addressA = NewServer(out a);
+            ISubscriptionPolicy policy = Distribute(addressA);
+            IUnitOfWork unitOfWork = Service.CreateUnitOfWork();
+            var shares = new[] { "one", "two" }.Select(n => new Location(n, "", @"\\" + n + "-" + a + @"\updates", LocationType.UserDefined, "")).ToList();
+            shares.ForEach(share => Service.CreateLocationRepository(unitOfWork).Add(share));
+            unitOfWork.Commit();
+
+            foreach (bool add in new[] { true, false })
+            {
+                unitOfWork = Service.CreateUnitOfWork();
+                IServer server = Service.CreateServerRepository(unitOfWork).GetByEndpointAddress(addressA);
+                policy = Service.CreateSubscriptionPolicyRepository(unitOfWork).GetByIdentityTag(policy.IdentityTag);
+                IServerSubscriptionPolicy distributions = Service.CreateServerSubscriptionPolicyRepository(unitOfWork).GetByServer(server);
+                IDownstreamPolicy downstream = Service.CreateDownstreamPolicyRepository(unitOfWork).GetByServer(server);
+                foreach (Location share in add ? shares : shares.Take(1))
+                {
+                    ILocationSpecification target = Service.DownstreamPolicyFactory.CreateTargetSite(share, "", "");
+                    if (add)
+                    {
+                        downstream.AddTarget(target);
+                        distributions.AddDistribution(new Distribution(policy, target));
+                    }
+                    else
+                        distributions.RemoveDistribution(new Distribution(policy, target));
+                }
+                unitOfWork.Commit();
+            }
+
+            Assert.Equal(new[] { @"\\" + a + @"\EvteniaUpdate", @"\\two-" + a + @"\updates" }.OrderBy(l => l, StringComparer.OrdinalIgnoreCase),
+                Get<ISubscriptionDataProvider>("SubscriptionDataProvider").GetLocationsForSubscriptionPolicy(policy).Cast<ILocation>()
+                    .Select(l => l.Address).OrderBy(l => l, StringComparer.OrdinalIgnoreCase), StringComparer.OrdinalIgnoreCase);
+        }
+
         /// <summary>The update manager's own subscription group in a server's subscription policy names no subscription
         /// policy: it is no subscription of the subscription data, which still gives the server's subscriptions.</summary>
         [Fact]
