@@ -1,56 +1,94 @@
-using System;
 using System.Runtime.InteropServices;
+using Evtenia.Management.Session;
 
 namespace Evtenia.Management.DataControl
 {
     /// <summary>
-    /// Sets the type of action which can be applied to match
+    /// DataControl service interface.
     /// </summary>
-    [Guid("B1A7AC19-09EE-4ca1-BEB1-CC2928DD12B3")]
     [ComVisible(true)]
-    public enum ActionType
+    [Guid("2DCE2125-2097-4ead-9E15-69F8EBAD6035")]
+    public interface IDataControlService
     {
-        /// <summary>
-        /// Hard block; OverridableBlock and AlertOnly are the weaker actions.
-        /// </summary>
-        Block,
-        OverridableBlock,
-        AlertOnly
-    }
+        #region Properties
 
-    /// <summary>
-    /// Expression syntax check result code
-    /// </summary>
-    [ComVisible(true)]
-    public enum ExpressionCheckResult
-    {
-        /// <summary>Expression Syntax OK</summary>
-        Ok = 0,
-        /// <summary>Invalid RegEx in SimpleExp' containing brackets</summary>
-        InvalidRegex,
-        /// <summary>Invalid character found (such as '&amp;' or '|')</summary>
-        InvalidCharacter,
-        /// <summary>Unrecognized escape sequence (only wildcard * can be escaped)</summary>
-        UnrecognisedEscapeSequence,
-        /// <summary>Unmatched quotation marks ("</summary>
-        UnmatchedQuote,
-        /// <summary>Incomplete subexpression ({})</summary>
-        IncompleteSubexpression,
-        /// <summary>Incomplete expression</summary>
-        IncompleteExpression,
-        /// <summary>Misplaced operator (such as | before &amp;)</summary>
-        MisplacedOperator,
-        /// <summary>Operator &amp; or | expected</summary>
-        BinaryOperatorExpected,
-        /// <summary>No content</summary>
-        EmptyExpression,
-        /// <summary>Unmatched left bracket</summary>
-        UnmatchedLeftBracket,
-        /// <summary>Unmatched right bracket</summary>
-        UnmatchedRightBracket,
-        /// <summary>Content conditions inside bracket must be defined.</summary>
-        EmptyBrackets,
-        /// <summary>Empty quoted expression</summary>
-        EmptyDoubleQuotes
+        /// <summary>
+        /// Object for content condition object manipulation (content condition factory).
+        /// </summary>
+        IContentConditionService ContentConditionService
+        {
+            get;
+        }
+
+        /// <summary>
+        /// Object for rule object manipulation (rule factory).
+        /// </summary>
+        IRuleService RuleService
+        {
+            get;
+        }
+
+        /// <summary>
+        /// Object for policy object manipulation (policy factory).
+        /// </summary>
+        IDataControlPolicyService DataControlPolicyService
+        {
+            get;
+        }
+
+        /// <summary>
+        /// The session currently associated with this DataControl service instance.
+        /// </summary>
+        ISession Session
+        {
+            get;
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Names of the policies that changes in this session would affect.
+        /// </summary>
+        string[] GetAffectedPolicyNames();
+
+        /// <summary>
+        /// Returns stand-alone conditions; use ImportContentConditionToSession to add them to the
+        /// session.
+        /// </summary>
+        ICustomContentConditionCollection ImportContentCondition(string xmlArg);
+
+        string ExportContentCondition(ICustomContentCondition contentConditionToExportArg);
+
+        /// <param name="ccSurrogateArg">A surrogate like the ones returned by the import surrogate method</param>
+        /// <param name="optionArg">How to handle overwrite</param>
+        /// <returns>The content condition object in the session</returns>
+        ICustomContentCondition ImportContentConditionToSession(ICustomContentCondition ccSurrogateArg, ImportOption optionArg);
+
+        /// <summary>
+        /// Imports rules from an xml-formatted string.
+        /// </summary>
+        /// <param name="xmlArg">The imported xml.</param>
+        /// <returns>Returns the import result object containing the rules and content conditions.</returns>
+        IImportRuleResult ImportRule(string xmlArg);
+
+        /// <summary>
+        /// Produces XML that ImportRule can read back.
+        /// </summary>
+        string ExportRule(IRule ruleToExportArg);
+
+        /// <param name="ruleSurrogateArg">A surrogate like the ones returned by the import surrogate method</param>
+        /// <param name="optionArg">How to handle overwrite</param>
+        IRule ImportRuleToSession(IRule ruleSurrogateArg, ImportOption optionArg);
+
+        /// <summary>
+        /// Not visible to COM because of the ref string argument. The version is passed in and
+        /// updated by the import.
+        /// </summary>
+        [ComVisible(false)]
+        void ImportPredefinedContentConditionsToSessionIfNewer(string xmlArg, ref string version);
+
+        #endregion
     }
 }
