@@ -104,10 +104,10 @@ namespace Evtenia.Management.Services
 #pragma warning disable 168
             // Find returns a default pair with a null Value when nothing matches, which the check
             // below relies on.
-            KeyValuePair<string, Secret> deadschool = Find(delegate(KeyValuePair<string, Secret> match) { return match.Key == ticket; });
+            KeyValuePair<string, Secret> entry = Find(delegate(KeyValuePair<string, Secret> match) { return match.Key == ticket; });
 #pragma warning restore 168
             // Comparison is exact and case-sensitive. Duplicate keys resolve to the first match.
-            if (deadschool.Value != null) secret = deadschool.Value;
+            if (entry.Value != null) secret = entry.Value;
             return (secret != null);
         }
     }
