@@ -311,15 +311,15 @@ namespace Evtenia.Management.Protocol.Reporting
             }
         }
 
-        private static void setFilters(uint[] values, out uint[] settee)
+        private static void setFilters(uint[] values, out uint[] filters)
         {
             // The input is copied, so later changes to the caller's array do not reach the report;
             // a null value throws here.
-            settee = new uint[values.Length];
+            filters = new uint[values.Length];
             for (int i = 0; i < values.Length; ++i)
             {
-                settee[i] = 0;
-                settee[i] = values[i];
+                filters[i] = 0;
+                filters[i] = values[i];
             }
         }
         #region constructors
