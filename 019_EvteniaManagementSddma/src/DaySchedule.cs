@@ -215,11 +215,11 @@ namespace Evtenia.Management.Sddma
       // A reversed copy is walked so the first earlier-starting match is the nearest one.
       var updateIntervalsList = new List<IUpdateInterval>(this.updateIntervals.Values);
       updateIntervalsList.Reverse();
-      foreach(IUpdateInterval uiLittleOne in updateIntervalsList)
+      foreach(IUpdateInterval uiPreceding in updateIntervalsList)
       {
-        if (StartsEarlier(uiLittleOne, updateInterval))
+        if (StartsEarlier(uiPreceding, updateInterval))
         {
-          precedingUpdateInterval = uiLittleOne;
+          precedingUpdateInterval = uiPreceding;
           break;
         }
       }
