@@ -213,12 +213,12 @@ namespace Evtenia.Management.DataControl
 
             // If a session object already holds this ID under another name, the stored name is out
             // of date, and loading it again would give two objects for the same row.
-            IPersistentObject alsoNamedThisNow = m_session.Get<PersistentContentRule>(proxy.Id);
-            if (alsoNamedThisNow == null)
+            IPersistentObject existingRuleWithId = m_session.Get<PersistentContentRule>(proxy.Id);
+            if (existingRuleWithId == null)
             {
-                alsoNamedThisNow = m_session.Get<PersistentFileRule>(proxy.Id);
+                existingRuleWithId = m_session.Get<PersistentFileRule>(proxy.Id);
             }
-            if (alsoNamedThisNow != null)
+            if (existingRuleWithId != null)
             {
                 throw new UnknownNameException("object, originally named \"" + name + "\", has been renamed in session");
             }
