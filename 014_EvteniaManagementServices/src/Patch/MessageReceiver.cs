@@ -23,12 +23,12 @@ namespace Evtenia.Management.Services.Patch
 	{
 		private static readonly ILog log = LogManager.GetLogger(typeof(MessageReceiver));
 
-		private IClockTicker bt;
+		private IClockTicker clockTicker;
 
 		internal IClockTicker ClockTicker
 		{
-			get { return this.bt; }
-			set { this.bt = value; }
+			get { return this.clockTicker; }
+			set { this.clockTicker = value; }
 		}
 
 		public override void StatusChanged(Endpoint endpoint, Stream statusData)
