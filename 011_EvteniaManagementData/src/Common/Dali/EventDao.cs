@@ -103,19 +103,19 @@ namespace Evtenia.Management.Data.Common.Dali
             sql.SqlConnectionContext = SqlContext;    
 
             //--------------Adding only the computer id from IEventFilter
-            EventFilter Evnetfilter = new EventFilter();
+            EventFilter eventFilter = new EventFilter();
             // This overload copies only the computer id into the new filter, so the date range,
             // sort column, deleted flag and other filter values on the caller's filter do not
             // reach the query. A missing computer id is sent as an empty string rather than left
             // out.
             string strEventDesc = filter.FilterValues.ContainsKey(FilterType.ComputerID) ? filter.FilterValues[FilterType.ComputerID] : "";
             KeyValuePair<FilterType, string> pair1 = new KeyValuePair<FilterType, string>(FilterType.ComputerID, strEventDesc);
-            Evnetfilter.FilterValues.Add(pair1);
+            eventFilter.FilterValues.Add(pair1);
 
             // The row limit is passed straight to the SQL layer, and this method does not check it
             // for zero or negative values. The event type is also passed through, so types other
             // than WebBlocked are not rejected here.
-            DataTable table = sql.FetchFilteredEventList(Evnetfilter, eventType, maxNumberOfEvents);
+            DataTable table = sql.FetchFilteredEventList(eventFilter, eventType, maxNumberOfEvents);
             List<int> eventIds = new List<int>();
             foreach (DataRow dataRow in table.Rows)
             {
@@ -283,42 +283,42 @@ namespace Evtenia.Management.Data.Common.Dali
             EventSql sql = new EventSql();
 
             //--------------Adding IEventFilter Parameters
-            EventFilter Evnetfilter = new EventFilter();
+            EventFilter eventFilter = new EventFilter();
             // Only these four properties and the listed filter keys are copied into the new
             // filter. Other keys on the caller's filter are dropped.
-            Evnetfilter.FromDate = filter.FromDate;
-            Evnetfilter.ToDate = filter.ToDate;
-            Evnetfilter.SortColumn = filter.SortColumn;
-            Evnetfilter.IncludeDeleted = filter.IncludeDeleted;
+            eventFilter.FromDate = filter.FromDate;
+            eventFilter.ToDate = filter.ToDate;
+            eventFilter.SortColumn = filter.SortColumn;
+            eventFilter.IncludeDeleted = filter.IncludeDeleted;
 
             // Every supported key is always added, with an empty string when the caller left it
             // out. As a result, the filter passed on always holds exactly these five entries,
             // whatever extra keys the caller supplied.
             string strFilter = filter.FilterValues.ContainsKey(FilterType.ComputerName) ? filter.FilterValues[FilterType.ComputerName] : "";
             KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.ComputerName, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             strFilter = filter.FilterValues.ContainsKey(FilterType.UserName) ? filter.FilterValues[FilterType.UserName] : "";
             pair = new KeyValuePair<FilterType, string>(FilterType.UserName, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             strFilter = filter.FilterValues.ContainsKey(FilterType.RuleGUID) ? filter.FilterValues[FilterType.RuleGUID] : "";
             pair = new KeyValuePair<FilterType, string>(FilterType.RuleGUID, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             strFilter = filter.FilterValues.ContainsKey(FilterType.FileType) ? filter.FilterValues[FilterType.FileType] : "";
             pair = new KeyValuePair<FilterType, string>(FilterType.FileType, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             strFilter = filter.FilterValues.ContainsKey(FilterType.FileName) ? filter.FilterValues[FilterType.FileName] : "";
             pair = new KeyValuePair<FilterType, string>(FilterType.FileName, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
 
             // The connection context is set after the filter is built but before the query runs.
             // The query call needs it set at that point.
             sql.SqlConnectionContext = SqlContext;           
-            DataTable table = sql.FetchFilteredDataControlList(Evnetfilter);
+            DataTable table = sql.FetchFilteredDataControlList(eventFilter);
             List<int> eventIds = new List<int>();
             foreach (DataRow dataRow in table.Rows)
             {
@@ -336,29 +336,29 @@ namespace Evtenia.Management.Data.Common.Dali
         {
             EventSql sql = new EventSql();
 
-            EventFilter Evnetfilter = new EventFilter();
-            Evnetfilter.FromDate = filter.FromDate;
-            Evnetfilter.ToDate = filter.ToDate;
-            Evnetfilter.SortColumn = filter.SortColumn;
-            Evnetfilter.IncludeDeleted = filter.IncludeDeleted;
+            EventFilter eventFilter = new EventFilter();
+            eventFilter.FromDate = filter.FromDate;
+            eventFilter.ToDate = filter.ToDate;
+            eventFilter.SortColumn = filter.SortColumn;
+            eventFilter.IncludeDeleted = filter.IncludeDeleted;
 
             // A missing device type filter defaults to "0" rather than an empty string. This is unlike
             // the text filters that follow, so the SQL layer must accept "0" for this key.
             string strFilter = filter.FilterValues.ContainsKey(FilterType.DeviceTypeID) ? filter.FilterValues[FilterType.DeviceTypeID] : "0";
             KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.DeviceTypeID, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             strFilter = filter.FilterValues.ContainsKey(FilterType.ComputerName) ? filter.FilterValues[FilterType.ComputerName] : "";
             pair = new KeyValuePair<FilterType, string>(FilterType.ComputerName, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             strFilter = filter.FilterValues.ContainsKey(FilterType.UserName) ? filter.FilterValues[FilterType.UserName] : "";
             pair = new KeyValuePair<FilterType, string>(FilterType.UserName, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             sql.SqlConnectionContext = SqlContext;
 
-            DataTable table = sql.FetchFilteredDeviceControlList(Evnetfilter);
+            DataTable table = sql.FetchFilteredDeviceControlList(eventFilter);
             List<int> eventIds = new List<int>();
             foreach (DataRow dataRow in table.Rows)
             {
@@ -377,32 +377,32 @@ namespace Evtenia.Management.Data.Common.Dali
         {
             EventSql sql = new EventSql();
 
-            EventFilter Evnetfilter = new EventFilter();
-            Evnetfilter.FromDate = filter.FromDate;
-            Evnetfilter.ToDate = filter.ToDate;
-            Evnetfilter.SortColumn = filter.SortColumn;
-            Evnetfilter.IncludeDeleted = filter.IncludeDeleted;
+            EventFilter eventFilter = new EventFilter();
+            eventFilter.FromDate = filter.FromDate;
+            eventFilter.ToDate = filter.ToDate;
+            eventFilter.SortColumn = filter.SortColumn;
+            eventFilter.IncludeDeleted = filter.IncludeDeleted;
 
             string strFilter = filter.FilterValues.ContainsKey(FilterType.ApplicationName) ? filter.FilterValues[FilterType.ApplicationName] : "";
             KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.ApplicationName, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             // The alert type filter also defaults to "0" when it is absent, while the application
             // name and text filters default to an empty string.
             strFilter = filter.FilterValues.ContainsKey(FilterType.AlertType) ? filter.FilterValues[FilterType.AlertType] : "0";
             pair = new KeyValuePair<FilterType, string>(FilterType.AlertType, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             strFilter = filter.FilterValues.ContainsKey(FilterType.ComputerName) ? filter.FilterValues[FilterType.ComputerName] : "";
             pair = new KeyValuePair<FilterType, string>(FilterType.ComputerName, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             strFilter = filter.FilterValues.ContainsKey(FilterType.UserName) ? filter.FilterValues[FilterType.UserName] : "";
             pair = new KeyValuePair<FilterType, string>(FilterType.UserName, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             sql.SqlConnectionContext = SqlContext;
-            DataTable table = sql.FetchFilteredApplicationControlList(Evnetfilter);
+            DataTable table = sql.FetchFilteredApplicationControlList(eventFilter);
             List<int> eventIds = new List<int>();
             foreach (DataRow dataRow in table.Rows)
             {
@@ -420,29 +420,29 @@ namespace Evtenia.Management.Data.Common.Dali
         private List<int> FetchFilteredTamperProtectionList(IEventFilter filter)
         {
             EventSql sql = new EventSql();
-            EventFilter Evnetfilter = new EventFilter();
+            EventFilter eventFilter = new EventFilter();
 
-            Evnetfilter.FromDate = filter.FromDate;
-            Evnetfilter.ToDate = filter.ToDate;
-            Evnetfilter.SortColumn = filter.SortColumn;
-            Evnetfilter.IncludeDeleted = filter.IncludeDeleted;
+            eventFilter.FromDate = filter.FromDate;
+            eventFilter.ToDate = filter.ToDate;
+            eventFilter.SortColumn = filter.SortColumn;
+            eventFilter.IncludeDeleted = filter.IncludeDeleted;
 
             // As in the application control list, a missing alert type filter is sent as "0".
             string strFilter = filter.FilterValues.ContainsKey(FilterType.AlertType) ? filter.FilterValues[FilterType.AlertType] : "0";
             KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.AlertType, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             strFilter = filter.FilterValues.ContainsKey(FilterType.ComputerName) ? filter.FilterValues[FilterType.ComputerName] : "";
             pair = new KeyValuePair<FilterType, string>(FilterType.ComputerName, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             strFilter = filter.FilterValues.ContainsKey(FilterType.UserName) ? filter.FilterValues[FilterType.UserName] : "";
             pair = new KeyValuePair<FilterType, string>(FilterType.UserName, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             sql.SqlConnectionContext = SqlContext;
 
-            DataTable table = sql.FetchFilteredTamperProtectionList(Evnetfilter);
+            DataTable table = sql.FetchFilteredTamperProtectionList(eventFilter);
             List<int> eventIds = new List<int>();
             foreach (DataRow dataRow in table.Rows)
             {
@@ -460,26 +460,26 @@ namespace Evtenia.Management.Data.Common.Dali
         internal string[,] FetchFilteredFirewallData(IEventFilter filter)
         {
             EventSql sql = new EventSql();
-            EventFilter Evnetfilter = new EventFilter();
+            EventFilter eventFilter = new EventFilter();
             
-            Evnetfilter.FromDate = filter.FromDate;
-            Evnetfilter.ToDate = filter.ToDate;
-            Evnetfilter.SortColumn = filter.SortColumn;
-            Evnetfilter.IncludeDeleted = filter.IncludeDeleted;
+            eventFilter.FromDate = filter.FromDate;
+            eventFilter.ToDate = filter.ToDate;
+            eventFilter.SortColumn = filter.SortColumn;
+            eventFilter.IncludeDeleted = filter.IncludeDeleted;
 
             // A missing alert type filter is sent as "0". A missing file name filter is
             // sent as an empty string.
             string strFilter = filter.FilterValues.ContainsKey(FilterType.AlertType) ? filter.FilterValues[FilterType.AlertType] : "0";
             KeyValuePair<FilterType, string> pair = new KeyValuePair<FilterType, string>(FilterType.AlertType, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             strFilter = filter.FilterValues.ContainsKey(FilterType.FileName) ? filter.FilterValues[FilterType.FileName] : "";
             pair = new KeyValuePair<FilterType, string>(FilterType.FileName, strFilter);
-            Evnetfilter.FilterValues.Add(pair);
+            eventFilter.FilterValues.Add(pair);
 
             sql.SqlConnectionContext = SqlContext;
             
-            DataTable table = sql.FetchFilteredFirewallData(Evnetfilter);
+            DataTable table = sql.FetchFilteredFirewallData(eventFilter);
 
             return DataTableTo2DStringArray(table);
         }
