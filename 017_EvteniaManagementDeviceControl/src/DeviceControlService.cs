@@ -475,13 +475,13 @@ namespace Evtenia.Management.DeviceControl
                     continue;
                 }
 
-                IPersistentObject eai = policy as IPersistentObject;
-                if ( eai != null )
+                IPersistentObject persistentPolicy = policy as IPersistentObject;
+                if ( persistentPolicy != null )
                 {
                     // device exemption have been changed without this policy knowing
-                    eai.ForceModified();
+                    persistentPolicy.ForceModified();
 
-                    eai.UpdateDatabaseObject( batch );
+                    persistentPolicy.UpdateDatabaseObject( batch );
                 }
                 else
                 {
