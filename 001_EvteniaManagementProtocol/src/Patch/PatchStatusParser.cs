@@ -40,7 +40,7 @@ namespace Evtenia.Management.Protocol.Patch
             
             // The wua element is optional; when it is absent the version strings become empty and
             // both flags become false.
-            XElement wu = Root.Element(XName.Get("wua", patchNamespace));
+            XElement wuaElement = Root.Element(XName.Get("wua", patchNamespace));
             
             // Each root attribute that is absent falls back to the default given here, so a status
             // carrying only the root element still builds a complete object.
@@ -51,10 +51,10 @@ namespace Evtenia.Management.Protocol.Patch
                 IsAssessmentEnabled = Root.Attribute("assessmentEnabled", false),
                 WindowsUpdateAgentStatus = new WindowsUpdateAgentStatus
                 {
-                    CurrentVersion = wu == null ? string.Empty : wu.Attribute("currentVersion", string.Empty),
-                    RequiredVersion = wu == null ? string.Empty : wu.Attribute("requiredVersion", string.Empty),
-                    IsInstalled = wu != null && wu.Attribute("installed", false),
-                    IsCompatible = wu != null && wu.Attribute("compatible", false)
+                    CurrentVersion = wuaElement == null ? string.Empty : wuaElement.Attribute("currentVersion", string.Empty),
+                    RequiredVersion = wuaElement == null ? string.Empty : wuaElement.Attribute("requiredVersion", string.Empty),
+                    IsInstalled = wuaElement != null && wuaElement.Attribute("installed", false),
+                    IsCompatible = wuaElement != null && wuaElement.Attribute("compatible", false)
                 }
             };            
         }
