@@ -207,9 +207,9 @@ namespace Evtenia.Management.Sddma
 
             ProductInstance result = new ProductInstance(release.productLine, release.version, identityTag, emlVersion,
                                                          defaultHome, lifeStage, platforms, features, roles);
-            foreach (IProductRelease package in ExtractResubscriptions(release))
+            foreach (IProductRelease resubscription in ExtractResubscriptions(release))
             {
-                result.AddResubscription(package);
+                result.AddResubscription(resubscription);
             }
             ExtractReleaseTags(result, release);
             return result;
