@@ -124,7 +124,7 @@ namespace Evtenia.Management.Services.Messaging
                 {
                     // The start position is saved so a failed packet's XML can be read again from
                     // the same place for the log.
-                    long datum = packet.Data == null ? -1 : packet.Data.Position;
+                    long savedPosition = packet.Data == null ? -1 : packet.Data.Position;
                     Contract.Assert(receiver != null);
 
                     try
@@ -152,9 +152,9 @@ namespace Evtenia.Management.Services.Messaging
                     catch (Exception e)
                     {
                         string data = "Empty XML Stream";
-                        if (datum != -1)
+                        if (savedPosition != -1)
                         {
-                            packet.Data.Seek(datum, System.IO.SeekOrigin.Begin);
+                            packet.Data.Seek(savedPosition, System.IO.SeekOrigin.Begin);
                             data = new System.IO.StreamReader(packet.Data).ReadToEnd();
                         }
 
