@@ -76,14 +76,14 @@ namespace Evtenia.Management.DataControl
             base.Set(contentCondition);
             // Only a predefined source carries the configuration, body, names and parameter info;
             // any other source leaves those fields as they were.
-            PredefinedContentCondition predefl = contentCondition as PredefinedContentCondition;
-            if (null != predefl)
+            PredefinedContentCondition predefined = contentCondition as PredefinedContentCondition;
+            if (null != predefined)
             {
-                m_configuration = predefl.Configuration;
-                m_body = predefl.Body;
-                m_localisedName = predefl.m_localisedName;
-                m_localisedDescriptions = predefl.m_localisedDescriptions;
-                m_parameterInfo = predefl.ParameterInfo;
+                m_configuration = predefined.Configuration;
+                m_body = predefined.Body;
+                m_localisedName = predefined.m_localisedName;
+                m_localisedDescriptions = predefined.m_localisedDescriptions;
+                m_parameterInfo = predefined.ParameterInfo;
             }
         }
 
