@@ -80,8 +80,8 @@ namespace Evtenia.Management.Services
                 m_log.DebugFormat( "Service \"{0}\": Spring is aware of this service", serviceNameArg );
                 object o = applicationContext.GetObject( serviceNameArg );
                 // if this service is user session aware, check user with ClientServices
-                IUserSessionAware sesaware = o as IUserSessionAware;
-                if ( sesaware != null )
+                IUserSessionAware sessionAware = o as IUserSessionAware;
+                if ( sessionAware != null )
                 {
                     m_log.DebugFormat( "Service \"{0}\" is user session aware", serviceNameArg );
                     // this service is user session aware
@@ -92,7 +92,7 @@ namespace Evtenia.Management.Services
                         // null check above just tested.
                         m_log.DebugFormat( "Service \"{0}\": setting user session with sub-estate id {1}", serviceNameArg, UserSession.ActiveSubEstate );
                         //OK to set this service with the user session obtained from ClientServices
-                        sesaware.UserSession = userSession;
+                        sessionAware.UserSession = userSession;
                     }
                     else
                     {
