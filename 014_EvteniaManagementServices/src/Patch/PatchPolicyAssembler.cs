@@ -21,7 +21,7 @@ namespace Evtenia.Management.Services.Patch
         private const string PolicyTypeName = "patch";
 
         private DocumentScribe<Evtenia.Management.Protocol.Parser.policy> scribe;
-        private Evtenia.Management.Patch.PolicyObjectUpdater pou;
+        private Evtenia.Management.Patch.PolicyObjectUpdater policyObjectUpdater;
 
         #region Constructors
 
@@ -39,7 +39,7 @@ namespace Evtenia.Management.Services.Patch
             // encoding may not read back the same way.
             this.scribe = new DocumentScribe<Evtenia.Management.Protocol.Parser.policy>(schemaSet, System.Text.Encoding.Unicode);
 
-            this.pou = new Evtenia.Management.Patch.PolicyObjectUpdater();
+            this.policyObjectUpdater = new Evtenia.Management.Patch.PolicyObjectUpdater();
         }
 
         #endregion
@@ -80,7 +80,7 @@ namespace Evtenia.Management.Services.Patch
 
             // The configuration block is filled from the domain object first, then wrapped in the
             // policy envelope below.
-            this.pou.UpdateDataFromObject(configuration, domainObject);
+            this.policyObjectUpdater.UpdateDataFromObject(configuration, domainObject);
 
             Evtenia.Management.Protocol.Parser.policy policyData = new Evtenia.Management.Protocol.Parser.policy();
             // Comp is left null and the only item is the configuration. GetParsedPolicy accepts
@@ -113,7 +113,7 @@ namespace Evtenia.Management.Services.Patch
             // PatchConfiguration. In those cases the domain object is left untouched.
             Evtenia.Management.Protocol.Parser.PatchConfiguration configuration = GetParsedPolicy(dataTransferObject);
 
-            this.pou.UpdateObjectFromData(domainObject, configuration);
+            this.policyObjectUpdater.UpdateObjectFromData(domainObject, configuration);
 
             // The identity tag and name are copied from the DTO after the configuration, so they
             // override anything the updater set.
