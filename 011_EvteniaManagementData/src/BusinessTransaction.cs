@@ -28,10 +28,10 @@ namespace Evtenia.Management.Data
 
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        internal BusinessTransaction(ISqlConnectionContext ccxt)
+        internal BusinessTransaction(ISqlConnectionContext connectionContext)
         {
-            Utils.AssertNullParameter(ccxt, "ISqlConnectionContext passed to BusinessTtansaction constructor.");
-            this.sqlConnectionContext = ccxt;
+            Utils.AssertNullParameter(connectionContext, "ISqlConnectionContext passed to BusinessTtansaction constructor.");
+            this.sqlConnectionContext = connectionContext;
         }
 
         /// <summary>

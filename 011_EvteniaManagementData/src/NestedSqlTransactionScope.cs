@@ -22,14 +22,14 @@ namespace Evtenia.Management.Data
         // ///////////////////
         // constructors
         // ///////////////////
-        internal NestedSqlTransactionScope(SqlConnectionContext ccxt)
+        internal NestedSqlTransactionScope(SqlConnectionContext connectionContext)
         {
             // The connection scope is opened before Begin because BeginTransaction needs an open
             // connection, and it holds the context lock for the scope's lifetime.
-            openConnectionScope = ccxt.CreateOpenConnectionScope();
+            openConnectionScope = connectionContext.CreateOpenConnectionScope();
             try
             {
-                nestedTransaction = ccxt.NestedTransaction;
+                nestedTransaction = connectionContext.NestedTransaction;
                 transactionStateWhenConstructed = nestedTransaction.Begin();
             }
             catch

@@ -22,10 +22,10 @@ namespace Evtenia.Management.Data
         // ///////////////////
         // constructors
         // ///////////////////
-        internal SqlTransactionScope(SqlConnectionContext ccxt)
+        internal SqlTransactionScope(SqlConnectionContext connectionContext)
         {
-            openConnectionScope = ccxt.CreateOpenConnectionScope();
-            nestedTransaction = ccxt.NestedTransaction;
+            openConnectionScope = connectionContext.CreateOpenConnectionScope();
+            nestedTransaction = connectionContext.NestedTransaction;
             transactionStateWhenConstructed = nestedTransaction.Begin();
         }
 
