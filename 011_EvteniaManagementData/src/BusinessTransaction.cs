@@ -317,9 +317,9 @@ namespace Evtenia.Management.Data
 
                 // Use the dtoId2 to select the command since it identifies the SP used to select
                 // the data which will be stored in the list
-                RelationUpdateMetadata rum = metadata.RelationUpdateCommands[list.IDtoType2];
+                RelationUpdateMetadata relationUpdateMetadata = metadata.RelationUpdateCommands[list.IDtoType2];
 
-                persister.PersistRelation(containerKey, primaryKeys.ToString(), rum);
+                persister.PersistRelation(containerKey, primaryKeys.ToString(), relationUpdateMetadata);
             }
         }
 

@@ -94,7 +94,7 @@ namespace Evtenia.Management.Data
         /// objectIdList is expected in the trailing-comma form produced by
         /// IdList2CommaSeparatedList.
         /// </summary>
-        void PersistRelation(int parentId, string objectIdList, RelationUpdateMetadata rum);
+        void PersistRelation(int parentId, string objectIdList, RelationUpdateMetadata relationUpdateMetadata);
         ISqlConnectionContext SqlConnectionContext { get; set; }
     }
     #endregion //Interfaces IPersister

@@ -177,11 +177,11 @@ namespace Evtenia.Management.Data
         /// Writes a parent-to-children relation in one call. The children are passed as a single
         /// delimited id string, and the parameter names come from the RelationUpdateMetadata.
         /// </summary>
-        public void PersistRelation(int parentId, string objectIdList, RelationUpdateMetadata rum)
+        public void PersistRelation(int parentId, string objectIdList, RelationUpdateMetadata relationUpdateMetadata)
         {
-            GeneralCommandMetadata generalCommandMetadata = new GeneralCommandMetadata(rum.CommandName);
-            generalCommandMetadata.Parameters.Add(new SqlParameter(rum.IdColumnName, parentId));
-            generalCommandMetadata.Parameters.Add(new SqlParameter(rum.IdListColumnName, objectIdList));
+            GeneralCommandMetadata generalCommandMetadata = new GeneralCommandMetadata(relationUpdateMetadata.CommandName);
+            generalCommandMetadata.Parameters.Add(new SqlParameter(relationUpdateMetadata.IdColumnName, parentId));
+            generalCommandMetadata.Parameters.Add(new SqlParameter(relationUpdateMetadata.IdListColumnName, objectIdList));
             ExecuteWithTransaction(generalCommandMetadata);
         }
         #endregion IPersister Members
