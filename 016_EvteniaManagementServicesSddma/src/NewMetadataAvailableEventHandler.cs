@@ -152,17 +152,17 @@ namespace Evtenia.Management.Services.Sddma
                 }
                 else
                 {
-                    MetadataType key2;
+                    MetadataType metadataType;
                     try
                     {
-                        key2 = (MetadataType)Enum.Parse(typeof(MetadataType), key);
+                        metadataType = (MetadataType)Enum.Parse(typeof(MetadataType), key);
                     }
                     catch (ArgumentException e)
                     {
                         NewMetadataAvailableEventHandler.log.Warn(string.Format("Could not parse {0} as a MetaDataType value.", key), e);
                         continue;
                     }
-                    savedSignatures[key2] = value;
+                    savedSignatures[metadataType] = value;
                 }
             }
         }
