@@ -422,7 +422,7 @@ namespace Evtenia.Management.Sddma
       IUpdateInterval precedingOverlapping = null;
       int newTimeSpan;
       int newTriggerPeriod;
-      UpdateInterval newUp;
+      UpdateInterval newInterval;
 
       if (TryGetPrecedingOverlapping(updateInterval, out precedingOverlapping))
       {
@@ -431,9 +431,9 @@ namespace Evtenia.Management.Sddma
         newTimeSpan = updateInterval.Start - precedingOverlapping.Start;
         newTriggerPeriod = precedingOverlapping.TriggerPeriod;
         if (newTimeSpan < newTriggerPeriod) newTriggerPeriod = newTimeSpan;
-        newUp = new UpdateInterval(precedingOverlapping.Start, newTimeSpan, newTriggerPeriod);
-        newUp.IsEnabled = precedingOverlapping.IsEnabled;
-        this.updateIntervals[precedingOverlapping.Start] = newUp;
+        newInterval = new UpdateInterval(precedingOverlapping.Start, newTimeSpan, newTriggerPeriod);
+        newInterval.IsEnabled = precedingOverlapping.IsEnabled;
+        this.updateIntervals[precedingOverlapping.Start] = newInterval;
       }
 
       IUpdateInterval succeedingOverlapping = null;
@@ -450,9 +450,9 @@ namespace Evtenia.Management.Sddma
         {
           newTriggerPeriod = succeedingOverlapping.TriggerPeriod;
           if (newTimeSpan < newTriggerPeriod) newTriggerPeriod = newTimeSpan;
-          newUp = new UpdateInterval(newIdleStart, newTimeSpan, newTriggerPeriod);
-          newUp.IsEnabled = succeedingOverlapping.IsEnabled;
-          this.updateIntervals[newUp.Start] = newUp;
+          newInterval = new UpdateInterval(newIdleStart, newTimeSpan, newTriggerPeriod);
+          newInterval.IsEnabled = succeedingOverlapping.IsEnabled;
+          this.updateIntervals[newInterval.Start] = newInterval;
         }
       }
 
@@ -502,11 +502,11 @@ namespace Evtenia.Management.Sddma
         emptySpace.Add(new KeyValuePair<int, int>(currentPoint, endPoint));
       }
 
-      foreach (KeyValuePair<int, int> ur in emptySpace)
+      foreach (KeyValuePair<int, int> gap in emptySpace)
       {
-        Contract.Assert(60 <= ur.Value);
+        Contract.Assert(60 <= gap.Value);
         // disabled UISs are with a minimal trigger period
-        UpdateInterval disabledUpdateInterval = new UpdateInterval(ur.Key, ur.Value, 60);
+        UpdateInterval disabledUpdateInterval = new UpdateInterval(gap.Key, gap.Value, 60);
         disabledUpdateInterval.IsEnabled = false;
         this.updateIntervals.Add(disabledUpdateInterval.Start, disabledUpdateInterval);
       }
