@@ -218,10 +218,10 @@ namespace Evtenia.Management.Services
 		/// </returns>
 		public IEnumerable GetAllPolicies()
 		{
-			foreach (IPolicy poly in this.GetAll())
+			foreach (IPolicy policy in this.GetAll())
 			{
-				Contract.Ensures(poly != null);
-				yield return poly;
+				Contract.Ensures(policy != null);
+				yield return policy;
 			}
 		}
 		#endregion
