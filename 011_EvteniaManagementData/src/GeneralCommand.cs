@@ -136,16 +136,16 @@ namespace Evtenia.Management.Data
         /// <summary>
         /// Create a copy of the passed SqlParameter
         /// </summary>
-        /// <param name="psource"></param>
+        /// <param name="source"></param>
         /// <returns></returns>
-        private static SqlParameter Clone(SqlParameter psource)
+        private static SqlParameter Clone(SqlParameter source)
         {
             // Copying the parameters keeps the shared metadata parameters out of the SqlCommand,
             // since a SqlParameter may belong to only one command's collection.
-            SqlParameter p = new SqlParameter(psource.ParameterName, psource.SqlDbType);
-            p.Direction = psource.Direction;
-            p.Value     = psource.Value;
-            p.Size      = psource.Size;
+            SqlParameter p = new SqlParameter(source.ParameterName, source.SqlDbType);
+            p.Direction = source.Direction;
+            p.Value     = source.Value;
+            p.Size      = source.Size;
             return p;
         }
 
