@@ -105,14 +105,14 @@ namespace Evtenia.Management.Services.Sddma
             Contract.Assert(dto != null);
 
             // create the policy object from the data
-            DownstreamPolicy branch = this.assembler.CreateDomainObject(dto);
-            Contract.Assert(branch != null);
+            DownstreamPolicy policy = this.assembler.CreateDomainObject(dto);
+            Contract.Assert(policy != null);
 
             // register as clean
-            this.unitOfWork.RegisterClean(branch);
+            this.unitOfWork.RegisterClean(policy);
 
-            Contract.Ensures(branch != null);
-            return branch;
+            Contract.Ensures(policy != null);
+            return policy;
         }
 
         /// <summary>
@@ -137,14 +137,14 @@ namespace Evtenia.Management.Services.Sddma
             Contract.Assert(dto != null);
 
             // create the policy object from the data
-            DownstreamPolicy branch = this.assembler.CreateDomainObject(dto);
-            Contract.Assert(branch != null);
+            DownstreamPolicy policy = this.assembler.CreateDomainObject(dto);
+            Contract.Assert(policy != null);
 
             // register as clean
-            this.unitOfWork.RegisterClean(branch);
+            this.unitOfWork.RegisterClean(policy);
 
-            Contract.Ensures(branch != null);
-            return branch;
+            Contract.Ensures(policy != null);
+            return policy;
         }
 
         /// <summary>
