@@ -104,10 +104,10 @@ namespace Evtenia.Management.Services.Sddma
             {
                 policyXml = this.policyScribe.FromXml(dataTransferObject.ContentXml);
             }
-            catch (InvalidOperationException ioea)
+            catch (InvalidOperationException ex)
             {
                 log.ErrorFormat( "Bad XML in database for upstream policy with id={0}.", dataTransferObject.Id);
-                throw new GeneralException("Unable to create policy object from stream.", ioea);
+                throw new GeneralException("Unable to create policy object from stream.", ex);
             }
             Contract.Assert(policyXml != null);
 
