@@ -189,17 +189,17 @@ namespace Evtenia.Management.Services
         #region IInitializingObject Members
 
         /// <summary>
-        /// Invoked by a BeanFactory after it has set all bean properties supplied
-        /// (and satisfied IBeanFactoryAware and ApplicationContextAware).
+        /// Invoked by an IObjectFactory after it has set all object properties supplied
+        /// (and satisfied IObjectFactoryAware and IApplicationContextAware).
         /// </summary>
         /// <exception cref="System.Exception">in the event of configuration errors
         /// or if the initialization routine fails.
         /// </exception>
         /// <remarks>
         /// This method allows the object instance to perform the kind
-        /// of initialization only possible when all bean properties have been
+        /// of initialization only possible when all object properties have been
         /// set and to throw an exception in the event of misconfiguration.  Called
-        /// after the population of normal bean properties but before an init
+        /// after the population of normal object properties but before an init
         /// callback like that of a custom Init Method.
         /// </remarks>
         public void AfterPropertiesSet()
