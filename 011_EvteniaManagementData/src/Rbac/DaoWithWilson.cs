@@ -359,11 +359,11 @@ namespace Evtenia.Management.Data.Rbac
     /// This assumption was made so that we could easily just build a single DAO for a given connection string
     /// This should NEVER change for a given connection :-).
     /// This means that passwords cannot but initialized dynamically!! See SQL_CONFIG file
-    /// If this assumption is wrong only a bit of refactoring is requires for the ConnectionStrating to
-    /// generate necessary encrypted connectionsstrings<see cref="SqlConnectionContext"/> on the fly.
+    /// If this assumption is wrong only a bit of refactoring is requires for the ConnectionString to
+    /// generate necessary encrypted connectionStrings<see cref="SqlConnectionContext"/> on the fly.
     /// </remarks>
     /// <example>
-    /// SqlConnectionContext scc=new SqlConnectionConteext(DatabaseAccessConfiguration.Tool);
+    /// SqlConnectionContext scc=new SqlConnectionContext(DatabaseAccessConfiguration.Tool);
     /// </example>
     private ObjectSpace m_wilsonObjectSpace;
   }
