@@ -169,7 +169,7 @@ namespace Evtenia.Management.Data
                 // we don't have a cache here, so just return
                 // cache might be null if:
                 // - we call a Factory Method object not linked to any object - such as : FolderDao.CreateNew
-                // - we call a Factory Method from a DaoroUnitOfWorkFactory which didn't pass its cache.
+                // - we call a Factory Method from a Dao or UnitOfWork factory which didn't pass its cache.
                 return;
             }
             // only add the objects in our UoW cache managed objects.
