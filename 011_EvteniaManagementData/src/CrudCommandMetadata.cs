@@ -60,7 +60,7 @@ namespace Evtenia.Management.Data
             Utils.AssertNullParameter(entry, "AddMemberToColumnMapEntry");
             m_memberToColumnMap.Add(entry);
         }
-         #region ICrudCommansMetadata members
+         #region ICrudCommandMetadata members
         
         /// <summary>
         /// Read-only accessors for the command name
