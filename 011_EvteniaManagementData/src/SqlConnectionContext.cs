@@ -266,7 +266,7 @@ namespace Evtenia.Management.Data
         }
 
         // /////////////////////
-        // 'IContext' members
+        // 'ISqlConnectionContext' members
         // /////////////////////
         public bool TransactionIsActive()
         {
