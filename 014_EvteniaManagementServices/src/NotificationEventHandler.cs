@@ -82,7 +82,7 @@ namespace Evtenia.Management.Services
             }
             catch (InvalidOperationException e)
             {
-                //AB#46471 This is not an event xml, update has put another xml type to this queue
+                //This is not an event xml, update has put another xml type to this queue
                 //So we can leave now without processing it.
                 log.Debug("Non Event format xml, xml will not be processed.", e);
                 return;
