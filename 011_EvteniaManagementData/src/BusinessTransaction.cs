@@ -28,10 +28,10 @@ namespace Evtenia.Management.Data
 
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        internal BusinessTransaction(ISqlConnectionContext ccxt)
+        internal BusinessTransaction(ISqlConnectionContext connectionContext)
         {
-            Utils.AssertNullParameter(ccxt, "ISqlConnectionContext passed to BusinessTtansaction constructor.");
-            this.sqlConnectionContext = ccxt;
+            Utils.AssertNullParameter(connectionContext, "ISqlConnectionContext passed to BusinessTtansaction constructor.");
+            this.sqlConnectionContext = connectionContext;
         }
 
         /// <summary>
@@ -317,9 +317,9 @@ namespace Evtenia.Management.Data
 
                 // Use the dtoId2 to select the command since it identifies the SP used to select
                 // the data which will be stored in the list
-                RelationUpdateMetadata rum = metadata.RelationUpdateCommands[list.IDtoType2];
+                RelationUpdateMetadata relationUpdateMetadata = metadata.RelationUpdateCommands[list.IDtoType2];
 
-                persister.PersistRelation(containerKey, primaryKeys.ToString(), rum);
+                persister.PersistRelation(containerKey, primaryKeys.ToString(), relationUpdateMetadata);
             }
         }
 
