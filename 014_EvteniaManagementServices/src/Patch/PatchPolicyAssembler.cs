@@ -96,7 +96,7 @@ namespace Evtenia.Management.Services.Patch
             dataTransferObject.Name = domainObject.Name;
             // Type 20 is the same type code the repository uses for lookups by name and default,
             // so all three must change together.
-            dataTransferObject.Type = 20;
+            dataTransferObject.Type = (int)PolicyType.PatchManagement;
         }
 
         /// <summary>

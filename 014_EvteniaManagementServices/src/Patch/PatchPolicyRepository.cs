@@ -112,8 +112,8 @@ namespace Evtenia.Management.Services.Patch
                 if (existingPolicy.Name == name) return existingPolicy;
             }
 
-            // Falls back to the database with patch type code 20.
-            IPolicyDto policyDTO = this.dao.FetchByTypeAndName(20, name);
+            // Falls back to the database with the patch policy type code.
+            IPolicyDto policyDTO = this.dao.FetchByTypeAndName((int)PolicyType.PatchManagement, name);
             Contract.Assert(policyDTO != null);
 
             Evtenia.Management.Patch.PatchPolicy policy = policyAssembler.CreateDomainObject(policyDTO);
@@ -140,7 +140,7 @@ namespace Evtenia.Management.Services.Patch
         {
             // The default id is looked up each call, and the policy is then loaded through the
             // identity map.
-            int policyId = this.dao.GetDefaultPolicyId(20);
+            int policyId = this.dao.GetDefaultPolicyId((int)PolicyType.PatchManagement);
 
             return GetById(policyId);
         }
