@@ -20,7 +20,7 @@ namespace Evtenia.Management.Services.Sddma
         /// <summary>
         /// Type id of a general policy in the policy table.
         /// </summary>
-        internal const int GeneralPolicyTypeId = 11;
+        internal const int GeneralPolicyTypeId = (int)Evtenia.Management.PolicyType.UpdateManagerGeneral;
 
         /// <summary>
         /// Value written to and required in the policy XML type attribute; a stored record with any

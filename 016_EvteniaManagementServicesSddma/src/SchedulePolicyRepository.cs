@@ -102,7 +102,7 @@ namespace Evtenia.Management.Services.Sddma
 
             // The name is looked up together with the fixed type value 13, so only rows of that
             // type can match.
-            IComputerBasedPolicyDto dto = dao.FetchByTypeAndName(13, policyName);
+            IComputerBasedPolicyDto dto = dao.FetchByTypeAndName((int)PolicyType.UpdateManagerSchedule, policyName);
             Contract.Assert(dto != null);
 
             SchedulePolicy policy = assembler.CreateDomainObject(dto);

@@ -86,7 +86,7 @@ namespace Evtenia.Management.Services.Sddma
             dataTransferObject.Name = domainObject.Name;
             dataTransferObject.IdentityTag = domainObject.IdentityTag;
             // 18 is the type code UpdateDomainObject requires when reading the policy back.
-            dataTransferObject.Type = 18;
+            dataTransferObject.Type = (int)PolicyType.ComputerUpdating;
             dataTransferObject.ContentXml = policyScribe.ToXml(policy);
             // RevisionId travels as CorrelationId; UpdateDomainObject copies it back the other
             // way.
@@ -101,7 +101,7 @@ namespace Evtenia.Management.Services.Sddma
             UpdatingPolicy domainObject)
         {
             Contract.Requires(dataTransferObject != null);
-            Contract.Requires(dataTransferObject.Type == 18);
+            Contract.Requires(dataTransferObject.Type == (int)PolicyType.ComputerUpdating);
             Contract.Requires(domainObject != null);
             Contract.Requires(domainObject.Id == dataTransferObject.Id);
             Contract.Requires(!String.IsNullOrEmpty(dataTransferObject.Name));

@@ -16,7 +16,7 @@ namespace Evtenia.Management.Services.Sddma {
         /// Policy type code passed to FetchByTypeAndName so name lookups only match upstream
         /// policies among computer-based policies.
         /// </summary>
-        private const int UpstreamPolicyType = 9;
+        private const int UpstreamPolicyType = (int)PolicyType.UpdateManagerUpstream;
 
         private IUnitOfWork unitOfWork;
         private static readonly ILog log = LogManager.GetLogger( typeof( UpstreamPolicyRepository ) );
