@@ -68,6 +68,6 @@ namespace Evtenia.Management.Data.DataControl
         }
 
 
-        static int m_policyType = 15;
+        static int m_policyType = (int)PolicyType.DataControl;
     }
 }

@@ -16,7 +16,7 @@ namespace Evtenia.Management.Data.DeviceControl
 		/// Device control policy type code. It must stay equal to the Type set in
 		/// DeviceControlPolicyDto.
 		/// </summary>
-		private static int m_policyType = 16;
+		private static int m_policyType = (int)PolicyType.DeviceControl;
 
 		/// <summary>
 		/// Constructor

@@ -17,7 +17,7 @@ namespace Evtenia.Management.Data.DeviceControl.Dali
 		{
 			// Must match m_policyType in DeviceControlPolicySql (16), or these policies fall
 			// outside the lists and defaults fetched there.
-			base.Type = 16;
+			base.Type = (int)PolicyType.DeviceControl;
 		}
 
 
