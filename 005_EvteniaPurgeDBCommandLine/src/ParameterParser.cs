@@ -29,7 +29,7 @@ namespace Evtenia.PurgeDB.CommandLine
                     // repeated switch wins because each one overwrites the field.
                     if (configuration.Category.Length == 0)
                     {
-                        throw new PurgeDBException(30, "The value of parameter 'Category' is missing.");
+                        throw new PurgeDBException((int)ErrorCode.InvalidCommandLineParameter, "The value of parameter 'Category' is missing.");
                     }
                     continue;
                 }
@@ -39,7 +39,7 @@ namespace Evtenia.PurgeDB.CommandLine
                     configuration.Action = getParameterValue(arg, Constants.Parameters.Action);
                     if (configuration.Action.Length == 0)
                     {
-                        throw new PurgeDBException(30, "The value of parameter 'Action' is missing.");
+                        throw new PurgeDBException((int)ErrorCode.InvalidCommandLineParameter, "The value of parameter 'Action' is missing.");
                     }
                     continue;
                 }
@@ -49,7 +49,7 @@ namespace Evtenia.PurgeDB.CommandLine
                     configuration.Type = getParameterValue(arg, Constants.Parameters.Type);
                     if (configuration.Type.Length == 0)
                     {
-                        throw new PurgeDBException(30, "The value of parameter 'Type' is missing.");
+                        throw new PurgeDBException((int)ErrorCode.InvalidCommandLineParameter, "The value of parameter 'Type' is missing.");
                     }
                     continue;
                 }
@@ -61,7 +61,7 @@ namespace Evtenia.PurgeDB.CommandLine
                         string codeString = getParameterValue(arg, Constants.Parameters.Code);
                         if (codeString.Length == 0)
                         {
-                            throw new PurgeDBException(30, "The value of parameter 'Code' is missing.");
+                            throw new PurgeDBException((int)ErrorCode.InvalidCommandLineParameter, "The value of parameter 'Code' is missing.");
                         }
                         // int.Parse also throws OverflowException for values outside the int
                         // range, and that is not caught here, so Main reports it as unknown error
@@ -70,7 +70,7 @@ namespace Evtenia.PurgeDB.CommandLine
                     }
                     catch (FormatException ex)
                     {
-                        throw new PurgeDBException(31, "The parameter 'Code' only accepts integer values.", ex);
+                        throw new PurgeDBException((int)ErrorCode.IncorrectCommandLineParameterType, "The parameter 'Code' only accepts integer values.", ex);
                     }
                     continue;
                 }
@@ -82,7 +82,7 @@ namespace Evtenia.PurgeDB.CommandLine
                         string limitString = getParameterValue(arg, Constants.Parameters.Limit);
                         if (limitString.Length == 0)
                         {
-                            throw new PurgeDBException(30, "The value of parameter 'Limit' is missing.");
+                            throw new PurgeDBException((int)ErrorCode.InvalidCommandLineParameter, "The value of parameter 'Limit' is missing.");
                         }
                         // Same parsing rules as Code: a non-integer gives error 31, an overflowing
                         // value falls through to error 1.
@@ -90,7 +90,7 @@ namespace Evtenia.PurgeDB.CommandLine
                     }
                     catch (FormatException ex)
                     {
-                        throw new PurgeDBException(31, "The parameter 'Limit' only accepts integer values.", ex);
+                        throw new PurgeDBException((int)ErrorCode.IncorrectCommandLineParameterType, "The parameter 'Limit' only accepts integer values.", ex);
                     }
                     continue;
                 }
@@ -102,7 +102,7 @@ namespace Evtenia.PurgeDB.CommandLine
                         var value = getParameterValue(arg, Constants.Parameters.HistoryLength);
                         if (value.Length == 0)
                         {
-                            throw new PurgeDBException(30, "The value of parameter 'HistoryLengthInDays' is missing.");
+                            throw new PurgeDBException((int)ErrorCode.InvalidCommandLineParameter, "The value of parameter 'HistoryLengthInDays' is missing.");
                         }
                         // No range check is made here, so zero or negative day counts are passed
                         // on unchanged.
@@ -110,7 +110,7 @@ namespace Evtenia.PurgeDB.CommandLine
                     }
                     catch (FormatException ex)
                     {
-                        throw new PurgeDBException(31, "The parameter 'HistoryLengthInDays' only accepts integer values.", ex);
+                        throw new PurgeDBException((int)ErrorCode.IncorrectCommandLineParameterType, "The parameter 'HistoryLengthInDays' only accepts integer values.", ex);
                     }
                     continue;
                 }
@@ -128,7 +128,7 @@ namespace Evtenia.PurgeDB.CommandLine
 
                 // Any argument that matches no known prefix aborts the whole parse, so nothing
                 // runs on a partly understood command line.
-                throw new PurgeDBException(30, "Invalid parameter found.");
+                throw new PurgeDBException((int)ErrorCode.InvalidCommandLineParameter, "Invalid parameter found.");
             }
 
             // Fields that were never given keep the defaults set by the Configuration constructor.
@@ -173,7 +173,7 @@ namespace Evtenia.PurgeDB.CommandLine
             {
                 // Only reachable if the argument is shorter than the prefix, which isAParameter
                 // already rules out for the callers shown.
-                throw new PurgeDBException(30, "The value of parameter '" + parameter + "' is missing.", ex);
+                throw new PurgeDBException((int)ErrorCode.InvalidCommandLineParameter, "The value of parameter '" + parameter + "' is missing.", ex);
             }
         }
     }

@@ -22,7 +22,7 @@ namespace Evtenia.PurgeDB.CommandLine
         static int Main(string[] args)
         {
             Configuration configuration;
-            int returnResult = 0;
+            int returnResult = (int)ErrorCode.Success;
 
             try
             {
@@ -64,7 +64,7 @@ namespace Evtenia.PurgeDB.CommandLine
                 // Anything not already wrapped is mapped to error number 1, which keeps the exit
                 // code non-zero for unexpected failures while the original exception is still
                 // printed as an inner message.
-                returnResult = ReportErrors(new PurgeDBException(1, "Unknown error in the PurgeDB tool.", ex));
+                returnResult = ReportErrors(new PurgeDBException((int)ErrorCode.UnknownError, "Unknown error in the PurgeDB tool.", ex));
             }
 
             // Zero means success, including the help path; any reported error returns its error
