@@ -52,7 +52,7 @@ namespace Evtenia.PurgeDB.Actions
                 // silently ignored, leaving code unchanged.
                 if (!spParams.Contains("Code") && value != null)
                 {
-                    throw new PurgeDBException(17, "Code qualifier is not supported for Category " + categoryName + ".");
+                    throw new PurgeDBException((int)ErrorCode.CodeNotSupportedByCategory, "Code qualifier is not supported for Category " + categoryName + ".");
                 }
 
                 if (spParams.Contains("Code"))
@@ -70,7 +70,7 @@ namespace Evtenia.PurgeDB.Actions
             {
                 if (!spParams.Contains("Type") && value != null)
                 {
-                    throw new PurgeDBException(16, "Type qualifier is not supported for Category " + categoryName + ".");
+                    throw new PurgeDBException((int)ErrorCode.TypeNotSupportedByCategory, "Type qualifier is not supported for Category " + categoryName + ".");
                 }
 
                 type = value;
@@ -85,7 +85,7 @@ namespace Evtenia.PurgeDB.Actions
             {
                 if (!spParams.Contains("Limit") && value != 10000)
                 {
-                    throw new PurgeDBException(33, "Limit qualifier is not supported for Category " + categoryName + ".");
+                    throw new PurgeDBException((int)ErrorCode.LimitNotSupportedByCategory, "Limit qualifier is not supported for Category " + categoryName + ".");
                 }
 
                 limit = value;
@@ -155,7 +155,7 @@ namespace Evtenia.PurgeDB.Actions
             }
             catch (Exception ex)
             {
-                throw new PurgeDBException(22, "The value of allowed Type for Category " + this.categoryName + " in the XML mapping file failed to be converted to the correct data type.", ex);
+                throw new PurgeDBException((int)ErrorCode.FailedToConvertValueOfType, "The value of allowed Type for Category " + this.categoryName + " in the XML mapping file failed to be converted to the correct data type.", ex);
             }
 
             this.GenerateCommand();
@@ -230,7 +230,7 @@ namespace Evtenia.PurgeDB.Actions
         {
             if (this.types == null || this.types.Count == 0)
             {
-                throw new PurgeDBException(21, "The permitted values of the Type qualifier are not defined for category " + this.categoryName + ".");
+                throw new PurgeDBException((int)ErrorCode.PermittedTypeValuesNotDefined, "The permitted values of the Type qualifier are not defined for category " + this.categoryName + ".");
             }
 
             var found = false;
@@ -254,7 +254,7 @@ namespace Evtenia.PurgeDB.Actions
                     typeValues = typeValues.Remove(typeValues.Length - 2);
                 }
 
-                throw new PurgeDBException(18, "Type value '" + this.type + "' is not recognized by Category " + this.Category + ". Only the following values are supported: " + typeValues + ".");
+                throw new PurgeDBException((int)ErrorCode.TypeValueNotRecognizedByCategory, "Type value '" + this.type + "' is not recognized by Category " + this.Category + ". Only the following values are supported: " + typeValues + ".");
             }
         }
 
@@ -263,7 +263,7 @@ namespace Evtenia.PurgeDB.Actions
             // Action names are compared without regard to case, as the factory looks them up.
             if (string.Equals(this.action, argAction, StringComparison.OrdinalIgnoreCase) && this.type == null)
             {
-                throw new PurgeDBException(20, "The Type qualifier must be specified for action " + argAction + " in category " + this.categoryName + ".");
+                throw new PurgeDBException((int)ErrorCode.TypeRequired, "The Type qualifier must be specified for action " + argAction + " in category " + this.categoryName + ".");
             }
         }
 
@@ -273,7 +273,7 @@ namespace Evtenia.PurgeDB.Actions
             if (this.HistoryLength == -1)
             {
                 throw new PurgeDBException(
-                    19,
+                    (int)ErrorCode.HistoryLengthIsNotSet,
                     "The HistoryLengthInDays qualifier must be set for category " + this.categoryName + ".");
             }
         }
@@ -284,7 +284,7 @@ namespace Evtenia.PurgeDB.Actions
             if (this.HistoryLength != -1)
             {
                 throw new PurgeDBException(
-                    32,
+                    (int)ErrorCode.HistoryLengthNotSupportedByCategory,
                     "The HistoryLengthInDays qualifier must not be set for category " + this.categoryName + ".");
             }
         }

@@ -97,7 +97,7 @@ namespace Evtenia.PurgeDB.Actions
                             var isMatch = Regex.IsMatch(nameOfSp, @"^(dbo|Operations)\.[a-zA-Z_]+$");
                             if (!isMatch)
                             {
-                                throw new PurgeDBException(23, "The name of stored procedure '" + nameOfSp + "' is not in a valid format. The correct format is 'dbo.<sp name>'");
+                                throw new PurgeDBException((int)ErrorCode.InvalidStoredProcedureName, "The name of stored procedure '" + nameOfSp + "' is not in a valid format. The correct format is 'dbo.<sp name>'");
                             }
 
                             var spParams = new List<string>();
@@ -131,7 +131,7 @@ namespace Evtenia.PurgeDB.Actions
                                     throw exp.InnerException;
                                 }
 
-                                throw new PurgeDBException(15, "Failed to create the specified action class " + implClass + ".", exp);
+                                throw new PurgeDBException((int)ErrorCode.FailedToInvokeActionClass, "Failed to create the specified action class " + implClass + ".", exp);
                             }
 
                             break;
@@ -142,7 +142,7 @@ namespace Evtenia.PurgeDB.Actions
                     // have been scanned.
                     if (!isActionPresent)
                     {
-                        throw new PurgeDBException(14, "Action " + config.Action + " is not supported by category " + config.Category + ".");
+                        throw new PurgeDBException((int)ErrorCode.ActionNotSupported, "Action " + config.Action + " is not supported by category " + config.Category + ".");
                     }
 
                     // Stops after the first matching category, so a later duplicate category is
@@ -153,7 +153,7 @@ namespace Evtenia.PurgeDB.Actions
 
             if (!isCategoryPresent)
             {
-                throw new PurgeDBException(13, "Category " + config.Category + " is not supported by the PurgeDB tool.");
+                throw new PurgeDBException((int)ErrorCode.ActionCategoryDoesNotExist, "Category " + config.Category + " is not supported by the PurgeDB tool.");
             }
 
             // Only reached with a constructed action, because every other path has thrown.
@@ -167,7 +167,7 @@ namespace Evtenia.PurgeDB.Actions
         [SuppressMessage("Microsoft.Naming", "CA2204:Literals should be spelled correctly", MessageId = "ActionMapping", Justification = "Valid mixed-case names require manual CA2204 suppression.")]
         private static void xmlSchema_ValidationEventHandler(object sender, ValidationEventArgs args)
         {
-            throw new PurgeDBException(12, "Validation of the xml file against schema 'ActionMapping.xsd' failed: " + args.Message);
+            throw new PurgeDBException((int)ErrorCode.ActionMappingValidationFailure, "Validation of the xml file against schema 'ActionMapping.xsd' failed: " + args.Message);
         }
     }
 }
