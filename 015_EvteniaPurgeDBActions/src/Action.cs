@@ -83,7 +83,7 @@ namespace Evtenia.PurgeDB.Actions
 
             set
             {
-                if (!spParams.Contains("Limit") && value != 10000)
+                if (!spParams.Contains("Limit") && value != Constants.DefaultLimit)
                 {
                     throw new PurgeDBException((int)ErrorCode.LimitNotSupportedByCategory, "Limit qualifier is not supported for Category " + categoryName + ".");
                 }
