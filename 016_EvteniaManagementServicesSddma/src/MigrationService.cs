@@ -223,9 +223,9 @@ namespace Evtenia.Management.Services.Sddma
                 name = name.Replace(c, ' ');
             }
 
-            if (name.Length > 128)
+            if (name.Length > Policy.MaxPolicyNameLength)
             {
-                name = name.Substring(0, 128);
+                name = name.Substring(0, Policy.MaxPolicyNameLength);
             }
 
             Contract.Ensures(!string.IsNullOrEmpty(name));
