@@ -845,8 +845,8 @@ namespace Evtenia.Management.Services.Sddma
                 // The frequency must be between 5 and 1440 minutes, that is, from every 5 minutes
                 // to once a day. Values outside that range reject the whole schedule. Non-numeric
                 // text makes int.Parse throw.
-                if (frequency < 5 ||
-                    frequency > 1440)
+                if (frequency < UpdateInterval.MinTriggerPeriod ||
+                    frequency > UpdateInterval.MaxTriggerPeriod)
                 {
                     return false;
                 }
@@ -860,7 +860,7 @@ namespace Evtenia.Management.Services.Sddma
             // duration 1440.
             foreach (IUpdateInterval interval in newDaySchedule.UpdateIntervals)
             {
-                canBeSimplified = interval.Start == 0 && interval.Duration == 1440;
+                canBeSimplified = interval.Start == UpdateInterval.MinStart && interval.Duration == UpdateInterval.MaxDuration;
                 break;
             }
             // A simple schedule additionally requires all seven weekdays.
@@ -913,7 +913,7 @@ namespace Evtenia.Management.Services.Sddma
             }
             // The trigger period comes from the first interval, and its range was checked during
             // parsing.
-            Contract.Assert(triggerPeriodMins >= 5 && triggerPeriodMins <= 1440);
+            Contract.Assert(triggerPeriodMins >= UpdateInterval.MinTriggerPeriod && triggerPeriodMins <= UpdateInterval.MaxTriggerPeriod);
 
             schedulePolicy.GetSimpleSchedule(ScheduleCategory.Supplements).ChangeUpdateIntervalTriggerPeriod(
                 triggerPeriodMins);
