@@ -474,7 +474,7 @@ namespace Evtenia.Management.Sddma
       List<KeyValuePair<int, int>> emptySpace = new List<KeyValuePair<int, int>>();
       // The day runs from minute 0 to 1440, so all starts and durations are in minutes.
       int currentPoint = 0;
-      int endPoint = 1440; // size of the trailing empty space
+      int endPoint = UpdateInterval.MaxDuration; // size of the trailing empty space
       while (updateIntervalsList.Count > 0)
       {
         IUpdateInterval ui = updateIntervalsList[0];
@@ -482,8 +482,8 @@ namespace Evtenia.Management.Sddma
         {
           endPoint = ui.Start;
           int intervalSize = endPoint - currentPoint;
-          Contract.Assert(intervalSize >= 5);
-          Contract.Assert(intervalSize <= 1440);
+          Contract.Assert(intervalSize >= UpdateInterval.MinDuration);
+          Contract.Assert(intervalSize <= UpdateInterval.MaxDuration);
           Contract.Assert(intervalSize >= 60);
           emptySpace.Add(new KeyValuePair<int, int>(currentPoint, intervalSize));
         }
@@ -492,13 +492,13 @@ namespace Evtenia.Management.Sddma
         currentPoint = (ui.Start + ui.Duration + 59) / 60 * 60;
         // Recomputed each pass so after the loop it holds the uncovered time left at the end of
         // the day, or zero or less when the last interval reaches 1440.
-        endPoint = 1440 - currentPoint;
+        endPoint = UpdateInterval.MaxDuration - currentPoint;
         updateIntervalsList.RemoveAt(0);
       }
 
       if (endPoint > 0) // time left uncovered at the end of the day
       {
-        Contract.Assert(currentPoint + endPoint == 1440);
+        Contract.Assert(currentPoint + endPoint == UpdateInterval.MaxDuration);
         emptySpace.Add(new KeyValuePair<int, int>(currentPoint, endPoint));
       }
 

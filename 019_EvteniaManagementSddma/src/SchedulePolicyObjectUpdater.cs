@@ -33,17 +33,17 @@ namespace Evtenia.Management.Sddma
             Contract.Assert(schedule != null);
             Contract.Assert(schedule.UpdateInterval != null);
             Contract.Assert(
-                schedule.UpdateInterval.Start == 0, String.Format(
+                schedule.UpdateInterval.Start == UpdateInterval.MinStart, String.Format(
                     CultureInfo.InvariantCulture, 
                     "A simple schedule update interval must start at {0}, not {1}.",
-                    0,
+                    UpdateInterval.MinStart,
                     schedule.UpdateInterval.Start
                     ));
             Contract.Assert(
-                schedule.UpdateInterval.Duration == 1440, String.Format(
+                schedule.UpdateInterval.Duration == UpdateInterval.MaxDuration, String.Format(
                     CultureInfo.InvariantCulture, 
                     "A simple schedule update interval must have the duration {0}, not {1}.",
-                    1440,
+                    UpdateInterval.MaxDuration,
                     schedule.UpdateInterval.Duration
                     ));
 

@@ -18,7 +18,7 @@ namespace Evtenia.Management.Sddma
         {
             // The interval always spans the whole day: it starts at minute 0 and lasts 1440
             // minutes (24 × 60), so only the trigger period varies.
-            updateInterval = new UpdateInterval(0, 1440, triggerPeriod);
+            updateInterval = new UpdateInterval(Sddma.UpdateInterval.MinStart, Sddma.UpdateInterval.MaxDuration, triggerPeriod);
         }
 
         /// <summary>
@@ -28,8 +28,8 @@ namespace Evtenia.Management.Sddma
         private SimpleSchedule(UpdateInterval updateInterval)
         {
             Contract.Requires(updateInterval != null); 
-            Contract.Requires(updateInterval.Start == 0);
-            Contract.Requires(updateInterval.Duration == 1440);
+            Contract.Requires(updateInterval.Start == Sddma.UpdateInterval.MinStart);
+            Contract.Requires(updateInterval.Duration == Sddma.UpdateInterval.MaxDuration);
 
             this.updateInterval = updateInterval;
         }
