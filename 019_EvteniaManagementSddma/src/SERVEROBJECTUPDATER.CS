@@ -73,7 +73,7 @@ namespace Evtenia.Management.Sddma
             ICredentials defaultShareCredentials = null;
             if(ExtractDefaultShareCredentials(updateManagerStatus, out defaultShareCredentials))
             {
-                status.LastReceivedDefaultShareCredentials = defaultShareCredentials as ICredentials;
+                status.LastReceivedDefaultShareCredentials = defaultShareCredentials;
             }
 
             DateTime lastProgramsUpdateFinishedTime=DateTime.MinValue;
