@@ -17,8 +17,7 @@ namespace Evtenia.PurgeDB.Core
         {
             // Callers get only the interface; the core class itself stays internal to this
             // assembly.
-            IPurgeDBCore tool = new Core.PurgeDBCore(configuration);
-            return tool;
+            return new Core.PurgeDBCore(configuration);
         }
     }
 }
