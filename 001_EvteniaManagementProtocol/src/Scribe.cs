@@ -31,8 +31,7 @@ namespace Evtenia.Management.Protocol
         {
             XmlSerializer serializer = new XmlSerializer(topLevelNodeType);
             XmlReader xmlReader = XmlReader.Create(input, ReaderSettings);
-            object o = serializer.Deserialize(xmlReader);
-            return o;
+            return serializer.Deserialize(xmlReader);
         }
 
         /// <summary>
