@@ -23,8 +23,7 @@ namespace Evtenia.Management.Data
         /// </summary>
         public IPersistSession Create()
         {
-            PersistSession persistSession =  new PersistSession(m_databaseAccessConfiguration);
-            return persistSession;
+            return new PersistSession(m_databaseAccessConfiguration);
         }
     }
 }

@@ -23,8 +23,7 @@ namespace Evtenia.Management.Data.Encryption
             GeneralCommandMetadata command = new GeneralCommandMetadata("dbo.EncryptionKeyBackupSessionsGetByState");
             command.AddParameter("@State", sessionState);
             GeneralCommand cmd = new GeneralCommand(SqlConnectionContext, command);
-            DataTable dataTableResult = cmd.ExecuteAndReturnDataTable();
-            return dataTableResult;
+            return cmd.ExecuteAndReturnDataTable();
         }
 
         /// <summary>
@@ -34,8 +33,7 @@ namespace Evtenia.Management.Data.Encryption
         {
             GeneralCommandMetadata command = new GeneralCommandMetadata("dbo.EncryptionKeyBackupSessionsAutoComplete");
             GeneralCommand cmd = new GeneralCommand(SqlConnectionContext, command);
-            DataTable dataTableResult = cmd.ExecuteAndReturnDataTable();
-            return dataTableResult;
+            return cmd.ExecuteAndReturnDataTable();
         }
 
         public DataTable AutoFailSessions(DateTime sessionThreshold)
@@ -45,8 +43,7 @@ namespace Evtenia.Management.Data.Encryption
             command.AddParameter("@LastSessionUpdated", sessionThreshold);
 
             GeneralCommand cmd = new GeneralCommand(SqlConnectionContext, command);
-            DataTable dataTableResult = cmd.ExecuteAndReturnDataTable();
-            return dataTableResult;
+            return cmd.ExecuteAndReturnDataTable();
         }
 
         public int AddOrUpdateSessionState(string sessionGuid, string endpointAddress, int newState)

@@ -224,8 +224,7 @@ namespace Evtenia.Management.Data.Common.Dali
                 break;
             }
 
-            string[,] result = DataTableTo2DStringArray(table);
-            return result;
+            return DataTableTo2DStringArray(table);
         }//end of GetEventListDetails
         
         /// <summary>
