@@ -132,8 +132,7 @@ namespace Evtenia.Management.DataControl
         /// <returns>The newly created content condition</returns>
         public ICustomContentCondition CreateContentConditionFromXml(string xmlArg)
         {
-            PersistentCustomContentCondition content = new PersistentCustomContentCondition(m_dynamicData, m_session, m_syntaxChecker, m_contentConditionDao, xmlArg);
-            return content;
+            return new PersistentCustomContentCondition(m_dynamicData, m_session, m_syntaxChecker, m_contentConditionDao, xmlArg);
         }
 
         /// <summary>
@@ -141,8 +140,7 @@ namespace Evtenia.Management.DataControl
         /// </summary>
         public ICustomContentCondition CreateContentConditionFromXmlBytes(byte[] xmlArg)
         {
-            PersistentCustomContentCondition content = new PersistentCustomContentCondition(m_dynamicData, m_session, m_syntaxChecker, m_contentConditionDao, xmlArg);
-            return content;
+            return new PersistentCustomContentCondition(m_dynamicData, m_session, m_syntaxChecker, m_contentConditionDao, xmlArg);
         }
 
         /// <summary>
