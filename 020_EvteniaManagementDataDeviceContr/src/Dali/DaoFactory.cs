@@ -34,8 +34,7 @@ namespace Evtenia.Management.Data.DeviceControl.Dali
 		{
 			// Built on the shared context, so work done by this Dao joins the session's
 			// transaction.
-			ExemptedDeviceDao ret = new ExemptedDeviceDao(m_scc);
-			return ret;
+			return new ExemptedDeviceDao(m_scc);
 		}
 
 		/// <summary>
@@ -44,8 +43,7 @@ namespace Evtenia.Management.Data.DeviceControl.Dali
 		/// <returns>An IExemptionDetailDao implementation</returns>
 		public Evtenia.Management.DeviceControl.Dali.IExemptionDetailDao CreateExemptionDetailDao()
 		{
-			ExemptionDetailDao ret = new ExemptionDetailDao(m_scc);
-			return ret;
+			return new ExemptionDetailDao(m_scc);
 		}
 
 		/// <summary>
@@ -54,8 +52,7 @@ namespace Evtenia.Management.Data.DeviceControl.Dali
 		/// <returns>An IDeviceControlPolicyDao implementation</returns>
 		public Evtenia.Management.DeviceControl.Dali.IDeviceControlPolicyDao CreateDeviceControlPolicyDao()
 		{
-			DeviceControlPolicyDao ret = new DeviceControlPolicyDao(m_scc);
-			return ret;
+			return new DeviceControlPolicyDao(m_scc);
 		}
 
 

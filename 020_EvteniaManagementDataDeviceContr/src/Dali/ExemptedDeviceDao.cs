@@ -46,8 +46,7 @@ namespace Evtenia.Management.Data.DeviceControl.Dali
 			int id = exemptedDeviceSql.FindExemptedDeviceID(deviceTypeId, deviceModel, deviceInstance, deviceDescription);
 
 			// Retrieve the exemption
-			IExemptedDeviceDto ret = GetById(id);
-			return ret;
+			return GetById(id);
 		}
 
 		/// <summary>
