@@ -366,9 +366,7 @@ namespace Evtenia.Management.Services.Sddma
                 SubscriptionPolicy = subscriptionPolicy.IdentityTag,
             };
 
-            string legacyAUCode = sddmaScribe.ToXml(policy);
-
-            return legacyAUCode;
+            return sddmaScribe.ToXml(policy);
         }
 
         private IProductReleasesData LoadProductReleasesData()

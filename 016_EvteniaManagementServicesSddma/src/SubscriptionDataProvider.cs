@@ -119,9 +119,7 @@ namespace Evtenia.Management.Services.Sddma
                 }
             }
 
-            IServer[] servers = serverList.ToArray();
-
-            return servers;
+            return serverList.ToArray();
         }
 
         /// <summary>
@@ -172,9 +170,7 @@ namespace Evtenia.Management.Services.Sddma
                 }
             }
 
-            ILocation[] locations = locationList.ToArray();
-
-            return locations;
+            return locationList.ToArray();
         }
         
         #endregion
