@@ -24,9 +24,7 @@ namespace Evtenia.Management.Sddma
         {
             Contract.Requires(server != null);
             
-            DownstreamPolicy result = new DownstreamPolicy(server);
-            
-            return result;
+            return new DownstreamPolicy(server);
         }
 
         private void InitializeMembers()

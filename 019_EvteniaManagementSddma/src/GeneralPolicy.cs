@@ -19,9 +19,7 @@ namespace Evtenia.Management.Sddma
         {
             Contract.Requires(server != null);
             
-            GeneralPolicy result = new GeneralPolicy(server);
-            
-            return result;
+            return new GeneralPolicy(server);
         }
 
         /// <summary>

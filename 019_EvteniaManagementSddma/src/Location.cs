@@ -42,8 +42,7 @@ namespace Evtenia.Management.Sddma
 
         public static Location CreateDefaultSourceLocation()
         {
-            var location = new Location(DefaultSourceName, "", DefaultSourceAddress, LocationType.Predefined, "");
-			return location;
+            return new Location(DefaultSourceName, "", DefaultSourceAddress, LocationType.Predefined, "");
         }
 
         [SuppressMessage("Microsoft.Design", "CA1062:ValidateArgumentsOfPublicMethods")]
@@ -55,8 +54,7 @@ namespace Evtenia.Management.Sddma
 
             // For a server named "srv1" this gives \\srv1\EvteniaUpdate.
             var address = string.Format(CultureInfo.InvariantCulture, DefaultTargetAddressFormat, server.Name);
-            var location = new Location(DefaultTargetName, "", address, LocationType.Predefined, server.IdentityTag);
-			return location;
+            return new Location(DefaultTargetName, "", address, LocationType.Predefined, server.IdentityTag);
         }
 
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1062:ValidateArgumentsOfPublicMethods")]
@@ -67,8 +65,7 @@ namespace Evtenia.Management.Sddma
 			Contract.Requires(!string.IsNullOrEmpty(server.IdentityTag));
 
 			var address = SelfUpdateTargetAddress;
-			var location = new Location(SelfUpdateTargetName, "", address, LocationType.Predefined, server.IdentityTag);
-			return location;
+			return new Location(SelfUpdateTargetName, "", address, LocationType.Predefined, server.IdentityTag);
 		}
 
         public static LocationProtocol DeduceProtocolFromAddress(string address)

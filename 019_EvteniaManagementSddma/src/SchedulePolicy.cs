@@ -24,9 +24,7 @@ namespace Evtenia.Management.Sddma
         {
             Contract.Requires(server != null);
             
-            var result = new SchedulePolicy(server);
-     
-            return result;
+            return new SchedulePolicy(server);
         }
 
         private void InitializeSchedules()

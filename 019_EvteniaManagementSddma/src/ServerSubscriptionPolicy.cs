@@ -42,8 +42,7 @@ namespace Evtenia.Management.Sddma
     {
       Contract.Requires(server != null);
 
-      ServerSubscriptionPolicy serverSubscriptionPolicy = new ServerSubscriptionPolicy(server);
-      return serverSubscriptionPolicy;
+      return new ServerSubscriptionPolicy(server);
     }
     
     private void InitializeMembers()

@@ -38,8 +38,7 @@ namespace Evtenia.Management.Sddma
         public static UpstreamPolicy CreateDefault(IServer server)
         {
             Contract.Requires(server != null);
-            UpstreamPolicy singleton = new UpstreamPolicy(server);           
-            return singleton;
+            return new UpstreamPolicy(server);
         }
         #endregion
 
