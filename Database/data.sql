@@ -1,16 +1,16 @@
--- The data layer's (011) own entities that the other Database/*.sql files do not hold, with one function (schema
--- dbo) per stored procedure that 011 calls for them. PostgreSQL; loaded by scripts/database.sh in name order.
--- CRUD procedures follow 011's CrudPersister (SqlDataAdapter.Update through the SQL Server stand-in): Add takes one
+-- The data layer's (Evtenia.Management.Data) own entities that the other Database/*.sql files do not hold, with one function (schema
+-- dbo) per stored procedure that Evtenia.Management.Data calls for them. PostgreSQL; loaded by scripts/database.sh in name order.
+-- CRUD procedures follow Evtenia.Management.Data's CrudPersister (SqlDataAdapter.Update through the SQL Server stand-in): Add takes one
 -- parameter per column of the DataDefinition's map and hands the new key back in the output parameter ID (the
 -- function's result column "id"); Get takes @ID and returns the row; Update and Delete return nothing (no result set,
 -- no row count), and a key that names no row gives return status 22 (ObjectNotFoundException) through SQLSTATE
 -- R0022. Values are parameters only.
 CREATE SCHEMA IF NOT EXISTS dbo;
 
--- Data-source entries (011 DataSourceDataDefinition, table "DataSourceEntry"): named, versioned blobs of data that
--- the settings registry, the translation data and 007's DataSourceAccessor keep. The name is the key by which they
+-- Data-source entries (Evtenia.Management.Data DataSourceDataDefinition, table "DataSourceEntry"): named, versioned blobs of data that
+-- the settings registry, the translation data and Evtenia.Management's DataSourceAccessor keep. The name is the key by which they
 -- are looked up, so it is unique: a second entry with the same name is a unique violation (SQLSTATE 23505), which the
--- stand-in reports as error 2627 and 011 turns into DuplicateDataException.
+-- stand-in reports as error 2627 and Evtenia.Management.Data turns into DuplicateDataException.
 CREATE TABLE IF NOT EXISTS dbo.DataSourceEntry (
     ID             serial PRIMARY KEY,
     DataSourceName varchar(256) NOT NULL CONSTRAINT datasourceentry_name_unique UNIQUE,

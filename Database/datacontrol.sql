@@ -1,7 +1,7 @@
 -- Data control's content conditions ("content control lists"), rules, the rules' links to content conditions with
--- their quantities, tags and the policies' rules (013 ContentConditionDataDefinition, RuleDataDefinition,
+-- their quantities, tags and the policies' rules (Evtenia.Management.Data.DataControl ContentConditionDataDefinition, RuleDataDefinition,
 -- RuleCclDataDefinition, TagDataDefinition, DataControlPolicyDataDefinition), with one function (schema dbo) per
--- stored procedure that 013 calls for them. CRUD follows data.sql's conventions (the new key in output ID; status 22
+-- stored procedure that Evtenia.Management.Data.DataControl calls for them. CRUD follows data.sql's conventions (the new key in output ID; status 22
 -- for a key that names no row). Relation fetches take the parent's key and return the child rows; relation updates
 -- take the parent's key and the children's keys as "7,12," (trailing comma, "" for none) and replace the parent's
 -- links. dbo.Policy (policy.sql) loads after this file, so what reads it is plpgsql and PolicyID has no foreign key.
@@ -108,7 +108,7 @@ END
 $$;
 
 -- dbo.ContentControlListDelete @ID; status 22 when there is no such condition. A condition created and deleted before
--- the save comes with its negative temporary key (011 UnitOfWorkObject.State: Deleted before New) and deletes nothing.
+-- the save comes with its negative temporary key (Evtenia.Management.Data UnitOfWorkObject.State: Deleted before New) and deletes nothing.
 CREATE OR REPLACE FUNCTION dbo.ContentControlListDelete(id integer)
 RETURNS void LANGUAGE plpgsql AS $$
 BEGIN
@@ -275,7 +275,7 @@ END
 $$;
 
 -- dbo.RuleContentControlListDelete @ID. A key that names no row deletes nothing: a saved rule is rewritten as a copy
--- whose new links (negative temporary keys, never written) are dropped in the same save (010 PersistentContentRule).
+-- whose new links (negative temporary keys, never written) are dropped in the same save (Evtenia.Management.DataControl PersistentContentRule).
 CREATE OR REPLACE FUNCTION dbo.RuleContentControlListDelete(id integer)
 RETURNS void LANGUAGE sql AS $$
     DELETE FROM dbo.RuleContentControlList l WHERE l.ID = $1

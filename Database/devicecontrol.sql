@@ -1,6 +1,6 @@
--- Device control's exempted devices and their exemption details (020 ExemptedDeviceDataDefinition,
+-- Device control's exempted devices and their exemption details (Evtenia.Management.Data.DeviceControl ExemptedDeviceDataDefinition,
 -- ExemptionDetailDataDefinition, DeviceControlPolicyDataDefinition), with one function (schema dbo) per stored
--- procedure that 020 calls for them. CRUD follows data.sql's conventions (the new key in output ID; status 22 for a
+-- procedure that Evtenia.Management.Data.DeviceControl calls for them. CRUD follows data.sql's conventions (the new key in output ID; status 22 for a
 -- key that names no row). Relation fetches take the parent's key and return the child rows; relation updates take
 -- the parent's key and the children's keys as "7,12," (trailing comma, "" for none) and replace the parent's links.
 -- Values are parameters only.

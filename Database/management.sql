@@ -1,8 +1,8 @@
--- The management database's tables that the PurgeDB tool purges, with the columns that the data layer (011) reads
+-- The management database's tables that the PurgeDB tool purges, with the columns that the data layer (Evtenia.Management.Data) reads
 -- and writes for the same entities. PostgreSQL, schema dbo; loaded by scripts/database.sh in name order.
 CREATE SCHEMA IF NOT EXISTS dbo;
 
--- Computers (011 ComputerHostDataDefinition); LastSeen is when the computer last reported.
+-- Computers (Evtenia.Management.Data ComputerHostDataDefinition); LastSeen is when the computer last reported.
 CREATE TABLE IF NOT EXISTS dbo.ComputerHost (
     ID              serial PRIMARY KEY,
     Name            varchar(31) NOT NULL,
@@ -28,7 +28,7 @@ CREATE TABLE IF NOT EXISTS dbo.Alert (
 );
 CREATE INDEX IF NOT EXISTS alert_alerttime ON dbo.Alert (AlertTime);
 
--- Events (011 EventDataDefinition, table "EventEntry"); EventType as 007 EventType.
+-- Events (Evtenia.Management.Data EventDataDefinition, table "EventEntry"); EventType as Evtenia.Management EventType.
 CREATE TABLE IF NOT EXISTS dbo.EventEntry (
     ID                serial PRIMARY KEY,
     Action            integer,
@@ -74,7 +74,7 @@ CREATE TABLE IF NOT EXISTS dbo.EventEntry (
 );
 CREATE INDEX IF NOT EXISTS evententry_eventtime ON dbo.EventEntry (EventTime);
 
--- Errors reported by computers (011 ErrorDataDefinition, table "Error"); Source is the reporting component
+-- Errors reported by computers (Evtenia.Management.Data ErrorDataDefinition, table "Error"); Source is the reporting component
 -- (AutoUpdate, SAV, SCF, SUM, SUMAlert), Number its error code.
 CREATE TABLE IF NOT EXISTS dbo.Error (
     ID          serial PRIMARY KEY,

@@ -1,6 +1,6 @@
--- What endpoints report through the message receivers of 014 (Sav, Scf, WebControl, AutoUpdate, Nac, Patch,
--- Encryption) and the key-backup sessions of 014's KeyBackupService, with one function (schema dbo) per stored
--- procedure that they and 011's Encryption and ComputerHost SQL call. PostgreSQL; loaded after management.sql, whose
+-- What endpoints report through the message receivers of Evtenia.Management.Services (Sav, Scf, WebControl, AutoUpdate, Nac, Patch,
+-- Encryption) and the key-backup sessions of Evtenia.Management.Services's KeyBackupService, with one function (schema dbo) per stored
+-- procedure that they and Evtenia.Management.Data's Encryption and ComputerHost SQL call. PostgreSQL; loaded after management.sql, whose
 -- ComputerHost, EventEntry and Error tables it extends. Conventions as data.sql: the new key of a CRUD insert in output
 -- ID; status 22 (SQLSTATE R0022, ObjectNotFoundException) for an endpoint address that names no computer. Values are
 -- parameters only. Parameter names are the callers' without the '@', lower-cased.
@@ -29,7 +29,7 @@ RETURNS SETOF dbo.ComputerHost LANGUAGE sql STABLE AS $$
     SELECT * FROM dbo.ComputerHost c WHERE c.RmsAddress = $1
 $$;
 
--- dbo.EventAdd (011 EventDataDefinition's insert): one parameter per column of dbo.EventEntry, the new key in ID.
+-- dbo.EventAdd (Evtenia.Management.Data EventDataDefinition's insert): one parameter per column of dbo.EventEntry, the new key in ID.
 CREATE OR REPLACE FUNCTION dbo.EventAdd(
     eventtime         timestamp,
     eventtype         integer,
@@ -162,7 +162,7 @@ RETURNS void LANGUAGE sql AS $$
         EndpointIdentityTag = EXCLUDED.EndpointIdentityTag, LastUpdated = now() AT TIME ZONE 'utc'
 $$;
 
--- Network access control: whether the agent is installed, its version and its assessment result (007 Nac
+-- Network access control: whether the agent is installed, its version and its assessment result (Evtenia.Management Nac
 -- AssessmentResult).
 CREATE TABLE IF NOT EXISTS dbo.StatusNac (
     ComputerID          integer PRIMARY KEY REFERENCES dbo.ComputerHost (ID) ON DELETE CASCADE,
@@ -172,7 +172,7 @@ CREATE TABLE IF NOT EXISTS dbo.StatusNac (
     LastUpdated         timestamp NOT NULL DEFAULT (now() AT TIME ZONE 'utc')
 );
 
--- dbo.ComputerNacStatusSet @ComputerID, @InstalledFlag, @NacAssessmentResult, @NacVersion (011 NacStatusDataAccess)
+-- dbo.ComputerNacStatusSet @ComputerID, @InstalledFlag, @NacAssessmentResult, @NacVersion (Evtenia.Management.Data NacStatusDataAccess)
 CREATE OR REPLACE FUNCTION dbo.ComputerNacStatusSet(computerid integer, installedflag boolean, nacassessmentresult integer, nacversion varchar DEFAULT '')
 RETURNS void LANGUAGE sql AS $$
     INSERT INTO dbo.StatusNac (ComputerID, Installed, NacAssessmentResult, NacVersion) VALUES ($1, $2, $3, $4)
@@ -233,7 +233,7 @@ BEGIN
 END
 $$;
 
--- Encryption: the agent's state (007 EncryptionState), its volumes and its user-machine assignments (XML).
+-- Encryption: the agent's state (Evtenia.Management EncryptionState), its volumes and its user-machine assignments (XML).
 CREATE TABLE IF NOT EXISTS dbo.StatusEncryption (
     ComputerID         integer PRIMARY KEY REFERENCES dbo.ComputerHost (ID) ON DELETE CASCADE,
     SoftwareVersion    varchar(128),
@@ -277,7 +277,7 @@ RETURNS void LANGUAGE sql AS $$
         UMAs = EXCLUDED.UMAs, LastUpdated = now() AT TIME ZONE 'utc'
 $$;
 
--- Encryption events (the agent's entity events): Name is the event's id, MessageId its message code, Level 007
+-- Encryption events (the agent's entity events): Name is the event's id, MessageId its message code, Level Evtenia.Management
 -- EncryptionEventMessageLevel.
 CREATE TABLE IF NOT EXISTS dbo.EncryptionEvent (
     ID         serial PRIMARY KEY,
@@ -305,7 +305,7 @@ RETURNS void LANGUAGE sql AS $$
     VALUES (dbo.ComputerIdByRmsAddress($1), $2, $3, $4, $5, $6, $7)
 $$;
 
--- Key-backup sessions between the server and an endpoint, one per session GUID, in a state of 007
+-- Key-backup sessions between the server and an endpoint, one per session GUID, in a state of Evtenia.Management
 -- KeyBackupSessionState: 5 RequestSent (the server asked for the backup), 1 BackupReceived, 2 AcknowledgeSent,
 -- 4 Completed, 3 Failed. KeyBackupData is the endpoint's key backup.
 CREATE TABLE IF NOT EXISTS dbo.EncryptionKeyBackupSession (
@@ -319,7 +319,7 @@ CREATE TABLE IF NOT EXISTS dbo.EncryptionKeyBackupSession (
 );
 CREATE INDEX IF NOT EXISTS encryptionkeybackupsession_address ON dbo.EncryptionKeyBackupSession (MessageSystemAddress);
 
--- The messages of each session (007 KeyBackupMessageType) with the time the sender gave them.
+-- The messages of each session (Evtenia.Management KeyBackupMessageType) with the time the sender gave them.
 CREATE TABLE IF NOT EXISTS dbo.EncryptionKeyBackupMessage (
     ID          serial PRIMARY KEY,
     SessionID   integer NOT NULL REFERENCES dbo.EncryptionKeyBackupSession (ID) ON DELETE CASCADE,

@@ -1,7 +1,7 @@
--- Policies (011 PolicyDataDefinition, table "Policy"), shared by the policy, patch, data-control (type 15) and
--- device-control (type 16) services, with one function (schema dbo) per stored procedure that 011's PolicySql and
--- its subclasses in 013 and 020 call. CRUD follows data.sql's conventions (the new key in output ID; status 22 for
--- a key that names no row). A deleted policy stays, flagged (014's PolicyPersister deletes softly); the procedures
+-- Policies (Evtenia.Management.Data PolicyDataDefinition, table "Policy"), shared by the policy, patch, data-control (type 15) and
+-- device-control (type 16) services, with one function (schema dbo) per stored procedure that Evtenia.Management.Data's PolicySql and
+-- its subclasses in Evtenia.Management.Data.DataControl and Evtenia.Management.Data.DeviceControl call. CRUD follows data.sql's conventions (the new key in output ID; status 22 for
+-- a key that names no row). A deleted policy stays, flagged (Evtenia.Management.Services's PolicyPersister deletes softly); the procedures
 -- treat it as gone. Values are parameters only.
 CREATE SCHEMA IF NOT EXISTS dbo;
 
@@ -115,9 +115,9 @@ RETURNS void LANGUAGE sql AS $$
     ON CONFLICT (PolicyType) DO UPDATE SET PolicyID = EXCLUDED.PolicyID
 $$;
 
--- The default patch policy (type 20), which 014's PatchService reads (PatchPolicyRepository.GetDefault) and which every
+-- The default patch policy (type 20), which Evtenia.Management.Services's PatchService reads (PatchPolicyRepository.GetDefault) and which every
 -- change to a patch policy is audited against: named Default, an empty PatchConfiguration block in the policy envelope
--- that 014's PatchPolicyAssembler writes.
+-- that Evtenia.Management.Services's PatchPolicyAssembler writes.
 DO $$
 BEGIN
     IF NOT EXISTS (SELECT 1 FROM dbo.DefaultPolicy d WHERE d.PolicyType = 20) THEN

@@ -1,4 +1,4 @@
--- The stored procedures of the PurgeDB tool (015 ActionMapping.xml), as PostgreSQL functions in schema dbo.
+-- The stored procedures of the PurgeDB tool (Evtenia.PurgeDB.Actions ActionMapping.xml), as PostgreSQL functions in schema dbo.
 -- Each removes at most Limit rows older than Threshold, oldest first, and reports the count in NumPurged.
 -- Type 0 or '' means all types; Code NULL means all codes. "purge" keeps alerts and errors that are still
 -- outstanding; "delete" (support cases only) removes them too. A NULL Threshold (no history length given)

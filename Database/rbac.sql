@@ -1,7 +1,7 @@
 -- The RBAC tables: users, roles and permissions, and the links that assign users and permissions to roles.
--- PostgreSQL, schema dbo; loaded by scripts/database.sh in name order. No stored procedures: 011's RBAC DAOs go
+-- PostgreSQL, schema dbo; loaded by scripts/database.sh in name order. No stored procedures: Evtenia.Management.Data's RBAC DAOs go
 -- through the Wilson ORMapper stand-in (stubs/Wilson.ORMapper), which reads and writes these tables with the
--- parameterised SQL it builds from 011's mapping file (Evtenia.Management.Data.WORMConfig.xml). Identifiers are
+-- parameterised SQL it builds from Evtenia.Management.Data's mapping file (Evtenia.Management.Data.WORMConfig.xml). Identifiers are
 -- unquoted, as the ORMapper writes them, so PostgreSQL folds them to lower case on both sides.
 CREATE SCHEMA IF NOT EXISTS dbo;
 

@@ -1,10 +1,10 @@
--- The update manager (008 Data.Sddma, and 011's ComputerBasedPolicy that 016 keeps the server policies in): tables
--- and one function (schema dbo) per stored procedure that 008 and 011 call for them. CRUD follows data.sql's
+-- The update manager (Evtenia.Management.Data.Sddma, and Evtenia.Management.Data's ComputerBasedPolicy that Evtenia.Management.Services.Sddma keeps the server policies in): tables
+-- and one function (schema dbo) per stored procedure that Evtenia.Management.Data.Sddma and Evtenia.Management.Data call for them. CRUD follows data.sql's
 -- conventions (the new key in output ID; status 22 for a key that names no row). A server is the computer of its RMS
 -- address (dbo.ComputerHost, messages.sql), whose name it reports. Values are parameters only.
 CREATE SCHEMA IF NOT EXISTS dbo;
 
--- Policies of one computer (011 ComputerBasedPolicyDataDefinition): the update manager's upstream (9), downstream
+-- Policies of one computer (Evtenia.Management.Data ComputerBasedPolicyDataDefinition): the update manager's upstream (9), downstream
 -- (10), general (11), subscription (12) and schedule (13) policies, named after the server's identity tag.
 CREATE TABLE IF NOT EXISTS dbo.ComputerBasedPolicy (
     ID            serial PRIMARY KEY,
@@ -83,7 +83,7 @@ RETURNS SETOF dbo.ComputerBasedPolicy LANGUAGE sql STABLE AS $$
     SELECT * FROM dbo.ComputerBasedPolicy p WHERE p.IdentityTag = $1 ORDER BY p.ID
 $$;
 
--- Update manager servers (008 SddmServerDataDefinition), one per RMS address; the status XML is the last status.
+-- Update manager servers (Evtenia.Management.Data.Sddma SddmServerDataDefinition), one per RMS address; the status XML is the last status.
 CREATE TABLE IF NOT EXISTS dbo.SDDMServer (
     ID                  serial PRIMARY KEY,
     RmsAddress          varchar(256) NOT NULL CONSTRAINT sddmserver_rmsaddress_unique UNIQUE,
@@ -103,14 +103,14 @@ CREATE TABLE IF NOT EXISTS dbo.SDDMServer (
     ActivityIndicator   integer NOT NULL DEFAULT 0
 );
 
--- The 16 columns that 008's ServerDto reads: the server with its computer's name.
+-- The 16 columns that Evtenia.Management.Data.Sddma's ServerDto reads: the server with its computer's name.
 CREATE OR REPLACE VIEW dbo.SDDMServerView AS
     SELECT s.ID, s.RmsAddress, s.ComputerID, c.Name AS ComputerName, s.IdentityTag, s.ConfigurationStatus,
            s.StatusRefreshedAt, s.LastBinaryUpdate, s.LastDataUpdate, s.LastName, s.SDDMVersion, s.StatusXML,
            s.MigrationData, s.MigrationReport, s.MigrationStatus, s.MigrationResult
     FROM dbo.SDDMServer s JOIN dbo.ComputerHost c ON c.ID = s.ComputerID;
 
--- dbo.SDDMStatusSet: 008's insert and update of a server (all 16 columns; @ID, @ComputerID, @ComputerName and
+-- dbo.SDDMStatusSet: Evtenia.Management.Data.Sddma's insert and update of a server (all 16 columns; @ID, @ComputerID, @ComputerName and
 -- @LastName come back). A server takes the computer of its RMS address (an address with no computer fails), and its
 -- name as the last name when it has none.
 CREATE OR REPLACE FUNCTION dbo.SDDMStatusSet(
@@ -237,7 +237,7 @@ RETURNS TABLE (ID integer, ActivityIndicator integer) LANGUAGE sql STABLE AS $$
     WHERE s.ID::text = ANY (string_to_array(trim(trailing ',' from $1), ','))
 $$;
 
--- Update locations (008 SddmLocationDataDefinition). ProtocolType and LocationType are 019's LocationProtocol and
+-- Update locations (Evtenia.Management.Data.Sddma SddmLocationDataDefinition). ProtocolType and LocationType are Evtenia.Management.Sddma's LocationProtocol and
 -- LocationType; a location a server publishes to (its downstream target) carries the server's identity tag.
 CREATE TABLE IF NOT EXISTS dbo.SDDMLocation (
     ID                   serial PRIMARY KEY,
@@ -311,7 +311,7 @@ RETURNS SETOF dbo.SDDMLocation LANGUAGE sql STABLE AS $$
 $$;
 
 -- dbo.SDDMLocationGetByAddress @Address: the location of that address (addresses compare without case); status 22
--- when there is none (016's LocationPersister then inserts, its LocationRepository reports a GeneralException).
+-- when there is none (Evtenia.Management.Services.Sddma's LocationPersister then inserts, its LocationRepository reports a GeneralException).
 CREATE OR REPLACE FUNCTION dbo.SDDMLocationGetByAddress(address varchar)
 RETURNS SETOF dbo.SDDMLocation LANGUAGE plpgsql AS $$
 BEGIN
@@ -338,7 +338,7 @@ RETURNS SETOF dbo.SDDMLocation LANGUAGE sql STABLE AS $$
     SELECT * FROM dbo.SDDMLocation l WHERE l.PublisherIdentityTag = $1 ORDER BY l.ID
 $$;
 
--- Currency data reported by the authoritative update manager (008 SddmPackageDataDefinition), per computer.
+-- Currency data reported by the authoritative update manager (Evtenia.Management.Data.Sddma SddmPackageDataDefinition), per computer.
 CREATE TABLE IF NOT EXISTS dbo.SddmPackage (
     ID               serial PRIMARY KEY,
     ComputerID       integer,
@@ -367,7 +367,7 @@ LANGUAGE sql AS $$
         VirusDataVersion) VALUES ($1, $2, $3, $4, $5, $6, $7) RETURNING ID
 $$;
 
--- The 8 columns that 008's SddmPackageDto reads.
+-- The 8 columns that Evtenia.Management.Data.Sddma's SddmPackageDto reads.
 CREATE OR REPLACE VIEW dbo.SddmPackageView AS
     SELECT p.ID, p.ComputerID, p.EngineVersion, p.IDEChecksum, p.NotificationTime, p.ProductID, p.SAVVersion,
            p.VirusDataVersion
@@ -421,7 +421,7 @@ RETURNS void LANGUAGE sql AS $$
     UPDATE dbo.SddmPackage p SET Expired = true WHERE p.ComputerID = $1 AND p.NotificationTime < $2
 $$;
 
--- The address of a policy's first source (upstream policy XML, as 016 stores it: a byte order mark and a UTF-16
+-- The address of a policy's first source (upstream policy XML, as Evtenia.Management.Services.Sddma stores it: a byte order mark and a UTF-16
 -- declaration, which are dropped, then the policy; its sourceSite of the lowest searchOrder).
 CREATE OR REPLACE FUNCTION dbo.SDDMPrimarySourceAddress(policyxml text)
 RETURNS varchar LANGUAGE sql IMMUTABLE AS $$
@@ -483,8 +483,8 @@ RETURNS TABLE (ServerSummaryData text) LANGUAGE sql STABLE AS $$
 $$;
 
 -- dbo.SDDMEnsureAllServersHaveDefaults: every server gets its default target location when it is missing, the
--- share \\<computer name>\EvteniaUpdate named "Default", published by the server (019's
--- Location.CreateDefaultTargetLocation: UNC protocol 1, predefined type 2); its policies are made by 016 when read.
+-- share \\<computer name>\EvteniaUpdate named "Default", published by the server (Evtenia.Management.Sddma's
+-- Location.CreateDefaultTargetLocation: UNC protocol 1, predefined type 2); its policies are made by Evtenia.Management.Services.Sddma when read.
 CREATE OR REPLACE FUNCTION dbo.SDDMEnsureAllServersHaveDefaults()
 RETURNS void LANGUAGE sql AS $$
     INSERT INTO dbo.SDDMLocation (Address, ProtocolType, Name, Description, LocationType, PublisherIdentityTag)
@@ -493,9 +493,9 @@ RETURNS void LANGUAGE sql AS $$
     WHERE NOT EXISTS (SELECT 1 FROM dbo.SDDMLocation l WHERE lower(l.Address) = lower('\\' || c.Name || '\EvteniaUpdate'))
 $$;
 
--- The default computer subscription policy (policy.sql, type 17), which 016 reads as the recommended subscription
+-- The default computer subscription policy (policy.sql, type 17), which Evtenia.Management.Services.Sddma reads as the recommended subscription
 -- (SubscriptionPolicyRepository.GetDefault, e.g. when a status is scanned for update errors): short tag REC, no
--- releases yet, in the policy envelope that 016's SubscriptionPolicyAssembler writes.
+-- releases yet, in the policy envelope that Evtenia.Management.Services.Sddma's SubscriptionPolicyAssembler writes.
 DO $$
 DECLARE
     policy integer;

@@ -1,8 +1,8 @@
--- The update manager's bootstrap data as the host lists it (008 SddmServerSql.GetBootstrapData), beside sddma.sql's
+-- The update manager's bootstrap data as the host lists it (Evtenia.Management.Data.Sddma SddmServerSql.GetBootstrapData), beside sddma.sql's
 -- servers. Values are parameters only.
 CREATE SCHEMA IF NOT EXISTS dbo;
 
--- dbo.SDDMBootstrapDataGet: one row, one column: the bootstrap data that 016's BootstrapDataService keeps
+-- dbo.SDDMBootstrapDataGet: one row, one column: the bootstrap data that Evtenia.Management.Services.Sddma's BootstrapDataService keeps
 -- (DataSourceEntry 'BootstrapData', bootstrapdata.xsd), each command with what the host lists of it: its subscription
 -- group, the address of its bootstrapper, its distribution site, the server whose last status delivers to that site
 -- with the result of that delivery, and the product line and version it installs. No data gives no commands.

@@ -1,4 +1,4 @@
--- The update manager's subscription data (016 SubscriptionDataProvider, through 008's ServerDao): read from the
+-- The update manager's subscription data (Evtenia.Management.Services.Sddma SubscriptionDataProvider, through Evtenia.Management.Data.Sddma's ServerDao): read from the
 -- servers (sddma.sql) and the server policies they keep in dbo.ComputerBasedPolicy. Loads after sddma.sql.
 
 -- dbo.SDDMSubscriptionDataGet: the subscription data (subscriptiondata.xsd). Each server is a publisher; each
@@ -6,7 +6,7 @@
 -- update manager's own and predefined groups name none) is a subscription that the server consumes, named
 -- after its subscription policy (dbo.Policy); each distribution group is a distribution of that subscription by the
 -- server to a target site: the server's default share for site "DEFAULT", else the target site of that id in its
--- downstream policy (type 10). The policy XML is stored as 016 writes it: a byte order mark and a UTF-16 declaration,
+-- downstream policy (type 10). The policy XML is stored as Evtenia.Management.Services.Sddma writes it: a byte order mark and a UTF-16 declaration,
 -- which are dropped, then the policy.
 CREATE OR REPLACE FUNCTION dbo.SDDMSubscriptionDataGet()
 RETURNS TABLE (SubscriptionData text) LANGUAGE sql STABLE AS $$

@@ -1,11 +1,11 @@
--- What the management services of 014 read and write besides policies (policy.sql): the dashboard's event thresholds
--- (011 EventTypeConfiguration and DashboardDefaultEventThresholds), the errors (011 Error) and events (011 Event)
+-- What the management services of Evtenia.Management.Services read and write besides policies (policy.sql): the dashboard's event thresholds
+-- (Evtenia.Management.Data EventTypeConfiguration and DashboardDefaultEventThresholds), the errors (Evtenia.Management.Data Error) and events (Evtenia.Management.Data Event)
 -- with the event viewer's queries, and the policy types the endpoints can take. One function (schema dbo) per stored
 -- procedure; CRUD follows data.sql's conventions (the new key in output ID; status 22 for a key that names no row).
 -- Values are parameters only. The tables Error, EventEntry and ComputerHost are in management.sql.
 CREATE SCHEMA IF NOT EXISTS dbo;
 
--- Default dashboard threshold of each event type (as 007 EventType), the values a sub-estate starts with.
+-- Default dashboard threshold of each event type (as Evtenia.Management EventType), the values a sub-estate starts with.
 CREATE TABLE IF NOT EXISTS dbo.DashboardDefaultEventThresholds (
     ID        serial PRIMARY KEY,
     EventType integer NOT NULL UNIQUE,
@@ -141,7 +141,7 @@ RETURNS TABLE (EventType integer, NumberOfEndpointsOver integer, Threshold integ
     FROM dbo.DashboardConfigurationEventsGetAll($1) c ORDER BY c.EventType
 $$;
 
--- dbo.ErrorAdd: one parameter per column of 011's ErrorDataDefinition, the new key in @ID OUTPUT.
+-- dbo.ErrorAdd: one parameter per column of Evtenia.Management.Data's ErrorDataDefinition, the new key in @ID OUTPUT.
 CREATE OR REPLACE FUNCTION dbo.ErrorAdd(
     alerttime   timestamp,
     computerid  integer DEFAULT NULL,
@@ -289,10 +289,10 @@ BEGIN
 END
 $$;
 
--- The event viewer. Its text filters are LIKE patterns with '/' as the escape character (014 EventViewer turns
+-- The event viewer. Its text filters are LIKE patterns with '/' as the escape character (Evtenia.Management.Services EventViewer turns
 -- '*' and '?' into '%' and '_'); an empty pattern matches everything, and matching ignores case. An event whose
 -- computer is no longer stored counts as deleted and is listed only when @IncludeDeleted is set. @SortColumn is the
--- value of 014's EventField: User (2), Computer (3), Name (13), FileName (15) or Subtype (16) sort by that field,
+-- value of Evtenia.Management.Services's EventField: User (2), Computer (3), Name (13), FileName (15) or Subtype (16) sort by that field,
 -- anything else by date; the newest come first within the same sort value. The sub-estate is taken but not
 -- applied: this schema does not store which computers belong to which sub-estate. In these SQL functions a name that
 -- is both a column in scope and a parameter means the column, so such parameters are qualified by the function's name.
@@ -367,7 +367,7 @@ RETURNS TABLE (ID integer) LANGUAGE sql STABLE AS $$
     ORDER BY v.SortValue, (v.Event).EventTime DESC, v.ID DESC
 $$;
 
--- dbo.EventViewer_Firewall_Aggregated: the firewall events (type 4) grouped as 014's EventViewer lists their fields
+-- dbo.EventViewer_Firewall_Aggregated: the firewall events (type 4) grouped as Evtenia.Management.Services's EventViewer lists their fields
 -- (Subtype, FileName, FileVersion, Direction, Protocol, RemoteAddress, RemotePort, Name, Count, FileChecksum),
 -- the most frequent first.
 CREATE OR REPLACE FUNCTION dbo.EventViewer_Firewall_Aggregated(subestateid integer, starttime timestamp,
@@ -396,7 +396,7 @@ RETURNS TABLE (Event dbo.EventEntry, ComputerName varchar, Deleted boolean) LANG
     ORDER BY l.n
 $$;
 
--- The _Data procedures give one row per event with the columns of 014's EventViewer fields for that type, in order.
+-- The _Data procedures give one row per event with the columns of Evtenia.Management.Services's EventViewer fields for that type, in order.
 
 -- dbo.EventViewer_DataControl_Data @IDList: Id, Date, User, Computer, RuleName, ActionTaken, FileType, FileSize,
 -- FileName, SourcePath, DestinationPath, DestinationType, DestinationValue, Deleted.

@@ -1,10 +1,10 @@
 -- Sub-estates (EvteniaManagementDataSubEstates): separately administered partitions, each with its users and its
 -- groups, and the groups themselves with their identity (external) tags. One function (schema dbo) per stored
 -- procedure that the DAOs call. PostgreSQL; loaded by scripts/database.sh in name order.
--- CRUD procedures follow 011's CrudPersister as in data.sql: Add takes one parameter per column of the
+-- CRUD procedures follow Evtenia.Management.Data's CrudPersister as in data.sql: Add takes one parameter per column of the
 -- DataDefinition's map and hands the new key back in the output parameter ID; Get takes @ID and returns the row;
 -- Update and Delete return nothing; a key or name that names no row gives return status 22 (ObjectNotFoundException)
--- through SQLSTATE R0022. Relation lists follow 011's BusinessTransaction: <Master><Child>MappingsGet @<Master>ID
+-- through SQLSTATE R0022. Relation lists follow Evtenia.Management.Data's BusinessTransaction: <Master><Child>MappingsGet @<Master>ID
 -- returns the linked rows, and <Master><Child>ListMappingUpdate @<Master>ID, @<Child>IDList replaces the links with
 -- the IDs of the comma-separated list (which ends in a comma, e.g. '7,12,'). Values are parameters only.
 CREATE SCHEMA IF NOT EXISTS dbo;

@@ -25,7 +25,7 @@ namespace Evtenia.Tests
         [Fact]
         public void AuditEventFromTheContainersFactoryIsStoredWithItsSuccessFlag()
         {
-            // The factory the object graph (ObjectsForAudting.xml) hands out, as 007's Session.Save takes it; the
+            // The factory the object graph (ObjectsForAudting.xml) hands out, as Evtenia.Management's Session.Save takes it; the
             // fixture sets its connection through the Application, as the host does.
             var factory = (IAuditEventFactory)ContextRegistry.GetContext().GetObject("IAuditEventFactory");
             string sessionId = Guid.NewGuid().ToString();

@@ -6,7 +6,7 @@ using Xunit;
 namespace Evtenia.Tests
 {
     /// <summary>
-    /// The core pieces of 007 through its own classes: contracts, the serialised string dictionary and the
+    /// The core pieces of Evtenia.Management through its own classes: contracts, the serialised string dictionary and the
     /// password obfuscator.
     /// </summary>
     public class CoreTests

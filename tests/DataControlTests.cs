@@ -4,7 +4,7 @@ using Xunit;
 namespace Evtenia.Tests
 {
     /// <summary>
-    /// Data control (010): expressions of a custom content condition checked as they are set.
+    /// Data control (Evtenia.Management.DataControl): expressions of a custom content condition checked as they are set.
     /// </summary>
     public class DataControlTests : IClassFixture<ApplicationFixture>
     {

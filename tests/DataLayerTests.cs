@@ -8,7 +8,7 @@ using Xunit;
 namespace Evtenia.Tests
 {
     /// <summary>
-    /// The CRUD path of the data layer (011) that every DAO rests on: TDao, BusinessTransaction, CrudPersister and
+    /// The CRUD path of the data layer (Evtenia.Management.Data) that every DAO rests on: TDao, BusinessTransaction, CrudPersister and
     /// SqlDataAdapter.Update, through the SQL Server stand-in of scripts/database.sh (run the tests through
     /// `scripts/database.sh run dotnet test ...`).
     /// </summary>
@@ -23,7 +23,7 @@ namespace Evtenia.Tests
             // Longer than 4000 characters: sent and read back as nvarchar(max).
             string data = "<settings>" + new string('x', 5000) + "</settings>";
 
-            // As 014's DaoFactoryHolder gets its DAO: a TDaoFactory over the persist session of a configuration.
+            // As Evtenia.Management.Services's DaoFactoryHolder gets its DAO: a TDaoFactory over the persist session of a configuration.
             var session = (PersistSession)new PersistSessionFactory(new DatabaseAccessConfiguration(connectionString)).Create();
             using (session)
             {

@@ -20,7 +20,7 @@ using IDeviceType = Evtenia.Management.DeviceControl.IDeviceType;
 namespace Evtenia.Tests
 {
     /// <summary>
-    /// The dynamic data catalogues (014 DynamicData.Service over 021) and device control (017 over 020) as the
+    /// The dynamic data catalogues (Evtenia.Management.Services DynamicData.Service over Evtenia.Management.DynamicData) and device control (Evtenia.Management.DeviceControl over Evtenia.Management.Data.DeviceControl) as the
     /// Application's services hand them out, against the database of scripts/database.sh. They run alone: the
     /// catalogues are read through the graph's one shared database session, which is not made for parallel callers.
     /// </summary>

@@ -22,7 +22,7 @@ using WebControl = Evtenia.Management.Protocol.WebControl;
 namespace Evtenia.Tests
 {
     /// <summary>
-    /// The protocol layer (001): the resources, the parsers reading endpoint messages, the scribes
+    /// The protocol layer (Evtenia.Management.Protocol): the resources, the parsers reading endpoint messages, the scribes
     /// writing and reading policies and catalogues, and the COM reporting wrappers.
     /// </summary>
     public class ProtocolTests

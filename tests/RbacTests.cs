@@ -11,7 +11,7 @@ using Xunit;
 namespace Evtenia.Tests
 {
     /// <summary>
-    /// Users, roles and permissions through the DAO factory that ServicesCore hands out as "RBADAOFactory" (011's
+    /// Users, roles and permissions through the DAO factory that ServicesCore hands out as "RBADAOFactory" (Evtenia.Management.Data's
     /// RBAC DAOs over the Wilson ORMapper stand-in), with role changes audited through the graph's
     /// "IAuditEventFactory"; against the database of scripts/database.sh (run the tests through
     /// `scripts/database.sh run dotnet test ...`).

@@ -12,7 +12,7 @@ using Xunit;
 namespace Evtenia.Tests
 {
     /// <summary>
-    /// The update manager (016) as the host drives it: status packets from update-manager servers through the
+    /// The update manager (Evtenia.Management.Services.Sddma) as the host drives it: status packets from update-manager servers through the
     /// Application's Messaging, and its ISddmaService, handed out by the Application's services, for the policies.
     /// </summary>
     public class SddmaServiceTests : IClassFixture<ManagementToolsKeyFixture>, IClassFixture<ApplicationFixture>, IMessagingEvents

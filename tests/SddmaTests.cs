@@ -13,8 +13,8 @@ using Parser = Evtenia.Management.Protocol.Parser;
 namespace Evtenia.Tests
 {
     /// <summary>
-    /// The update manager messages that the Sddma domain (019) reads and writes, through the protocol
-    /// layer's (001) scribe and schemas, and the domain rules that rest on them.
+    /// The update manager messages that the Sddma domain (Evtenia.Management.Sddma) reads and writes, through the protocol
+    /// layer's (Evtenia.Management.Protocol) scribe and schemas, and the domain rules that rest on them.
     /// </summary>
     public class SddmaTests
     {

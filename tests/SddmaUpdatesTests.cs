@@ -14,7 +14,7 @@ using Xunit;
 namespace Evtenia.Tests
 {
     /// <summary>
-    /// The update manager's update-now, hierarchy, authoritative server, server table and subscriptions (016), as
+    /// The update manager's update-now, hierarchy, authoritative server, server table and subscriptions (Evtenia.Management.Services.Sddma), as
     /// the host drives them: servers made by their status packets through the Application's Messaging, and the
     /// services that the Application hands out by name.
     /// </summary>

@@ -18,7 +18,7 @@ using Xunit;
 namespace Evtenia.Tests
 {
     /// <summary>
-    /// The management services of 014 (policies, patch policies, errors, dashboard, event viewer) as the host takes
+    /// The management services of Evtenia.Management.Services (policies, patch policies, errors, dashboard, event viewer) as the host takes
     /// them from the Application's client services, against the database of scripts/database.sh (run the tests
     /// through `scripts/database.sh run dotnet test ...`). Rows the services only read are written through the
     /// procedures.

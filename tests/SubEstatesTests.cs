@@ -12,7 +12,7 @@ namespace Evtenia.Tests
 {
     /// <summary>
     /// Sub-estates and their groups through the SubEstatesService that the Application's client services hand out
-    /// (018 over the data layer Evtenia.Management.Data.SubEstates and Database/subestates.sql).
+    /// (Evtenia.Management.Services.SubEstates over the data layer Evtenia.Management.Data.SubEstates and Database/subestates.sql).
     /// </summary>
     public class SubEstatesTests : IClassFixture<ApplicationFixture>
     {

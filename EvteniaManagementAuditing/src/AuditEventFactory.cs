@@ -25,7 +25,7 @@ namespace Evtenia.Management.Auditing
     /// </para>
     /// <para>
     /// The object graph (ObjectsForAudting.xml) defines it under the name "IAuditEventFactory";
-    /// 014's Application checks for this exact type name and sets <see cref="ConnectionString"/>.
+    /// Evtenia.Management.Services's Application checks for this exact type name and sets <see cref="ConnectionString"/>.
     /// </para>
     /// </remarks>
     public class AuditEventFactory : IAuditEventFactory
@@ -45,7 +45,7 @@ namespace Evtenia.Management.Auditing
         #region Public properties
 
         /// <summary>
-        /// Gives the ADO.NET connection string of the security database for each call: 014's
+        /// Gives the ADO.NET connection string of the security database for each call: Evtenia.Management.Services's
         /// Application reads it from the connection that the host sets on its
         /// DatabaseAccessConfigurationForEvteniaSecurity.
         /// </summary>
@@ -74,7 +74,7 @@ namespace Evtenia.Management.Auditing
         /// <summary>
         /// Records every entry of the batch and returns one event that covers them all. A batch
         /// without entries gives an event that records nothing; no batch (a change made without a
-        /// user session, as 014's UnitOfWork commits it) gives no event.
+        /// user session, as Evtenia.Management.Services's UnitOfWork commits it) gives no event.
         /// </summary>
         public IAuditEvent Create(AuditEventBatch eventBatch)
         {

@@ -13,7 +13,7 @@ namespace Evtenia.Management.Data.SubEstates
         /// </summary>
         public GroupDataDefinition() : base("Group")
         {
-            // Groups are only updated through this layer (018's GroupPersister refuses inserts and
+            // Groups are only updated through this layer (Evtenia.Management.Services.SubEstates's GroupPersister refuses inserts and
             // deletes), so only Get and Update exist as procedures.
             AddCommandName(CrudOperation.Insert, "dbo.GroupAdd");
             AddCommandName(CrudOperation.Select, "dbo.GroupGet");

@@ -1,6 +1,6 @@
 // Stand-in for the native COM expression syntax checker (ExpressionCheckerLib), written for this project from the
-// calls that 010 data control makes: Check(type, expression) gives the error kind and the offset where the error
-// starts (-1 when there is none). Simple expressions are checked by the grammar of 010's IExpression comments,
+// calls that Evtenia.Management.DataControl data control makes: Check(type, expression) gives the error kind and the offset where the error
+// starts (-1 when there is none). Simple expressions are checked by the grammar of Evtenia.Management.DataControl's IExpression comments,
 // regular expressions by compiling them.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for Spring.NET written for this project (Spring.NET is not served here).
-// The project only names this class (014 Patch/PatchService.cs: using ObjectHelper = Spring.Util.ObjectUtils;)
+// The project only names this class (Evtenia.Management.Services Patch/PatchService.cs: using ObjectHelper = Spring.Util.ObjectUtils;)
 // and calls none of its members, so it has none.
 namespace Spring.Util
 {

@@ -1,5 +1,5 @@
 // Stand-in for the Wilson ORMapper, written for this project (the ORMapper is not served by any registry):
-// the ObjectSpace with the members 011's RBAC DAOs call. It maps objects to tables by a mapping file (format:
+// the ObjectSpace with the members Evtenia.Management.Data's RBAC DAOs call. It maps objects to tables by a mapping file (format:
 // Mapping.cs), reads and writes them with parameterised SQL through System.Data.SqlClient (one pooled connection per
 // call, one transaction per PersistChanges), keeps optimistic concurrency through a row-version attribute, and
 // persists many-to-many relations as link-table rows.
@@ -27,7 +27,7 @@ namespace Wilson.ORMapper
         private readonly object m_sync = new object();
 
         /// <summary>
-        /// Reads the mapping: mappingFile names an embedded resource of the calling assembly (as 011 ships
+        /// Reads the mapping: mappingFile names an embedded resource of the calling assembly (as Evtenia.Management.Data ships
         /// "Evtenia.Management.Data.WORMConfig.xml"), else a file, else an embedded resource of any loaded assembly.
         /// No connection is opened until the first read or write.
         /// </summary>

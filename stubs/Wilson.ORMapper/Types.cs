@@ -1,5 +1,5 @@
 // Stand-in for the Wilson ORMapper, written for this project (the ORMapper is not served by any registry):
-// the small public types that 011 names besides ObjectSpace — the provider, tracking and depth enums, the
+// the small public types that Evtenia.Management.Data names besides ObjectSpace — the provider, tracking and depth enums, the
 // interfaces that persisted classes implement, the exception, the transaction handed to notifications and the
 // object set returned by GetObjectSet.
 using System;
