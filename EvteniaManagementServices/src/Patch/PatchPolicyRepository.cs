@@ -116,13 +116,13 @@ namespace Evtenia.Management.Services.Patch
             IPolicyDto policyDTO = this.dao.FetchByTypeAndName((int)PolicyType.PatchManagement, name);
             Contract.Assert(policyDTO != null);
 
+            if (this.unitOfWork.IdentityMap.Contains<Evtenia.Management.Patch.PatchPolicy>(policyDTO.Id))
+            {
+                return this.unitOfWork.IdentityMap.Find<Evtenia.Management.Patch.PatchPolicy>(policyDTO.Id);
+            }
+
             Evtenia.Management.Patch.PatchPolicy policy = policyAssembler.CreateDomainObject(policyDTO);
             Contract.Assert(policy != null);
-
-            if (this.unitOfWork.IdentityMap.Contains<Evtenia.Management.Patch.PatchPolicy>(policy.Id))
-            {
-                return this.unitOfWork.IdentityMap.Find<Evtenia.Management.Patch.PatchPolicy>(policy.Id);
-            }
 
             this.unitOfWork.RegisterClean(policy);
 
