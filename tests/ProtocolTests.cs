@@ -136,6 +136,7 @@ namespace Evtenia.Tests
                 "<meta protocolVersion='1.0' softwareVersion='5.2.1' timestamp='2024-03-05T10:15:00Z'/>" +
                 "<data/>" +
                 "<data>  first  </data>" +
+                "<data> </data>" +
                 "<data><![CDATA[<second/>]]></data>" +
                 "</event>";
 

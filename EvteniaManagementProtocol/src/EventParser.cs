@@ -55,11 +55,11 @@ namespace Evtenia.Management.Protocol.Encryption
             ProtocolVersion = meta.Attribute("protocolVersion", DefaultProtocolVersion);
             SoftwareVersion = meta.Attribute("softwareVersion", string.Empty);
 
-            // Only leading empty data elements are dropped; an empty one after a non-empty one is
-            // kept. For values "", "a", "" the list is "a", "".
+            // Empty data elements are dropped wherever they stand. For values "", "a", "" the list
+            // is "a".
             Data = (from data in doc.Root.Elements(ns + "data")
                     select (data.Value ?? string.Empty).Trim())
-                   .SkipWhile(value => value.Length == 0)
+                   .Where(value => value.Length > 0)
                    .ToList();
             // Fails when every data element is empty or none exist.
             Contract.Assert(Data.Count > 0, string.Format(
