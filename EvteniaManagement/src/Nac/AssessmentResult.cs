@@ -6,7 +6,7 @@ namespace Evtenia.Management.Nac
     /// <summary>
     /// Result of a network access control assessment.
     /// </summary>
-    [Guid("165997A7-215D-4311-AB6F-B2C92A908C18")]
+    [Guid("2856329B-559A-48B8-B682-8ADC189BEC80")]
     [ComVisible(true)]
     public enum AssessmentResult
     {
