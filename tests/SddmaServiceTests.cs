@@ -79,9 +79,12 @@ namespace Evtenia.Tests
         {
             string name;
             string address = NewComputer(out name);
+            int statusTicks = Service.ClockTicker.GetTicks(ClockName.UpdateManagerStatusChange);
 
             SendStatus(address, Status());
 
+            // A new server ticks the status clock that status readers watch.
+            Assert.True(Service.ClockTicker.GetTicks(ClockName.UpdateManagerStatusChange) > statusTicks);
             object[] server = fixture.Query("SELECT IdentityTag, SDDMVersion, StatusXML FROM dbo.SDDMServer WHERE RmsAddress = @p0", address).Single();
             string tag = (string)server[0];
             Assert.Equal("2.1.3", server[1]);

@@ -45,7 +45,6 @@ namespace Evtenia.Management
         SddmaSubscriptionPolicyStaleness,
         ServerDataChanged,
         ServerTreeChanged,
-        ServerStatusTable,
         SddmaPolicyRevision,
         SddmErrorsInserter,
         FailedMigration

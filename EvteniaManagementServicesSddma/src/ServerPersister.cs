@@ -54,7 +54,7 @@ namespace Evtenia.Management.Services.Sddma
             // Both the server table clock and the status table clock are ticked, since a deleted
             // server also drops out of status listings.
             ticker.Tick(ClockName.UpdateManager);
-            ticker.Tick(ClockName.ServerStatusTable);
+            ticker.Tick(ClockName.UpdateManagerStatusChange);
 
             auditEventBatch.Add(AuditAction.Deleted, AuditTargetType.Server, 
                 serverDto.Name, AuditParameterType.Unknown, String.Empty);
@@ -74,7 +74,7 @@ namespace Evtenia.Management.Services.Sddma
             serverDto.LastName = string.Empty;
 
             ticker.Tick(ClockName.UpdateManager);
-            ticker.Tick(ClockName.ServerStatusTable);
+            ticker.Tick(ClockName.UpdateManagerStatusChange);
         }
 
         public void Update(IDomainObject domainObject, AuditEventBatch auditEventBatch)
