@@ -437,18 +437,19 @@ namespace Evtenia.Management.Services.Sddma
                     // Only recommend resubscriptions of the same type.
                     relevantResubscriptionsForThisSubscription.RemoveAll(
                         release => release.Type != subscription.Type);
-                    if (subscription.Type == ProductReleaseType.Absolute)
+                    if (subscription.Type == ProductReleaseType.Generic)
                     {
                         // Don't recommend resubscriptions to the same version.
                         relevantResubscriptionsForThisSubscription.RemoveAll(
                             release => release.Line == subscription.Line && release.BaseVersion == subscription.BaseVersion);
+                        // Generic subscriptions keep their own Version and take only the target's
+                        // line and base version. For example, a subscription with Line A, base 2
+                        // and Version Recommended and a target with Line B, base 3 give a release
+                        // with Line B, base 3 and Version Recommended. A fixed version is
+                        // resubscribed to the target's own full version.
+                        relevantResubscriptionsForThisSubscription = relevantResubscriptionsForThisSubscription.ConvertAll<IProductRelease>(
+                            resubscription => new ProductRelease(resubscription.Line, resubscription.BaseVersion, subscription.Version));
                     }
-                    // Subscriptions keep their own Version and take only the target's line and
-                    // base version. For example, a subscription with Line A, base 2 and Version 7
-                    // and a target with Line B, base 3 give a release with Line B, base 3 and
-                    // Version 7.
-                    relevantResubscriptionsForThisSubscription = relevantResubscriptionsForThisSubscription.ConvertAll<IProductRelease>(
-                        resubscription => new ProductRelease(resubscription.Line, resubscription.BaseVersion, subscription.Version));
 
                     // If nothing is left after filtering, the subscription is not affected, and it
                     // is neither notified nor changed.
@@ -463,16 +464,16 @@ namespace Evtenia.Management.Services.Sddma
                     if (retiredReleases.ContainsKey(subscription))
                     {
                         // A subscription is handled automatically when the policy allows
-                        // fixed-version rollover or when the subscription is Fixed. Otherwise it
-                        // is only reported for manual action.
-                        if (policy.PerformFixedVersionRollover || subscription.Type == ProductReleaseType.Absolute)
+                        // fixed-version rollover or when the subscription is Generic. A fixed
+                        // (Absolute) version is otherwise only reported for manual action.
+                        if (policy.PerformFixedVersionRollover || subscription.Type == ProductReleaseType.Generic)
                             automaticRetirements.Add(subscription, relevantResubscriptionsForThisSubscription);
                         else
                             manualRetirements.Add(subscription, relevantResubscriptionsForThisSubscription);
                     }
                     else
                     {
-                        if (policy.PerformFixedVersionRollover || subscription.Type == ProductReleaseType.Absolute)
+                        if (policy.PerformFixedVersionRollover || subscription.Type == ProductReleaseType.Generic)
                             automaticResubscriptions.Add(subscription, relevantResubscriptionsForThisSubscription);
                         else
                             manualResubscriptions.Add(subscription, relevantResubscriptionsForThisSubscription);
