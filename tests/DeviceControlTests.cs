@@ -114,6 +114,11 @@ namespace Evtenia.Tests
             Assert.Equal("4C5300", stored.Exemptions.ItemAt(0).Device.InstanceId);
             Assert.Equal(Accessibility.Allow, reader.GetPolicy(name).DeviceCategories.GetDeviceType("network", "wireless").AccessLevel);
             Assert.Equal(1, AuditedUpdates(name));
+            // A policy that is only read back is neither written nor audited again when its session is saved.
+            service.Session.BeginEdit();
+            service.GetPolicy(name);
+            service.Session.Save();
+            Assert.Equal(1, AuditedUpdates(name));
 
             reader.Session.BeginEdit();
             reader.CopyPolicy(name, name + " copy");

@@ -37,9 +37,9 @@ namespace Evtenia.Management.DeviceControl
             // alone does not count as a user edit.
             m_messagingEmailAddresses.Dirty = false;
 
-            // A new instance starts as changed, so its first UpdateDatabaseObject always writes
-            // back.
-            m_state = PersistentObjectState.InUseDirty;
+            // A policy whose record holds no configuration yet (a new one) starts as changed, so its
+            // first UpdateDatabaseObject writes it; one loaded with its configuration starts clean.
+            m_state = String.IsNullOrEmpty(m_dbPolicy.ContentXml) ? PersistentObjectState.InUseDirty : PersistentObjectState.InUse;
 
             m_session.Register(this);
             m_isDefaultPolicy = isDefaultPolicy;
