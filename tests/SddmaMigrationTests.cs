@@ -388,16 +388,65 @@ namespace Evtenia.Tests
             }
         }
 
-        [Fact]
-        public void AChangedLicenceDescriptionRaisesAnAlertOnTheLocalServerAndAnEmail()
+        /// <summary>The update-manager server of this machine, added through its status when the host knows none; gives its identity tag.</summary>
+        private string LocalServer(out string address)
         {
-            string address = MetadataSource();
             if (fixture.Query("SELECT ID FROM dbo.SDDMServerView WHERE ComputerName = @p0", Environment.MachineName).Count == 0)
             {
                 fixture.Query("INSERT INTO dbo.ComputerHost (Name, RmsAddress) VALUES (@p0, @p1)", Environment.MachineName, "rms://local-" + Guid.NewGuid().ToString("N"));
                 Send((string)fixture.Query("SELECT RmsAddress FROM dbo.ComputerHost WHERE Name = @p0", Environment.MachineName).First()[0], PacketType.Status,
                     StatusPacket);
             }
+            object[] server = fixture.Query("SELECT IdentityTag, RmsAddress FROM dbo.SDDMServerView WHERE ComputerName = @p0", Environment.MachineName).Single();
+            address = (string)server[1];
+            return (string)server[0];
+        }
+
+        /// <summary>The local server's migration is marked in progress (1) in the registry, and ended (2) when it is cancelled.</summary>
+        [Fact]
+        public void ACancelledMigrationOfTheLocalServerIsMarkedEndedInTheRegistry()
+        {
+            string address;
+            string tag = LocalServer(out address);
+            var migration = (IMigrationService)Service("MigrationService");
+            try
+            {
+                migration.Start(tag);
+                AwaitRequest(address, "MigrationCheckRequest");
+                Assert.Equal(1, MigrationInProgress());
+
+                migration.Cancel();
+
+                AwaitMigrationResult(tag, MigrationResult.Abandoned);
+                for (int i = 0; i < 50 && MigrationInProgress() != 2; i++)
+                {
+                    Thread.Sleep(100);
+                }
+                Assert.Equal(2, MigrationInProgress());
+            }
+            finally
+            {
+                using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ManagementToolsKeyFixture.ManagementToolsKey, true))
+                {
+                    key.DeleteValue("MigrationInProgress", false);
+                }
+            }
+        }
+
+        /// <summary>The registry's mark of the local server's migration: 1 while it runs, 2 once it has ended.</summary>
+        private static int MigrationInProgress()
+        {
+            using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ManagementToolsKeyFixture.ManagementToolsKey))
+            {
+                return Convert.ToInt32(key.GetValue("MigrationInProgress", 0));
+            }
+        }
+
+        [Fact]
+        public void AChangedLicenceDescriptionRaisesAnAlertOnTheLocalServerAndAnEmail()
+        {
+            string address = MetadataSource(), local;
+            LocalServer(out local);
             var mailer = new Mailer();
             ((Evtenia.Management.Services.IEmailAlertSenderProxy)Service("EmailAlertSender")).Implementation = mailer;
             string gold = "Gold " + Guid.NewGuid().ToString("N"), silver = "Silver " + Guid.NewGuid().ToString("N");
@@ -564,6 +613,37 @@ namespace Evtenia.Tests
             unitOfWork.Discard();
             Assert.Equal(next + "#1:Recommended", policy.Subscriptions.Cast<IProductRelease>().Single().ToString());
             Assert.Contains(policy.Name, sent.Names);
+            NewProductReleases(source, "<productRelease productLine=\"" + line + "\" version=\"2.8.1\" type=\"absolute\"/>");
+        }
+
+        /// <summary>A fixed version whose release retires is resubscribed to the full version that replaces it in a policy
+        /// with fixed-version rollover; a policy without it keeps the version.</summary>
+        [Fact]
+        public void ARetiringFixedVersionIsReplacedByItsFullVersionOnlyWithFixedVersionRollover()
+        {
+            string line = "FV" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant(), next = "FW" + line.Substring(2);
+            var service = (ISddmaService)Service("SddmaService");
+            IUnitOfWork unitOfWork = service.CreateUnitOfWork();
+            var policies = new[] { "Rolled " + line, "Kept " + line }.Select(name => service.SubscriptionPolicyFactory.CreateSubscriptionPolicy(name)).ToArray();
+            foreach (ISubscriptionPolicy policy in policies)
+            {
+                policy.AddSubscription(new ProductRelease(line, "2.8.1"));
+                service.CreateSubscriptionPolicyRepository(unitOfWork).Add(policy);
+            }
+            policies[0].PerformFixedVersionRollover = true;
+            policies[1].PerformFixedVersionRollover = false;
+            unitOfWork.Commit();
+            ((IVersionRolloverService)Service("VersionRolloverService")).PolicyActions = new DeviceControlTests.SentPolicies();
+            string source = MetadataSource();
+
+            NewProductReleases(source, RetiringRelease(line, "2", next, "1").Replace("<string value=\"1\"/></element><element name=\"FullVersion\"><string value=\"\"/>",
+                "<string value=\"\"/></element><element name=\"FullVersion\"><string value=\"1.0.3\"/>"));
+
+            unitOfWork = service.CreateUnitOfWork();
+            var stored = policies.Select(policy => service.CreateSubscriptionPolicyRepository(unitOfWork).GetByIdentityTag(policy.IdentityTag)
+                .Subscriptions.Cast<IProductRelease>().Single().ToString()).ToArray();
+            unitOfWork.Discard();
+            Assert.Equal(new[] { next + "#1.0.3", line + "#2.8.1" }, stored);
             NewProductReleases(source, "<productRelease productLine=\"" + line + "\" version=\"2.8.1\" type=\"absolute\"/>");
         }
 

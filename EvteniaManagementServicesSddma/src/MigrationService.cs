@@ -3154,7 +3154,7 @@ namespace Evtenia.Management.Services.Sddma
         private bool CancelIfRequired()
         {
             // When a cancel has been requested, this records the cancellation and resets the
-            // status. Callers must return right away when it is true.
+            // status. Callers must skip the remaining steps when it is true.
             if (state.Cancelled)
             {
                 state.SetAsHavingBeenCancelled();
@@ -3181,8 +3181,7 @@ namespace Evtenia.Management.Services.Sddma
                 log.InfoFormat("The server {0} is the local server.", state.Server.IdentityTag);
                 // The flag is set to 1 before any request is sent and set to 2 below after the try
                 // block. Because that write sits outside the try, it still happens after an
-                // exception. A cancel returns early from inside the try, though, and skips both
-                // that write and the alert step.
+                // exception or a cancel, and so does the alert step.
                 if (!SaveLocalServerMigrationStatusInRegistry(1))
                 {
                     log.Warn("Failed to write the registry value 'MigrationInProgress'.");
@@ -3218,20 +3217,21 @@ namespace Evtenia.Management.Services.Sddma
                     {
                         // The cancel event and the reply event share one WaitAny, so this check is
                         // the only thing that stops a cancelled job from processing migration
-                        // data.
-                        if (CancelIfRequired())
-                            return;
-                        ProcessMigrationData();
+                        // data. The cancel itself is recorded by the check below.
+                        if (!state.Cancelled)
+                        {
+                            ProcessMigrationData();
 
-                        SetCurrentStatus(MigrationServiceStatus.Idle);
+                            SetCurrentStatus(MigrationServiceStatus.Idle);
+                        }
                     }
                 }
                 /*
                  * Also send a message to clear migration data off the server after the
                  * migration has been carried out.
                  */
-                if (CancelIfRequired())
-                    return;
+                // A cancelled migration is Abandoned, a result for which no delete request is sent.
+                CancelIfRequired();
                 // The request to delete the server's migration data is sent only when the
                 // migration completed with a result that used that data: MigratedPendingUpdate,
                 // CompletedAndUpdated or Failed. The Failed result is set after a policy update
