@@ -445,8 +445,8 @@ namespace Evtenia.Tests
         [Fact]
         public void AChangedLicenceDescriptionRaisesAnAlertOnTheLocalServerAndAnEmail()
         {
-            string address = MetadataSource(), local;
-            LocalServer(out local);
+            string address = MetadataSource();
+            LocalServer(out _);
             var mailer = new Mailer();
             ((Evtenia.Management.Services.IEmailAlertSenderProxy)Service("EmailAlertSender")).Implementation = mailer;
             string gold = "Gold " + Guid.NewGuid().ToString("N"), silver = "Silver " + Guid.NewGuid().ToString("N");
@@ -636,8 +636,7 @@ namespace Evtenia.Tests
             ((IVersionRolloverService)Service("VersionRolloverService")).PolicyActions = new DeviceControlTests.SentPolicies();
             string source = MetadataSource();
 
-            NewProductReleases(source, RetiringRelease(line, "2", next, "1").Replace("<string value=\"1\"/></element><element name=\"FullVersion\"><string value=\"\"/>",
-                "<string value=\"\"/></element><element name=\"FullVersion\"><string value=\"1.0.3\"/>"));
+            NewProductReleases(source, RetiringRelease(line, "2", next, "", "1.0.3"));
 
             unitOfWork = service.CreateUnitOfWork();
             var stored = policies.Select(policy => service.CreateSubscriptionPolicyRepository(unitOfWork).GetByIdentityTag(policy.IdentityTag)
@@ -648,15 +647,15 @@ namespace Evtenia.Tests
         }
 
         /// <summary>The recommended release of base version <paramref name="baseVersion"/> of a line, retiring for base
-        /// version <paramref name="nextBase"/> of line <paramref name="nextLine"/>.</summary>
-        private static string RetiringRelease(string line, string baseVersion, string nextLine, string nextBase)
+        /// version <paramref name="nextBase"/> (or full version <paramref name="nextFullVersion"/>) of line <paramref name="nextLine"/>.</summary>
+        private static string RetiringRelease(string line, string baseVersion, string nextLine, string nextBase, string nextFullVersion = "")
         {
             return "<productRelease productLine=\"" + line + "\" version=\"" + baseVersion + ".8.1\" type=\"absolute\">"
                 + "<attribute name=\"Roles\"><token value=\"EPS\"/></attribute><attribute name=\"Lifestage\"><token value=\"RETIRING\"/></attribute>"
                 + "<attribute name=\"ReleaseTags\"><releaseTag><element name=\"BaseVersion\"><string value=\"" + baseVersion + "\"/></element>"
                 + "<element name=\"Tag\"><token value=\"Recommended\"/></element><element name=\"Label\"><token value=\"Rec\"/></element></releaseTag></attribute>"
                 + "<attribute name=\"Resubscriptions\"><resubscription><element name=\"Line\"><token value=\"" + nextLine + "\"/></element>"
-                + "<element name=\"BaseVersion\"><string value=\"" + nextBase + "\"/></element><element name=\"FullVersion\"><string value=\"\"/></element>"
+                + "<element name=\"BaseVersion\"><string value=\"" + nextBase + "\"/></element><element name=\"FullVersion\"><string value=\"" + nextFullVersion + "\"/></element>"
                 + "</resubscription></attribute></productRelease>";
         }
 
